@@ -1,0 +1,16 @@
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Features;
+using Newtonsoft.Json;
+using ProtoBuf;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Attachments;
+
+[ProtoContract]
+internal sealed class AttachmentForm : NakedVueForm<Attachment>
+{
+    public AttachmentForm()
+    {
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using LanlaToWebdotNet;
+using LanlaToWebdotNet.Model;
+using ZaldaFen.Attributes;
+using ZaldaFen.Utility;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsTransactions;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.SupplierStatementsTransactions;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsUnpaidInvoices;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.SupplierStatementsUnpaidInvoices;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business
+{
+    abstract class BaseView : BusinessTemplate
+    {
+        [InheritedProtoMember(200)]
+        public Guid Key;
+
+        [InheritedProtoMember(201)]
+        public int? Position;
+
+        [InheritedProtoMember(202)]
+        public int? MaxPosition;
+
+        [InheritedProtoMember(203)]
+        public bool DebitCreditView = false;
+
+        internal abstract void GetHtml();
+
+        static Dictionary<Type, Type> ViewsByType;
+
+        static BaseView()
+        {
+            ViewsByType = new Dictionary<Type, Type>();
+            var types = typeof(Form).Assembly.GetTypes();
+            foreach (var type in types)
+            {
+                if (type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(View<>) && type != typeof(CustomerStatementsTransactionsView) && type != typeof(CustomerStatementUnpaidInvoicesView) && type != typeof(SupplierStatementsTransactionsView) && type != typeof(SupplierStatementsUnpaidInvoicesView))
+                {
+                    ViewsByType.Add(type.BaseType.GenericTypeArguments[0], type);
+                }
+            }
+        }      
+
+        public static BaseView GetView(LanlaToWebdotNet.Model.Object o, string fileId, string referrer)
+        {
+            if (o == null)
+                return null;
+            Type type;
+            if(ViewsByType.TryGetValue(o.GetType(), out type))
+            {
+                var view = (BaseView)Activator.CreateInstance(type);
+                view.Key = o.Key;
+                view.FileID = fileId;
+                view.Referrer = referrer;
+                return view;
+            }
+            return null;
+        }
+    }  
+}

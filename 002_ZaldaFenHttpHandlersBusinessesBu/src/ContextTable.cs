@@ -1,0 +1,6 @@
+namespace ZaldaFen.HttpHandlers.Businesses.Business;
+
+internal abstract class ContextTable : Table
+{
+    internal abstract int GetContextCount();
+}

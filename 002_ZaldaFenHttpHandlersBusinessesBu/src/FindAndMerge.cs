@@ -1,0 +1,7 @@
+using LanlaToWebdotNet;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business;
+
+internal abstract class FindAndMerge : BusinessTemplate
+{
+}

@@ -1,0 +1,59 @@
+using System.Linq.Expressions;
+using System;
+using System.Collections.Generic;
+using ZaldaFen.Attributes;
+using LanlaToWebdotNet;
+using LanlaToWebdotNet.Http;
+using LanlaToWebdotNet.Importer;
+using LanlaToWebdotNet.Model;
+using LanlaToWebdotNet.WebInterface;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business
+{
+    internal abstract class Form : BusinessTemplate
+    {
+        private static Dictionary<Type, Type> FormsByType = new Dictionary<Type, Type> ();
+
+        static Form ()
+        {
+            var types = typeof(Form).Assembly.GetTypes ();
+
+            foreach (var t in types) {
+                if (t.BaseType != null && t.BaseType.IsGenericType &&
+                    t.BaseType.GetGenericTypeDefinition () == typeof(NakedVueForm<>)) {
+                    FormsByType.Add (t.BaseType.GenericTypeArguments [0], t);
+                }
+            }
+        }
+
+        public static Form GetEdit (LanlaToWebdotNet.Model.Object o, string fileId, string referrer)
+        {
+            if (o == null) return null;
+
+            Type formType;
+            if (FormsByType.TryGetValue (o.GetType (), out formType)) {
+                var form = (Form)Activator.CreateInstance (formType);
+                form.Key = o.Key;
+                form.FileID = fileId;
+                form.Referrer = referrer;
+                return form;
+            }
+
+            return null;
+        }
+
+        [InheritedProtoMember (200)]
+        public Guid? Key;
+
+        [InheritedProtoMember (201)]
+        public Guid? Clone;
+
+        [InheritedProtoMember (202)]
+        public Guid? Source;
+
+#pragma warning disable 169
+        [InheritedProtoMember (203)]
+        public byte[] Data;
+#pragma warning restore 169
+    }
+}

@@ -1,0 +1,21 @@
+using ProtoBuf;
+using LanlaToWebdotNet.Attributes;
+using LanlaToWebdotNet.Extensions;
+using LanlaToWebdotNet.Globalization;
+using LanlaToWebdotNet.Model;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems
+{
+	/// <summary>
+	/// Edit form for inventory items; it differs from the base form only in allowing an image.
+	/// </summary>
+	[ProtoContract]
+    [Title(new string[] { "InventoryItem", "Edit" })]
+	internal sealed class InventoryItemForm : NakedVueForm<InventoryItem>
+	{
+		protected override bool CanHaveImage()
+		{
+			return true;
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using ProtoBuf;
+using LanlaToWebdotNet.Attributes;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.BalanceSheet
+{
+	/// <summary>
+	/// Edit and create form for a balance sheet report; the view and list open it.
+	/// </summary>
+	[ProtoContract]
+	[Title("BalanceSheet", "Edit")]
+	sealed class BalanceSheetForm : NakedVueForm<LanlaToWebdotNet.Model.BalanceSheet>
+	{
+	}
+}

@@ -1,0 +1,15 @@
+using HttpFramework;
+using ProtoBuf;
+using LanlaToWebdotNet.Model;
+using LanlaToWebdotNet.Model.Currencies;
+using LanlaToWebdotNet.Query.GeneralLedger;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement;
+
+/// <summary>
+/// Create and edit form for a saved cash flow statement; a null Key means a new one.
+/// </summary>
+[ProtoContract]
+internal sealed class CashFlowStatementForm : NakedVueForm<LanlaToWebdotNet.Model.CashFlowStatement>
+{
+}

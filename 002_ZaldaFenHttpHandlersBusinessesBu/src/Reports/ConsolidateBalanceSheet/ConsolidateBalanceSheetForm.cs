@@ -1,0 +1,14 @@
+using LanlaToWebdotNet.Attributes;
+using LanlaToWebdotNet.Model;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSheet
+{
+	/// <summary>
+	/// Edit form for a consolidated balance sheet; all behaviour comes from the generic base.
+	/// </summary>
+	[ProtoBuf.ProtoContract()]
+	[Title( "ConsolidateBalanceSheet", "Edit" )]
+	sealed class ConsolidateBalanceSheetForm : NakedVueForm<LanlaToWebdotNet.Model.ConsolidateBalanceSheet>
+	{
+	}
+}

@@ -1,0 +1,17 @@
+using LanlaToWebdotNet;
+using LanlaToWebdotNet.Exceptions;
+using LanlaToWebdotNet.Globalization;
+using LanlaToWebdotNet.Model;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSheet
+{
+
+	/// <summary>
+	/// Transaction drill-down for a consolidated balance sheet account, inheriting all behaviour
+	/// from the general ledger account view.
+	/// </summary>
+	[ProtoBuf.ProtoContract()]
+	sealed class ConsolidateBalanceSheetTransactions : ZaldaFen.HttpHandlers.Businesses.Business.Summary.BaseGeneralLedgerAccountView<ConsolidateBalanceSheetTransactions>
+	{
+	}
+}

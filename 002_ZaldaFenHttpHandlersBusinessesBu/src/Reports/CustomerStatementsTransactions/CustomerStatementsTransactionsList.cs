@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LanlaToWebdotNet;
+using LanlaToWebdotNet.Model;
+using Table = ZaldaFen.HttpHandlers.Businesses.Business.InventoryAccess.Table;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsTransactions
+{
+	/// <summary>
+	/// Lists each customer with receivables activity in the chosen period, one row per customer,
+	/// each opening that customer's statement.
+	/// </summary>
+	[ProtoBuf.ProtoContract()]
+	sealed class CustomerStatementsTransactionsList : Table
+	{
+		internal override string GetTitle()
+		{
+			return LanlaToWebdotNet.Globalization.Strings.CustomerStatementsTransactions;
+		}
+
+		protected override Column[] GetColumns()
+		{
+			return new Column[] {
+				new Column( "from" ) { Name = LanlaToWebdotNet.Globalization.Strings.FromDate, Type = typeof(DateTime) },
+				new Column( "to" ) { Name = LanlaToWebdotNet.Globalization.Strings.ToDate, Type = typeof(DateTime) },
+				new Column( "code" ) { Name = LanlaToWebdotNet.Globalization.Strings.Code, IsOptional = true, Type = typeof(int) },
+				new Column( "customer" ) { Name = LanlaToWebdotNet.Globalization.Strings.Customer, Type = typeof(string) },
+				new Column( "transactions" ) { Name = LanlaToWebdotNet.Globalization.Strings.Transactions, Type = typeof(int) },
+				new Column( "balance" ) { Name = LanlaToWebdotNet.Globalization.Strings.Balance, Type = typeof(decimal), IsBold = true }
+			};
+		}
+
+		protected override TitleButton[] GetPrimaryButtons()
+		{
+			return new TitleButton[]
+				{
+					new TitleButton
+						{
+							Name = LanlaToWebdotNet.Globalization.Strings.SetPeriod,
+							HttpHandler = new CustomerStatementsTransactionsForm()
+								{
+									FileID = FileID,
+									Key = LanlaToWebdotNet.Model.Object.GetGuidByType( typeof(LanlaToWebdotNet.Model.CustomerStatementsTransactions) )
+								}
+						}
+				};
+		}
+
+		protected override IEnumerable<Row> GetRows()
+		{
+			// All three settings come from the single stored CustomerStatementsTransactions
+			// object, so the period applies to every customer row alike.
+			DateTime from = LanlaToWebdotNet.ApplicationData.Get( FileID ).Single<LanlaToWebdotNet.Model.CustomerStatementsTransactions>().FromDate;
+			DateTime to = LanlaToWebdotNet.ApplicationData.Get( FileID ).Single<LanlaToWebdotNet.Model.CustomerStatementsTransactions>().GetToDate();
+			Guid? theme = LanlaToWebdotNet.ApplicationData.Get( FileID ).Single<LanlaToWebdotNet.Model.CustomerStatementsTransactions>().Theme;
+
+			// Entries up to the end date are grouped per customer, but a group is kept only if it
+			// has at least one entry on or after the start date; the balance still sums all
+			// earlier entries.
+			return ( from x in ( new LanlaToWebdotNet.Query.GeneralLedger.GeneralLedger( FileID ) )
+					.Where( x => x.Date <= to && x.GeneralLedgerAccount.IsAccountsReceivable )
+					.GroupBy( x => x.Customer )
+					.Where( x => x.Any( y => y.Date >= @from ) )
+					.OrderBy( x => x.Key.NameWithCode )
+					 select new Row
+					 {
+						 // The view receives the same period and theme, so its opening and closing
+						 // balances match this row's balance.
+						 View = new CustomerStatementsTransactionsView()
+						 {
+
+							 FileID = FileID,
+							 Key = x.Key.Key,
+							 From = @from,
+							 To = to,
+							 Theme = theme
+						 },
+						 Cells = new Cell[] {
+							new Cell()
+							{
+								 // Each row repeats the period so it shows alongside the customer;
+								 // the transactions count covers only entries within it, e.g. 3
+								 // earlier plus 2 in-period entries count as 2.
+								 Value =  @from
+							},
+							new Cell()
+							{
+								 Value = to
+							},
+							new Cell()
+							{
+								 Value = x.Key.Code
+							},
+							new Cell()
+							{
+								 Value = x.Key.Name
+							},
+							new Cell()
+							{
+								 Value = x.Count( y => y.Date >= @from )
+							},
+							new Cell()
+							{
+								 Value =  new CurrencyAmount( (decimal) x.Sum( y => y.AccountAmount ), x.First().AccountCurrency )
+							}
+						}
+					 } ).ToArray();
+		}
+	}
+}

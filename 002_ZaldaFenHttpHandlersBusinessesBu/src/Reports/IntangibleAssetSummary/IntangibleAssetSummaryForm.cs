@@ -1,0 +1,13 @@
+using ProtoBuf;
+using LanlaToWebdotNet.Model;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.IntangibleAssetSummary
+{
+	/// <summary>
+	/// Edit form for an intangible asset summary report; all behaviour comes from the base form.
+	/// </summary>
+	[ProtoContract]
+	sealed class IntangibleAssetSummaryForm : NakedVueForm<LanlaToWebdotNet.Model.IntangibleAssetSummary>
+	{
+	}
+}

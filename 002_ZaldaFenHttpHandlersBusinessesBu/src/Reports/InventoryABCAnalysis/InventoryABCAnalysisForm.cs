@@ -1,0 +1,13 @@
+using ProtoBuf;
+using LanlaToWebdotNet.Model;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryABCAnalysis
+{
+	/// <summary>
+	/// Edit form for an ABC analysis report; all behaviour comes from the base form.
+	/// </summary>
+	[ProtoContract]
+	sealed class InventoryABCAnalysisForm : NakedVueForm<LanlaToWebdotNet.Model.InventoryABCAnalysis>
+	{
+	}
+}

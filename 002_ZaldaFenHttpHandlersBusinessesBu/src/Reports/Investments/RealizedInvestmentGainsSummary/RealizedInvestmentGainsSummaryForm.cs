@@ -1,0 +1,7 @@
+using likenakedobjects;
+using ProtoBuf;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.RealizedInvestmentGainsSummary;
+
+[ProtoContract]
+internal sealed class RealizedInvestmentGainsSummaryForm : NakedVueForm<LanlaToWebdotNet.Model.RealizedInvestmentGainsSummary>;

@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LanlaToWebdotNet;
+using LanlaToWebdotNet.Extensions;
+using LanlaToWebdotNet.Globalization;
+using LanlaToWebdotNet.HttpData;
+using LanlaToWebdotNet.Model;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStatement
+{
+    [ProtoBuf.ProtoContract]
+    internal sealed class ProfitAndLossStatementList : Table
+    {
+        internal override string GetTitle() => Strings.ProfitAndLossStatement;
+
+        protected override Column[] GetColumns() => new Column[] { new Column("from") { Name = Strings.FromDate, Type = typeof(DateTime) },
+                                                                  new Column("to") { Name = Strings.ToDate, Type = typeof(DateTime) },
+                                                                  new Column("accountingMethod") { Name = Strings.AccountingMethod, Type = typeof(int), IsOptional = true },
+                                                                  new Column("description") { Name = Strings.Description, Type = typeof(string) } };
+
+        protected override TitleButton[] GetPrimaryButtons() => new TitleButton[] { new TitleButton() { Name = Strings.NewReport, HttpHandler = new ProfitAndLossStatementForm() { FileID = FileID } } };
+
+        /// <summary>
+        /// The accounting method column is blank for every report unless the business has at least
+        /// one sales or purchase invoice.
+        /// </summary>
+        protected override IEnumerable<Row> GetRows()
+        {
+            bool accountingMethod = ApplicationData.Get(FileID).OfType<SalesInvoice>().Any() || ApplicationData.Get(FileID).OfType<PurchaseInvoice>().Any();
+
+            // The list is sorted by the first period's FromDate, while the From and To columns
+            // show the earliest and latest dates across all periods. Reports with null Periods
+            // sort as null and show empty dates.
+            return ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.ProfitAndLossStatement>().OrderBy(x => x.Periods?[0].FromDate).Select(x => new Row()
+            {
+                Edit = new ProfitAndLossStatementForm() { FileID = FileID, Key = x.Key },
+                View = new ProfitAndLossStatementView() { FileID = FileID, Key = x.Key },
+                Cells = new Cell[]
+                            {
+                                new Cell() { Value = x.Periods?.Min(p => p.FromDate) },
+                                new Cell() { Value = x.Periods?.Max(p => p.ToDate) },
+                                new Cell() { Value = !accountingMethod ? null : x.AccountingMethod is LanlaToWebdotNet.Model.Enums.AccountingBasis.AccrualBasis ? Strings.AccrualBasis : Strings.CashBasis},
+                                new Cell() { Value = x.Description },
+                            }
+            }).ToArray();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using ProtoBuf;
+using LanlaToWebdotNet;
+using LanlaToWebdotNet.Globalization;
+using LanlaToWebdotNet.Model;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.NonInventoryItems
+{
+    /// <summary>
+    /// Edit form for a non-inventory item; unlike the payslip forms it allows an image.
+    /// </summary>
+    [ProtoContract]
+    sealed class NonInventoryItemForm : NakedVueForm<NonInventoryItem>
+    {
+        protected override bool CanHaveImage() => true;
+    }
+}

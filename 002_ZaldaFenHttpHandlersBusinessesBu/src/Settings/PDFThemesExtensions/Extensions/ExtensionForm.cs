@@ -1,0 +1,21 @@
+using HttpFramework;
+using System.Threading.Tasks;
+using LanlaToWebdotNet.Model;
+using ZaldaFen.Attributes;
+using ZaldaFen.Attributes.FieldAttributes;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Extensions
+{
+	[ProtoBuf.ProtoContract]
+	internal sealed class ExtensionForm : NakedVueForm<Model.Extension>
+	{
+		public override Task ProcessRequest()
+		{
+			if (!IsAdministrator())
+			{
+				return Task.CompletedTask;
+			}
+			return base.ProcessRequest();
+		}
+	}
+}

@@ -1,0 +1,45 @@
+using HttpFramework;
+using HttpFramework.Html;
+using HttpFramework.Native;
+using LanlaToWebdotNet;
+using LanlaToWebdotNet.Model;
+using ZaldaFen.Extensions;
+using ZaldaFen.Extensions.TabsExtensions;
+using HttpFramework.IO;
+using System.Net.Mail;
+using System.Net.Mime;
+using LanlaToWebdotNet.Globalization;
+using ZaldaFen.Attributes;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Extensions
+{
+	[ProtoBuf.ProtoContract]
+	internal sealed class ExtensionView	: NakedView<Model.Extension>
+	{
+		internal override string GetTitle()
+		{
+			return ApplicationData.Get(FileID).SingleOrDefault<Model.Extension>(Key)?.Name;
+		}
+
+		protected override Form GetEditHandler()
+		{
+			return new ExtensionForm()
+			{
+				FileID = FileID,
+				Key = Key
+			};
+		}
+
+		protected override void InnerGet3(Model.Extension o, string name)
+		{
+			if (o is null)
+			{
+				return;
+			}
+
+			using var div1 = Div(style: "padding: 30px");
+			using var div2 = Div(style: "font-weight: bold; font-size: 24px; padding-bottom: 20px");
+			Write(o.Name);
+		}
+	}
+}

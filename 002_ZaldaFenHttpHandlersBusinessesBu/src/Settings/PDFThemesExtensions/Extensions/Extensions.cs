@@ -1,0 +1,71 @@
+using HttpFramework;
+using System.Collections.Generic;
+using System.Linq;
+using LanlaToWebdotNet;
+using ZaldaFen.Attributes;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Extensions;
+using ZaldaFen.HttpHandlers.Views;
+using ZaldaFen.Extensions;
+using LanlaToWebdotNet.Globalization;
+using System.Buffers.Text;
+using ZaldaFen.Attributes.FieldAttributes;
+using LanlaToWebdotNet.Model;
+using ZaldaFen.Extensions.TabsExtensions;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Extensions
+{
+	[ProtoBuf.ProtoContract]
+	[NamespaceEntry]
+	internal sealed class Extensions : Table
+	{
+		internal override string GetTitle() => Strings.Extensions;
+
+		internal override bool IsEmpty(Item[] tabs) => !ApplicationData.Get(FileID).OfType<Model.Extension>().Any();
+
+		protected override TitleButton[] GetPrimaryButtons()
+		{
+			return new TitleButton[]
+			{
+				new TitleButton()
+				{
+					Name = Strings.NewExtension,
+					HttpHandler = new ExtensionForm() { FileID = FileID }
+				}
+			};
+		}
+
+		protected override Column[] GetColumns() => new Column[]
+		{
+			new Column("name") {Name=Strings.Name }
+		};
+
+		protected override IEnumerable<Row> GetRows()
+		{
+			var w = ApplicationData.Get(FileID).OfType<Model.Extension>().OrderBy(x => x.Name).ToArray();
+			var rows = new Row[w.Length];
+			for (int i = 0; i < rows.Length; i++)
+			{
+				rows[i] = new Row();
+				rows[i].Inactive = w[i].Inactive;
+				rows[i].Edit = new ExtensionForm()
+				{
+					FileID = FileID,
+					Key = w[i].Key
+				};
+				rows[i].View = new ExtensionView()
+				{
+					FileID = FileID,
+					Key = w[i].Key
+				};
+				rows[i].Cells = new Cell[]
+				{
+					new Cell()
+					{
+						Value=w[i].Name
+					}
+				};
+			}
+			return rows;
+		}
+	}
+}

@@ -1,0 +1,70 @@
+using HttpFramework;
+using System.Collections.Generic;
+using System.Linq;
+using LanlaToWebdotNet;
+using LanlaToWebdotNet.Globalization;
+using LanlaToWebdotNet.Model;
+using ZaldaFen.Attributes;
+using ZaldaFen.Extensions.TabsExtensions;
+using ZaldaFen.HttpHandlers.Views;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Themes
+{
+	[ProtoBuf.ProtoContract]
+	[NamespaceEntry]
+	internal sealed class Themes : Table
+	{
+		internal override string GetTitle() => Strings.Themes;
+
+		protected override TitleButton[] GetPrimaryButtons()
+		{
+			return new TitleButton[]
+			{
+				new TitleButton()
+				{
+					Name = Strings.NewTheme,
+					HttpHandler = new ThemeForm() { FileID = FileID }
+				}
+			};
+		}
+
+		internal override bool IsEmpty(Item[] tabs) => !ApplicationData.Get(FileID).OfType<Model.Theme>().Any();
+
+		protected override Column[] GetColumns() => new Column[]
+		{
+			new Column("name") {Name=Strings.Name }
+		};
+
+		protected override IEnumerable<Row> GetRows()
+		{
+			var w = ApplicationData.Get(FileID).OfType<Model.Theme>();
+			var rows = new Row[w.Length];
+			for (int i = 0; i < rows.Length; i++)
+			{
+				var theme = w[i];
+				rows[i] = new Row()
+				{
+					Inactive = theme.Inactive,
+					Edit = new ThemeForm()
+					{
+						FileID = FileID,
+						Key = theme.Key
+					},
+					View = new ThemeView()
+					{
+						FileID = FileID,
+						Key = theme.Key
+					},
+					Cells = new Cell[]
+					{
+						new Cell()
+						{
+							Value=theme.Name
+						}
+					}
+				};
+			}
+			return rows;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using ProtoBuf;
+using LanlaToWebdotNet.Model;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PayslipItems.PayslipDeductionItems
+{
+    /// <summary>
+    /// Edit form for one deduction item; all behaviour comes from the generic base form.
+    /// </summary>
+    [ProtoContract]
+    sealed class PayslipDeductionItemForm : NakedVueForm<PayslipDeductionItem>
+    {
+    }
+}

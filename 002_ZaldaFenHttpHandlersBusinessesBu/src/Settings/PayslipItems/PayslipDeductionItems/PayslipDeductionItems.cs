@@ -1,0 +1,19 @@
+using ProtoBuf;
+using ZaldaFen.Attributes;
+using LanlaToWebdotNet;
+using LanlaToWebdotNet.Model;
+using static LanlaToWebdotNet.Globalization.Strings;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PayslipItems.PayslipDeductionItems
+{
+    /// <summary>
+    /// List of payslip deduction items, with the same create-button label as earnings and
+    /// contributions.
+    /// </summary>
+    [ProtoContract]
+    [NamespaceEntry]
+    sealed class PayslipDeductionItems : NakedTable<PayslipDeductionItem>
+    {
+        internal override string GetButton() => NewPayslipItem;
+    }
+}

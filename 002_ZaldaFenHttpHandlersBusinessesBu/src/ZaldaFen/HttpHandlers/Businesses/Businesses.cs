@@ -1,0 +1,148 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+
+using HttpFramework;
+
+using LanlaToWebdotNet;
+using LanlaToWebdotNet.Model;
+
+namespace ZaldaFen.HttpHandlers.Businesses
+{
+    [ProtoBuf.ProtoContract]
+    internal sealed class Rebuild: Template
+    {
+        /// <summary>
+        /// Protobuf field number 1 identifies Business in the encoded form, so renumbering it
+        /// changes that encoding.
+        /// </summary>
+        [ProtoBuf.ProtoMember(1)]
+        public string Business;
+        protected override Task InnerGet()
+        {
+            using (Div(@class: "bg-white border border-neutral-300 shadow p-16 mx-auto max-w-prose"))
+            {
+                using (PostForm())
+                {
+                    using (Div(@class: "flex flex-col space-y-8"))
+                    {
+                        using (Div(@class: "text-3xl font-bold"))
+                        {
+                            Write(Business);
+                        }
+                        Hr();
+                        using (Div())
+                        {
+                            Write("Rebuild the database file it into a minimal amount of disk space.");
+                        }
+                        using (Div())
+                        {
+                            using (SuccessButton())
+                            {
+                                Write("Rebuild");
+                            }
+                        }
+                    }
+                }
+            }
+            return Task.CompletedTask;
+        }
+        protected override Task InnerPost()
+        {
+            // A business with no database file skips all work but still redirects.
+            if (ApplicationData.Exists(Business))
+            {
+                using (var connection = ApplicationData.SQLiteConnection(Business))
+                {
+                    var status = connection.QueryScalars<string>("PRAGMA integrity_check");
+                    if (!(status.Count == 1 && status[0] == "ok"))
+                    {
+                        using (H1())
+                        {
+                            Write("Error");
+                        }
+                        foreach (var s in status)
+                        {
+                            using (Div())
+                            {
+                                Write(s);
+                            }
+                        }
+                        // No redirect on this path, so the error list stays on screen.
+                        return Task.CompletedTask;
+                    }
+                    var keys = connection.QueryScalars<Guid>("SELECT Key FROM Blobs");
+                    // Any blob whose key no Attachment in the business data refers to is deleted.
+                    // The HashSet keeps each lookup constant-time.
+                    var used = new System.Collections.Generic.HashSet<Guid>(ApplicationData.Get(Business).OfType<Attachment>().Select(x => x.Key));
+                    foreach (var key in keys)
+                    {
+                        if (!used.Contains(key))
+                        {
+                            connection.Delete<ApplicationData.Blob>(key);
+                        }
+                    }
+                    // Runs last, so the space freed by the deletions is given back to the disk.
+                    // SQLite refuses VACUUM inside an open transaction.
+                    connection.Execute("VACUUM");
+                }
+            }
+            Response.Redirect(new Businesses().ToUrl());
+            return Task.CompletedTask;
+        }
+    }
+
+    [ProtoBuf.ProtoContract]
+    internal sealed class Reindex: Template
+    {
+        [ProtoBuf.ProtoMember(1)]
+        public string Business;
+        protected override Task InnerGet()
+        {
+            using (Div(@class: "bg-white border border-neutral-300 shadow p-16 mx-auto max-w-prose"))
+            {
+                using (PostForm())
+                {
+                    using (Div(@class: "flex flex-col space-y-8"))
+                    {
+                        using (Div(@class: "text-3xl font-bold"))
+                        {
+                            Write(Business);
+                        }
+                        Hr();
+                        using (Div())
+                        {
+                            Write("Reindex database will delete and recreate indices from scratch.");
+                        }
+                        using (Div())
+                        {
+                            using (SuccessButton())
+                            {
+                                Write("Reindex");
+                            }
+                        }
+                    }
+                }
+            }
+            return Task.CompletedTask;
+        }
+        protected override Task InnerPost()
+        {
+            if (ApplicationData.Exists(Business))
+            {
+                using (var connection = ApplicationData.SQLiteConnection(Business))
+                {
+                    // With no argument, REINDEX rebuilds every index in the database.
+                    connection.Execute("REINDEX");
+                }
+            }
+            Response.Redirect(new Businesses().ToUrl());
+            return Task.CompletedTask;
+        }
+    }
+
+    [ProtoBuf.ProtoContract]
+    internal sealed class ResetFolder: HttpHandler
+    {
+    }
+}

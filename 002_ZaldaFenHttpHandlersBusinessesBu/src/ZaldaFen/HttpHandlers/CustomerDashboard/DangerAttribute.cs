@@ -1,0 +1,11 @@
+using System;
+
+namespace ZaldaFen.HttpHandlers.CustomerDashboard
+{
+    /// <summary>
+    /// Red Icon/Badge
+    /// </summary>
+    public sealed class DangerAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ZaldaFen.HttpHandlers.CustomerDashboard
+{
+    /// <summary>
+    /// Green Icon/Badge
+    /// </summary>
+    public sealed class SuccessAttribute : Attribute
+    {
+    }
+}
