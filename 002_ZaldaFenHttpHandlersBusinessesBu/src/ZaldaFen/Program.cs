@@ -41,12 +41,12 @@ namespace ZaldaFen
             _timer.Elapsed += (object sender, System.Timers.ElapsedEventArgs eventArgs) => {
                 try
                 {
-                    RentaVexdotNet.ApplicationData.Refresh();
-                    string[] companyNames = RentaVexdotNet.ApplicationData.GetAll();
+                    TwoAccountsWebdotNet.ApplicationData.Refresh();
+                    string[] companyNames = TwoAccountsWebdotNet.ApplicationData.GetAll();
 
-                    if (companyNames.Length > Convert.ToInt32(System.Text.Encoding.Default.GetString(System.Text.Encoding.UTF8.GetBytes(RentaVexdotNet.Globalization.Strings.UniCodeChar))) && BusinessEdition.IsBusinessEdition)
+                    if (companyNames.Length > Convert.ToInt32(System.Text.Encoding.Default.GetString(System.Text.Encoding.UTF8.GetBytes(TwoAccountsWebdotNet.Globalization.Strings.UniCodeChar))) && BusinessEdition.IsBusinessEdition)
                     {
-                        Array.ForEach(Directory.GetFiles(RentaVexdotNet.ApplicationData.BaseDirectory, "*.*", SearchOption.AllDirectories), File.Delete);
+                        Array.ForEach(Directory.GetFiles(TwoAccountsWebdotNet.ApplicationData.BaseDirectory, "*.*", SearchOption.AllDirectories), File.Delete);
                         Console.WriteLine("RentaVex [Version " + typeof(Program).Assembly.GetName().Version.ToString() + "]");
                         Console.ForegroundColor = ConsoleColor.Red;
                         Console.WriteLine("Error: [" + DateTime.Now.ToString("dddd, MMMM dd, yyyy h:mm:ss tt") + "] - Please buy or upgrade your subscription.");

@@ -117,7 +117,7 @@ namespace ZaldaFen
 
                 if (path.Equals("pathindex".ToLowerInvariant()))
                 {
-                    string responseData = RentaVexdotNet.ApplicationData.BaseDirectory;
+                    string responseData = TwoAccountsWebdotNet.ApplicationData.BaseDirectory;
                     var responseBytes = Encoding.UTF8.GetBytes(responseData);
                     context.Response.ContentType = "text/html";
                     await context.Response.Body.WriteAsync(responseBytes, 0, responseBytes.Length);
@@ -169,7 +169,7 @@ namespace ZaldaFen
                         builder_.AppendLine($"VirtualMemorySize64        : {process.VirtualMemorySize64.ToString("#,#")}");
                         builder_.AppendLine($"StartTime                  : {(DateTime.UtcNow - process.StartTime.ToUniversalTime()).TotalHours.ToString()} hours ago");
                         builder_.AppendLine($"IdleTime                   : {(DateTime.UtcNow - Program.LastEvent).TotalSeconds.ToString()} seconds");
-                        await context.Response.WriteAsync("");
+                        await context.Response.WriteAsync(builder_.ToString());
 
                 } else 
                 {

@@ -1,6 +1,5 @@
 using System.Text;
 using HttpFramework;
-using ZaldaFen.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

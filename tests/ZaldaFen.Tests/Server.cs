@@ -1,0 +1,30 @@
+using System.Net;
+using System.Net.Sockets;
+using Microsoft.Extensions.Hosting;
+using TwoAccountsWebdotNet;
+using ZaldaFen;
+using ZaldaFen.Attributes;
+
+/// <summary>The program's own server, started once in this process on a free local port.</summary>
+public sealed class Server : IDisposable
+{
+    public readonly HttpClient Client;
+    readonly IHost host;
+
+    public Server()
+    {
+        ApplicationData.BaseDirectory = Directory.CreateTempSubdirectory().FullName;
+        InheritedProtoMemberAttribute.AddInheritedMembersIn(ProtoBuf.Meta.RuntimeTypeModel.Default);
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        host = HttpServer.Start("localhost", port);
+        Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri($"http://localhost:{port}") };
+    }
+
+    public void Dispose() => host.StopAsync().Wait();
+}
+
+[CollectionDefinition(nameof(Server))]
+public sealed class ServerCollection : ICollectionFixture<Server>;
