@@ -14,24 +14,13 @@ using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Model.Enums;
 using TwoAccountsWebdotNet.Model.Master;
 using TwoAccountsWebdotNet.Model.Obsolete;
-using TwoAccountsWebdotNet.Model.Obsolete.Obsolete6;
-using TwoAccountsWebdotNet.Model.Obsolete.Obsolete7;
-using TwoAccountsWebdotNet.Model.Obsolete.Obsolete8;
-using TwoAccountsWebdotNet.Model.Obsolete.Obsolete12;
-using TwoAccountsWebdotNet.Model.Obsolete.Obsolete13;
 using TwoAccountsWebdotNet.Model.Obsolete.Obsolete24;
 using TwoAccountsWebdotNet.Model.Obsolete.Obsolete25;
 using TwoAccountsWebdotNet.Model.Obsolete.Obsolete33;
 using TwoAccountsWebdotNet.Model.Obsolete.Obsolete36;
 using TwoAccountsWebdotNet.Model.Obsolete.Obsolete43;
-using TwoAccountsWebdotNet.Model.Obsolete.Obsolete45;
-using TwoAccountsWebdotNet.Model.Obsolete.Obsolete50;
-using TwoAccountsWebdotNet.Model.Obsolete.Obsolete51;
 using TwoAccountsWebdotNet.Model.Obsolete.Obsolete76;
-using TwoAccountsWebdotNet.Model.Obsolete.Obsolete58;
 using TwoAccountsWebdotNet.Model.Obsolete.Obsolete67;
-using TwoAccountsWebdotNet.Processes.MerchantAccounts;
-using TwoAccountsWebdotNet.Processes.MerchantAccounts.Stripe;
 
 namespace TwoAccountsWebdotNet;
 

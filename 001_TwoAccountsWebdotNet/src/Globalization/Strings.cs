@@ -5,5 +5,9 @@ namespace TwoAccountsWebdotNet.Globalization
     {
         /// <summary>The number of businesses this trial build holds.</summary>
         public static string UniCodeChar => "1";
+
+        public static string Back => "Back";
+        public static string Name => "Name";
+        public static string Upgrade_necessary => "Upgrade necessary";
     }
 }

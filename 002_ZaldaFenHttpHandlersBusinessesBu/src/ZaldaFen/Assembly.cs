@@ -12,6 +12,9 @@ namespace ZaldaFen
             .GroupBy(HttpHandler.GetPath)
             .ToDictionary(x => x.Key, x => x.First(), StringComparer.OrdinalIgnoreCase);
 
+        // "/" opens the program's start page, the list of businesses.
+        static Assembly() => handlers[""] = typeof(HttpHandlers.Businesses.Businesses);
+
         public static bool ContainsHttpHandler(string path) => handlers.ContainsKey(path);
 
         public static Type GetHttpHandlerType(string path) => handlers[path];

@@ -4,11 +4,61 @@ using System.Threading.Tasks;
 
 using HttpFramework;
 
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses
 {
+    /// <summary>The program's start page: the business files, each with its tools, and a form that creates a business.</summary>
+    [ProtoBuf.ProtoContract]
+    internal sealed class Businesses : Template
+    {
+        protected override Task InnerGet()
+        {
+            using (Div(@class: "bg-white border border-neutral-300 shadow p-16 mx-auto max-w-prose"))
+            {
+                using (Table())
+                {
+                    foreach (var business in ApplicationData.GetAll())
+                    {
+                        using (Tr())
+                        {
+                            using (Td())
+                                Write(ApplicationData.Get(business).OfType<BusinessDetails>().FirstOrDefault()?.Name ?? business);
+                            using (Td())
+                            using (A(new Rebuild { Business = business }.ToUrl()))
+                                Write("Rebuild");
+                            using (Td())
+                            using (A(new Reindex { Business = business }.ToUrl()))
+                                Write("Reindex");
+                        }
+                    }
+                }
+                Hr();
+                using (PostForm())
+                {
+                    InputText(name: "Name", placeholder: Strings.Name);
+                    using (SuccessButton())
+                        Write("Create");
+                }
+                Hr();
+                using (A(new LicenseInformation().ToUrl()))
+                    Write("License information");
+            }
+            return Task.CompletedTask;
+        }
+
+        /// <summary>Creates a business file holding the business's details.</summary>
+        protected override async Task InnerPost()
+        {
+            var form = await Request.ReadFormAsync();
+            var details = new BusinessDetails { Key = TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(BusinessDetails)), Name = form["Name"] };
+            ApplicationData.Process(Guid.NewGuid().ToString("N"), details);
+            Response.Redirect(ToUrl());
+        }
+    }
+
     [ProtoBuf.ProtoContract]
     internal sealed class Rebuild: Template
     {

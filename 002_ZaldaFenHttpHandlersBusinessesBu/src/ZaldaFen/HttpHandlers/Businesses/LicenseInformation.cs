@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
 using HttpFramework;
 using HttpFramework.Html;
 using SQLite;

@@ -1,4 +1,4 @@
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Globalization;
 using HttpFramework;
 using HttpFramework.Html;
 using ProtoBuf;

@@ -1,0 +1,35 @@
+namespace TwoAccountsWebdotNet;
+
+/// <summary>The records of a business file as they were read.</summary>
+public class ReadOnlyDatabase(IEnumerable<Model.Object> objects)
+{
+    readonly Dictionary<Guid, Model.Object> objects = objects.ToDictionary(x => x.Key);
+
+    /// <summary>The records of a type, its subclasses or an interface, in file order.</summary>
+    public T[] OfType<T>() => objects.Values.OfType<T>().ToArray();
+
+    public T SingleOrDefault<T>(Guid key) where T : class => objects.GetValueOrDefault(key) as T;
+
+    public T SingleOrDefault<T>(Guid? key) where T : class => key.HasValue ? SingleOrDefault<T>(key.Value) : null;
+
+    public Model.Object SingleOrDefault(Guid? key) => SingleOrDefault<Model.Object>(key);
+
+    /// <summary>The single record of a type, whose key is the Guid of the type.</summary>
+    public T Single<T>() where T : class => Single<T>(Model.Object.GetGuidByType(typeof(T)));
+
+    public T Single<T>(Guid key) where T : class =>
+        SingleOrDefault<T>(key) ?? throw new InvalidOperationException($"There is no {typeof(T).Name} {key}.");
+
+    public Model.Object Single(Guid key) => Single<Model.Object>(key);
+}
+
+/// <summary>The cached records of a business file (ApplicationData.Get).</summary>
+public class Database(string fileId, IEnumerable<Model.Object> objects) : ReadOnlyDatabase(objects)
+{
+    /// <summary>When the image of a record was stored, or null when it has none.</summary>
+    public long? GetImage(Guid key)
+    {
+        using var connection = ApplicationData.SQLiteConnection(fileId);
+        return connection.ExecuteScalar<long?>("SELECT Timestamp FROM Image WHERE Key = ?", key);
+    }
+}

@@ -1,0 +1,3 @@
+namespace TwoAccountsWebdotNet.Model;
+
+public enum BillableExpenseDisbursementStatus { Unknown }

@@ -1,0 +1,12 @@
+namespace TwoAccountsWebdotNet.Model;
+
+[ProtoContract, Guid("0ad0d4d4-2430-45c3-b41a-2398af87377f")]
+public class Employee : Object
+{
+    [ProtoMember(1)] public Guid? Currency;
+    [ProtoMember(2)] public bool Obsolete_HasStartingBalance;
+    [ProtoMember(3)] public decimal Obsolete_StartingBalance;
+    [ProtoMember(4)] public decimal Obsolete_StartingBalanceAmount2;
+    [ProtoMember(5)] public decimal Obsolete_ExchangeRate2;
+    [ProtoMember(6)] public bool Obsolete_ExchangeRateIsInverse2;
+}

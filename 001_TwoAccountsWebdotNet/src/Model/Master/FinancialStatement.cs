@@ -1,0 +1,5 @@
+namespace TwoAccountsWebdotNet.Model.Master;
+
+public static class FinancialStatement
+{
+}

@@ -1,0 +1,6 @@
+namespace TwoAccountsWebdotNet.Model.Obsolete.Obsolete36;
+
+[ProtoContract]
+public class SalesInvoiceLine
+{
+}

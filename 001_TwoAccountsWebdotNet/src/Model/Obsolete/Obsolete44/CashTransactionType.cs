@@ -1,0 +1,3 @@
+namespace TwoAccountsWebdotNet.Model.Obsolete.Obsolete44;
+
+public enum CashTransactionType { Deposit, Withdrawal }

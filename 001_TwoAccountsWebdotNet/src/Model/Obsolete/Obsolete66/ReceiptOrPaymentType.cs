@@ -1,0 +1,3 @@
+namespace TwoAccountsWebdotNet.Model.Obsolete.Obsolete66;
+
+public enum ReceiptOrPaymentType { Receipt, Payment }

@@ -1,0 +1,7 @@
+namespace TwoAccountsWebdotNet.Model;
+
+[ProtoContract]
+public class Session
+{
+    [ProtoMember(1)] public Guid Key;
+}
