@@ -1,4 +1,3 @@
-using ZaldaFen.Utility;
 using ZaldaFen.Attributes;
 using ProtoBuf;
 

@@ -2,11 +2,8 @@ using System.Linq.Expressions;
 using System;
 using System.Collections.Generic;
 using ZaldaFen.Attributes;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Http;
-using LanlaToWebdotNet.Importer;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.WebInterface;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business
 {
@@ -26,7 +23,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             }
         }
 
-        public static Form GetEdit (LanlaToWebdotNet.Model.Object o, string fileId, string referrer)
+        public static Form GetEdit (TwoAccountsWebdotNet.Model.Object o, string fileId, string referrer)
         {
             if (o == null) return null;
 

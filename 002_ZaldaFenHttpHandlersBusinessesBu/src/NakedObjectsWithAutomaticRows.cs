@@ -1,5 +1,3 @@
-using NakedObjects;
-using NakedObjectsWithPagination;
 using System;
 using System.Linq;
 using TwoAccountsWebdotNet;
@@ -16,13 +14,13 @@ internal abstract class NakedObjectsWithAutomaticRows<T> : NakedObjectsWithFilte
     /// Checks the unfiltered rows, so a page whose OnGetRows drops every row is still not treated
     /// as empty.
     /// </summary>
-    internal override bool IsEmpty(Item[] tabs) => !Get(FileID).OfType<T>().Any();
+    internal override bool IsEmpty(Item[] tabs) => !ApplicationData.Get(FileID).OfType<T>().Any();
 
     protected virtual T[] OnGetRows(T[] rows) => rows;
 
     protected override void InnerGet4(Context context)
     {
-        T[] rows = Get(FileID).OfType<T>();
+        T[] rows = ApplicationData.Get(FileID).OfType<T>();
 
         rows = OnGetRows(rows);
 

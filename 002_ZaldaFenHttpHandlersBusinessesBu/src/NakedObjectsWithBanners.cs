@@ -1,11 +1,8 @@
-using NakedObjects;
 using System;
 using System.Linq;
 using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Extensions;
-using static TwoAccountsWebdotNet.Api;
 using static TwoAccountsWebdotNet.ApplicationData;
-using static ZaldaFen.Extensions.ApplicationDataExtensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business;
 

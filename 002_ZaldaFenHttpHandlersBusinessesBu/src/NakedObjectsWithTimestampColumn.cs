@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
-using static TwoAccountsWebdotNet.Model.Attributes.GuidAttribute;
 using TwoAccountsWebdotNet.Model;
 using Object=TwoAccountsWebdotNet.Model.Object;
 #nullable enable

@@ -4,7 +4,7 @@ using System.Reflection;
 using HttpFramework;
 using System.Linq;
 using Microsoft.AspNetCore.Http;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Globalization;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business
 {

@@ -70,7 +70,8 @@ internal abstract class NakedTable<T> : NakedTable2<T>
             // The element type's public fields are tried one by one, each becoming its own column
             // if its type is recognised. A method returning an array of a type with a decimal and
             // a string field gives two columns. If no field matches, the method adds nothing.
-            foreach (var field in method.ReturnType.GetElementType()!.GetFields())
+            // Instance fields only: static ones (bool's TrueString, FalseString) made columns of the same value in every row.
+            foreach (var field in method.ReturnType.GetElementType()!.GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
                 column = this.GetColumn(method, field);
                 if (column != null)

@@ -1,9 +1,6 @@
-using TwoAccounts.Templating;
 using ZaldaFen.Attributes;
 using ZaldaFen.Extensions;
-using ZaldaFen.HttpHandlers.System.SystemSummary;
 using TwoAccountsWebdotNet.Globalization;
-using TwoAccountsWebdotNet.HttpHandlers.Core;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
@@ -13,7 +10,6 @@ using System.Reflection;
 using System.Text;
 using TwoAccountsWebdotNet.Model;
 using System.Text.Encodings.Web;
-using ClosedXML.Excel;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business
 {

@@ -3,10 +3,11 @@ using System.Reflection;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Attributes;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Attributes;
 using ZaldaFen.Extensions;
+using ZaldaFen.HttpHandlers.CustomerDashboard;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business
 {
@@ -323,7 +324,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
         // An inactive row always gets the neutral badge, whatever attributes the enum member
         // carries. Otherwise the first matching attribute wins, in the order danger, success,
         // primary, warning.
-        var inactive = row is LanlaToWebdotNet.Model.Object o && o.IsInactive();
+        var inactive = row is TwoAccountsWebdotNet.Model.Object o && o.IsInactive();
         if (inactive)
           cssClass = "whitespace-nowrap bg-neutral-400 rounded font-semibold px-2.5 py-0.5 rounded";
         else if (cell.GetType().GetMember(cell.ToString()).FirstOrDefault()?.GetCustomAttribute<DangerAttribute>() != null)
@@ -512,7 +513,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
         if (IsBold)
           cssClass += " font-bold";
 
-        var inactive = row is LanlaToWebdotNet.Model.Object o && o.IsInactive();
+        var inactive = row is TwoAccountsWebdotNet.Model.Object o && o.IsInactive();
         if (inactive)
           cssClass += " text-sky-200 dark:text-slate-700";
 
@@ -583,7 +584,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
         if (IsBold)
           cssClass += " font-bold";
 
-        var inactive = row is LanlaToWebdotNet.Model.Object o && o.IsInactive();
+        var inactive = row is TwoAccountsWebdotNet.Model.Object o && o.IsInactive();
         if (inactive)
           cssClass += " text-sky-200 dark:text-slate-700";
 
@@ -626,7 +627,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
         if (IsBold)
           cssClass += " font-bold";
 
-        var inactive = row is LanlaToWebdotNet.Model.Object o && o.IsInactive();
+        var inactive = row is TwoAccountsWebdotNet.Model.Object o && o.IsInactive();
         if (inactive)
           cssClass += " text-sky-200 dark:text-slate-700";
 

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 namespace ZaldaFen.HttpHandlers.Businesses.Business;
 
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Attributes;
 
 abstract class NakedTable28<T> :

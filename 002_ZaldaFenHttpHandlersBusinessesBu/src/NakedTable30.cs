@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using LanlaToWebdotNet;
+using TwoAccountsWebdotNet;
 using ZaldaFen.Attributes;
 using ZaldaFen.Extensions;
 using HttpFramework.Html;
@@ -67,7 +67,8 @@ abstract class NakedTable30<T>: NakedTable29<T>
 
         OnHeaderEndSection = WriteHeaderEndSection;
 
-        using (Div("markContainer"))
+        // By id: the script below marks "#markContainer td", and a lone string would be a class.
+        using (Div(id: "markContainer"))
             base.InnerGet3();
 
         if (string.IsNullOrWhiteSpace(Term))
@@ -127,7 +128,7 @@ abstract class NakedTable30<T>: NakedTable29<T>
             u.Term = null;
 
             using (A(href: u.ToUrl(), css: "font-bold"))
-                Write($"<b>Search result. &nbsp;&nbsp;</b>{LanlaToWebdotNet.Globalization.Strings.Undo}");
+                Write($"<b>Search result. &nbsp;&nbsp;</b>{TwoAccountsWebdotNet.Globalization.Strings.Undo}");
         }
     }
 
@@ -141,10 +142,10 @@ abstract class NakedTable30<T>: NakedTable29<T>
             var u1 = (NakedTable30<T>)MemberwiseClone();
             u1.AdvancedSearch = true;
             using (A(u1.ToUrl(), style: "color: #999; font-size: 11px; white-space: nowrap"))
-                Write(LanlaToWebdotNet.Globalization.Strings.AdvancedSearch);
+                Write(TwoAccountsWebdotNet.Globalization.Strings.AdvancedSearch);
 
             Write("&nbsp;&nbsp;&nbsp;");
-            var f1 = LanlaToWebdotNet.Globalization.Strings.Search;
+            var f1 = TwoAccountsWebdotNet.Globalization.Strings.Search;
 
             void f2()
             {
@@ -155,7 +156,7 @@ abstract class NakedTable30<T>: NakedTable29<T>
 
             Write("&nbsp;");
             using (DefaultButton3())
-                Write(LanlaToWebdotNet.Globalization.Strings.Search);
+                Write(TwoAccountsWebdotNet.Globalization.Strings.Search);
         }
     }
 
@@ -168,7 +169,7 @@ abstract class NakedTable30<T>: NakedTable29<T>
                 using (Div(css: "flex justify-between space-x-8 rtl:space-x-reverse"))
                 using (Div(css: "flex items-center space-x-6 rtl:space-x-reverse"))
                 using (Header())
-                    Write(LanlaToWebdotNet.Globalization.Strings.AdvancedSearch);
+                    Write(TwoAccountsWebdotNet.Globalization.Strings.AdvancedSearch);
             }
 
             using (Div(css: "p-8 bg-neutral-50 border border-y-0 box-shadow-inset dark:bg-slate-700 dark:border-slate-600"))
@@ -229,14 +230,15 @@ abstract class NakedTable30<T>: NakedTable29<T>
                             else if (type.IsEnum)
                             {
                                 using (Div())
-                                using (Select(name: $"filters['{x.GetKey()}'].{nameof(Filter.EnumValue)}", css: "form-control input-sm", style: "width: auto"))
+                                // The selects are bound to app.$data.filters (v-model), whose JSON the form posts.
+                                using (Element("select", ("name", $"filters['{x.GetKey()}'].{nameof(Filter.EnumValue)}"), ("v-model", $"filters['{x.GetKey()}'].{nameof(Filter.EnumValue)}"), ("class", "form-control input-sm"), ("style", "width: auto")))
                                 {
                                     Option();
 
                                     foreach (var value in Enum.GetValues(type))
                                     {
                                         var valueString = ((int)value).ToString();
-                                        var text = LanlaToWebdotNet.Globalization.Strings.GetPropertyValue(value.ToString());
+                                        var text = TwoAccountsWebdotNet.Globalization.Strings.GetPropertyValue(value.ToString());
                                         Option(value: valueString, text: text);
                                     }
                                 }
@@ -250,14 +252,14 @@ abstract class NakedTable30<T>: NakedTable29<T>
             using (var f = Form())
             {
                 InputHidden(name: "Filters");
-                var age = LanlaToWebdotNet.Globalization.Strings.Search;
+                var age = TwoAccountsWebdotNet.Globalization.Strings.Search;
                 InputSubmit(css: "btn btn-success", style: "font-weight: bold", value: age, onclick: "document.getElementsByName('Filters')[0].value = JSON.stringify(app.$data.filters)");
                 Write("&nbsp;&nbsp;");
                 var u = (NakedTable30<T>)MemberwiseClone();
                 u.AdvancedSearch = false;
 
                 using (A(u.ToUrl(), css: "btn btn-default", style: "font-weight: bold"))
-                    Write(LanlaToWebdotNet.Globalization.Strings.Cancel);
+                    Write(TwoAccountsWebdotNet.Globalization.Strings.Cancel);
             }
         }
 
@@ -330,7 +332,7 @@ abstract class NakedTable30<T>: NakedTable29<T>
 
     void VSelect(Guid key, string field)
     {
-        using (Select(name: $"filters['{key}'].{field}", css: "form-control input-sm", style: "width: auto"))
+        using (Element("select", ("name", $"filters['{key}'].{field}"), ("v-model", $"filters['{key}'].{field}"), ("class", "form-control input-sm"), ("style", "width: auto")))
         {
             foreach (var value in Enum.GetValues(typeof(Filter).GetField(field).FieldType))
             {
@@ -341,7 +343,7 @@ abstract class NakedTable30<T>: NakedTable29<T>
                 else
                 {
                     var valueString = valueInt.ToString();
-                    var text = LanlaToWebdotNet.Globalization.Strings.GetPropertyValue(value.ToString());
+                    var text = TwoAccountsWebdotNet.Globalization.Strings.GetPropertyValue(value.ToString());
                     Option(value: valueString, text: text);
                 }
             }

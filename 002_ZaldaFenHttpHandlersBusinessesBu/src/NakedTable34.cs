@@ -2,11 +2,9 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Collections.Generic;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Attributes;
-using ZaldaFen.HttpHandlers.Templates.Business;
-using ZaldaFen.HttpHandlers.Businesses.Business.Shared;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Attributes;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business
 {
@@ -50,7 +48,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 
 					// Fields whose type maps to no column are skipped, so an element type with no
 					// matching fields adds nothing.
-					var fields = elementType.GetFields();
+					// Instance fields only: static ones (bool's TrueString, FalseString) made columns of the same value in every row.
+					var fields = elementType.GetFields(BindingFlags.Public | BindingFlags.Instance);
 
 					foreach (var field in fields)
 					{

@@ -105,7 +105,8 @@ namespace HttpFramework
             Element("form", ("action", action), ("method", method), ("class", @class ?? FormStyle));
 
         /// <summary>A form that posts back to this page's own URL.</summary>
-        public Element PostForm(bool? disableOnSubmit = null) => Element("form", ("method", "POST"), ("action", Request.Path + Request.QueryString), ("onsubmit", disableOnSubmit ?? true ? "this.querySelectorAll('button').forEach(x => x.disabled = true)" : null));
+        /// <summary>A form that posts back to this page; unless told not to, it is sent once only.</summary>
+        public Element PostForm(bool? disableOnSubmit = null) => Element("form", ("method", "POST"), ("action", Request.Path + Request.QueryString), ("onsubmit", disableOnSubmit ?? true ? "this.onsubmit = () => false" : null));
 
         public Element Select(string @class = null, string style = null, string name = null, string css = null, string Name = null, string onchange = null) =>
             Element("select", ("name", name ?? Name), ("class", @class ?? css), ("style", style), ("onchange", onchange));

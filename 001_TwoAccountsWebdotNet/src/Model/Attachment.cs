@@ -4,4 +4,11 @@ namespace TwoAccountsWebdotNet.Model;
 [ProtoContract, Guid("b0b7e84b-180b-430a-be82-3704d8bb96a0")]
 public class Attachment : Object
 {
+    /// <summary>The record the file is attached to.</summary>
+    [ProtoMember(1)] public Guid? Object;
+    [ProtoMember(2)] public string Name;
+    [ProtoMember(3)] public string ContentType;
+    [ProtoMember(4)] public DateTime Date;
+    /// <summary>The file's size in bytes.</summary>
+    [ProtoMember(5)] public int Size;
 }

@@ -13,4 +13,8 @@ public class BankOrCashAccount : NamedObject
     [ProtoMember(8)] public decimal CreditLimit;
     [ProtoMember(9)] public decimal Obsolete_ExchangeRate2;
     [ProtoMember(10)] public bool Obsolete_ExchangeRateIsInverse2;
+    [ProtoMember(11)] public string Code;
+    [ProtoMember(12)] public Dictionary<Guid, string> CustomFields;
+
+    public override string GetCodeAndName() => CodeAndName(Code, Name);
 }

@@ -10,4 +10,12 @@ public class Customer : NamedObject
     [ProtoMember(5)] public decimal Obsolete_StartingBalance2;
     [ProtoMember(6)] public decimal Obsolete_ExchangeRate2;
     [ProtoMember(7)] public bool Obsolete_ExchangeRateIsInverse2;
+    [ProtoMember(8)] public string Code;
+    [ProtoMember(9)] public string BillingAddress;
+    [ProtoMember(10)] public string DeliveryAddress;
+    [ProtoMember(11)] public string Email;
+    [ProtoMember(12)] public Dictionary<Guid, string> CustomFields;
+    [ProtoMember(13)] public CustomFields CustomFields2;
+
+    public override string GetCodeAndName() => CodeAndName(Code, Name);
 }

@@ -8,4 +8,5 @@ public class DebitNote : Object
     [ProtoMember(3)] public decimal ExchangeRate;
     [ProtoMember(4)] public bool ExchangeRateIsInverse;
     [ProtoMember(5)] public Obsolete.Obsolete76.TransactionLine[] Obsolete_Lines;
+    [ProtoMember(6)] public CustomFields CustomFields;
 }

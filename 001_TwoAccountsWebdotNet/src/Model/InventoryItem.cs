@@ -1,7 +1,7 @@
 namespace TwoAccountsWebdotNet.Model;
 
 [ProtoContract, Guid("f5492426-35b0-4de5-a74c-1469be8981f3")]
-public class InventoryItem : NamedObject
+public class InventoryItem : NamedObject, IItem
 {
     [ProtoMember(1)] public bool Obsolete_HasStartingBalance;
     [ProtoMember(2)] public decimal Obsolete_StartingBalanceCost;
@@ -10,6 +10,16 @@ public class InventoryItem : NamedObject
     [ProtoMember(5)] public decimal Obsolete_StartingBalanceQty2;
     [ProtoMember(6)] public Guid? Obsolete_StartingBalanceInventoryLocation;
     [ProtoMember(7)] public Obsolete_StartingBalanceQuantity[] Obsolete_StartingBalance2;
+    [ProtoMember(8)] public string ItemCode;
+    [ProtoMember(9)] public string DefaultLineDescription;
+    [ProtoMember(10)] public decimal DefaultSalesUnitPrice;
+    [ProtoMember(11)] public Guid? DefaultTaxCode;
+
+    Guid IItem.Key => Key;
+
+    public string GetNameWithCode() => GetCodeAndName();
+
+    public override string GetCodeAndName() => CodeAndName(ItemCode, Name);
 
     [ProtoContract]
     public class Obsolete_StartingBalanceQuantity

@@ -6,4 +6,15 @@ public abstract class NamedObject : Object
 #pragma warning disable PBN0009
     [ProtoMember(1002)] public string Name;
 #pragma warning restore PBN0009
+
+    public virtual string GetName() => Name;
+
+    /// <summary>The code, when the record has one, before the name.</summary>
+    public virtual string GetCodeAndName() => GetName();
+
+    public string NameWithCode => GetCodeAndName();
+
+    /// <summary>"code - name", or whichever of the two there is.</summary>
+    protected static string CodeAndName(string code, string name) =>
+        string.Join(" - ", new[] { code, name }.Where(x => !string.IsNullOrWhiteSpace(x)));
 }

@@ -1,7 +1,7 @@
 namespace TwoAccountsWebdotNet.Model;
 
 [ProtoContract, Guid("94844d96-877d-4be6-9149-627f80e2b3fd")]
-public class NonInventoryItem : NamedObject
+public class NonInventoryItem : NamedObject, IItem
 {
     [ProtoMember(1)] public string Code;
     [ProtoMember(2)] public string DefaultLineDescription;
@@ -14,4 +14,10 @@ public class NonInventoryItem : NamedObject
     [ProtoMember(9)] public decimal DefaultPurchaseUnitPrice;
     [ProtoMember(10)] public Guid? Obsolete_PurchaseTaxCode;
     [ProtoMember(11)] public Guid? Obsolete_Division;
+
+    Guid IItem.Key => Key;
+
+    public string GetNameWithCode() => GetCodeAndName();
+
+    public override string GetCodeAndName() => CodeAndName(Code, Name);
 }

@@ -20,14 +20,18 @@ public abstract class Object
 
     public static Guid GetGuidByType(Type type) => new(type.GetCustomAttribute<GuidAttribute>()!.Value);
 
+    /// <summary>A copy of the record that shares nothing with it.</summary>
+    public Object DeepClone() => (Object)Serializer.NonGeneric.DeepClone(this);
+
     // protobuf-net maps only the fields a contract class declares itself; this adds those of its
-    // base classes. A module initializer, so it is in place before any record is (de)serialized.
+    // base classes (of records, and of document lines). A module initializer, so it
+    // is in place before any record is (de)serialized.
 #pragma warning disable CA2255
     [ModuleInitializer]
 #pragma warning restore CA2255
     internal static void MapBaseFields() => RuntimeTypeModel.Default.AfterApplyDefaultBehaviour += (_, e) =>
     {
-        if (e.Type.IsSubclassOf(typeof(Object)))
+        if (e.Type.IsSubclassOf(typeof(Object)) || typeof(ITransactionLine).IsAssignableFrom(e.Type))
             foreach (var field in e.Type.GetFields().Where(x => x.DeclaringType != e.Type))
                 if (field.GetCustomAttribute<ProtoMemberAttribute>() is { } member)
                     e.MetaType.Add(member.Tag, field.Name);

@@ -4,4 +4,5 @@ namespace TwoAccountsWebdotNet.Model;
 public class PurchaseOrder : Object
 {
     [ProtoMember(1)] public Obsolete.Obsolete76.TransactionLine[] Obsolete_Lines;
+    [ProtoMember(2)] public CustomFields CustomFields;
 }

@@ -10,4 +10,11 @@ public class Supplier : NamedObject
     [ProtoMember(5)] public decimal Obsolete_StartingBalance2;
     [ProtoMember(6)] public decimal Obsolete_ExchangeRate2;
     [ProtoMember(7)] public bool Obsolete_ExchangeRateIsInverse2;
+    [ProtoMember(8)] public string Code;
+    [ProtoMember(9)] public string Address;
+    [ProtoMember(10)] public string Email;
+    [ProtoMember(11)] public Dictionary<Guid, string> CustomFields;
+    [ProtoMember(12)] public CustomFields CustomFields2;
+
+    public override string GetCodeAndName() => CodeAndName(Code, Name);
 }

@@ -11,11 +11,24 @@ public class TaxCode : NamedObject
     [ProtoMember(6)] public string SalesInvoiceTitle;
     [ProtoMember(7)] public bool CustomCreditNoteTitle;
     [ProtoMember(8)] public string CreditNoteTitle;
+    /// <summary>The account the tax goes to; none is the built-in tax payable account.</summary>
+    [ProtoMember(9)] public Guid? Account;
 
     [ProtoContract]
     public class Component
     {
         [ProtoMember(1)] public string Name;
         [ProtoMember(2)] public decimal ComponentRate;
+        /// <summary>The account this part of the tax goes to; none is the tax code's.</summary>
+        [ProtoMember(3)] public Guid? Account;
+    }
+
+    /// <summary>The rates (percent) the tax is made of, each with the account it goes to.</summary>
+    internal (string Name, decimal Rate, Guid Account)[] GetRates()
+    {
+        var account = Account ?? Master.AccountKeys.TaxPayable;
+        if (Type == Enums.TaxRateType.MultipleRates)
+            return (Components ?? []).Select(x => (x.Name, x.ComponentRate, x.Account ?? account)).ToArray();
+        return TaxRate == Enums.TaxRate.ZeroRate ? [] : [(Name, Rate, account)];
     }
 }

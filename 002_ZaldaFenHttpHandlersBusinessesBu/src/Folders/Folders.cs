@@ -1,12 +1,10 @@
 using System;
 using System.Linq;
 
-using NakedObjects;
 
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Attributes;
 using TwoAccountsWebdotNet.Globalization;
-using TwoAccountsWebdotNet.Query;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Folders;
 

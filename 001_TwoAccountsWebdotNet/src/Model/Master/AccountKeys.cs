@@ -7,6 +7,7 @@ public static class AccountKeys
     public static readonly Guid AccountsReceivable = new("09bfedc1-d812-483e-b340-e1f96eeeb71a");
     public static readonly Guid BillableExpensesAssetAccount = new("8a64dc8e-899c-46ca-9efc-80f2a011cc9d");
     public static readonly Guid BillableExpensesInvoiced = new("e1ce0fe2-57fc-47ac-99ad-bcd85a28778d");
+    public static readonly Guid CashAtBank = new("4249e7cb-8361-43ad-9c96-189c7cec5405");
     public static readonly Guid CapitalAccounts = new("54a91fa3-03a1-4a9e-b328-f1ed82540628");
     public static readonly Guid EmployeeClearingAccount = new("c3c0de6b-10ff-4c59-8ce3-ca2618f37c58");
     public static readonly Guid ExpenseClaims = new("5c22cb4d-a202-490c-9c0b-652c6dfb349a");
@@ -14,6 +15,12 @@ public static class AccountKeys
     public static readonly Guid IntangibleAssets = new("9c87c2e7-ca60-4722-837f-584335eba79c");
     public static readonly Guid InventoryOnHand = new("2b1caf11-db59-49b0-944e-4bea5973782c");
     public static readonly Guid InventorySales = new("6d59df21-1aea-4616-ba09-84b90cacb300");
+    /// <summary>The income account of late payment fees.</summary>
+    public static readonly Guid LatePaymentFees = new("7fefd3be-bcf7-4ac9-8219-24c9a378f784");
+    public static readonly Guid RetainedEarnings = new("43598fa9-d59e-460d-bb06-5819829222aa");
+    public static readonly Guid Suspense = new("2a40ec7f-9233-453c-be37-b757218ababe");
+    /// <summary>Where the tax of a tax code that names no account goes.</summary>
+    public static readonly Guid TaxPayable = new("26a410f7-95dc-432f-9e9a-edeb574c8702");
     public static readonly Guid Obsolete_CustomerCredits = new("ffece7f9-b3ea-464a-9768-aa77109d65af");
     public static readonly Guid Obsolete_SupplierCredits = new("a248be49-9a3a-45b5-8dc9-891de9c9f51e");
 }

@@ -1,6 +1,4 @@
 using BCrypt.Net;
-using Google.Authenticator;
-using Mjml.Net;
 using Newtonsoft.Json;
 using ProtoBuf;
 using System;
@@ -12,7 +10,6 @@ using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
 using System.Threading.Tasks;
-using HttpHandlers.IO;
 using Microsoft.AspNetCore.DataProtection;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.AspNetCore.Http;
@@ -243,7 +240,7 @@ namespace ZaldaFen.HttpHandlers
                 }
             }
             var form = await Request.ReadFormAsync();
-            var administrator = ApplicationData.Get(Guid.Empty.ToString("N")).SingleOrDefault(Users.Users.Administrator);
+            var administrator = ApplicationData.Get(Guid.Empty.ToString("N")).SingleOrDefault<User>(Users.Users.Administrator); // mended: the untyped lookup returned a Model.Object, which has no Email
             var formData = new FormData
             {
                 Username = form["Username"],

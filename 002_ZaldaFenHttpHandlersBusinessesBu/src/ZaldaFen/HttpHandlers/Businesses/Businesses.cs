@@ -25,6 +25,7 @@ namespace ZaldaFen.HttpHandlers.Businesses
                         using (Tr())
                         {
                             using (Td())
+                            using (A(new Business.TwoAccountsInit { FileID = business }.ToUrl()))
                                 Write(ApplicationData.Get(business).OfType<BusinessDetails>().FirstOrDefault()?.Name ?? business);
                             using (Td())
                             using (A(new Rebuild { Business = business }.ToUrl()))

@@ -1,0 +1,3 @@
+namespace TwoAccountsWebdotNet.Model.Enums;
+
+public enum BankAccountClearStatus { Cleared, Pending }

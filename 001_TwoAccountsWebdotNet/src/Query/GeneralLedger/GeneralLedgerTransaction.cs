@@ -1,0 +1,74 @@
+using TwoAccountsWebdotNet.Model;
+
+namespace TwoAccountsWebdotNet.Query.GeneralLedger;
+
+/// <summary>
+/// One line of the ledger. Amounts are positive for a debit and negative for a credit, in three
+/// currencies: the transaction's (TransactionAmount), the account's (AccountAmount, e.g. a foreign
+/// customer's receivable) and the business's base currency (BaseAmount, what reports sum).
+/// Linked records are resolved objects, not keys.
+/// </summary>
+public class GeneralLedgerTransaction
+{
+    public DateTime Date;
+    /// <summary>The document the line comes from; null for lines a ledger step generates.</summary>
+    public Transaction Transaction;
+    /// <summary>The document line it comes from; null for the control-account and tax lines.</summary>
+    public ITransactionLine TransactionLine;
+
+    public decimal TransactionAmount;
+    public Currency TransactionCurrency;
+    public decimal AccountAmount;
+    public Currency AccountCurrency;
+    public decimal BaseAmount;
+    /// <summary>The tax of a document line, in the transaction currency, signed as the line.</summary>
+    public decimal? TaxAmount;
+    /// <summary>The item quantity, signed as the stock moves: negative when sold.</summary>
+    public decimal? Qty;
+
+    /// <summary>The chart-of-accounts account the line posts to.</summary>
+    public IGeneralLedgerAccount GeneralLedgerAccount;
+    /// <summary>The balance sheet account the line ends in: its own, or retained earnings for a profit and loss line.</summary>
+    public IGeneralLedgerAccount BalanceSheetAccount;
+    /// <summary>The profit and loss account, or null for a balance sheet line.</summary>
+    public IGeneralLedgerAccount ProfitAndLossAccount;
+    public BankOrCashAccount BankAccount;
+    /// <summary>The lines of the same document on the other side: the balancing line's are all the others, theirs the balancing line.</summary>
+    public GeneralLedgerTransaction[] ContraTransactions;
+    /// <summary>The name of the account as shown in lists.</summary>
+    public string Account;
+    public string Contact;
+
+    /// <summary>The document's own control-account line (the receivable of an invoice, the bank line of a receipt).</summary>
+    public bool IsBalancing;
+    public bool IsTaxTransaction;
+    /// <summary>A stock movement whose cost the cost-of-goods-sold calculation works out.</summary>
+    public bool IsCostOfGoodsSold;
+    public bool IsAutomaticCostOfGoodsSalesTransaction;
+
+    public Customer Customer;
+    public Supplier Supplier;
+    public TaxCode TaxCode;
+    public IItem Item;
+    public InventoryItem InventoryItem;
+    /// <summary>The sales invoice a receivable line is allocated to.</summary>
+    public SalesInvoice SalesInvoice;
+    /// <summary>The purchase invoice a payable line is allocated to.</summary>
+    public PurchaseInvoice PurchaseInvoice;
+    public SalesInvoice SalesInvoiceAsTransaction;
+    public PurchaseInvoice PurchaseInvoiceAsTransaction;
+    public SalesOrder SalesOrderAsTransaction;
+    /// <summary>The sales order a line belongs to: its own, or the one an invoice or delivery note is for.</summary>
+    public SalesOrder SalesOrder;
+    public SalesQuote SalesQuote;
+    public Receipt Receipt;
+    public Payment Payment;
+    public Division Division;
+    public Project Project;
+
+    public Tuple<decimal, Currency> GetTransactionAmountWithCurrency() => new(TransactionAmount, TransactionCurrency);
+
+    public Tuple<decimal, Currency> GetReversedTransactionAmountWithCurrency() => new(-TransactionAmount, TransactionCurrency);
+
+    internal GeneralLedgerTransaction Clone() => (GeneralLedgerTransaction)MemberwiseClone();
+}

@@ -1,0 +1,43 @@
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Master;
+
+namespace TwoAccountsWebdotNet.Query;
+
+/// <summary>The accounts ledger lines post to: those of the business, and the built-in ones it has not stored.</summary>
+public static class GeneralLedgerAccounts
+{
+    // The built-in accounts as they are until the business stores them, each with the group it
+    // sits in on the balance sheet (none on the profit and loss statement).
+    static readonly Func<IGeneralLedgerAccount>[] builtIn =
+    [
+        () => new BalanceSheetAccountsReceivableAccount { Key = AccountKeys.AccountsReceivable, Group = ChartOfAccountGroups.Assets },
+        () => new BalanceSheetAccount { Key = AccountKeys.CashAtBank, Name = Globalization.Strings.GetPropertyValue("CashAtBank"), Group = ChartOfAccountGroups.Assets },
+        () => new BalanceSheetInventoryOnHandAccount { Key = AccountKeys.InventoryOnHand, Group = ChartOfAccountGroups.Assets },
+        () => new BalanceSheetSuspenseAccount { Key = AccountKeys.Suspense, Group = ChartOfAccountGroups.Assets },
+        () => new BalanceSheetAccount { Key = AccountKeys.AccountsPayable, Name = Globalization.Strings.GetPropertyValue("AccountsPayable"), Group = ChartOfAccountGroups.Liabilities },
+        () => new BalanceSheetAccount { Key = AccountKeys.TaxPayable, Name = Globalization.Strings.GetPropertyValue("TaxPayable"), Group = ChartOfAccountGroups.Liabilities },
+        () => new BalanceSheetRetainedEarningsAccount { Key = AccountKeys.RetainedEarnings, Group = ChartOfAccountGroups.Equity },
+        () => new ProfitAndLossStatementAccount { Key = AccountKeys.InventorySales, Name = Globalization.Strings.GetPropertyValue("InventorySales") },
+        () => new ProfitAndLossStatementAccount { Key = AccountKeys.LatePaymentFees, Name = Globalization.Strings.GetPropertyValue("LatePaymentFees") },
+    ];
+
+    // One instance of each built-in account a database, so that lines group by account.
+    static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ReadOnlyDatabase, IGeneralLedgerAccount[]> defaults = new();
+
+    public static IGeneralLedgerAccount[] GetAccounts(string fileId) => GetAccounts(ApplicationData.Get(fileId));
+
+    internal static IGeneralLedgerAccount[] GetAccounts(ReadOnlyDatabase database)
+    {
+        var accounts = database.OfType<IGeneralLedgerAccount>().ToList();
+        accounts.AddRange(Defaults(database).Where(x => !accounts.Any(y => y.Key == x.Key)));
+        return accounts.ToArray();
+    }
+
+    static IGeneralLedgerAccount[] Defaults(ReadOnlyDatabase database) => defaults.GetValue(database, _ => builtIn.Select(x => x()).ToArray());
+
+    /// <summary>The account of that key, stored or built-in; Suspense for none or a key that is no account.</summary>
+    internal static IGeneralLedgerAccount Get(ReadOnlyDatabase database, Guid? key) =>
+        database.SingleOrDefault<IGeneralLedgerAccount>(key)
+        ?? Defaults(database).FirstOrDefault(x => x.Key == key)
+        ?? Get(database, AccountKeys.Suspense);
+}

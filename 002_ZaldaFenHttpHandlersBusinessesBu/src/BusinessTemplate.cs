@@ -1,0 +1,81 @@
+using System.Linq;
+using System.Threading.Tasks;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using ZaldaFen.Attributes;
+using ZaldaFen.Extensions;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business
+{
+    /// <summary>
+    /// A page inside one business: the business's name and tabs above what InnerGet2 writes, or
+    /// that alone when ContentOnly. POST goes to InnerPost.
+    /// </summary>
+    internal abstract class BusinessTemplate : BusinessHandler
+    {
+        /// <summary>The URL of the page that led here, to return to.</summary>
+        [InheritedProtoMember(101)]
+        public string Referrer;
+
+        [InheritedProtoMember(102)]
+        public bool? ContentOnly;
+
+        internal virtual string GetTitle() => "";
+
+        /// <summary>Whether the page has nothing to show yet.</summary>
+        internal virtual bool IsEmpty(TabsExtensions.Item[] tabs) => false;
+
+        /// <summary>A box of the page.</summary>
+        public HttpFramework.Html.Element Panel(string @class) => Div(@class: @class);
+
+        /// <summary>The heading of a box.</summary>
+        public HttpFramework.Html.Element Header() => Element("h2");
+
+        protected virtual void InnerGet2()
+        {
+        }
+
+        protected virtual Task InnerPost() => Task.CompletedTask;
+
+        public override Task Get()
+        {
+            if (!ApplicationData.Exists(FileID))
+            {
+                Response.Redirect(new Businesses().ToUrl());
+                return Task.CompletedTask;
+            }
+            if (ContentOnly == true)
+            {
+                InnerGet2();
+                return Task.CompletedTask;
+            }
+            Write($"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{System.Net.WebUtility.HtmlEncode(GetTitle())}</title><style>.hidden {{ display: none }}</style></head><body>");
+            using (Div(@class: "p-4 print:hidden"))
+            {
+                using (A(new Businesses().ToUrl()))
+                    Write("RentaVex");
+                Write(" &rsaquo; ");
+                using (A(new TwoAccountsInit { FileID = FileID }.ToUrl()))
+                    Write(ApplicationData.Get(FileID).OfType<BusinessDetails>().FirstOrDefault()?.Name);
+            }
+            // The tabs; one whose page has nothing in it yet is set apart.
+            var tabs = this.GetTabs(false).Where(x => x.Type != null).ToArray();
+            using (Ul(@class: "tabs print:hidden"))
+                foreach (var tab in tabs)
+                {
+                    var page = (BusinessTemplate)System.Activator.CreateInstance(tab.Type);
+                    page.FileID = FileID;
+                    using (Li(@class: tab.Type == GetType() ? "active" : page.IsEmpty(tabs) ? "text-muted" : null))
+                    using (A(page.ToUrl()))
+                        Write(tab.GetTitle());
+                }
+            using (H1())
+                Write(GetTitle());
+            InnerGet2();
+            Write("</body></html>");
+            return Task.CompletedTask;
+        }
+
+        public override Task Post() => InnerPost();
+    }
+}

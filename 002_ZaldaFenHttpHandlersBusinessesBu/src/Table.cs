@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using ZaldaFen.Extensions;
+
+namespace ZaldaFen.HttpHandlers.Businesses.Business;
+
+/// <summary>
+/// A list page whose subclass gives the columns and the rows: each row with its edit and view
+/// links, then its cells; the buttons above it; the sums of the columns marked Sum below it.
+/// </summary>
+internal abstract class Table : BusinessTemplate
+{
+    public sealed class Column(string key)
+    {
+        public readonly string Key = key;
+        public string Name;
+        /// <summary>How the cells are written: numbers and dates are formatted, text is not.</summary>
+        public Type Type;
+        public bool IsOptional;
+        public bool? Sum;
+        public bool IsBold;
+        /// <summary>The column's total is shown above the table as well.</summary>
+        public bool Banner;
+        /// <summary>Each cell shows the sum of the column down to its row.</summary>
+        public bool Balance;
+        public bool IsUnsortable;
+    }
+
+    public sealed class Row
+    {
+        public BusinessTemplate Edit;
+        public BusinessTemplate View;
+        public BusinessTemplate View2;
+        public Cell[] Cells;
+        public bool Inactive;
+    }
+
+    public sealed class Cell
+    {
+        public object Value;
+        public bool IsFlagged;
+        /// <summary>The page the cell links to.</summary>
+        public BusinessTemplate HttpHandler;
+    }
+
+    public sealed class TitleButton
+    {
+        public string Name;
+        public HttpHandler HttpHandler;
+    }
+
+    protected abstract Column[] GetColumns();
+
+    protected abstract IEnumerable<Row> GetRows();
+
+    protected virtual TitleButton[] GetPrimaryButtons() => [];
+
+    protected override void InnerGet2()
+    {
+        var columns = GetColumns();
+        var rows = GetRows().ToArray();
+        var totals = columns.Select((x, i) => rows.Sum(r => r.Cells[i].Value is IConvertible v and not string and not DateTime ? Convert.ToDecimal(v) : 0m)).ToArray();
+        using (Div(@class: "mb-4 print:hidden"))
+            foreach (var button in GetPrimaryButtons())
+                using (A(button.HttpHandler.ToUrl(), @class: "btn btn-success"))
+                    Write(button.Name);
+        foreach (var (column, i) in columns.Select((x, i) => (x, i)).Where(x => x.x.Banner))
+            using (Div(@class: "font-bold"))
+                Write($"{WebUtility.HtmlEncode(column.Name)}: {Format(totals[i], column)}");
+        var hasEdit = rows.Any(x => x.Edit != null);
+        var hasView = rows.Any(x => x.View != null || x.View2 != null);
+        using (Table(@class: "table"))
+        {
+            using (Tr())
+            {
+                if (hasEdit) using (Th()) { }
+                if (hasView) using (Th()) { }
+                foreach (var column in columns)
+                    using (Th())
+                        Write(WebUtility.HtmlEncode(column.Name));
+            }
+            var balances = new decimal[columns.Length];
+            foreach (var row in rows)
+                using (Tr(@class: row.Inactive ? "text-muted" : null))
+                {
+                    if (hasEdit)
+                        using (Td())
+                            if (row.Edit != null)
+                                using (A(row.Edit.ToUrl()))
+                                    Write("Edit");
+                    if (hasView)
+                        using (Td())
+                            if ((row.View ?? row.View2) is { } view)
+                                using (A(view.ToUrl()))
+                                    Write("View");
+                    for (var i = 0; i < columns.Length; i++)
+                    {
+                        var cell = row.Cells[i];
+                        object value = columns[i].Balance ? balances[i] += Convert.ToDecimal(cell.Value ?? 0m) : cell.Value;
+                        using (Td(@class: cell.IsFlagged ? "text-danger" : null, style: columns[i].IsBold ? "font-weight: bold" : null))
+                            if (cell.HttpHandler != null)
+                                using (A(cell.HttpHandler.ToUrl()))
+                                    Write(Format(value, columns[i]));
+                            else
+                                Write(Format(value, columns[i]));
+                    }
+                }
+            if (columns.Any(x => x.Sum == true))
+                using (Tr(@class: "font-bold"))
+                {
+                    if (hasEdit) using (Td()) { }
+                    if (hasView) using (Td()) { }
+                    for (var i = 0; i < columns.Length; i++)
+                        using (Td())
+                            Write(columns[i].Sum == true ? Format(totals[i], columns[i]) : "");
+                }
+        }
+    }
+
+    static string Format(object value, Column column) => value switch
+    {
+        null => "",
+        DateTime date => date.ToLocalShortDisplayString(),
+        decimal number => number.ToNumberString(),
+        int number when column.Type == typeof(decimal) => ((decimal)number).ToNumberString(),
+        _ => WebUtility.HtmlEncode(value.ToString()),
+    };
+}

@@ -1,0 +1,157 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Web;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using ZaldaFen.HttpHandlers.Businesses.Business;
+
+namespace ZaldaFen.HttpHandlers
+{
+    /// <summary>
+    /// The form of a record of type T, made from its fields: a new one, one to edit (Key), a copy of
+    /// one (Clone) or one filled from another record (Source), with its lines. The browser edits the
+    /// record as JSON (Vue) and posts it back in the field Json; saving and deleting go through
+    /// ApplicationData.Process.
+    /// </summary>
+    internal abstract class NakedVueForm<T> : VueForm where T : TwoAccountsWebdotNet.Model.Object, new()
+    {
+        static readonly JsonSerializerSettings json = new() { Converters = { new IsoDateTimeConverter { DateTimeFormat = "yyyy-MM-dd" } } };
+
+        internal override string GetTitle() => Strings.GetPropertyValue(typeof(T).Name);
+
+        protected virtual bool CanHaveImage() => false;
+
+        /// <summary>Fills a new record from the record it is made from.</summary>
+        protected virtual void OnSource(T form, TwoAccountsWebdotNet.Model.Object source)
+        {
+        }
+
+        /// <summary>Writes what the form shows below its fields.</summary>
+        protected virtual void InnerGet4()
+        {
+        }
+
+        /// <summary>Copies the fields that <paramref name="to"/> has of the same name and type.</summary>
+        protected static void Copy(object from, object to)
+        {
+            foreach (var field in from.GetType().GetFields())
+                if (to.GetType().GetField(field.Name) is { } target && target.FieldType == field.FieldType && field.Name != nameof(Key))
+                    target.SetValue(to, field.GetValue(from));
+        }
+
+        T GetRecord()
+        {
+            var database = ApplicationData.Get(FileID);
+            var stored = database.SingleOrDefault<T>(Key ?? Clone);
+            var record = stored == null ? new T() : ProtoBuf.Serializer.DeepClone(stored);
+            if (Key == null)
+            {
+                record.Key = default;
+                if (Source != null)
+                    OnSource(record, database.SingleOrDefault(Source));
+            }
+            return record;
+        }
+
+        protected override void InnerGet2()
+        {
+            var record = GetRecord();
+            // Lines start as empty lists, so the browser can add to them.
+            foreach (var field in typeof(T).GetFields().Where(x => x.FieldType.IsArray && x.GetValue(record) == null))
+                field.SetValue(record, Array.CreateInstance(field.FieldType.GetElementType(), 0));
+            Script("resources/vue/vue.js");
+            using (Div(id: "app"))
+            using (PostForm())
+            {
+                using (Table())
+                    foreach (var field in GetFields(typeof(T)))
+                        using (Tr())
+                        {
+                            using (Td())
+                                Write(Strings.GetPropertyValue(field.Name));
+                            using (Td())
+                                if (field.FieldType.IsArray)
+                                    WriteLines(field);
+                                else
+                                    WriteInput(field.FieldType, "model." + field.Name);
+                        }
+                InnerGet4();
+                InputHidden("Json");
+                using (Button(@class: "btn btn-success", onclick: "document.getElementsByName('Json')[0].value = JSON.stringify(app.$data.model)"))
+                    Write(Key == null ? "Create" : "Update");
+                if (Key != null)
+                    using (Button(@class: "btn btn-danger", name: "Delete", value: "true"))
+                        Write("Delete");
+            }
+            var model = HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(record, json), true);
+            using (Script())
+                Write($"var app = new Vue({{ el: '#app', data: {{ model: JSON.parse({model}) }} }});");
+        }
+
+        static FieldInfo[] GetFields(Type type) => type.GetFields().Where(x => !x.Name.StartsWith("Obsolete_") && x.Name != nameof(Key) && x.Name != "Timestamp").ToArray();
+
+        /// <summary>The lines of a record: one row each, with a button that adds one.</summary>
+        void WriteLines(FieldInfo field)
+        {
+            var lineType = field.FieldType.GetElementType();
+            var path = "model." + field.Name;
+            using (Table())
+            {
+                using (Tr())
+                    foreach (var column in GetFields(lineType))
+                        using (Td())
+                            Write(Strings.GetPropertyValue(column.Name));
+                using (Element("tr", ("v-for", $"(line, i) in {path}")))
+                {
+                    foreach (var column in GetFields(lineType))
+                        using (Td())
+                            WriteInput(column.FieldType, "line." + column.Name);
+                    using (Td())
+                    using (Element("button", ("type", "button"), ("class", "btn btn-default"), ("v-on:click", $"{path}.splice(i, 1)")))
+                        Write("&times;");
+                }
+            }
+            var line = HttpUtility.JavaScriptStringEncode(JsonConvert.SerializeObject(Activator.CreateInstance(lineType), json), true);
+            using (Element("button", ("type", "button"), ("class", "btn btn-default"), ("v-on:click", $"{path}.push(JSON.parse({line}))")))
+                Write("+");
+        }
+
+        void WriteInput(Type type, string model)
+        {
+            type = Nullable.GetUnderlyingType(type) ?? type;
+            if (type == typeof(bool))
+                Tag("input", ("type", "checkbox"), ("v-model", model));
+            else if (type == typeof(DateTime))
+                Tag("input", ("type", "date"), ("v-model", model));
+            else if (type.IsEnum)
+                using (Element("select", ("v-model", model)))
+                    foreach (var name in Enum.GetNames(type))
+                        Option(value: name, text: Strings.GetPropertyValue(name));
+            else if (type == typeof(decimal) || type == typeof(int) || type == typeof(long))
+                Tag("input", ("type", "number"), ("step", "any"), ("v-model.number", model));
+            else
+                Tag("input", ("type", "text"), ("v-model", model));
+        }
+
+        void Tag(string name, params (string, object)[] attributes) => Write(HttpFramework.Html.Element.StartTag(name, attributes));
+
+        protected override async Task InnerPost()
+        {
+            var form = await Request.ReadFormAsync();
+            if (Key != null && form["Delete"] == "true")
+                ApplicationData.Process(FileID, Key.Value);
+            else
+            {
+                var record = JsonConvert.DeserializeObject<T>(form["Json"], json);
+                record.Key = Key ?? Guid.NewGuid();
+                ApplicationData.Process(FileID, record);
+            }
+            Response.Redirect(Referrer ?? new TwoAccountsInit { FileID = FileID }.ToUrl());
+        }
+    }
+}
