@@ -55,4 +55,16 @@ public class FoldersTests(Server server)
         Assert.Contains(">F99<", second);
         Assert.DoesNotContain(">F98<", second);
     }
+
+    [Fact]
+    public async Task TheListKeepsTheRowsHoldingEveryWordSearched()
+    {
+        var business = await NewBusiness();
+        ApplicationData.Process(business, new[] { "Bank statements 2026", "Bank letters", "Tax 2026" }.Select(x => (TwoAccountsWebdotNet.Model.Object)new Folder { Key = Guid.NewGuid(), Description = x }).ToArray());
+        var search = await server.Client.PostAsync(new Folders { FileID = business }.ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Term"] = "2026 bank" }));
+        var page = await server.Client.GetStringAsync(search.Headers.Location!.ToString());
+        Assert.Contains("Bank statements 2026", page);
+        Assert.DoesNotContain("Bank letters", page);
+        Assert.DoesNotContain("Tax 2026", page);
+    }
 }
