@@ -21,6 +21,9 @@ public class ReadOnlyDatabase(IEnumerable<Model.Object> objects)
         SingleOrDefault<T>(key) ?? throw new InvalidOperationException($"There is no {typeof(T).Name} {key}.");
 
     public Model.Object Single(Guid key) => Single<Model.Object>(key);
+
+    /// <summary>The custom fields defined for a record type, in their order.</summary>
+    public Model.ICustomField[] GetCustomFields(Type type) => OfType<Model.ICustomField>().Where(x => x.Contains(type)).OrderBy(x => x.Position).ToArray();
 }
 
 /// <summary>The cached records of a business file (ApplicationData.Get).</summary>

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Attributes;
-using ZaldaFen.Utility;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsTransactions;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.SupplierStatementsTransactions;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsUnpaidInvoices;
@@ -42,7 +41,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             }
         }      
 
-        public static BaseView GetView(LanlaToWebdotNet.Model.Object o, string fileId, string referrer)
+        public static BaseView GetView(TwoAccountsWebdotNet.Model.Object o, string fileId, string referrer)
         {
             if (o == null)
                 return null;

@@ -1,7 +1,6 @@
 using ProtoBuf;
 using System;
-using LanlaToWebdotNet;
-using ZaldaFen.Utility;
+using TwoAccountsWebdotNet;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business
 {

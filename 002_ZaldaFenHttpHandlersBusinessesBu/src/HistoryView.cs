@@ -8,9 +8,9 @@ using System.Threading.Tasks;
 using HttpFramework.Html;
 using ProtoBuf;
 using SQLite;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Extensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business
@@ -56,14 +56,14 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 className = className + " print:shadow-none print:p-0 print:border-0 lg:print:p-0";
 
                 using (Div(className: className, style: "background: #e4f2ff;display: block"))
-                    using (var db = LanlaToWebdotNet.ApplicationData.SQLiteConnection(FileID))
-                foreach (var change in db.Table<LanlaToWebdotNet.ApplicationData.Change>().Where(x => x.Commit == Key).ToArray())
+                    using (var db = TwoAccountsWebdotNet.ApplicationData.SQLiteConnection(FileID))
+                foreach (var change in db.Table<TwoAccountsWebdotNet.ApplicationData.Change>().Where(x => x.Commit == Key).ToArray())
                 {
                     using (Div(className: "lg:border lg:shadow lg:rounded-lg bg-white lg:print:border-0 lg:print:shadow-none lg:min-w-[800px]", style: "overflow: overlay;width: -webkit-fill-available;width: -moz-available;width: -ms-available;width: -o-available;font-size: 12px;margin-bottom: 10px"))
                         using (Div(style: "padding: 30px"))
                     {
-                        var objectBefore = change.ContentTypeBefore != Guid.Empty ? LanlaToWebdotNet.ApplicationData.Deserialize(change.ContentTypeBefore, change.ContentBefore) : null;
-                        var objectAfter = change.ContentTypeAfter != Guid.Empty ? LanlaToWebdotNet.ApplicationData.Deserialize(change.ContentTypeAfter, change.ContentAfter) : null;
+                        var objectBefore = change.ContentTypeBefore != Guid.Empty ? TwoAccountsWebdotNet.ApplicationData.Deserialize(change.ContentTypeBefore, change.ContentBefore) : null;
+                        var objectAfter = change.ContentTypeAfter != Guid.Empty ? TwoAccountsWebdotNet.ApplicationData.Deserialize(change.ContentTypeAfter, change.ContentAfter) : null;
 
                         if (objectBefore == null && objectAfter != null)
                         {
@@ -341,7 +341,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 
             if (o is Guid)
             {
-                return LanlaToWebdotNet.ApplicationData.Get(FileID).SingleOrDefault<NamedObject>(((Guid)o))?.GetName() ?? string.Empty;
+                return TwoAccountsWebdotNet.ApplicationData.Get(FileID).SingleOrDefault<NamedObject>(((Guid)o))?.GetName() ?? string.Empty;
             }
 
             return string.Empty;
@@ -349,7 +349,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 
         protected override Task InnerPost()
         {
-            if (LanlaToWebdotNet.ApplicationData.Undo(FileID, Key))
+            if (TwoAccountsWebdotNet.ApplicationData.Undo(FileID, Key))
             {
                 if (Referrer != null && Referrer.Length > 0)
                 {

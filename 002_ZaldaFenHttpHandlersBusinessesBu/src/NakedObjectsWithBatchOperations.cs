@@ -1,6 +1,6 @@
 namespace ZaldaFen.HttpHandlers.Businesses.Business;
 
 /// <summary>The layer of a list page that acts on several of its rows at once.</summary>
-internal abstract class NakedObjectsWithBatchOperations : NakedObjectsWithRunningTotals
+internal abstract class NakedObjectsWithBatchOperations : NakedObjectsWithViewRedirects
 {
 }

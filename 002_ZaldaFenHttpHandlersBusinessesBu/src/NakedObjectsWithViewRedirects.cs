@@ -4,7 +4,6 @@ using System.Linq;
 using ZaldaFen.Attributes;
 using static ZaldaFen.HttpHandlers.Businesses.Business.NakedObjectsWithPagination;
 using TwoAccountsWebdotNet;
-using static ZaldaFen.HttpHandlers.HttpHandlerFunctions;
 #nullable enable
 namespace ZaldaFen.HttpHandlers.Businesses.Business;
 

@@ -2,12 +2,11 @@ using System.Reflection;
 
 using HttpFramework.Html;
 
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Extensions;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Attributes;
-using LanlaToWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Attributes;
+using TwoAccountsWebdotNet.Model.Enums;
 
 using ZaldaFen.Extensions;
 using ZaldaFen.HttpHandlers.Businesses.Business.Attachments;
@@ -21,7 +20,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business;
 /// custom button, copy-to and attachments by overriding the protected hooks; with none overridden,
 /// only e-mail buttons, paging and the field table are shown.
 /// </summary>
-internal abstract class NakedView<T> : BaseView where T : LanlaToWebdotNet.Model.Object
+internal abstract class NakedView<T> : BaseView where T : TwoAccountsWebdotNet.Model.Object
 {
 	#region Declarations
 
@@ -63,8 +62,8 @@ internal abstract class NakedView<T> : BaseView where T : LanlaToWebdotNet.Model
 		{
 			// A key equal to the type's own Guid marks the built-in per-type record, so no
 			// separate name is shown for it.
-			if (((NamedObject)t).Key != LanlaToWebdotNet.Model.Object.GetGuidByType(t.GetType()))
-				breadcrumbs.Add(((NamedObject)t).GetName());
+			if (((NamedObject)(object)t).Key != TwoAccountsWebdotNet.Model.Object.GetGuidByType(t.GetType()))
+				breadcrumbs.Add(((NamedObject)(object)t).GetName());
 		}
 
 		breadcrumbs.Add(Strings.View);
@@ -131,7 +130,7 @@ internal abstract class NakedView<T> : BaseView where T : LanlaToWebdotNet.Model
 
 		if (o == null)
 		{
-			Response.Redirect(new LanlaToInit() { FileID = this.FileID }.ToUrl());
+			Response.Redirect(new TwoAccountsInit() { FileID = this.FileID }.ToUrl());
 			return;
 		}
 
@@ -288,7 +287,7 @@ internal abstract class NakedView<T> : BaseView where T : LanlaToWebdotNet.Model
 									{
 										// Source carries this record's key so the new supplier or
 										// customer form can prefill from it.
-										if (option == typeof(LanlaToWebdotNet.Model.Supplier))
+										if (option == typeof(TwoAccountsWebdotNet.Model.Supplier))
 										{
 											using (Li())
 											using (A(new SupplierForm() { FileID = this.FileID, Source = this.Key, Referrer = referrer }.ToUrl()))
@@ -297,7 +296,7 @@ internal abstract class NakedView<T> : BaseView where T : LanlaToWebdotNet.Model
 											}
 										}
 
-										if (option == typeof(LanlaToWebdotNet.Model.Customer))
+										if (option == typeof(TwoAccountsWebdotNet.Model.Customer))
 										{
 											using (Li())
 											using (A(new CustomerForm() { FileID = this.FileID, Source = this.Key, Referrer = referrer }.ToUrl()))
@@ -674,7 +673,7 @@ internal abstract class NakedView<T> : BaseView where T : LanlaToWebdotNet.Model
 					.Where(x => x.Contains(typeof(T)))
 					.ToDictionary(x => x.Key);
 
-				var customFields = LanlaToWebdotNet.ApplicationData.Get(this.FileID).GetCustomFields(typeof(T));
+				var customFields = TwoAccountsWebdotNet.ApplicationData.Get(this.FileID).GetCustomFields(typeof(T));
 
 				#endregion
 
@@ -910,7 +909,7 @@ internal abstract class NakedView<T> : BaseView where T : LanlaToWebdotNet.Model
 					}
 				}
 
-				if (typeof(T) == typeof(LanlaToWebdotNet.Model.CustomerDashboard))
+				if (typeof(T) == typeof(TwoAccountsWebdotNet.Model.CustomerDashboard))
 				{
 					using (Tr())
 					using (Td(style: "padding-top: 20px", colspan: 2))

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using ZaldaFen.Attributes;
 using ZaldaFen.Extensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business;
@@ -32,7 +33,8 @@ internal abstract class Table : BusinessTemplate
     {
         public BusinessTemplate Edit;
         public BusinessTemplate View;
-        public BusinessTemplate View2;
+        /// <summary>A page the row opens that is no business page (an attachment).</summary>
+        public HttpHandler View2;
         public Cell[] Cells;
         public bool Inactive;
     }
@@ -51,6 +53,12 @@ internal abstract class Table : BusinessTemplate
         public HttpHandler HttpHandler;
     }
 
+    /// <summary>
+    /// The position (from 1) of the row whose view to open instead of the list: the first, previous,
+    /// next and last buttons of a view opened from the list ask for it.
+    /// </summary>
+    [InheritedProtoMember(222)] public int? Redirect;
+
     protected abstract Column[] GetColumns();
 
     protected abstract IEnumerable<Row> GetRows();
@@ -61,6 +69,18 @@ internal abstract class Table : BusinessTemplate
     {
         var columns = GetColumns();
         var rows = GetRows().ToArray();
+        // A row's view knows its place in the list, and the list (without Redirect), to step through it.
+        var redirect = Redirect;
+        Redirect = null;
+        var views = rows.Select(x => x.View as BaseView).ToArray();
+        for (var i = 0; i < views.Length; i++)
+            if (views[i] != null)
+                (views[i].Position, views[i].MaxPosition, views[i].Referrer) = (i + 1, rows.Length, views[i].Referrer ?? ToUrl());
+        if (redirect >= 1 && redirect <= rows.Length && views[redirect.Value - 1] != null)
+        {
+            Response.Redirect(views[redirect.Value - 1].ToUrl());
+            return;
+        }
         var totals = columns.Select((x, i) => rows.Sum(r => r.Cells[i].Value is IConvertible v and not string and not DateTime ? Convert.ToDecimal(v) : 0m)).ToArray();
         using (Div(@class: "mb-4 print:hidden"))
             foreach (var button in GetPrimaryButtons())

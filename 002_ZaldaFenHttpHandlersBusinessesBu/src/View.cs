@@ -39,7 +39,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Settings.RecurringTransactions.R
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business;
 
-internal abstract class View<T> : BaseView where T : TwoAccountsWebdotNet.Model.Object, new()
+internal abstract class View<T> : View where T : TwoAccountsWebdotNet.Model.Object, new()
 {
     protected virtual View.ViewData GetViewData(T o)
     {

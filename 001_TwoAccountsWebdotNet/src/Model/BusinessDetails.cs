@@ -5,4 +5,8 @@ namespace TwoAccountsWebdotNet.Model;
 public class BusinessDetails : Object
 {
     [ProtoMember(1)] public string Name;
+    [ProtoMember(2)] public string Address;
+    /// <summary>The country whose localization (Localizations.Get) the business uses.</summary>
+    [ProtoMember(3)] public string Country;
+    [ProtoMember(4)] public Dictionary<Guid, string> CustomFields;
 }

@@ -1,7 +1,15 @@
 namespace TwoAccountsWebdotNet.Model;
 
+/// <summary>A custom field of the first kind, whose values records keep as text by its key (Dictionary&lt;Guid, string&gt; CustomFields).</summary>
 [ProtoContract, Guid("2567c452-60e3-4fd8-baa0-94a4bc9afe53")]
 public class CustomField : NamedObject
 {
+    /// <summary>The Guid of the record type the field belongs to.</summary>
     [ProtoMember(1)] public Guid Obsolete_FormType;
+    [ProtoMember(2)] public Enums.CustomFieldStyle Type;
+    [ProtoMember(3)] public int Position;
+    [ProtoMember(4)] public bool DisplayOnView;
+    [ProtoMember(5)] public bool ShowAtTheTop;
+
+    public bool Contains(Type type) => Obsolete_FormType == GetGuidByType(type);
 }

@@ -8,4 +8,9 @@ public class CustomFields
     [ProtoMember(2)] public Dictionary<Guid, decimal> Decimals;
     [ProtoMember(3)] public Dictionary<Guid, DateTime> Dates;
     [ProtoMember(4)] public Dictionary<Guid, string[]> StringArrays;
+
+    /// <summary>The value of a field (string, decimal, DateTime or string[]), or null when the record has none.</summary>
+    public object GetValue(ICustomField field) =>
+        Strings?.GetValueOrDefault(field.Key) ?? (object)(Decimals?.TryGetValue(field.Key, out var number) == true ? number
+        : Dates?.TryGetValue(field.Key, out var date) == true ? date : StringArrays?.GetValueOrDefault(field.Key));
 }

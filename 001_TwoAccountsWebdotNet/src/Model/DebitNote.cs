@@ -9,4 +9,10 @@ public class DebitNote : Object
     [ProtoMember(4)] public bool ExchangeRateIsInverse;
     [ProtoMember(5)] public Obsolete.Obsolete76.TransactionLine[] Obsolete_Lines;
     [ProtoMember(6)] public CustomFields CustomFields;
+    [ProtoMember(7)] public Line[] Lines;
+
+    [ProtoContract]
+    public class Line : PurchaseLine
+    {
+    }
 }

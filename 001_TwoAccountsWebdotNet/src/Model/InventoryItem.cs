@@ -14,6 +14,7 @@ public class InventoryItem : NamedObject, IItem
     [ProtoMember(9)] public string DefaultLineDescription;
     [ProtoMember(10)] public decimal DefaultSalesUnitPrice;
     [ProtoMember(11)] public Guid? DefaultTaxCode;
+    [ProtoMember(12)] public decimal DefaultPurchaseUnitPrice;
 
     Guid IItem.Key => Key;
 

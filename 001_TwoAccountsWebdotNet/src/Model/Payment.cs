@@ -44,6 +44,8 @@ public class Payment : Transaction
 
     public override string GetReference() => Reference;
 
+    public override string TransactionTitle => HasPaymentCustomTitle ? PaymentCustomTitle : null;
+
     public override string GetDescriptionOrNull() => string.IsNullOrWhiteSpace(Description) ? null : Description;
 
     /// <summary>Credits the bank account it is paid from with the total (the balancing line) and debits each line's account net of tax, and the tax accounts with the tax.</summary>

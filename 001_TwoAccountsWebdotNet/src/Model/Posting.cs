@@ -41,6 +41,8 @@ internal sealed class Posting
             AccountAmount = inDocumentCurrency ? amount : baseAmount,
             AccountCurrency = inDocumentCurrency ? Currency : baseCurrency,
             BaseAmount = baseAmount,
+            ExchangeRate = Currency is BaseCurrency || rate == 0 ? null : rate,
+            IsExchangeRateInverse = inverse,
             GeneralLedgerAccount = generalLedgerAccount,
             // Profit and loss ends in retained earnings, so that the balance sheet sums to zero.
             BalanceSheetAccount = generalLedgerAccount.IsProfitAndLossAccount ? GeneralLedgerAccounts.Get(database, AccountKeys.RetainedEarnings) : generalLedgerAccount,
@@ -75,8 +77,8 @@ internal sealed class Posting
             // A line with no account takes its item's: what is bought goes to inventory or to where the item says.
             var account = posted.Account ?? item switch
             {
-                InventoryItem => transaction is Payment ? AccountKeys.InventoryOnHand : AccountKeys.InventorySales,
-                NonInventoryItem x => transaction is Payment ? x.WhenPurchased : x.WhenSold,
+                InventoryItem => transaction is Payment or PurchaseInvoice ? AccountKeys.InventoryOnHand : AccountKeys.InventorySales,
+                NonInventoryItem x => transaction is Payment or PurchaseInvoice ? x.WhenPurchased : x.WhenSold,
                 _ => null,
             };
 

@@ -44,6 +44,8 @@ public class Receipt : Transaction
 
     public override string GetReference() => Reference;
 
+    public override string TransactionTitle => HasReceiptCustomTitle ? ReceiptCustomTitle : null;
+
     public override string GetDescriptionOrNull() => string.IsNullOrWhiteSpace(Description) ? null : Description;
 
     /// <summary>Debits the bank account it is received in with the total (the balancing line) and credits each line's account net of tax, and the tax accounts with the tax.</summary>

@@ -22,4 +22,10 @@ public abstract class Transaction : Object
 
     /// <summary>The reference, which is how a document is named in lists and on other documents.</summary>
     public string GetName() => GetReference();
+
+    /// <summary>The title the user gave the document instead of the name of its kind, or null.</summary>
+    public virtual string TransactionTitle => null;
+
+    /// <summary>"Receipt R12 — deposit": the kind and reference, then the description if there is one.</summary>
+    public string GetNameAndDescription() => string.Join(" — ", new[] { (GetTransactionName() + " " + GetReference()).Trim(), GetDescriptionOrNull() }.Where(x => !string.IsNullOrWhiteSpace(x)));
 }

@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Http;
-using Microsoft.Extensions.Features;
 using Newtonsoft.Json;
 using ProtoBuf;
 using TwoAccountsWebdotNet.Globalization;

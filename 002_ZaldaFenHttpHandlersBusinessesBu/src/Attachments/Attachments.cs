@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Http;
-using Microsoft.Extensions.Features;
 using Newtonsoft.Json;
 using ProtoBuf;
 using TwoAccountsWebdotNet;

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
-using Microsoft.Extensions.Features;
 using Newtonsoft.Json;
 using ProtoBuf;
 using TwoAccountsWebdotNet;

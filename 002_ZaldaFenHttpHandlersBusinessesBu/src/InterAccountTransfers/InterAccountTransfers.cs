@@ -1,12 +1,7 @@
 using System.Collections.Generic;
 using System;
 using TwoAccountsWebdotNet.Model;
-using TwoAccountsWebdotNet.Util;
-using TwoAccountsWebdotNet.Exceptions;
-using TwoAccountsWebdotNet.Commands;
 using TwoAccountsWebdotNet.Globalization;
-using TwoAccountsWebdotNet.Http;
-using TwoAccountsWebdotNet.Http.Responses;
 using TwoAccountsWebdotNet;
 using ZaldaFen.Extensions;
 using TwoAccountsWebdotNet.Query;

@@ -3,13 +3,13 @@ using System.Linq;
 
 using ProtoBuf;
 
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Enums;
-using LanlaToWebdotNet.Query;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet.Query;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 
-using Object = LanlaToWebdotNet.Model.Object;
+using Object = TwoAccountsWebdotNet.Model.Object;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Receipts;
 

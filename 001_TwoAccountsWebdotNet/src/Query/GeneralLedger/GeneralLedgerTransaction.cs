@@ -21,6 +21,13 @@ public class GeneralLedgerTransaction
     public decimal AccountAmount;
     public Currency AccountCurrency;
     public decimal BaseAmount;
+    /// <summary>The base amount when it is a debit.</summary>
+    public decimal? Debit => BaseAmount > 0 ? BaseAmount : null;
+    /// <summary>The base amount, as a positive number, when it is a credit.</summary>
+    public decimal? Credit => BaseAmount < 0 ? -BaseAmount : null;
+    /// <summary>The rate the transaction amount was converted at (none in the base currency); the base amount is the transaction amount times it, or divided by it when inverse.</summary>
+    public decimal? ExchangeRate;
+    public bool IsExchangeRateInverse;
     /// <summary>The tax of a document line, in the transaction currency, signed as the line.</summary>
     public decimal? TaxAmount;
     /// <summary>The item quantity, signed as the stock moves: negative when sold.</summary>

@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
 using ZaldaFen.Extensions;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Extensions;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query;
-using LanlaToWebdotNet.Query.GeneralLedger;
-using LanlaToWebdotNet.QueryText;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsTransactions
 {
@@ -16,7 +14,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsTr
 	/// chosen on the list.
 	/// </summary>
 	[ProtoBuf.ProtoContract()]
-	sealed class CustomerStatementsTransactionsView : View<LanlaToWebdotNet.Model.Customer>
+	sealed class CustomerStatementsTransactionsView : View<TwoAccountsWebdotNet.Model.Customer>
 	{
 		[ProtoBuf.ProtoMember( 1 )]
 		public DateTime From;

@@ -4,16 +4,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using TwoAccountsWebdotNet;
-using TwoAccountsWebdotNet.Communication;
-using TwoAccountsWebdotNet.DocumentData;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Query;
-using TwoAccountsWebdotNet.Query.CustomerReceipts;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
-using TwoAccountsWebdotNet.Query.SalesInvoices;
-using TwoAccountsWebdotNet.Query.SalesInvoices.Pdf;
-using TwoAccountsWebdotNet.Query.SalesOrders.Pdf;
 using ZaldaFen.Extensions;
 using static TwoAccountsWebdotNet.Globalization.Strings;
 

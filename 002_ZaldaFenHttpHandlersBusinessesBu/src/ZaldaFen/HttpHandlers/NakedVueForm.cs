@@ -18,7 +18,7 @@ namespace ZaldaFen.HttpHandlers
     /// record as JSON (Vue) and posts it back in the field Json; saving and deleting go through
     /// ApplicationData.Process.
     /// </summary>
-    internal abstract class NakedVueForm<T> : VueForm where T : TwoAccountsWebdotNet.Model.Object, new()
+    internal abstract class NakedVueForm<T> : VueForm<T> where T : TwoAccountsWebdotNet.Model.Object, new()
     {
         static readonly JsonSerializerSettings json = new() { Converters = { new IsoDateTimeConverter { DateTimeFormat = "yyyy-MM-dd" } } };
 

@@ -1,11 +1,6 @@
-using ClosedXML.Excel;
-using CsvHelper;
-using CsvHelper.Configuration;
 using DotLiquid;
 using DotLiquid.FileSystems;
 using HttpFramework;
-using HttpFramework.IO;
-using HttpFramework.Native;
 using System;
 using System.Buffers.Text;
 using System.Data;
@@ -13,29 +8,12 @@ using System.Dynamic;
 using System.Net.Http;
 using System.Text;
 using System.Web;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Attributes;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Attributes;
 using ZaldaFen.Extensions;
-using ZaldaFen.Extensions.TabsExtensions;
-using ZaldaFen.HttpHandlers.Businesses.Business.Accounts.Transactions;
-using ZaldaFen.HttpHandlers.Businesses.Business.Processes.ExchangeRates;
-using ZaldaFen.HttpHandlers.Businesses.Business.Processes.PeriodEndCheck;
-using ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Extensions;
-using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Users;
-using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Users.GroupsExtensions;
-using ZaldaFen.HttpHandlers.Views;
-using ZaldaFen.HttpHandlers.Views.Backups;
-using ZaldaFen.HttpHandlers.Views.RichTextEditor;
-using ZaldaFen.Services.PDFGeneration;
-using ZaldaFen.Services.PDFGeneration.Templates;
-using ZaldaFen.Services.ViewData;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Attributes;
-using ZaldaFen.Attributes.FieldAttributes;
-using ZaldaFen.Attributes.FormAttributes;
-using ZaldaFen.HttpHandlers.Businesses.Business.Sales.Invoices;
-using ZaldaFen.HttpHandlers.Businesses.Business.Sales.Quotes;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Themes
 {
