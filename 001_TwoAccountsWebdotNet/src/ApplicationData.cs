@@ -63,7 +63,7 @@ namespace TwoAccountsWebdotNet
         {
             var created = !Exists(business);
             var connection = new SQLite.SQLiteConnection(GetPath(business));
-            connection.CreateTables(CreateFlags.None, typeof(Object), typeof(Change), typeof(Blob), typeof(Image), typeof(Email));
+            connection.CreateTables(CreateFlags.None, typeof(Object), typeof(Change), typeof(Blob), typeof(Image), typeof(Email), typeof(Model.Obsolete.Obsolete69.EmailAttachment));
             if (created)
                 connection.Execute($"PRAGMA user_version = {Upgrade.Last}");
             return connection;

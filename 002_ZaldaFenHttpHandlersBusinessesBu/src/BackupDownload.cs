@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using ProtoBuf;
-using LanlaToWebdotNet;
+using TwoAccountsWebdotNet;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business
 {

@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
-using ZaldaFen.Utility;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
 using ProtoBuf;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business
@@ -29,7 +28,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 foreach (Guid key in keys.ToArray())
                 {
                     var o = ApplicationData.Get(FileID).SingleOrDefault(key);
-                    if (o is LanlaToWebdotNet.Model.Transaction t)
+                    if (o is TwoAccountsWebdotNet.Model.Transaction t)
                     {
                         if(t.GetGeneralLedgerTransactions(ApplicationData.Get(FileID)).Any(x => x.Date <= lockDate.GetLockDate()))
                         {

@@ -61,6 +61,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             // The tabs; one whose page has nothing in it yet is set apart.
             var tabs = this.GetTabs(false).Where(x => x.Type != null).ToArray();
             using (Ul(@class: "tabs print:hidden"))
+            {
+                // The Summary tab comes first, whatever tabs the business shows.
+                using (Li(@class: this is Summary.BusinessSummaryView ? "active" : null))
+                using (A(new Summary.BusinessSummaryView { FileID = FileID }.ToUrl()))
+                    Write(TwoAccountsWebdotNet.Globalization.Strings.Summary);
                 foreach (var tab in tabs)
                 {
                     var page = (BusinessTemplate)System.Activator.CreateInstance(tab.Type);
@@ -69,6 +74,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                     using (A(page.ToUrl()))
                         Write(tab.GetTitle());
                 }
+            }
             using (H1())
                 Write(GetTitle());
             InnerGet2();

@@ -1,28 +1,10 @@
 using System.Net;
 using HttpFramework.Html;
-using MimeKit;
-using SharpMt940Lib;
-using TwoAccountsWebdotNet.ApplicationData;
-using TwoAccountsWebdotNet.ApplicationData.CodesCacheObjects;
-using TwoAccountsWebdotNet.ApplicationData.Messages;
-using TwoAccountsWebdotNet.CollectionClasses;
-using TwoAccountsWebdotNet.DataExtractionModule;
-using TwoAccountsWebdotNet.Exceptions;
+using static TwoAccountsWebdotNet.ApplicationData;
+using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
-using TwoAccountsWebdotNet.Helper;
 using TwoAccountsWebdotNet.Model;
-using TwoAccountsWebdotNet.Printing;
-using TwoAccountsWebdotNet.Printing.CashFlows;
-using TwoAccountsWebdotNet.Printing.Cheques;
-using TwoAccountsWebdotNet.Printing.LettersOfCredit;
-using TwoAccountsWebdotNet.Printing.Reports;
-using TwoAccountsWebdotNet.Printing.Reports.Journals;
-using TwoAccountsWebdotNet.Printing.Reports.Navigators;
-using TwoAccountsWebdotNet.WSAuthority;
 using ZaldaFen.Extensions;
-using ZaldaFen.Helper;
-using ZaldaFen.HttpHandlers.Login;
-using ZaldaFen.Session;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business
 {

@@ -1,4 +1,4 @@
-using LanlaToWebdotNet;
+using TwoAccountsWebdotNet;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business;
 

@@ -7,11 +7,8 @@ using System.Linq;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
-using static LanlaToWebdotNet.ApplicationData;
-using LanlaToWebdotNet.Http;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.WebInterface;
-using ZaldaFen.HttpHandlers.Businesses.Business.Lists;
+using static TwoAccountsWebdotNet.ApplicationData;
+using TwoAccountsWebdotNet;
 using Microsoft.AspNetCore.Http;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business
@@ -57,7 +54,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             }
         }
 
-        private static async Task<GDriveBackupUpload.BackupResult> BackupAsync(string business, FormData formData)
+        internal static async Task<GDriveBackupUpload.BackupResult> BackupAsync(string business, FormData formData)
         {
             await Task.Delay(10);
 
@@ -87,7 +84,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                     if (!formData.Emails)
                     {
                         conn.DropTable<Email>();
-                        conn.DropTable<LanlaToWebdotNet.Model.Obsolete.Obsolete69.EmailAttachment>();
+                        conn.DropTable<TwoAccountsWebdotNet.Model.Obsolete.Obsolete69.EmailAttachment>();
                     }
 
                     if (!formData.Attachments)
@@ -145,7 +142,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             }
 
             // getting google drive information
-            var googleDriveInfo = ApplicationData.Get(FileID).Single<LanlaToWebdotNet.Model.GoogleDriveIntegration>();
+            var googleDriveInfo = ApplicationData.Get(FileID).Single<TwoAccountsWebdotNet.Model.GoogleDriveIntegration>();
             var serviceAccountCredentialFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".credentials", "credentials.p12");
 
             string[] _Scopes = { Google.Apis.Drive.v3.DriveService.Scope.DriveFile };
@@ -186,7 +183,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             {
                 // Create the Service Credentials
                 var credential = new Google.Apis.Auth.OAuth2.ServiceAccountCredential(
-                new Google.Apis.Auth.OAuth2.ServiceAccountCredential.Initializer(serviceAccountEmail)
+                new Google.Apis.Auth.OAuth2.ServiceAccountCredential.Initializer(serviceAccountEmail, googleDriveInfo.TokenServerUrl ?? Google.Apis.Auth.OAuth2.GoogleAuthConsts.OidcTokenUrl)
                 {
                     Scopes = _Scopes
                 }.FromCertificate(certificate));
@@ -196,6 +193,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 {
                     HttpClientInitializer = credential,
                     ApplicationName = "LanlaTo web Google Drive Api",
+                    BaseUri = googleDriveInfo.DriveBaseUri,
                 });
 
                 // Upload file Metadata

@@ -65,6 +65,8 @@ internal abstract class NakedObjects : BusinessTemplateWithTimezone
         public int Priority => Attributes.OfType<PriorityAttribute>().SingleOrDefault()?.Value ?? 0;
         public bool IsDefault => Attributes.OfType<DefaultAttribute>().Any();
         public Guid? Key => Attributes.OfType<GuidAttribute>().SingleOrDefault()?.Value;
+        /// <summary>The type of the column's values.</summary>
+        public Type Type => method.ReturnType.GetElementType();
         public bool CanConvertToPlainText => !typeof(BusinessTemplate).IsAssignableFrom(method.ReturnType.GetElementType());
 
         /// <summary>Works out the values of these rows, once, by calling the column's method.</summary>
@@ -86,6 +88,8 @@ internal abstract class NakedObjects : BusinessTemplateWithTimezone
             null => "",
             DateTime date => date.ToLocalShortDisplayString(),
             decimal number => number.ToNumberString(),
+            Tuple<decimal, TwoAccountsWebdotNet.Model.Currency> amount => amount.Item1.ToCurrencyString(amount.Item2),
+            Tuple<int, BusinessTemplate> count => count.Item1.ToString(),
             bool flag => flag ? "✓" : "",
             var value => value.ToString(),
         };
@@ -168,6 +172,9 @@ internal abstract class NakedObjects : BusinessTemplateWithTimezone
         if (column.GetValue(row) is BusinessTemplate page)
             using (A(page.ToUrl()))
                 Write(column.Label);
+        else if (column.GetValue(row) is Tuple<int, BusinessTemplate> count)
+            using (A(count.Item2.ToUrl()))
+                Write(count.Item1.ToString());
         else
             Write(WebUtility.HtmlEncode(column.GetValueAsPlainText(row)));
     }

@@ -10,9 +10,6 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business;
 /// <summary>A list of the records of type T, each with its edit link, under a button that makes a new one.</summary>
 internal abstract class NakedObjectsWithFilterByReference<T> : NakedObjectsWithTimestampColumn<T> where T : Object, new()
 {
-    [NakedObjects.Default, NakedObjects.Priority(-1), NakedObjects.Guid("5e922d35-77db-4aef-943c-53c77e4408a9")]
-    public BusinessTemplate[] GetEdit(T[] rows) => rows.Select(x => (BusinessTemplate)FormPage.GetEdit(x, FileID, ToUrl())).ToArray();
-
     /// <summary>Writes the text of the button that makes a new record.</summary>
     protected virtual void OnGetNewButton() => Write(Strings.GetPropertyValue("New" + typeof(T).Name));
 

@@ -227,7 +227,7 @@ internal abstract class NakedTable<T> : NakedTable2<T>
     /// </summary>
     public Column[] GetCustomFieldColumns(Type type)
     {
-        var guidAttribute = type.GetCustomAttribute<TwoAccountsWebdotNet.Model.Attributes.GuidAttribute>()!;
+        var guidAttribute = new GuidAttribute(type.GetCustomAttribute<System.Runtime.InteropServices.GuidAttribute>()!.Value);
         var tableType = typeof(NakedTable<T>);
 
         var columns = new List<Column>();

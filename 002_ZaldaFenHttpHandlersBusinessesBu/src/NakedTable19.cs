@@ -10,8 +10,9 @@ abstract class NakedTable19: NakedTable18
   
   protected sealed override void InnerGet2()
   {
-    // A non-numeric offset is ignored.
-    if (Request.Query.ContainsKey("TimezoneOffset") && int.TryParse((string?)Request.Query["TimezoneOffset"], out var offset))
+    // A non-numeric offset is ignored, and so is the one the page already holds: ToUrl() writes it into
+    // the query too, so redirecting for it reloaded the page for ever (mended).
+    if (Request.Query.ContainsKey("TimezoneOffset") && int.TryParse((string?)Request.Query["TimezoneOffset"], out var offset) && offset != TimezoneOffset)
     {
       TimezoneOffset=offset;
       // The page reloads at ToUrl(), with the stored offset kept in state.

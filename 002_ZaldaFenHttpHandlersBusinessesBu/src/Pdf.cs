@@ -5,9 +5,8 @@ using Microsoft.Extensions.Primitives;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using ProtoBuf;
-using LanlaToWebdotNet;
+using TwoAccountsWebdotNet;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings;
-using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Printings;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business;
 [ProtoContract()]
@@ -55,7 +54,7 @@ sealed class Pdf : BusinessHandler
             var logoUrl = ApplicationData.GetImageDataUrl(FileID, ApplicationData.Get(FileID).Single<Model.BusinessDetails>().Key);
             if (!string.IsNullOrWhiteSpace(logoUrl))
             {
-                var Settings = new BusinessDetails.BusinessLogoView{FileID=FileID,Timestamp=UploadedLogo.Value};
+                var Settings = new ZaldaFen.HttpHandlers.Businesses.Business.Settings.BusinessDetails.BusinessLogoView{FileID=FileID,Timestamp=UploadedLogo.Value};
                 var oldImageUrl = Settings.ToUrl().Replace("&", "&amp;");
                 Html = Html.Replace(oldImageUrl, logoUrl);
             }

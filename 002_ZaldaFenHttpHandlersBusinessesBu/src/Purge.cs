@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
 using HttpFramework.Html;
 using Microsoft.AspNetCore.Http;
 using ProtoBuf;
 using SQLite;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business
 {
@@ -116,13 +116,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 
             var objectsToDelete = transactionsToDelete.Select(x => x.Key).ToList();
 
-            var objectsToSave = new List<LanlaToWebdotNet.Model.Object>();
+            var objectsToSave = new List<TwoAccountsWebdotNet.Model.Object>();
 
             // Only the lines of removed transactions feed the opening balances. Whatever they
             // contributed to receivables, payables and inventory is carried forward here instead.
             var lines = transactionsToDelete.Where(x => x.IsGeneralLedgerTransaction()).SelectMany(x => x.GetGeneralLedgerTransactions(db)).ToArray();
 
-            var journalLines = new List<LanlaToWebdotNet.Model.JournalEntry.Line>();
+            var journalLines = new List<TwoAccountsWebdotNet.Model.JournalEntry.Line>();
 
             foreach (var x in lines.GroupBy(x => x.BalanceSheetAccount))
             {

@@ -18,7 +18,7 @@ sealed class PurgeDownload : HttpHandler
 
     public override async Task Get()
     {
-        string temp = Path.Combine(Path.GetTempPath(), Key + ".TwoAccountsWebdotNet");
+        string temp = Path.Combine(Path.GetTempPath(), Key + ApplicationData.Extension);
         using (FileStream fs = File.OpenRead(temp))
         {
             Response.ContentType = "application/octet-stream";

@@ -20,7 +20,7 @@ sealed class PurgeSuccess : BusinessTemplate
     {
         // Same temp path PurgeDownload streams from; once a download deletes it, revisits go back
         // to the purge page.
-        if (File.Exists(Path.Combine(Path.GetTempPath(), Key + ".TwoAccountsWebdotNet")))
+        if (File.Exists(Path.Combine(Path.GetTempPath(), Key + ApplicationData.Extension)))
         {
             Write("Downloading... <b>" + WebUtility.HtmlEncode(Filename) + "</b>");
             string path = new PurgeDownload()

@@ -543,6 +543,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 return;
             }
 
+            // Settings without a user name log in with none (Authenticate throws on a null user name).
+            if (!string.IsNullOrWhiteSpace(settings.SmtpCredentials))
             try
             {
                 smtpClient.Authenticate(settings.SmtpCredentials, settings.Password);

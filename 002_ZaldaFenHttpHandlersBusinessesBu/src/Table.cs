@@ -47,6 +47,15 @@ internal abstract class Table : BusinessTemplate
         public BusinessTemplate HttpHandler;
     }
 
+    /// <summary>An amount in its currency; with symbol false it is written as a plain number.</summary>
+    public sealed class CurrencyAmount(decimal amount, TwoAccountsWebdotNet.Model.Currency currency, bool symbol = true)
+    {
+        public readonly decimal Amount = amount;
+        public readonly TwoAccountsWebdotNet.Model.Currency Currency = currency;
+
+        public override string ToString() => symbol && Currency != null ? Amount.ToCurrencyString(Currency) : Amount.ToNumberString();
+    }
+
     public sealed class TitleButton
     {
         public string Name;
@@ -65,6 +74,30 @@ internal abstract class Table : BusinessTemplate
 
     protected virtual TitleButton[] GetPrimaryButtons() => [];
 
+    /// <summary>
+    /// The name of the button that acts on the rows ticked, or null for none. A row is ticked by
+    /// the key of its edit form (or of its view).
+    /// </summary>
+    protected virtual string GetCustomBatchOperationName() => null;
+
+    protected virtual void CustomBatchOperation(Guid[] keys)
+    {
+    }
+
+    static Guid? KeyOf(Row row) => (row.Edit as Form)?.Key ?? (row.View as BaseView)?.Key;
+
+    protected override async System.Threading.Tasks.Task InnerPost()
+    {
+        if (GetCustomBatchOperationName() == null)
+        {
+            await base.InnerPost();
+            return;
+        }
+        var form = await Request.ReadFormAsync();
+        CustomBatchOperation(form["Keys"].Select(x => Guid.Parse(x)).ToArray());
+        Response.Redirect(ToUrl());
+    }
+
     protected override void InnerGet2()
     {
         var columns = GetColumns();
@@ -81,7 +114,8 @@ internal abstract class Table : BusinessTemplate
             Response.Redirect(views[redirect.Value - 1].ToUrl());
             return;
         }
-        var totals = columns.Select((x, i) => rows.Sum(r => r.Cells[i].Value is IConvertible v and not string and not DateTime ? Convert.ToDecimal(v) : 0m)).ToArray();
+        var totals = columns.Select((x, i) => rows.Sum(r => Amount(r.Cells[i].Value))).ToArray();
+        var batch = GetCustomBatchOperationName();
         using (Div(@class: "mb-4 print:hidden"))
             foreach (var button in GetPrimaryButtons())
                 using (A(button.HttpHandler.ToUrl(), @class: "btn btn-success"))
@@ -91,20 +125,27 @@ internal abstract class Table : BusinessTemplate
                 Write($"{WebUtility.HtmlEncode(column.Name)}: {Format(totals[i], column)}");
         var hasEdit = rows.Any(x => x.Edit != null);
         var hasView = rows.Any(x => x.View != null || x.View2 != null);
+        using (batch != null ? PostForm() : null)
         using (Table(@class: "table"))
         {
             using (Tr())
             {
+                if (batch != null) using (Th()) { }
                 if (hasEdit) using (Th()) { }
                 if (hasView) using (Th()) { }
                 foreach (var column in columns)
                     using (Th())
                         Write(WebUtility.HtmlEncode(column.Name));
             }
-            var balances = new decimal[columns.Length];
+            // A balance is that of its row and the rows below it: lists with one put the newest first.
+            var balances = totals.ToArray();
             foreach (var row in rows)
                 using (Tr(@class: row.Inactive ? "text-muted" : null))
                 {
+                    if (batch != null)
+                        using (Td())
+                            if (KeyOf(row) is { } key)
+                                InputCheckbox(Name: "Keys", Value: key.ToString());
                     if (hasEdit)
                         using (Td())
                             if (row.Edit != null)
@@ -118,7 +159,9 @@ internal abstract class Table : BusinessTemplate
                     for (var i = 0; i < columns.Length; i++)
                     {
                         var cell = row.Cells[i];
-                        object value = columns[i].Balance ? balances[i] += Convert.ToDecimal(cell.Value ?? 0m) : cell.Value;
+                        object value = cell.Value;
+                        if (columns[i].Balance)
+                            (value, balances[i]) = (balances[i], balances[i] - Amount(cell.Value));
                         using (Td(@class: cell.IsFlagged ? "text-danger" : null, style: columns[i].IsBold ? "font-weight: bold" : null))
                             if (cell.HttpHandler != null)
                                 using (A(cell.HttpHandler.ToUrl()))
@@ -130,14 +173,27 @@ internal abstract class Table : BusinessTemplate
             if (columns.Any(x => x.Sum == true))
                 using (Tr(@class: "font-bold"))
                 {
+                    if (batch != null) using (Td()) { }
                     if (hasEdit) using (Td()) { }
                     if (hasView) using (Td()) { }
                     for (var i = 0; i < columns.Length; i++)
                         using (Td())
                             Write(columns[i].Sum == true ? Format(totals[i], columns[i]) : "");
                 }
+            if (batch != null)
+                using (Tr())
+                using (Td(colspan: columns.Length + 3))
+                using (Button(@class: "btn btn-default"))
+                    Write(WebUtility.HtmlEncode(batch));
         }
     }
+
+    static decimal Amount(object value) => value switch
+    {
+        CurrencyAmount amount => amount.Amount,
+        IConvertible v and not string and not DateTime => Convert.ToDecimal(v),
+        _ => 0m,
+    };
 
     static string Format(object value, Column column) => value switch
     {

@@ -10,7 +10,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business;
 /// layout writes and a theme, a DotLiquid template, renders. Its members are properties of Drops so
 /// that a template reaches them: {{ title }}, {% for row in table.rows %}{{ row.cells[0].text }}.
 /// </summary>
-internal abstract class View : BaseView
+internal abstract partial class View : BaseView
 {
     public sealed class ViewData : Drop
     {
@@ -105,7 +105,7 @@ internal abstract class View : BaseView
             public string key { get; set; }
             public string @class { get; set; }
             public string label { get; set; }
-            public decimal? number { get; set; }
+            public decimal number { get; set; }
             public string text { get; set; }
             /// <summary>Bold.</summary>
             public bool inherit_string { get; set; }

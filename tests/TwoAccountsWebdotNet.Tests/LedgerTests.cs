@@ -98,6 +98,21 @@ public class LedgerTests
     }
 
     [Fact]
+    public void WithholdingTaxReceiptSettlesItsInvoiceAgainstTaxReceivable()
+    {
+        var invoice = Invoice(new DateTime(2024, 1, 1), 100);
+        var withheld = new WithholdingTaxReceipt { Key = Guid.NewGuid(), Date = new DateTime(2024, 2, 1), Customer = customer.Key, SalesInvoice = invoice.Key, Amount = 10 };
+        ApplicationData.Process(Business, [invoice, withheld]);
+
+        var lines = Post(withheld);
+
+        Assert.Equal((10m, -10m), (On(lines, AccountKeys.WithholdingTaxReceivable), On(lines, AccountKeys.AccountsReceivable)));
+        var receivable = Assert.Single(lines, x => x.IsBalancing);
+        Assert.Equal((invoice.Key, customer.Key), (receivable.SalesInvoice.Key, receivable.Customer.Key));
+        Assert.Equal(100, new GeneralLedger(Business).AutomaticallyMatchSalesInvoices().Where(x => x.SalesInvoice?.Key == invoice.Key).Sum(x => x.AccountAmount));
+    }
+
+    [Fact]
     public void QuotesAndOrdersStayOutOfTheLedgerAndDeliveriesNetAgainstOrders()
     {
         var item = new InventoryItem { Key = Guid.NewGuid(), Name = "Item" };

@@ -1,4 +1,5 @@
 using System.Net;
+using System.Text.RegularExpressions;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
 using ZaldaFen.HttpHandlers.Businesses;
@@ -66,5 +67,65 @@ public class FoldersTests(Server server)
         Assert.Contains("Bank statements 2026", page);
         Assert.DoesNotContain("Bank letters", page);
         Assert.DoesNotContain("Tax 2026", page);
+    }
+
+    [Fact]
+    public async Task AnEmptyDescriptionIsSavedAsItIsAndTheViewLeavesItOut()
+    {
+        var business = await NewBusiness();
+        var list = new Folders { FileID = business }.ToUrl();
+        var saved = await Save(new FolderForm { FileID = business, Referrer = list }, "{\"Description\":\"\"}");
+        Assert.Equal(list, saved.Headers.Location?.ToString());
+        var folder = ApplicationData.Get(business).OfType<Folder>().Single();
+        Assert.Equal("", folder.Description);
+        Assert.Contains("href=\"/folder-view", await server.Client.GetStringAsync(list));
+        // View.cs writes the description only when it is not blank.
+        var view = new FolderView { FileID = business, Key = folder.Key }.ToUrl();
+        const string description = "<div style=\"font-size: 14px; font-weight: bold; margin-bottom: 20px\">";
+        Assert.DoesNotContain(description, await server.Client.GetStringAsync(view));
+        await Save(new FolderForm { FileID = business, Key = folder.Key }, "{\"Description\":\"Deeds\"}");
+        Assert.Contains(description + "Deeds", await server.Client.GetStringAsync(view));
+    }
+
+    [Fact]
+    public async Task TheAdvancedSearchKeepsTheRowsThatMatchTheFilterOfEachColumn()
+    {
+        var business = await NewBusiness();
+        ApplicationData.Process(business, new[] { "Bank statements 2026", "Tax 2026", null }.Select(x => (TwoAccountsWebdotNet.Model.Object)new Folder { Key = Guid.NewGuid(), Description = x }).ToArray());
+        var description = typeof(Folders).GetMethod(nameof(Folders.GetDescription))!.GetCustomAttributes(true).OfType<NakedObjects.GuidAttribute>().Single().Value;
+        var advanced = new Folders { FileID = business, AdvancedSearch = true }.ToUrl();
+        // The Vue app edits a filter for each column and posts them all as JSON.
+        Assert.Contains($"v-model=\"filters[&#39;{description}&#39;].StringFilter\"", await server.Client.GetStringAsync(advanced));
+        var search = await server.Client.PostAsync(advanced, new FormUrlEncodedContent(new Dictionary<string, string> { ["Filters"] = $"{{\"{description}\":{{\"StringFilter\":\"2\",\"Text\":\"BANK\"}}}}" }));
+        var page = await server.Client.GetStringAsync(search.Headers.Location!.ToString());
+        Assert.Contains("Tax 2026", page);
+        Assert.DoesNotContain("Bank statements", page);
+        // A folder without a description does not contain "bank" either.
+        Assert.Equal(2, Regex.Matches(page, "href=\"/folder-view").Count);
+    }
+
+    [Fact]
+    public async Task BatchDeleteRemovesTheTickedRows()
+    {
+        var business = await NewBusiness();
+        var folders = new[] { "A", "B", "C" }.Select(x => new Folder { Key = Guid.NewGuid(), Description = x }).ToArray();
+        ApplicationData.Process(business, folders);
+        var page = await server.Client.GetStringAsync(new Folders { FileID = business, BatchOperations = true }.ToUrl());
+        Assert.All(folders, x => Assert.Contains($"name=\"Item\" value=\"{x.Key}\"", page));
+        var batchDelete = new BatchDelete { FileID = business }.ToUrl();
+        Assert.Contains(WebUtility.HtmlEncode(batchDelete), page);
+        await server.Client.PostAsync(batchDelete, new FormUrlEncodedContent(new Dictionary<string, string> { ["Keys"] = $"{folders[0].Key},{folders[2].Key}" }));
+        Assert.Equal(["B"], ApplicationData.Get(business).OfType<Folder>().Select(x => x.Description));
+    }
+
+    [Fact]
+    public async Task BatchDeleteKeepsTheTransactionsOnOrBeforeTheLockDate()
+    {
+        var business = await NewBusiness();
+        ApplicationData.Process(business, new LockDate { Key = TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(LockDate)), LockAccountingPeriods = true, Date = new DateTime(2026, 1, 31) });
+        var entries = new[] { 31, 32 }.Select(x => new JournalEntry { Key = Guid.NewGuid(), Date = new DateTime(2026, 1, 1).AddDays(x - 1), Lines = [new() { Debit = 5 }, new() { Credit = 5 }] }).ToArray();
+        ApplicationData.Process(business, entries);
+        await server.Client.PostAsync(new BatchDelete { FileID = business }.ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Keys"] = string.Join(",", entries.Select(x => x.Key)) }));
+        Assert.Equal([entries[0].Key], ApplicationData.Get(business).OfType<JournalEntry>().Select(x => x.Key));
     }
 }

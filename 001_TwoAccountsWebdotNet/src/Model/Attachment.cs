@@ -1,7 +1,7 @@
 namespace TwoAccountsWebdotNet.Model;
 
 /// <summary>A file attached to a record; its content is the blob of the same key.</summary>
-[ProtoContract, Guid("b0b7e84b-180b-430a-be82-3704d8bb96a0")]
+[ProtoContract, Guid("c4ef6523-9aad-4b73-9b85-568fd5fd72f4")]
 public class Attachment : Object
 {
     /// <summary>The record the file is attached to.</summary>

@@ -10,6 +10,8 @@ public class CustomField : NamedObject
     [ProtoMember(3)] public int Position;
     [ProtoMember(4)] public bool DisplayOnView;
     [ProtoMember(5)] public bool ShowAtTheTop;
+    /// <summary>The Guids of the record types the field is placed on.</summary>
+    [ProtoMember(6)] public Guid[] Placement;
 
     public bool Contains(Type type) => Obsolete_FormType == GetGuidByType(type);
 }

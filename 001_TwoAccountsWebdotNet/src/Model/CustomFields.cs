@@ -8,6 +8,7 @@ public class CustomFields
     [ProtoMember(2)] public Dictionary<Guid, decimal> Decimals;
     [ProtoMember(3)] public Dictionary<Guid, DateTime> Dates;
     [ProtoMember(4)] public Dictionary<Guid, string[]> StringArrays;
+    [ProtoMember(5)] public Dictionary<Guid, bool> Booleans;
 
     /// <summary>The value of a field (string, decimal, DateTime or string[]), or null when the record has none.</summary>
     public object GetValue(ICustomField field) =>

@@ -5,4 +5,5 @@ public interface IItem
 {
     Guid Key { get; }
     string GetNameWithCode();
+    string GetCode();
 }

@@ -20,6 +20,8 @@ public class InventoryItem : NamedObject, IItem
 
     public string GetNameWithCode() => GetCodeAndName();
 
+    public string GetCode() => ItemCode;
+
     public override string GetCodeAndName() => CodeAndName(ItemCode, Name);
 
     [ProtoContract]

@@ -19,5 +19,7 @@ public class NonInventoryItem : NamedObject, IItem
 
     public string GetNameWithCode() => GetCodeAndName();
 
+    public string GetCode() => Code;
+
     public override string GetCodeAndName() => CodeAndName(Code, Name);
 }

@@ -5,7 +5,7 @@ using TwoAccountsWebdotNet.Query.GeneralLedger;
 namespace TwoAccountsWebdotNet.Model;
 
 [ProtoContract, Guid("49ab2875-c85a-4594-8473-8097605835e8")]
-public class Payment : Transaction
+public class Payment : Transaction, IForeignCurrencyTransaction
 {
     [ProtoMember(1)] public DateTime Date;
     [ProtoMember(2)] public string Reference;
@@ -41,6 +41,10 @@ public class Payment : Transaction
 
     /// <summary>Whether a line has no account yet (it sits in suspense).</summary>
     public bool IsUncategorized() => (Lines ?? []).Any(x => x != null && x.Item == null && (x.Account == null || x.Account == AccountKeys.Suspense));
+
+    // In the currency of the bank or cash account.
+    Guid? IForeignCurrencyTransaction.Currency => PaidFrom;
+    DateTime IForeignCurrencyTransaction.Date => Date;
 
     public override string GetReference() => Reference;
 

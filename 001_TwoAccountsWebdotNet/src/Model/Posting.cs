@@ -24,6 +24,9 @@ internal sealed class Posting
         var currencies = new CurrencyProvider(database);
         (this.database, this.transaction, this.date, Currency, baseCurrency) = (database, transaction, date, currencies.Get(currency), currencies.Get());
         (rate, inverse) = (exchangeRate, exchangeRateIsInverse);
+        // A document in a foreign currency that carries no rate of its own takes the rate in force on its date.
+        if (rate == 0 && Currency is ForeignCurrency && ExchangeRate.Get(database, Currency.Key, date) is { } inForce)
+            (rate, inverse) = (inForce.ExchangeRateValue, inForce.ExchangeRateIsInverse);
     }
 
     /// <summary>A line on that account (Suspense for none). Receivables, payables and bank accounts are kept in the document's currency.</summary>
@@ -77,8 +80,8 @@ internal sealed class Posting
             // A line with no account takes its item's: what is bought goes to inventory or to where the item says.
             var account = posted.Account ?? item switch
             {
-                InventoryItem => transaction is Payment or PurchaseInvoice ? AccountKeys.InventoryOnHand : AccountKeys.InventorySales,
-                NonInventoryItem x => transaction is Payment or PurchaseInvoice ? x.WhenPurchased : x.WhenSold,
+                InventoryItem => transaction is Payment or PurchaseInvoice or ExpenseClaim ? AccountKeys.InventoryOnHand : AccountKeys.InventorySales,
+                NonInventoryItem x => transaction is Payment or PurchaseInvoice or ExpenseClaim ? x.WhenPurchased : x.WhenSold,
                 _ => null,
             };
 

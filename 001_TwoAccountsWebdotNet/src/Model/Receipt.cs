@@ -5,7 +5,7 @@ using TwoAccountsWebdotNet.Query.GeneralLedger;
 namespace TwoAccountsWebdotNet.Model;
 
 [ProtoContract, Guid("9f3dffeb-40f2-4814-9d99-5ac1cac46209")]
-public class Receipt : Transaction
+public class Receipt : Transaction, IForeignCurrencyTransaction
 {
     [ProtoMember(1)] public DateTime Date;
     [ProtoMember(2)] public string Reference;
@@ -41,6 +41,10 @@ public class Receipt : Transaction
 
     /// <summary>Whether a line has no account yet (it sits in suspense).</summary>
     public bool IsUncategorized() => (Lines ?? []).Any(x => x != null && x.Item == null && (x.Account == null || x.Account == AccountKeys.Suspense));
+
+    // In the currency of the bank or cash account.
+    Guid? IForeignCurrencyTransaction.Currency => ReceivedIn;
+    DateTime IForeignCurrencyTransaction.Date => Date;
 
     public override string GetReference() => Reference;
 

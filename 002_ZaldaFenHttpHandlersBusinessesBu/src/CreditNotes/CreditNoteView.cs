@@ -1,31 +1,21 @@
-using ClosedXML.Excel;
 using System;
 using System.Collections.Generic;
 using System.IO.Compression;
 using System.Linq;
-using LanlaToHttpFramework;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Extensions;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Enums;
-using LanlaToWebdotNet.Query;
-using static LanlaToWebdotNet.Api.View;
-using CsvHelper;
-using CsvHelper.Configuration;
-using static LanlaToWebdotNet.Api.Business;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet.Query;
 using Sentry;
-using LanlaToWebdotNet.Api;
 using System.Web;
-using LanlaToWebdotNet.Data;
-using static ZaldaFen.HttpHandlers.Businesses.Business.Reconciliations.ReconciliationForm;
 using ZaldaFen.Extensions;
 using ProtoBuf;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.CreditNotes
 {
     [ProtoContract]
-    internal sealed class CreditNoteView : LanlaToWebdotNet.Api.View<Model.CreditNote>
+    internal sealed class CreditNoteView : View<Model.CreditNote>
     {
         protected override Form GetEditHandler()
         {
@@ -36,9 +26,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.CreditNotes
         {
             return ApplicationData.Get(FileID).Single<Model.EmailTemplateForCreditNote>();
         }
-        protected override LanlaToWebdotNet.Api.View<Model.CreditNote>.CopyToOptions GetCopyToOptions()
+        protected override View<Model.CreditNote>.CopyToOptions GetCopyToOptions()
         {
-            return new LanlaToWebdotNet.Api.View<Model.CreditNote>.CopyToOptions
+            return new View<Model.CreditNote>.CopyToOptions
             {
                 SalesAndPurchases = true
             };
@@ -63,9 +53,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.CreditNotes
             }
             return Guid.Empty;
         }
-        protected override LanlaToWebdotNet.Api.View.ViewData GetViewData(Model.CreditNote o)
+        protected override View.ViewData GetViewData(Model.CreditNote o)
         {
-            var viewData = new LanlaToWebdotNet.Api.View.ViewData();
+            var viewData = new View.ViewData();
             viewData.title = Strings.CreditNote;
             if (o.HasCreditNoteCustomTitle)
                 if (!string.IsNullOrWhiteSpace(o.CreditNoteCustomTitle))
@@ -92,14 +82,14 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.CreditNotes
                 viewData.title = l.First(x => x.Key == line.TaxCode.Value).CreditNoteTitle;
                 break;
             }
-            viewData.fields.Add(new LanlaToWebdotNet.Api.View.ViewData.Field { label = Strings.IssueDate, text = o.IssueDate.ToLocalShortDisplayString() });
+            viewData.fields.Add(new View.ViewData.Field { label = Strings.IssueDate, text = o.IssueDate.ToLocalShortDisplayString() });
             if (!string.IsNullOrWhiteSpace(o.Reference))
-                viewData.fields.Add(new LanlaToWebdotNet.Api.View.ViewData.Field { label = Strings.Reference, text = o.Reference });
+                viewData.fields.Add(new View.ViewData.Field { label = Strings.Reference, text = o.Reference });
             if (o.SalesInvoice.HasValue)
             {
                 SalesInvoice invoice = ApplicationData.Get(FileID).SingleOrDefault<SalesInvoice>(o.SalesInvoice);
                 if (invoice != null)
-                    viewData.fields.Add(new LanlaToWebdotNet.Api.View.ViewData.Field { label = Strings.Invoice, text = invoice.Reference });
+                    viewData.fields.Add(new View.ViewData.Field { label = Strings.Invoice, text = invoice.Reference });
             }
             if (o.Customer.HasValue)
             {
@@ -182,7 +172,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.CreditNotes
                             total_amount_in_words = ex.Message;
                         }
                     }
-                    viewData.custom_fields.Add(new LanlaToWebdotNet.Api.View.ViewData.CustomField
+                    viewData.custom_fields.Add(new View.ViewData.CustomField
                     {
                         label = Strings.TotalAmountInWords,
                         text = total_amount_in_words

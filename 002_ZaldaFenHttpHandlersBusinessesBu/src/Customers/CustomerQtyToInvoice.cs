@@ -17,21 +17,21 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Customers
         {
             // If the file or the customer is not found, the name part becomes null and the title
             // is just the separator and label.
-            return LanlaToWebdotNet.ApplicationData.Get(FileID)?.SingleOrDefault<LanlaToWebdotNet.Model.Customer>(Customer)?.NameWithCode + " — " + LanlaToWebdotNet.Globalization.Strings.QtyToInvoice;
+            return TwoAccountsWebdotNet.ApplicationData.Get(FileID)?.SingleOrDefault<TwoAccountsWebdotNet.Model.Customer>(Customer)?.NameWithCode + " — " + TwoAccountsWebdotNet.Globalization.Strings.QtyToInvoice;
         }
 
         protected override TitleButton[] GetPrimaryButtons()
         {
             // The new invoice form gets this customer as its source.
-            return new TitleButton[] { new TitleButton { Name = LanlaToWebdotNet.Globalization.Strings.NewSalesInvoice, HttpHandler = new ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices.SalesInvoiceForm { FileID = FileID, Source = Customer } } };
+            return new TitleButton[] { new TitleButton { Name = TwoAccountsWebdotNet.Globalization.Strings.NewSalesInvoice, HttpHandler = new ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices.SalesInvoiceForm { FileID = FileID, Source = Customer } } };
         }
 
         protected override Column[] GetColumns()
         {
             return new Column[]
             {
-                    new Column ("inventoryItem") { Name = LanlaToWebdotNet.Globalization.Strings.InventoryItem },
-                    new Column ("qty") { Name = LanlaToWebdotNet.Globalization.Strings.QtyToInvoice, Type = typeof (int), IsBold = true, Sum = true, Banner = true }
+                    new Column ("inventoryItem") { Name = TwoAccountsWebdotNet.Globalization.Strings.InventoryItem },
+                    new Column ("qty") { Name = TwoAccountsWebdotNet.Globalization.Strings.QtyToInvoice, Type = typeof (int), IsBold = true, Sum = true, Banner = true }
             };
         }
 
@@ -41,7 +41,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Customers
             // once. Lines with no quantity, a different customer or no inventory item never reach
             // the grouping.
             var Q =
-                from x in new LanlaToWebdotNet.Query.GeneralLedger.GeneralLedger(FileID)
+                from x in new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger(FileID)
                 where !x.IsTaxTransaction
                 where !x.IsAutomaticCostOfGoodsSalesTransaction
                 where x.Qty.HasValue
@@ -84,17 +84,17 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Customers
 
         internal override string GetTitle()
         {
-            return LanlaToWebdotNet.ApplicationData.Get(FileID)?.SingleOrDefault<LanlaToWebdotNet.Model.InventoryItem>(InventoryItem)?.NameWithCode;
+            return TwoAccountsWebdotNet.ApplicationData.Get(FileID)?.SingleOrDefault<TwoAccountsWebdotNet.Model.InventoryItem>(InventoryItem)?.NameWithCode;
         }
 
         protected override Column[] GetColumns()
         {
             return new Column[]
             {
-                    new Column ("date") { Name = LanlaToWebdotNet.Globalization.Strings.Date, Type = typeof (System.DateTime) },
-                    new Column ("transaction") { Name = LanlaToWebdotNet.Globalization.Strings.Transaction, Type = typeof (int) },
-                    new Column ("description") { Name = LanlaToWebdotNet.Globalization.Strings.Description },
-                    new Column ("qty") { Name = LanlaToWebdotNet.Globalization.Strings.QtyToInvoice, Type = typeof (int), IsBold = true, Sum = true, Banner = true, Balance = true }
+                    new Column ("date") { Name = TwoAccountsWebdotNet.Globalization.Strings.Date, Type = typeof (System.DateTime) },
+                    new Column ("transaction") { Name = TwoAccountsWebdotNet.Globalization.Strings.Transaction, Type = typeof (int) },
+                    new Column ("description") { Name = TwoAccountsWebdotNet.Globalization.Strings.Description },
+                    new Column ("qty") { Name = TwoAccountsWebdotNet.Globalization.Strings.QtyToInvoice, Type = typeof (int), IsBold = true, Sum = true, Banner = true, Balance = true }
             };
         }
 
@@ -103,7 +103,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Customers
             // Only inventory-on-hand lines are shown here. A null customer or item fails the key
             // comparison and is excluded.
             var Q =
-                from x in new LanlaToWebdotNet.Query.GeneralLedger.GeneralLedger(FileID)
+                from x in new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger(FileID)
                 where x.GeneralLedgerAccount.IsInventoryOnHand
                 where x.Qty.HasValue
                 where x.Customer?.Key == Customer

@@ -2,16 +2,15 @@ using System;
 using System.Linq;
 using SQLite;
 using ZaldaFen.Extensions;
-using ZaldaFen.Web;
-using LanlaToWebdotNet;
-using static LanlaToWebdotNet.ApplicationData;
+using TwoAccountsWebdotNet;
+using static TwoAccountsWebdotNet.ApplicationData;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Emails
 {
     [ProtoBuf.ProtoContract]
     internal sealed class EmailView : BaseView
     {
-        internal override string GetTitle() => LanlaToWebdotNet.Globalization.Strings.Email;
+        internal override string GetTitle() => TwoAccountsWebdotNet.Globalization.Strings.Email;
 
         internal override void GetHtml() => Write("Not implemented");
 
@@ -57,17 +56,17 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Emails
                         {
                             using (Tr())
                             {
-                                using (Td(style: "font-weight: bold; text-align: right; padding-right: 10px")) Write($"{LanlaToWebdotNet.Globalization.Strings.From}:");
+                                using (Td(style: "font-weight: bold; text-align: right; padding-right: 10px")) Write($"{TwoAccountsWebdotNet.Globalization.Strings.From}:");
                                 using (Td()) Write(email.Sender);
                             }
                             using (Tr())
                             {
-                                using (Td(style: "font-weight: bold; text-align: right; padding-right: 10px")) Write($"{LanlaToWebdotNet.Globalization.Strings.To}:");
+                                using (Td(style: "font-weight: bold; text-align: right; padding-right: 10px")) Write($"{TwoAccountsWebdotNet.Globalization.Strings.To}:");
                                 using (Td()) Write(email.Recipient);
                             }
                             using (Tr())
                             {
-                                using (Td(style: "font-weight: bold; text-align: right; padding-right: 10px")) Write($"{LanlaToWebdotNet.Globalization.Strings.Date}:");
+                                using (Td(style: "font-weight: bold; text-align: right; padding-right: 10px")) Write($"{TwoAccountsWebdotNet.Globalization.Strings.Date}:");
                                 using (Td()) Write(new System.DateTime(email.Timestamp, System.DateTimeKind.Utc).ToLocalTime().ToLocalShortDisplayString());
                             }
                         }
@@ -114,7 +113,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Emails
                                         {
                                             try
                                             {
-                                                foreach (var x in connection.Table<LanlaToWebdotNet.Model.Obsolete.Obsolete69.EmailAttachment>().Where(x => x.Email == Key))
+                                                foreach (var x in connection.Table<TwoAccountsWebdotNet.Model.Obsolete.Obsolete69.EmailAttachment>().Where(x => x.Email == Key))
                                                 {
                                                     var href = new Blob { FileID = FileID, Key = x.Blob, Filename = x.Filename, ContentType = x.ContentType }.ToUrl();
                                                     using (A(href, @class: "btn btn-default", style: "margin-right: 10px;margin-bottom: 2px;")) Write(x.Filename);

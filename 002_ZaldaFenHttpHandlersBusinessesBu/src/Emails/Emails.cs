@@ -1,9 +1,8 @@
 using System;
 using System.Linq;
 using SQLite;
-using ZaldaFen.Web;
-using LanlaToWebdotNet;
-using static LanlaToWebdotNet.ApplicationData;
+using TwoAccountsWebdotNet;
+using static TwoAccountsWebdotNet.ApplicationData;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Emails
 {
@@ -53,7 +52,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Emails
                     ; else users = connection.Query<DistinctUser>("SELECT DISTINCT User FROM Emails");
                 using (Div())
                 {
-                    using (Label(style: "font-size: 10px; color: #c8c9c8;")) Write(LanlaToWebdotNet.Globalization.Strings.FilterByUserOption);
+                    using (Label(style: "font-size: 10px; color: #c8c9c8;")) Write(TwoAccountsWebdotNet.Globalization.Strings.FilterByUserOption);
                     using (Select(@class: "tw", style: "font-size: 12px", onchange: "window.location = this.value"))
                     {
                         var o = (Emails)MemberwiseClone(); o.User = null; o.Skip = 0; Option(value: o.ToUrl());

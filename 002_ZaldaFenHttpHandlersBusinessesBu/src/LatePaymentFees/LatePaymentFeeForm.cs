@@ -1,11 +1,7 @@
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.FormControl;
-using LanlaToWebdotNet.Messaging;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
-using ZaldaFen.Api.V1;
-using HomeScreen = LanlaToWebdotNet.Model.HomeScreen;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.LatePaymentFees
 {

@@ -1,18 +1,13 @@
 using ProtoBuf;
 using System;
 using System.Linq;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Core;
-using LanlaToWebdotNet.FormControl;
-using LanlaToWebdotNet.Messaging;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Enums;
-using LanlaToWebdotNet.Attributes;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Query.GeneralLedger;
-using ZaldaFen.Api.V1;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet.Attributes;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Attributes;
-using HomeScreen = LanlaToWebdotNet.Model.HomeScreen;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.LatePaymentFees
 {

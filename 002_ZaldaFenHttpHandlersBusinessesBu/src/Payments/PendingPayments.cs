@@ -1,5 +1,4 @@
 using System.Linq;
-using NakedObjects;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
 

@@ -3,17 +3,13 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.IO;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Core;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.FormControl;
-using LanlaToWebdotNet.Messaging;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Attributes;
-using LanlaToWebdotNet.Model.Enums;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Attributes;
+using TwoAccountsWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.BankRules.PaymentRules;
-using HomeScreen = LanlaToWebdotNet.Model.HomeScreen;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Payments
 {
@@ -39,7 +35,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Payments
 
             // Rows are filtered by the current user's bank access before the columns are built
             // from them.
-            Rows = GetUncategorizedRows();
+            Rows = GetUncategorizedRows().ToArray();
 
             // BatchOperation
             Columns = GetColumns().OrderByDescending(x => x is CheckboxColumn).ToArray();

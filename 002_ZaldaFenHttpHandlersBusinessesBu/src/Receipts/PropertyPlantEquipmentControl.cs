@@ -11,7 +11,6 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Receipts
     using TwoAccountsWebdotNet.Model;
     using TwoAccountsWebdotNet.Model.Enums;
     using TwoAccountsWebdotNet.Query;
-    using TwoAccountsWebdotNet.Utilities;
     using ZaldaFen.Extensions;
     using WrittenNumber;
     using WrittenNumber.Models;

@@ -1,8 +1,3 @@
-using NakedObjects;
-using NakedObjectsWithCustomFields;
-using NakedObjectsWithColumnTotals;
-using NakedObjectsWithFutureDateWarning;
-using NakedObjectsWithSorting;
 using ProtoBuf;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
@@ -11,7 +6,7 @@ using TwoAccountsWebdotNet.Query.GeneralLedger;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GuidAttribute = NakedObjects.GuidAttribute;
+using GuidAttribute = ZaldaFen.HttpHandlers.Businesses.Business.NakedObjects.GuidAttribute;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Receipts {
     [ProtoContract]

@@ -1,13 +1,11 @@
-using NakedObjects;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
-using Globalization = LanlaToWebdotNet.Globalization;
-using Query = LanlaToWebdotNet.Query;
-using Model = LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using Globalization = TwoAccountsWebdotNet.Globalization;
+using Query = TwoAccountsWebdotNet.Query;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices
 {

@@ -1,11 +1,9 @@
-using NakedObjects;
-using NakedObjectsWithColumnTotals;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices
 {

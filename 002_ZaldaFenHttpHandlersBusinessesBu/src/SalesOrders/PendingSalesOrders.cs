@@ -1,7 +1,6 @@
-using NakedObjects;
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.SalesOrders;
 

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using NakedTables;
 using ProtoBuf;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
+using ZaldaFen.Extensions;
 using ZaldaFen.HttpHandlers.Businesses.Business.DeliveryNotes;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.SalesOrders;

@@ -1,13 +1,12 @@
-using NakedObjects;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Extensions;
-using Globalization = LanlaToWebdotNet.Globalization;
-using Query = LanlaToWebdotNet.Query;
+using Globalization = TwoAccountsWebdotNet.Globalization;
+using Query = TwoAccountsWebdotNet.Query;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.SalesOrders
 {

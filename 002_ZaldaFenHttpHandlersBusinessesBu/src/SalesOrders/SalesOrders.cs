@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NakedObjects;
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query;
-using LanlaToWebdotNet.Query.GeneralLedger;
-using Object = LanlaToWebdotNet.Model.Object;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
+using Object = TwoAccountsWebdotNet.Model.Object;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.SalesOrders
 {

@@ -1,17 +1,10 @@
 using System;
 using System.Linq;
-using NakedObjects;
-using NakedObjectsWithColumnTotals;
-using NakedObjectsWithCustomFields;
-using NakedObjectsWithFutureDateWarning;
-using NakedObjectsWithSorting;
 using ProtoBuf;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
-using TwoAccountsWebdotNet.Presentation.Themes.Die;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
-using TwoAccountsWebdotNet.Query.Items;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.SalesQuotes
 {

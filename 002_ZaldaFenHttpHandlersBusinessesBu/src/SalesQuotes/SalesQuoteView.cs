@@ -1,10 +1,10 @@
 using ProtoBuf;
 using WrittenNumber;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Extensions;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Query;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Query;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.SalesQuotes;
 

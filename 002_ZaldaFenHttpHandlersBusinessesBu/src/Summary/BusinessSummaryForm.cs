@@ -1,8 +1,8 @@
 using ProtoBuf;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.ChartOfAccounts;
 using ZaldaFen.Attributes;
-using LanlaToWebdotNet.Attributes;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Attributes;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Summary
 {
@@ -13,17 +13,17 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Summary
     /// </summary>
     [Title ( "Summary", "Edit" )]
     [HeroButtonScreenshot ( "Summary", "Edit" )]
-    [CheckboxScreenshot ( nameof ( LanlaToWebdotNet.Model.Summary.ShowBalancesForSpecifiedPeriod ) )]
-    [CheckboxScreenshot ( nameof ( LanlaToWebdotNet.Model.Summary.ShowBalancesOnCashBasis ) )]
-    [CheckboxScreenshot ( nameof ( LanlaToWebdotNet.Model.Summary.AccountCodes ) )]
+    [CheckboxScreenshot ( nameof ( TwoAccountsWebdotNet.Model.Summary.ShowBalancesForSpecifiedPeriod ) )]
+    [CheckboxScreenshot ( nameof ( TwoAccountsWebdotNet.Model.Summary.ShowBalancesOnCashBasis ) )]
+    [CheckboxScreenshot ( nameof ( TwoAccountsWebdotNet.Model.Summary.AccountCodes ) )]
     [LinkGuide ( typeof ( ChartOfAccounts ) )]
-    [CheckboxScreenshot ( nameof ( LanlaToWebdotNet.Model.Summary.ExcludeZeroBalances ) )]
-    [CheckboxScreenshot ( nameof ( LanlaToWebdotNet.Model.Summary.GroupsToCollapse ) )]
+    [CheckboxScreenshot ( nameof ( TwoAccountsWebdotNet.Model.Summary.ExcludeZeroBalances ) )]
+    [CheckboxScreenshot ( nameof ( TwoAccountsWebdotNet.Model.Summary.GroupsToCollapse ) )]
     [LinkGuide ( typeof ( ChartOfAccounts ) )]
     [SuccessButtonScreenshot ( "Update" )]
     [LinkGuide ( typeof ( BusinessSummaryView ) )]
     [ProtoContract]
-    sealed class BusinessSummaryForm : NakedVueForm<LanlaToWebdotNet.Model.Summary>
+    sealed class BusinessSummaryForm : NakedVueForm<TwoAccountsWebdotNet.Model.Summary>
     {
         /// <summary>
         /// The parameterless constructor is kept because protobuf-net needs one to rebuild this

@@ -18,6 +18,8 @@ public static class AccountKeys
     /// <summary>The income account of late payment fees.</summary>
     public static readonly Guid LatePaymentFees = new("7fefd3be-bcf7-4ac9-8219-24c9a378f784");
     public static readonly Guid RetainedEarnings = new("43598fa9-d59e-460d-bb06-5819829222aa");
+    /// <summary>The tax customers withheld (WithholdingTaxReceipt), which the tax office owes.</summary>
+    public static readonly Guid WithholdingTaxReceivable = new("2c3d7e78-7c91-4a8b-89ab-ed0873e24da8");
     public static readonly Guid Suspense = new("2a40ec7f-9233-453c-be37-b757218ababe");
     /// <summary>Where the tax of a tax code that names no account goes.</summary>
     public static readonly Guid TaxPayable = new("26a410f7-95dc-432f-9e9a-edeb574c8702");

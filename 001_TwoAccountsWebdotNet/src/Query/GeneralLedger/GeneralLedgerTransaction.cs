@@ -55,9 +55,15 @@ public class GeneralLedgerTransaction
 
     public Customer Customer;
     public Supplier Supplier;
+    /// <summary>Who an expense claim is owed to, on its lines: a payer, an employee or a capital account.</summary>
+    public ExpenseClaimsPayer ExpenseClaimPayer;
+    public Employee Employee;
+    public CapitalAccount CapitalAccount;
     public TaxCode TaxCode;
     public IItem Item;
     public InventoryItem InventoryItem;
+    /// <summary>Where the quantity of an inventory item moved; null for no location.</summary>
+    public InventoryLocation InventoryLocation;
     /// <summary>The sales invoice a receivable line is allocated to.</summary>
     public SalesInvoice SalesInvoice;
     /// <summary>The purchase invoice a payable line is allocated to.</summary>

@@ -15,5 +15,8 @@ namespace ZaldaFen.Extensions
 
         /// <summary>The items written one after the other; null items are left out.</summary>
         public static string Concatenate<T>(this T[] items) => string.Concat(items);
+
+        /// <summary>The text of the Strings property of that name, the name in words when there is none.</summary>
+        public static string GetPropertyValue(this string name) => TwoAccountsWebdotNet.Globalization.Strings.GetPropertyValue(name);
     }
 }

@@ -36,12 +36,18 @@ namespace ZaldaFen.HttpHandlers
         {
         }
 
-        /// <summary>Copies the fields that <paramref name="to"/> has of the same name and type.</summary>
+        /// <summary>
+        /// Copies the fields that <paramref name="to"/> has of the same name and type, and the lines
+        /// of another kind of document (a quote's lines into an order) field by field of the same name.
+        /// </summary>
         protected static void Copy(object from, object to)
         {
             foreach (var field in from.GetType().GetFields())
-                if (to.GetType().GetField(field.Name) is { } target && target.FieldType == field.FieldType && field.Name != nameof(Key))
-                    target.SetValue(to, field.GetValue(from));
+                if (to.GetType().GetField(field.Name) is { } target && field.Name != nameof(Key))
+                    if (target.FieldType == field.FieldType)
+                        target.SetValue(to, field.GetValue(from));
+                    else if (target.FieldType.IsArray && field.FieldType.IsArray && field.GetValue(from) is { } lines)
+                        target.SetValue(to, JsonConvert.DeserializeObject(JsonConvert.SerializeObject(lines, json), target.FieldType, json));
         }
 
         T GetRecord()
@@ -49,6 +55,9 @@ namespace ZaldaFen.HttpHandlers
             var database = ApplicationData.Get(FileID);
             var stored = database.SingleOrDefault<T>(Key ?? Clone);
             var record = stored == null ? new T() : ProtoBuf.Serializer.DeepClone(stored);
+            // A page may hand a new record it has filled (Data), such as the delivery note of what an order has left to deliver.
+            if (Key == null && Data != null)
+                record = ProtoBuf.Serializer.Deserialize<T>(new System.IO.MemoryStream(Data));
             if (Key == null)
             {
                 record.Key = default;

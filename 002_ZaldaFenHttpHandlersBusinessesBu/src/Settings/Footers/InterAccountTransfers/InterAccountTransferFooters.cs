@@ -7,7 +7,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.InterAccoun
 [ProtoBuf.ProtoContract]
 [Attributes.NamespaceEntry]
 [Attributes.IfTab("InterAccountTransfers")]
-sealed class InterAccountTransferFooters : ZaldaFen.NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.InterAccountTransferFooter>
+sealed class InterAccountTransferFooters : NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.InterAccountTransferFooter>
 {
     internal override string GetTitle() => TwoAccountsWebdotNet.Globalization.Strings.InterAccountTransfer;
 

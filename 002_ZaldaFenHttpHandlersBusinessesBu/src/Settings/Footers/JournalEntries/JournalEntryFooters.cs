@@ -7,7 +7,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.JournalEntr
 [ProtoBuf.ProtoContract]
 [Attributes.NamespaceEntry]
 [Attributes.IfTab("JournalEntries")]
-sealed class JournalEntryFooters : ZaldaFen.NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.JournalEntryFooter>
+sealed class JournalEntryFooters : NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.JournalEntryFooter>
 {
     internal override string GetTitle() => TwoAccountsWebdotNet.Globalization.Strings.JournalEntry;
 

@@ -7,7 +7,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.Payments;
 [ProtoBuf.ProtoContract]
 [Attributes.NamespaceEntry]
 [Attributes.IfTab("Payments")]
-sealed class PaymentFooters : ZaldaFen.NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.PaymentFooter>
+sealed class PaymentFooters : NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.PaymentFooter>
 {
     internal override string GetTitle() => TwoAccountsWebdotNet.Globalization.Strings.Payment;
 

@@ -7,7 +7,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.Payslips;
 [ProtoBuf.ProtoContract]
 [Attributes.NamespaceEntry]
 [Attributes.IfTab("Payslips")]
-sealed class PayslipFooters : ZaldaFen.NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.PayslipFooter>
+sealed class PayslipFooters : NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.PayslipFooter>
 {
     internal override string GetTitle() => TwoAccountsWebdotNet.Globalization.Strings.Payslip;
 

@@ -7,7 +7,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.PurchaseInv
 [ProtoBuf.ProtoContract]
 [Attributes.NamespaceEntry]
 [Attributes.IfTab("PurchaseInvoices")]
-sealed class PurchaseInvoiceFooters : ZaldaFen.NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.PurchaseInvoiceFooter>
+sealed class PurchaseInvoiceFooters : NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.PurchaseInvoiceFooter>
 {
     internal override string GetTitle() => TwoAccountsWebdotNet.Globalization.Strings.PurchaseInvoice;
 

@@ -7,7 +7,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.PurchaseOrd
 [ProtoBuf.ProtoContract]
 [Attributes.NamespaceEntry]
 [Attributes.IfTab("PurchaseOrders")]
-sealed class PurchaseOrderFooters : ZaldaFen.NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.PurchaseOrderFooter>
+sealed class PurchaseOrderFooters : NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.PurchaseOrderFooter>
 {
     internal override string GetTitle() => TwoAccountsWebdotNet.Globalization.Strings.PurchaseOrder;
 

@@ -7,7 +7,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.PurchaseQuo
 [ProtoBuf.ProtoContract]
 [Attributes.NamespaceEntry]
 [Attributes.IfTab("PurchaseQuotes")]
-sealed class PurchaseQuoteFooters : ZaldaFen.NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.PurchaseQuoteFooter>
+sealed class PurchaseQuoteFooters : NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.PurchaseQuoteFooter>
 {
     internal override string GetTitle() => TwoAccountsWebdotNet.Globalization.Strings.PurchaseQuote;
 

@@ -7,7 +7,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.Receipts;
 [ProtoBuf.ProtoContract]
 [Attributes.NamespaceEntry]
 [Attributes.IfTab("Receipts")]
-sealed class ReceiptFooters : ZaldaFen.NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.ReceiptFooter>
+sealed class ReceiptFooters : NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.ReceiptFooter>
 {
     internal override string GetTitle() => TwoAccountsWebdotNet.Globalization.Strings.Receipt;
 

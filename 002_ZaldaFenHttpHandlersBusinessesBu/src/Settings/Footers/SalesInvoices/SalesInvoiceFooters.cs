@@ -7,7 +7,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.SalesInvoic
 [ProtoBuf.ProtoContract]
 [Attributes.NamespaceEntry]
 [Attributes.IfTab("SalesInvoices")]
-sealed class SalesInvoiceFooters : ZaldaFen.NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.SalesInvoiceFooter>
+sealed class SalesInvoiceFooters : NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.SalesInvoiceFooter>
 {
     internal override string GetTitle() => TwoAccountsWebdotNet.Globalization.Strings.SalesInvoice;
 

@@ -7,7 +7,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.SalesOrders
 [ProtoBuf.ProtoContract]
 [Attributes.NamespaceEntry]
 [Attributes.IfTab("SalesOrders")]
-sealed class SalesOrderFooters : ZaldaFen.NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.SalesOrderFooter>
+sealed class SalesOrderFooters : NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.SalesOrderFooter>
 {
     internal override string GetTitle() => TwoAccountsWebdotNet.Globalization.Strings.SalesOrder;
 

@@ -7,7 +7,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.SalesQuotes
 [ProtoBuf.ProtoContract]
 [Attributes.NamespaceEntry]
 [Attributes.IfTab("SalesQuotes")]
-sealed class SalesQuoteFooters : ZaldaFen.NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.SalesQuoteFooter>
+sealed class SalesQuoteFooters : NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.SalesQuoteFooter>
 {
     internal override string GetTitle() => TwoAccountsWebdotNet.Globalization.Strings.SalesQuote;
 

@@ -1,8 +1,7 @@
 using HttpFramework;
 using System.Threading.Tasks;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Attributes;
-using ZaldaFen.Attributes.FieldAttributes;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Extensions
 {

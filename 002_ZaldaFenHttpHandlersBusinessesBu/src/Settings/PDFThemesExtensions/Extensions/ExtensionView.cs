@@ -1,14 +1,12 @@
 using HttpFramework;
 using HttpFramework.Html;
-using HttpFramework.Native;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Extensions;
-using ZaldaFen.Extensions.TabsExtensions;
-using HttpFramework.IO;
+using static ZaldaFen.Extensions.TabsExtensions;
 using System.Net.Mail;
 using System.Net.Mime;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Globalization;
 using ZaldaFen.Attributes;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Extensions

@@ -1,16 +1,14 @@
 using HttpFramework;
 using System.Collections.Generic;
 using System.Linq;
-using LanlaToWebdotNet;
+using TwoAccountsWebdotNet;
 using ZaldaFen.Attributes;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Extensions;
-using ZaldaFen.HttpHandlers.Views;
 using ZaldaFen.Extensions;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Globalization;
 using System.Buffers.Text;
-using ZaldaFen.Attributes.FieldAttributes;
-using LanlaToWebdotNet.Model;
-using ZaldaFen.Extensions.TabsExtensions;
+using TwoAccountsWebdotNet.Model;
+using static ZaldaFen.Extensions.TabsExtensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Extensions
 {

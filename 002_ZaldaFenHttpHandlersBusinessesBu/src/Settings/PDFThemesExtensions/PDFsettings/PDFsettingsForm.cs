@@ -1,16 +1,12 @@
 using HttpFramework;
 using Mjml.Net;
 using System;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Attributes;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Attributes;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Attributes;
-using ZaldaFen.Attributes.FormAttributes;
 using ZaldaFen.Extensions;
-using ZaldaFen.Extensions.TabsExtensions;
-using ZaldaFen.HttpHandlers.Businesses.Business.Settings.StockManagement;
-using ZaldaFen.HttpHandlers.Dashboard.HistoryExtensions;
-using ZaldaFen.HttpHandlers.Views.RichTextEditor;
+using static ZaldaFen.Extensions.TabsExtensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.PDFsettings
 {

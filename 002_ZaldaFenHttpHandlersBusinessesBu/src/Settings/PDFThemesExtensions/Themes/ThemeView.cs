@@ -1,8 +1,8 @@
 using HttpFramework;
 using System;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Extensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Themes

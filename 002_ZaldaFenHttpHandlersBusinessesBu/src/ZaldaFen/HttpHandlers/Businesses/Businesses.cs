@@ -50,12 +50,26 @@ namespace ZaldaFen.HttpHandlers.Businesses
             return Task.CompletedTask;
         }
 
-        /// <summary>Creates a business file holding the business's details.</summary>
+        /// <summary>
+        /// The records a business holds one of, keyed by its type, besides its details: the pages read them
+        /// with Single&lt;T&gt;(), which throws for a missing one, so a new business holds each from the start.
+        /// (The built-in accounts are Query.GeneralLedgerAccounts' until the business stores them.)
+        /// </summary>
+        static readonly Type[] Singletons = [typeof(BaseCurrency), typeof(LockDate), typeof(PDFsettings), typeof(EmailSettings), typeof(GoogleDriveIntegration),
+            typeof(CustomerStatementsUnpaidInvoices), typeof(EmailTemplateForCreditNote), typeof(EmailTemplateForCustomerStatement), typeof(EmailTemplateForDeliveryNote),
+            typeof(EmailTemplateForPayment), typeof(EmailTemplateForReceipt), typeof(EmailTemplateForSalesOrder), typeof(EmailTemplateForSalesQuote)];
+
+        /// <summary>Creates a business file holding the business's details and its other singletons.</summary>
         protected override async Task InnerPost()
         {
             var form = await Request.ReadFormAsync();
             var details = new BusinessDetails { Key = TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(BusinessDetails)), Name = form["Name"] };
-            ApplicationData.Process(Guid.NewGuid().ToString("N"), details);
+            var singletons = Singletons.Select(x => (TwoAccountsWebdotNet.Model.Object)Activator.CreateInstance(x)).ToArray();
+            foreach (var singleton in singletons)
+                singleton.Key = TwoAccountsWebdotNet.Model.Object.GetGuidByType(singleton.GetType());
+            // The suspense account too, which the payments' tax and account update reads with Single<T>().
+            var suspense = new BalanceSheetSuspenseAccount { Key = TwoAccountsWebdotNet.Model.Master.AccountKeys.Suspense, Group = TwoAccountsWebdotNet.Model.Master.ChartOfAccountGroups.Assets };
+            ApplicationData.Process(Guid.NewGuid().ToString("N"), [details, .. singletons, suspense]);
             Response.Redirect(ToUrl());
         }
     }
