@@ -11,6 +11,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business;
 using ZaldaFen.HttpHandlers.Businesses.Business.Attachments;
 using ZaldaFen.HttpHandlers.Businesses.Business.Emails;
 using ZaldaFen.HttpHandlers.Businesses.Business.InterAccountTransfers;
+using ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.InterAccountTransfers;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Extensions;
@@ -37,6 +38,15 @@ public class DocumentsOutTests(Server server)
         var transfer = new InterAccountTransfer { Key = Guid.NewGuid(), Date = new DateTime(2026, 3, 1), Reference = reference, Description = "To the reserve", CreditAmount = 1234.5m, DebitAmount = 1234.5m };
         ApplicationData.Process(business, transfer);
         return transfer;
+    }
+
+    /// <summary>A sales invoice INV-42 to Acme Ltd for 2 × 617.25 = 1,234.50.</summary>
+    static SalesInvoice Invoice(string business)
+    {
+        var customer = new Customer { Key = Guid.NewGuid(), Name = "Acme Ltd", Email = "ap@acme.test" };
+        var invoice = new SalesInvoice { Key = Guid.NewGuid(), Customer = customer.Key, IssueDate = new DateTime(2026, 3, 1), Reference = "INV-42", Lines = [new() { LineDescription = "Consulting", Qty = 2, SalesUnitPrice = 617.25m }] };
+        ApplicationData.Process(business, [customer, invoice]);
+        return invoice;
     }
 
     static Task<HttpResponseMessage> PostJson(HttpClient client, string url, string json) =>
@@ -99,8 +109,8 @@ public class DocumentsOutTests(Server server)
     public async Task DownloadPdfReturnsAPdfWhoseTextHoldsTheDocumentsReferenceAndTotal()
     {
         var business = await NewBusiness();
-        var transfer = Transfer(business);
-        var page = await server.Client.GetStringAsync(new InterAccountTransferView { FileID = business, Key = transfer.Key }.ToUrl());
+        var invoice = Invoice(business);
+        var page = await server.Client.GetStringAsync(new SalesInvoiceView { FileID = business, Key = invoice.Key }.ToUrl());
         // The PDF button posts the printed part to /pdf, which answers with where to download the file.
         var pdf = Regex.Match(page, "fetch\\('(/pdf\\?[^']*)'").Groups[1].Value;
         var made = await server.Client.PostAsync(pdf, new FormUrlEncodedContent(new Dictionary<string, string> { ["Html"] = Printable(page) }));
@@ -108,12 +118,12 @@ public class DocumentsOutTests(Server server)
         Assert.True(Path(download) == "/download-pdf", download);
         var file = await server.Client.GetAsync(download);
         Assert.Equal("application/pdf", file.Content.Headers.ContentType?.MediaType);
-        Assert.Contains("Inter%20account%20transfer%20IAT-7.pdf", file.Content.Headers.GetValues("Content-Disposition").Single());
+        Assert.Contains("Sales%20Invoice%20INV-42%20-%20Acme%20Ltd.pdf", file.Content.Headers.GetValues("Content-Disposition").Single());
         var bytes = await file.Content.ReadAsByteArrayAsync();
         Assert.Equal("%PDF", Encoding.ASCII.GetString(bytes, 0, 4));
         var text = PdfText(bytes);
-        Assert.Contains("IAT-7", text);
-        Assert.Contains("1,234.50", text);
+        Assert.Contains("INV-42", text);
+        Assert.Matches("Total\\s+1,234.50", text);
     }
 
     /// <summary>The text of a PDF, by poppler's pdftotext.</summary>
@@ -177,34 +187,35 @@ public class DocumentsOutTests(Server server)
     public async Task SendEmailDeliversTheDocumentWithItsPdfAndTheEmailsTabListsItWithItsAttachment()
     {
         var business = await NewBusiness();
-        var transfer = Transfer(business);
+        var invoice = Invoice(business);
         using var smtp = new Smtp();
         await Listening(smtp.Port);
         MailSettings(business, smtp.Port, pdf: true);
         var upload = new ByteArrayContent("signed order"u8.ToArray());
         upload.Headers.Add("X-File-Name", "order.txt");
         upload.Headers.Add("X-File-Type", "text/plain");
-        await server.Client.PostAsync(new NewAttachment { FileID = business, Source = transfer.Key }.ToUrl(), upload);
+        await server.Client.PostAsync(new NewAttachment { FileID = business, Source = invoice.Key }.ToUrl(), upload);
         var attachment = ApplicationData.Get(business).OfType<Attachment>().Single();
 
-        var page = await server.Client.GetStringAsync(new InterAccountTransferView { FileID = business, Key = transfer.Key }.ToUrl());
-        var sent = await SendForm(server.Client, page, x => { x["To"] = ["treasurer@client.test"]; x["Attachments"] = [attachment.Key.ToString()]; });
+        var page = await server.Client.GetStringAsync(new SalesInvoiceView { FileID = business, Key = invoice.Key }.ToUrl());
+        // The form comes filled in with the customer's address and the invoice's subject; the user ticks the attachment.
+        var sent = await SendForm(server.Client, page, x => x["Attachments"] = [attachment.Key.ToString()]);
         Assert.True(sent.StatusCode == HttpStatusCode.OK, await sent.Content.ReadAsStringAsync());
         var mail = await smtp.Message();
-        Assert.Equal("treasurer@client.test", mail.Headers["X-RcptTo"]);
-        Assert.Equal("Inter account transfer IAT-7", mail.Subject);
-        Assert.Equal(["Inter account transfer IAT-7.pdf", "order.txt"], mail.Attachments.OfType<MimeKit.MimePart>().Select(x => x.FileName));
+        Assert.Equal("ap@acme.test", mail.Headers["X-RcptTo"]);
+        Assert.Equal("Sales Invoice INV-42", mail.Subject);
+        Assert.Equal(["Sales Invoice INV-42.pdf", "order.txt"], mail.Attachments.OfType<MimeKit.MimePart>().Select(x => x.FileName));
         using (var pdf = new MemoryStream())
         {
             mail.Attachments.OfType<MimeKit.MimePart>().First().Content.DecodeTo(pdf);
-            Assert.Contains("IAT-7", PdfText(pdf.ToArray()));
+            Assert.Contains("INV-42", PdfText(pdf.ToArray()));
         }
 
         // The Emails tab: the mail, whose page links its PDF and the attachment sent with it.
         var emails = await server.Client.GetStringAsync(new Emails { FileID = business }.ToUrl());
-        Assert.Contains("Inter account transfer IAT-7", emails);
+        Assert.Contains("Sales Invoice INV-42", emails);
         var email = await server.Client.GetStringAsync(Links(emails).Single(x => Path(x) == "/email-view"));
-        Assert.Contains("treasurer@client.test", email);
+        Assert.Contains("ap@acme.test", email);
         var archived = await server.Client.GetAsync(Links(email).Single(x => Path(x) == "/email-attachment-view"));
         Assert.Equal("%PDF", Encoding.ASCII.GetString(await archived.Content.ReadAsByteArrayAsync(), 0, 4));
         var file = await server.Client.GetAsync(Links(email).Single(x => Path(x) == "/blob"));

@@ -28,9 +28,7 @@ public class SalesTests(Server server)
         var name = Guid.NewGuid().ToString();
         await server.Client.PostAsync(new Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
         var business = ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<BusinessDetails>().Any(d => d.Name == name));
-        // The views read the e-mail templates as the business's singletons, which a new business does not hold yet.
-        ApplicationData.Process(business, [sales, vat, .. new[] { typeof(EmailTemplateForSalesQuote), typeof(EmailTemplateForSalesOrder), typeof(EmailTemplateForCreditNote), typeof(EmailTemplateForDeliveryNote) }
-            .Select(x => { var o = (TwoAccountsWebdotNet.Model.Object)Activator.CreateInstance(x)!; o.Key = TwoAccountsWebdotNet.Model.Object.GetGuidByType(x); return o; })]);
+        ApplicationData.Process(business, [sales, vat]);
         return business;
     }
 
