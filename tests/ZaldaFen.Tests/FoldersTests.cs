@@ -128,4 +128,14 @@ public class FoldersTests(Server server)
         await server.Client.PostAsync(new BatchDelete { FileID = business }.ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Keys"] = string.Join(",", entries.Select(x => x.Key)) }));
         Assert.Equal([entries[0].Key], ApplicationData.Get(business).OfType<JournalEntry>().Select(x => x.Key));
     }
+
+    [Fact]
+    public async Task AFormOffersTheRecordsAKeyFieldNames()
+    {
+        var business = await NewBusiness();
+        var customer = new Customer { Key = Guid.NewGuid(), Name = "Acme Buyer" };
+        ApplicationData.Process(business, customer);
+        var page = await server.Client.GetStringAsync(new ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices.SalesInvoiceForm { FileID = business }.ToUrl());
+        Assert.Contains($"<option value=\"{customer.Key}\">Acme Buyer</option>", page);
+    }
 }

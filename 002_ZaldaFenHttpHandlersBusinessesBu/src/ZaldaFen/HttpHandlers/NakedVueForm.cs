@@ -8,6 +8,8 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query;
 using ZaldaFen.HttpHandlers.Businesses.Business;
 
 namespace ZaldaFen.HttpHandlers
@@ -87,7 +89,7 @@ namespace ZaldaFen.HttpHandlers
                                 if (field.FieldType.IsArray)
                                     WriteLines(field);
                                 else
-                                    WriteInput(field.FieldType, "model." + field.Name);
+                                    WriteInput(field, "model." + field.Name);
                         }
                 InnerGet4();
                 InputHidden("Json");
@@ -119,7 +121,7 @@ namespace ZaldaFen.HttpHandlers
                 {
                     foreach (var column in GetFields(lineType))
                         using (Td())
-                            WriteInput(column.FieldType, "line." + column.Name);
+                            WriteInput(column, "line." + column.Name);
                     using (Td())
                     using (Element("button", ("type", "button"), ("class", "btn btn-default"), ("v-on:click", $"{path}.splice(i, 1)")))
                         Write("&times;");
@@ -130,10 +132,17 @@ namespace ZaldaFen.HttpHandlers
                 Write("+");
         }
 
-        void WriteInput(Type type, string model)
+        void WriteInput(FieldInfo field, string model)
         {
-            type = Nullable.GetUnderlyingType(type) ?? type;
-            if (type == typeof(bool))
+            var type = Nullable.GetUnderlyingType(field.FieldType) ?? field.FieldType;
+            if (type == typeof(Guid))
+                using (Element("select", ("v-model", model)))
+                {
+                    Option(value: "", text: "");
+                    foreach (var (key, name) in GetReferences(field.Name))
+                        Option(value: key.ToString(), text: name);
+                }
+            else if (type == typeof(bool))
                 Tag("input", ("type", "checkbox"), ("v-model", model));
             else if (type == typeof(DateTime))
                 Tag("input", ("type", "date"), ("v-model", model));
@@ -145,6 +154,19 @@ namespace ZaldaFen.HttpHandlers
                 Tag("input", ("type", "number"), ("step", "any"), ("v-model.number", model));
             else
                 Tag("input", ("type", "text"), ("v-model", model));
+        }
+
+        /// <summary>
+        /// The records a key field may name: the accounts for a field named …Account, the records of
+        /// the type the field is named after, else every named record.
+        /// </summary>
+        (Guid, string)[] GetReferences(string field)
+        {
+            if (field.EndsWith("Account"))
+                return GeneralLedgerAccounts.GetAccounts(FileID).Select(x => (x.Key, x.GetCodeAndName())).ToArray();
+            var type = typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetType(typeof(TwoAccountsWebdotNet.Model.Object).Namespace + "." + field);
+            var records = ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.Object>().Where(x => type != null && type.IsSubclassOf(typeof(TwoAccountsWebdotNet.Model.Object)) ? type.IsInstanceOfType(x) : x is NamedObject);
+            return records.Select(x => (x.Key, (x as NamedObject)?.GetCodeAndName() ?? x.GetType().GetField("Description")?.GetValue(x) as string ?? x.Key.ToString())).OrderBy(x => x.Item2).ToArray();
         }
 
         void Tag(string name, params (string, object)[] attributes) => Write(HttpFramework.Html.Element.StartTag(name, attributes));
