@@ -74,6 +74,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                     using (A(page.ToUrl()))
                         Write(tab.GetTitle());
                 }
+                // Settings comes last, whatever tabs the business shows.
+                using (Li(@class: this is Settings.Settings ? "active" : null))
+                using (A(new Settings.Settings { FileID = FileID }.ToUrl()))
+                    Write(TwoAccountsWebdotNet.Globalization.Strings.GetPropertyValue("Settings"));
             }
             using (H1())
                 Write(GetTitle());

@@ -25,7 +25,7 @@ internal abstract partial class View : BaseView
         public CustomFields custom_fields { get; set; } = [];
         public string[] footers { get; set; }
         /// <summary>A stamp across the document such as PAID or VOID; positive ones are green.</summary>
-        public Stamp inherit_string { get; set; }
+        public Stamp inherit_string { get; set; } = new();
         public Table table { get; set; } = new();
 
         public sealed class Business : Drop

@@ -229,5 +229,37 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string Export => "Export";
         public static string StartingBalances => "Starting balances";
         public static string StartDate => "Start date";
+        public static string Supplier => "Supplier";
+        public static string AccountsPayable => "Accounts payable";
+        public static string WithholdingTaxPayable => "Withholding tax payable";
+        public static string RequestForQuotation => "Request for Quotation";
+        public static string QtyToReceive => "Qty to receive";
+        public static string GoodsReceipt => "Goods Receipt";
+        public static string InventoryLocation => "Inventory location";
+        public static string PaidInFull => "Paid in full";
+        public static string DueToday => "Due today";
+        public static string DueTomorrow => "Due tomorrow";
+        public static string DueYesterday => "Due yesterday";
+        public static string ComingDue => "Coming due";
+        public static string Overpaid => "Overpaid";
+        public static string Settings => "Settings";
+        public static string TaxCode => "Tax code";
+        public static string TaxCodes => "Tax codes";
+        public static string NewTaxCode => "New tax code";
+        public static string NewBalanceSheetAccount => "New balance sheet account";
+        public static string NewProfitAndLossStatementAccount => "New profit and loss account";
+        public static string NewBalanceSheetGroup => "New balance sheet group";
+        public static string NewProfitAndLossStatementGroup => "New profit and loss group";
+        public static string PDFThemesExtensions => "PDF settings, themes and extensions";
+        public static string NewPayslipItem => "New payslip item";
+        public static string Depreciation => "Depreciation";
+        public static string Income => "Income";
+        public static string DirectCosts => "Direct costs";
+        public static string AmortizationEntry => "Amortization entry";
+        public static string Employees => "Employees";
+        public static string AmountToPay => "Amount to pay";
+        public static string Employee => "Employee";
+        public static string NewAmortizationEntry => "New amortization entry";
+        public static string EditColumns => "Edit columns";
     }
 }

@@ -23,6 +23,12 @@ public abstract class BankLine : ITransactionLine
     [ProtoMember(11)] public Guid? Division;
     [ProtoMember(12)] public Guid? Project;
     [ProtoMember(13)] public Dictionary<Guid, string> CustomFields;
+    /// <summary>The asset or investment a line on its control account buys or sells (an investment's quantity in Qty, negative when sold).</summary>
+    [ProtoMember(14)] public Guid? FixedAsset;
+    [ProtoMember(15)] public Guid? IntangibleAsset;
+    [ProtoMember(16)] public Guid? Investment;
+    /// <summary>The capital account a line on the capital accounts account belongs to.</summary>
+    [ProtoMember(17)] public Guid? CapitalAccount;
 #pragma warning restore PBN0009
 
     public string GetLineDescription(Transaction transaction) => LineDescription;

@@ -11,4 +11,5 @@ public class Employee : NamedObject
     [ProtoMember(6)] public bool Obsolete_ExchangeRateIsInverse2;
     [ProtoMember(7)] public string Address;
     [ProtoMember(8)] public string Email;
+    [ProtoMember(9)] public bool Inactive;
 }

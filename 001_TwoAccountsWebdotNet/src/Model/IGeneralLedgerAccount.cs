@@ -14,5 +14,12 @@ public interface IGeneralLedgerAccount
     bool IsAccountsPayable => Key == AccountKeys.AccountsPayable;
     bool IsInventoryOnHand => Key == AccountKeys.InventoryOnHand;
     bool IsCashAtBank => Key == AccountKeys.CashAtBank;
+    bool IsEmployeeClearingAccount => Key == AccountKeys.EmployeeClearingAccount;
+    bool IsControlAccountForFixedAssets => Key == AccountKeys.FixedAssets;
+    bool IsControlAccountForFixedAssetsAccumulatedDepreciation => Key == AccountKeys.FixedAssetsAccumulatedDepreciation;
+    bool IsControlAccountForIntangibleAssets => Key == AccountKeys.IntangibleAssets;
+    bool IsControlAccountForIntangibleAssetsAccumulatedAmortization => Key == AccountKeys.IntangibleAssetsAccumulatedAmortization;
+    bool IsControlAccountForInvestments => Key == AccountKeys.Investments;
+    bool IsControlAccountForCapitalAccounts => Key == AccountKeys.CapitalAccounts;
     bool IsProfitAndLossAccount => this is ProfitAndLossStatementAccount;
 }

@@ -80,8 +80,8 @@ internal sealed class Posting
             // A line with no account takes its item's: what is bought goes to inventory or to where the item says.
             var account = posted.Account ?? item switch
             {
-                InventoryItem => transaction is Payment or PurchaseInvoice or ExpenseClaim ? AccountKeys.InventoryOnHand : AccountKeys.InventorySales,
-                NonInventoryItem x => transaction is Payment or PurchaseInvoice or ExpenseClaim ? x.WhenPurchased : x.WhenSold,
+                InventoryItem => transaction is Payment or PurchaseInvoice or ExpenseClaim or DebitNote or PurchaseOrder or PurchaseQuote ? AccountKeys.InventoryOnHand : AccountKeys.InventorySales,
+                NonInventoryItem x => transaction is Payment or PurchaseInvoice or ExpenseClaim or DebitNote or PurchaseOrder or PurchaseQuote ? x.WhenPurchased : x.WhenSold,
                 _ => null,
             };
 
@@ -116,6 +116,10 @@ internal sealed class Posting
         var total = AddLines((lines ?? []).Where(x => x != null).Select(x => x.ToPostedLine(transaction, Currency)), amountsIncludeTax, sign, stockLines: sign < 0, each: (posted, line) =>
         {
             var bankLine = (BankLine)posted.Line;
+            line.FixedAsset = line.GeneralLedgerAccount.IsControlAccountForFixedAssets ? database.SingleOrDefault<FixedAsset>(bankLine.FixedAsset) : null;
+            line.IntangibleAsset = line.GeneralLedgerAccount.IsControlAccountForIntangibleAssets ? database.SingleOrDefault<IntangibleAsset>(bankLine.IntangibleAsset) : null;
+            line.Investment = line.GeneralLedgerAccount.IsControlAccountForInvestments ? database.SingleOrDefault<Investment>(bankLine.Investment) : null;
+            line.CapitalAccount = line.GeneralLedgerAccount.IsControlAccountForCapitalAccounts ? database.SingleOrDefault<CapitalAccount>(bankLine.CapitalAccount) : null;
             if (line.GeneralLedgerAccount.IsAccountsReceivable)
             {
                 line.Customer = database.SingleOrDefault<Customer>(bankLine.AccountsReceivableCustomer);

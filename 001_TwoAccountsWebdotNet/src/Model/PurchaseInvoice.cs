@@ -18,6 +18,24 @@ public class PurchaseInvoice : Transaction
     [ProtoMember(9)] public DateTime? DueDate;
     [ProtoMember(10)] public Line[] Lines;
     [ProtoMember(11)] public bool AmountsIncludeTax;
+    [ProtoMember(12)] public Guid? PurchaseOrder;
+    /// <summary>The order's number when no purchase order is linked.</summary>
+    [ProtoMember(13)] public string OrderNumber;
+    /// <summary>Marked closed by the user, whatever its balance (BatchOpenOrClosePurchaseInvoices lists where the two disagree).</summary>
+    [ProtoMember(14)] public bool ClosedInvoice;
+    [ProtoMember(15)] public bool HasLineNumber;
+    [ProtoMember(16)] public bool ShowTaxAmountColumn;
+    [ProtoMember(17)] public bool TotalAmountInWords;
+    [ProtoMember(18)] public bool TotalAmountInBaseCurrency;
+    [ProtoMember(19)] public bool HideBalanceDue;
+    [ProtoMember(20)] public bool HasPurchaseInvoiceCustomTheme;
+    [ProtoMember(21)] public Guid? PurchaseInvoiceCustomTheme;
+    /// <summary>Tax withheld from what the supplier is paid, owed to the tax office instead (withholding tax payable).</summary>
+    [ProtoMember(22)] public bool WithholdingTax;
+    /// <summary>A percentage of the invoice total (WithholdingTaxPercentage) or a fixed amount (WithholdingTaxAmount).</summary>
+    [ProtoMember(23)] public Enums.DiscountType WithholdingTaxType;
+    [ProtoMember(24)] public decimal WithholdingTaxPercentage;
+    [ProtoMember(25)] public decimal WithholdingTaxAmount;
 
     [ProtoContract]
     public class Line : PurchaseLine
@@ -32,7 +50,8 @@ public class PurchaseInvoice : Transaction
 
     /// <summary>
     /// Debits each line's account net of tax and the tax accounts with the tax, and credits the
-    /// supplier's payable with the total (the balancing line, allocated to this invoice).
+    /// supplier's payable with the total (the balancing line, allocated to this invoice). Tax
+    /// withheld moves that much of what is owed from the payable to withholding tax payable.
     /// </summary>
     public override GeneralLedgerTransaction[] GetGeneralLedgerTransactions(Database database)
     {
@@ -42,6 +61,12 @@ public class PurchaseInvoice : Transaction
         var payable = posting.Add(AccountKeys.AccountsPayable, -total);
         payable.IsBalancing = true;
         payable.PurchaseInvoice = this;
+        if (WithholdingTax)
+        {
+            var withheld = WithholdingTaxType == Enums.DiscountType.Percentage ? posting.Currency.Round(total * WithholdingTaxPercentage / 100) : WithholdingTaxAmount;
+            posting.Add(AccountKeys.AccountsPayable, withheld).PurchaseInvoice = this;
+            posting.Add(GetGuidByType(typeof(BalanceSheetWithholdingTaxPayableAccount)), -withheld);
+        }
         return posting.Finish(x =>
         {
             x.Supplier = supplier;

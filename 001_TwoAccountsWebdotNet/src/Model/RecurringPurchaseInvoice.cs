@@ -8,4 +8,6 @@ public class RecurringPurchaseInvoice : Object
     [ProtoMember(2)] public Guid? Supplier;
     [ProtoMember(3)] public string Description;
     [ProtoMember(4)] public CustomFields CustomFields;
+    [ProtoMember(5)] public PurchaseInvoice.Line[] Lines;
+    [ProtoMember(6)] public bool AmountsIncludeTax;
 }

@@ -1,11 +1,11 @@
 using System;
 using System.Linq;
-using NakedObjects;
 using ProtoBuf;
 using ZaldaFen.Attributes;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Attributes;
 using TwoAccountsWebdotNet.Model;
+using static TwoAccountsWebdotNet.Globalization.Strings;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.AmortizationEntries;
 
@@ -15,7 +15,6 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.AmortizationEntries;
 [HeroButtonScreenshot(nameof(AmortizationEntries), nameof(NewAmortizationEntry))]
 [Columns]
 [SmallBottomButtonScreenshot(nameof(EditColumns))]
-[LinkGuide(typeof(NakedObjectsWithEditColumns<AmortizationEntry>))]
 [Guid("bad68aa7-878b-4e64-9940-b9a660886ff1")]
 [Title(nameof(AmortizationEntries))]
 internal sealed class AmortizationEntries : NakedObjectsWithAutomaticRows<AmortizationEntry>

@@ -2,7 +2,6 @@ using ProtoBuf;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Query;
-using TwoAccountsWebdotNet.Query.FixedAssets;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
 using SQLite;

@@ -28,8 +28,8 @@ sealed class GoodsReceiptView : View<Model.GoodsReceipt>
   }
   protected override ViewData GetViewData(Model.GoodsReceipt o)
   {
-    var po = ApplicationData.Get(FileID).SingleOrDefault(o.PurchaseOrder);
-    var pi = ApplicationData.Get(FileID).SingleOrDefault(o.PurchaseInvoice);
+    var po = ApplicationData.Get(FileID).SingleOrDefault<Model.PurchaseOrder>(o.PurchaseOrder);
+    var pi = ApplicationData.Get(FileID).SingleOrDefault<Model.PurchaseInvoice>(o.PurchaseInvoice);
     var result = new ViewData
     {
       title = Strings.GoodsReceipt,

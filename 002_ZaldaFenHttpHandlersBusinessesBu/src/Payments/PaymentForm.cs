@@ -10,9 +10,18 @@ using TwoAccountsWebdotNet.Query;
 [ProtoContract]
 sealed class PaymentForm : NakedVueForm<Model.Payment>
 {
+  /// <summary>Made from a supplier (Source), the payment to the tax office of the tax withheld from it: a line on withholding tax payable for that supplier.</summary>
+  [ProtoMember(1)] public bool WithholdingTaxPayable;
+
   protected override void OnSource(Model.Payment form, Model.Object source)
   {
     if (source == null) return;
+    if (WithholdingTaxPayable && source is Model.Supplier supplier)
+    {
+      (form.Payee, form.Supplier) = (Model.Enums.PayerPayeeType.Supplier, supplier.Key);
+      form.Lines = [new() { Account = Model.Object.GetGuidByType(typeof(Model.BalanceSheetWithholdingTaxPayableAccount)) }];
+      return;
+    }
     Copy(source, form);
     form.CustomFields = FileID.CopyCustomFields<Model.Payment>(source.GetType().GetField(nameof(form.CustomFields))?.GetValue(source) as Model.CustomFields);
   }

@@ -1,17 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NakedObjects;
 using ProtoBuf;
-using static ZaldaFen.HttpHandlers.LanlaToHttpHandlerFactory;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query;
-using LanlaToWebdotNet.Query.GeneralLedger;
-using Object = LanlaToWebdotNet.Model.Object;
-using PurchaseInvoice = LanlaToWebdotNet.Model.PurchaseInvoice;
-using Supplier = LanlaToWebdotNet.Model.Supplier;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
+using Object = TwoAccountsWebdotNet.Model.Object;
+using PurchaseInvoice = TwoAccountsWebdotNet.Model.PurchaseInvoice;
+using Supplier = TwoAccountsWebdotNet.Model.Supplier;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices
 {

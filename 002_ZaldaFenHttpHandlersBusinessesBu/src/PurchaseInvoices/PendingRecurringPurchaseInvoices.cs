@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NakedObjectsWithColumnTotals;
 using ProtoBuf;
-using ZaldaFen.HttpHandlers.Common;
-using static ZaldaFen.HttpHandlers.LanlaToHttpHandlerFactory;
-using NakedObjects;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices
 {

@@ -15,7 +15,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices
 	/// </summary>
 	[ProtoContract]
 	[Serializable]
-	sealed class PurchaseInvoiceView: ZaldaFen.HttpHandlers.View<TwoAccountsWebdotNet.Model.PurchaseInvoice>
+	sealed class PurchaseInvoiceView: View<TwoAccountsWebdotNet.Model.PurchaseInvoice>
 	{
 		protected override TwoAccountsWebdotNet.Model.IEmailTemplate GetEmailTemplate()
 		{
@@ -29,15 +29,15 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices
 				Key = Key,
 			};
 		}
-		protected override ZaldaFen.HttpHandlers.View<TwoAccountsWebdotNet.Model.PurchaseInvoice>.CopyToOptions GetCopyToOptions()
+		protected override View<TwoAccountsWebdotNet.Model.PurchaseInvoice>.CopyToOptions GetCopyToOptions()
 		{
-			return new ZaldaFen.HttpHandlers.View<TwoAccountsWebdotNet.Model.PurchaseInvoice>.CopyToOptions
+			return new View<TwoAccountsWebdotNet.Model.PurchaseInvoice>.CopyToOptions
 			{
 				SalesAndPurchases = true,
 				RecurringPurchaseInvoices = true,
 			};
 		}
-		protected override ZaldaFen.HttpHandlers.View<TwoAccountsWebdotNet.Model.PurchaseInvoice>.CustomButton GetCustomButton()
+		protected override View<TwoAccountsWebdotNet.Model.PurchaseInvoice>.CustomButton GetCustomButton()
 		{
 			// The payment button is offered only when the invoice and its supplier can both be
 			// found.
@@ -51,7 +51,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices
 			{
 				return null;
 			}
-			return new ZaldaFen.HttpHandlers.View<TwoAccountsWebdotNet.Model.PurchaseInvoice>.CustomButton
+			return new View<TwoAccountsWebdotNet.Model.PurchaseInvoice>.CustomButton
 			{
 				Name = Strings.NewPayment,
 				HttpHandler = new ZaldaFen.HttpHandlers.Businesses.Business.Payments.PaymentForm

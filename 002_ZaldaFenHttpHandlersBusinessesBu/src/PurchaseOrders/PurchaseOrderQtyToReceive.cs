@@ -3,10 +3,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.PurchaseOrders;
@@ -149,7 +149,7 @@ sealed class PurchaseOrderQtyToReceive : NakedTable34<Tuple<InventoryItem, decim
         // is recorded until the form is submitted.
         ProtoBuf.Serializer.Serialize(stream2, header);
 
-        return new Businesses.Business.GoodsReceipts.GoodsReceiptForm
+        return new GoodsReceipts.GoodsReceiptForm
         {
             FileID = FileID,
             Data = stream2.ToArray(),

@@ -1,19 +1,16 @@
-using NakedObjects;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZaldaFen.Extensions;
-using ZaldaFen.HttpHandlers.Common.Tools;
-using static ZaldaFen.HttpHandlers.LanlaToHttpHandlerFactory;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query;
-using GroupExpenses = LanlaToWebdotNet.Model.GroupExpenses;
-using PurchaseInvoice = LanlaToWebdotNet.Model.PurchaseInvoice;
-using PurchaseOrder = LanlaToWebdotNet.Model.PurchaseOrder;
-using Transaction = LanlaToWebdotNet.Model.Transaction;
+using WrittenNumber;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query;
+using PurchaseInvoice = TwoAccountsWebdotNet.Model.PurchaseInvoice;
+using PurchaseOrder = TwoAccountsWebdotNet.Model.PurchaseOrder;
+using Transaction = TwoAccountsWebdotNet.Model.Transaction;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.PurchaseOrders
 {

@@ -1,4 +1,3 @@
-using NakedObjects;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;

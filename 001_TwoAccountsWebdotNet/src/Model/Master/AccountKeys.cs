@@ -13,6 +13,14 @@ public static class AccountKeys
     public static readonly Guid ExpenseClaims = new("5c22cb4d-a202-490c-9c0b-652c6dfb349a");
     public static readonly Guid FixedAssets = new("231bec0d-bc6f-43c9-9251-b711c0940679");
     public static readonly Guid IntangibleAssets = new("9c87c2e7-ca60-4722-837f-584335eba79c");
+    /// <summary>The accounts of fixed and intangible assets (at cost, and what depreciation or amortization wrote off), of investments (at cost), and the expenses and disposal gains or losses of the assets.</summary>
+    public static readonly Guid FixedAssetsAccumulatedDepreciation = new("b1d3f5a7-9c2e-4b4d-8f6a-0c2e4a6c8e13");
+    public static readonly Guid IntangibleAssetsAccumulatedAmortization = new("c2e4a6b8-0d3f-4c5e-9a7b-1d3f5b7d9f24");
+    public static readonly Guid Investments = new("d3f5b7c9-1e4a-4d6f-8b8c-2e4a6c8e0a35");
+    public static readonly Guid Depreciation = new("e4a6c8d0-2f5b-4e7a-9c9d-3f5b7d9f1b46");
+    public static readonly Guid Amortization = new("f5b7d9e1-3a6c-4f8b-8dae-4a6c8e0a2c57");
+    public static readonly Guid GainLossOnDisposalOfFixedAssets = new("a6c8e0f2-4b7d-4a9c-9ebf-5b7d9f1b3d68");
+    public static readonly Guid GainLossOnDisposalOfIntangibleAssets = new("b7d9f1a3-5c8e-4bad-8fc0-6c8e0a2c4e79");
     public static readonly Guid InventoryOnHand = new("2b1caf11-db59-49b0-944e-4bea5973782c");
     public static readonly Guid InventorySales = new("6d59df21-1aea-4616-ba09-84b90cacb300");
     /// <summary>The income account of late payment fees.</summary>

@@ -8,7 +8,7 @@ namespace TwoAccountsWebdotNet.Query.GeneralLedger;
 /// delivery notes carry quantities only; IsGeneralLedgerTransaction tells them apart). Each step
 /// returns a new ledger and leaves this one, and its lines, as they are.
 /// </summary>
-public class GeneralLedger : IEnumerable<GeneralLedgerTransaction>
+public partial class GeneralLedger : IEnumerable<GeneralLedgerTransaction>
 {
     readonly GeneralLedgerTransaction[] lines;
     readonly Currency baseCurrency;
@@ -20,6 +20,7 @@ public class GeneralLedger : IEnumerable<GeneralLedgerTransaction>
     internal GeneralLedger(Database database) : this(database.OfType<Transaction>()
         .Where(x => x.IsInGeneralLedger).SelectMany(x => x.GetGeneralLedgerTransactions(database)).ToArray(), new CurrencyProvider(database).Get())
     {
+        this.database = database;
     }
 
     GeneralLedger(GeneralLedgerTransaction[] lines, Currency baseCurrency) => (this.lines, this.baseCurrency) = (lines, baseCurrency);
@@ -73,7 +74,7 @@ public class GeneralLedger : IEnumerable<GeneralLedgerTransaction>
                     parts.Add(rest);
             }
         }
-        return new GeneralLedger(lines.SelectMany(x => replaced.TryGetValue(x, out var parts) ? parts : [x]).ToArray(), baseCurrency);
+        return new GeneralLedger(lines.SelectMany(x => replaced.TryGetValue(x, out var parts) ? parts : [x]).ToArray(), baseCurrency) { database = database };
     }
 
     /// <summary>
@@ -153,6 +154,6 @@ public class GeneralLedger : IEnumerable<GeneralLedgerTransaction>
             }
             result.AddRange(recognised);
         }
-        return new GeneralLedger(result.ToArray(), baseCurrency);
+        return new GeneralLedger(result.ToArray(), baseCurrency) { database = database };
     }
 }

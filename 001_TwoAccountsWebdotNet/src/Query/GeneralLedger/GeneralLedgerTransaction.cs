@@ -11,6 +11,8 @@ namespace TwoAccountsWebdotNet.Query.GeneralLedger;
 public class GeneralLedgerTransaction
 {
     public DateTime Date;
+    /// <summary>The date of the document a line was moved from (none for a line on its own document's date).</summary>
+    public DateTime? OriginalDate;
     /// <summary>The document the line comes from; null for lines a ledger step generates.</summary>
     public Transaction Transaction;
     /// <summary>The document line it comes from; null for the control-account and tax lines.</summary>
@@ -74,9 +76,23 @@ public class GeneralLedgerTransaction
     /// <summary>The sales order a line belongs to: its own, or the one an invoice or delivery note is for.</summary>
     public SalesOrder SalesOrder;
     public SalesQuote SalesQuote;
+    public PurchaseOrder PurchaseOrderAsTransaction;
+    /// <summary>The purchase order a line belongs to: its own, or the one a goods receipt is for.</summary>
+    public PurchaseOrder PurchaseOrder;
+    public GoodsReceipt GoodsReceipt;
     public Receipt Receipt;
     public Payment Payment;
     public Division Division;
+    public FixedAsset FixedAsset;
+    public IntangibleAsset IntangibleAsset;
+    public Investment Investment;
+    /// <summary>On the lines CalculateRealizedInvestmentGains adds: the gain itself (a loss is negative).</summary>
+    public decimal? RealizedInvestmentGains;
+    public PayslipEarningsItem PayslipEarningsItem;
+    public PayslipDeductionItem PayslipDeductionItem;
+    public PayslipContributionItem PayslipContributionItem;
+    /// <summary>A cost a project incurred: a debit to a profit and loss account on a line of a project.</summary>
+    public bool IsProjectCost => Project != null && ProfitAndLossAccount != null && BaseAmount > 0;
     public Project Project;
 
     public Tuple<decimal, Currency> GetTransactionAmountWithCurrency() => new(TransactionAmount, TransactionCurrency);

@@ -1,9 +1,7 @@
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Attributes;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Attributes;
+using TwoAccountsWebdotNet.Globalization;
 using ZaldaFen.Attributes;
-using ZaldaFen.Extensions.TabsExtensions;
-using ZaldaFen.HttpHandlers.Views.Settings;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PayslipItems
 {
@@ -11,7 +9,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PayslipItems
     [NamespaceEntry]
     [IfTab("Payslips")]
     [Title("PayslipItems")]
-    [SettingsItemScreenshot("fa-tasks-alt", nameof(Businesses.Business.Settings.PayslipItems))]
+    [SettingsItemScreenshot("fa-tasks-alt", nameof(HttpHandlers.Businesses.Business.Settings.PayslipItems))]
     internal sealed class PayslipItems : NakedNamespaces
     {
     }

@@ -160,11 +160,12 @@ namespace ZaldaFen.HttpHandlers
         /// The records a key field may name: the accounts for a field named …Account, the records of
         /// the type the field is named after, else every named record.
         /// </summary>
-        (Guid, string)[] GetReferences(string field)
+        protected virtual (Guid, string)[] GetReferences(string field)
         {
-            if (field.EndsWith("Account"))
-                return GeneralLedgerAccounts.GetAccounts(FileID).Select(x => (x.Key, x.GetCodeAndName())).ToArray();
+            // A field named after a record type that ends in Account (CapitalAccount) names those records.
             var type = typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetType(typeof(TwoAccountsWebdotNet.Model.Object).Namespace + "." + field);
+            if (field.EndsWith("Account") && type == null)
+                return GeneralLedgerAccounts.GetAccounts(FileID).Select(x => (x.Key, x.GetCodeAndName())).ToArray();
             var records = ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.Object>().Where(x => type != null && type.IsSubclassOf(typeof(TwoAccountsWebdotNet.Model.Object)) ? type.IsInstanceOfType(x) : x is NamedObject);
             return records.Select(x => (x.Key, (x as NamedObject)?.GetCodeAndName() ?? x.GetType().GetField("Description")?.GetValue(x) as string ?? x.Key.ToString())).OrderBy(x => x.Item2).ToArray();
         }

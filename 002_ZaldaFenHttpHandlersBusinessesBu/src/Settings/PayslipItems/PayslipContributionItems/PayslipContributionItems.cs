@@ -1,9 +1,9 @@
 using ProtoBuf;
 using ZaldaFen.Attributes;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using static LanlaToWebdotNet.Globalization.Strings;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using static TwoAccountsWebdotNet.Globalization.Strings;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PayslipItems.PayslipContributionItems
 {

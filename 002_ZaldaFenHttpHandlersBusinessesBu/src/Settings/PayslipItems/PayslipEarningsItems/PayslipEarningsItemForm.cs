@@ -1,11 +1,7 @@
 using HttpFramework;
-using HttpFramework.Native;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Attributes;
-using ZaldaFen.HttpHandlers.Views;
-using LanlaToWebdotNet.Model;
-using ZaldaFen.Attributes.FieldAttributes;
-using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Users;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Attributes;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PayslipItems.PayslipEarningsItems
 {

@@ -1,8 +1,8 @@
 using ProtoBuf;
 using ZaldaFen.Attributes;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
-using static LanlaToWebdotNet.Globalization.Strings;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using static TwoAccountsWebdotNet.Globalization.Strings;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PayslipItems.PayslipEarningsItems
 {

@@ -57,7 +57,9 @@ namespace ZaldaFen.HttpHandlers.Businesses
         /// </summary>
         static readonly Type[] Singletons = [typeof(BaseCurrency), typeof(LockDate), typeof(PDFsettings), typeof(EmailSettings), typeof(GoogleDriveIntegration),
             typeof(CustomerStatementsUnpaidInvoices), typeof(EmailTemplateForCreditNote), typeof(EmailTemplateForCustomerStatement), typeof(EmailTemplateForDeliveryNote),
-            typeof(EmailTemplateForPayment), typeof(EmailTemplateForReceipt), typeof(EmailTemplateForSalesOrder), typeof(EmailTemplateForSalesQuote)];
+            typeof(EmailTemplateForPayment), typeof(EmailTemplateForReceipt), typeof(EmailTemplateForSalesOrder), typeof(EmailTemplateForSalesQuote),
+            typeof(EmailTemplateForPurchaseQuote), typeof(EmailTemplateForPurchaseOrder), typeof(EmailTemplateForPurchaseInvoice),
+            typeof(ProfitAndLossStatementUnrealizedInvestmentGainsLosses)];
 
         /// <summary>Creates a business file holding the business's details and its other singletons.</summary>
         protected override async Task InnerPost()
