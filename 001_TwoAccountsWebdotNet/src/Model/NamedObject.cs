@@ -4,7 +4,8 @@ public abstract class NamedObject : Object
 {
     // Not a contract itself: Object.MapBaseFields adds this member to each record's contract.
 #pragma warning disable PBN0009
-    [ProtoMember(1002)] public string Name;
+    // The name is the column of the lists of named records (NakedTable).
+    [ProtoMember(1002), Attributes.TableColumn] public string Name;
 #pragma warning restore PBN0009
 
     public virtual string GetName() => Name;

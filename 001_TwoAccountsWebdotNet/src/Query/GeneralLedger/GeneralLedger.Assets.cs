@@ -13,8 +13,8 @@ public partial class GeneralLedger
     /// On the disposal date of each disposed fixed asset, its cost and its accumulated
     /// depreciation up to that date are taken off their accounts, and what they leave is the loss
     /// on disposal (a gain when negative). What the sale brought in is credited to the cost
-    /// account: cost 1,000, depreciation 300 and 800 received leave -100 there, so the step
-    /// debits 100 to cost and 300 to accumulated depreciation and credits a gain of 400.
+    /// account: cost 1,000, depreciation 300 and 800 received leave 200 there, so the step
+    /// credits 200 to cost, debits 300 to accumulated depreciation and credits a gain of 100.
     /// </summary>
     public GeneralLedger DisposeFixedAssets() => Dispose(x => x.FixedAsset is { DisposedFixedAsset: true, DisposalDate: not null } ? (x.FixedAsset, x.FixedAsset.DisposalDate.Value) : default,
         AccountKeys.FixedAssets, AccountKeys.FixedAssetsAccumulatedDepreciation, AccountKeys.GainLossOnDisposalOfFixedAssets, (x, asset) => x.FixedAsset = (FixedAsset)asset);
