@@ -10,6 +10,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.DeliveryNotes;
 [ProtoContract]
 internal sealed class DeliveryNotes : NakedObjectsWithAutomaticRows<DeliveryNote>
 {
+    /// <summary>The DeliveryNote stored under its type's key is the template new ones start from, not a row.</summary>
+    protected override DeliveryNote[] OnGetRows(DeliveryNote[] rows) => rows.Where(x => x.Key != TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(DeliveryNote))).ToArray();
+
     [NakedObjects.Default, NakedObjectsWithFutureDateWarning.WarnIfFutureDate, NakedObjects.Center, NakedObjects.WhitespaceNoWrap, NakedObjects.Guid("6f8b0d2f-4b6d-4f8b-9d2f-6b8d0f2b4d6f")]
     public DateTime[] GetDeliveryDate(DeliveryNote[] rows) => rows.Select(x => x.DeliveryDate).ToArray();
 

@@ -10,6 +10,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.GoodsReceipts;
 [ProtoContract]
 internal sealed class GoodsReceipts : NakedObjectsWithAutomaticRows<GoodsReceipt>
 {
+    /// <summary>The GoodsReceipt stored under its type's key is the template new ones start from, not a row.</summary>
+    protected override GoodsReceipt[] OnGetRows(GoodsReceipt[] rows) => rows.Where(x => x.Key != TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(GoodsReceipt))).ToArray();
+
     [NakedObjects.Default, NakedObjectsWithFutureDateWarning.WarnIfFutureDate, NakedObjects.Center, NakedObjects.WhitespaceNoWrap, NakedObjects.Guid("bd7ff629-2d49-4cf8-bb79-c68dc3e4aaf7")]
     public DateTime[] GetDate(GoodsReceipt[] rows) => rows.Select(x => x.Date).ToArray();
 
