@@ -4,4 +4,19 @@ namespace TwoAccountsWebdotNet.Model;
 public class InventoryTransfer : Object
 {
     [ProtoMember(1)] public CustomFields CustomFields;
+    [ProtoMember(2)] public DateTime Date;
+    [ProtoMember(3)] public string Reference;
+    [ProtoMember(4)] public string Description;
+    /// <summary>Where the goods leave.</summary>
+    [ProtoMember(5)] public Guid? InventoryLocation;
+    /// <summary>Where the goods arrive.</summary>
+    [ProtoMember(6)] public Guid? ToInventoryLocation;
+    [ProtoMember(7)] public Line[] Lines;
+
+    [ProtoContract]
+    public class Line
+    {
+        [ProtoMember(1)] public Guid? Item;
+        [ProtoMember(2)] public decimal? Qty;
+    }
 }

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using TwoAccountsWebdotNet;
-using TwoAccountsWebdotNet.Localizations.Localizations;
 using TwoAccountsWebdotNet.Model;
 using ZaldaFen.HttpHandlers.Users;
 using Object = TwoAccountsWebdotNet.Model.Object;

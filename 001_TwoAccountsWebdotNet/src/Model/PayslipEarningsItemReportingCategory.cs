@@ -1,0 +1,7 @@
+namespace TwoAccountsWebdotNet.Model;
+
+/// <summary>A reporting category of payslip earnings items, a figure of the payroll reports.</summary>
+[ProtoContract, Guid("81a6dcdc-b3fa-4e7e-95d1-991daef4f2c9")]
+public class PayslipEarningsItemReportingCategory : NamedObject
+{
+}
