@@ -23,7 +23,7 @@ internal static class BusinessTemplateExtensions
     /// and send it by e-mail (SendEmail) with the recipient, subject (emailSubject) and body filled in
     /// and the record's attachments to choose: what they send is the page's #printable-content.
     /// </summary>
-    internal static void PrintEmailButtons(this BusinessTemplate page, string emailSubject, string subject, string recipient, string body, Guid key)
+    internal static void PrintEmailButtons(this BusinessTemplate page, string emailSubject, string subject, string recipient = null, string body = null, Guid key = default)
     {
         const string button = "btn btn-default btn-sm", style = "font-weight: bold; margin-right: 5px";
         using (page.A("javascript:print()", @class: button, style: style))

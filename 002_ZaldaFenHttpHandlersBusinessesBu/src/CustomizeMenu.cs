@@ -1,6 +1,6 @@
 using ProtoBuf;
-using LanlaToWebdotNet.Attributes;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Attributes;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Attributes;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business;

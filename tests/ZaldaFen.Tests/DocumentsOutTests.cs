@@ -13,7 +13,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Emails;
 using ZaldaFen.HttpHandlers.Businesses.Business.InterAccountTransfers;
 using ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers;
-using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.InterAccountTransfers;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.SalesInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Extensions;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Themes;
 
@@ -78,30 +78,29 @@ public class DocumentsOutTests(Server server)
     }
 
     [Fact]
-    public async Task ADocumentPrintsWithTheDefaultThemeAndWithACustomThemeThatChangesItsLayout()
+    public async Task ASalesInvoicePrintsWithTheDefaultThemeAndWithACustomThemeThatChangesItsLayout()
     {
         var business = await NewBusiness();
-        var transfer = Transfer(business);
-        var view = new InterAccountTransferView { FileID = business, Key = transfer.Key }.ToUrl();
+        var invoice = Invoice(business);
+        var view = new SalesInvoiceView { FileID = business, Key = invoice.Key }.ToUrl();
         var plain = Printable(await server.Client.GetStringAsync(view));
-        // The default theme: the title, the business beside the recipient, the table of rows.
-        Assert.Contains("Inter account transfer", plain);
+        // The default theme: the title, the business beside the recipient, the table of lines.
+        Assert.Contains("Sales Invoice", plain);
         Assert.Contains("id=\"BusinessName\"", plain);
-        Assert.Contains("IAT-7", plain);
+        Assert.Contains("INV-42", plain);
+        Assert.Contains("Acme Ltd", plain);
 
-        // A theme made on the Themes page, chosen for the transfer, lays it out its own way.
+        // A theme made on the Themes page, chosen for the invoice, lays it out its own way.
         var themes = await server.Client.GetStringAsync(new Themes { FileID = business }.ToUrl());
         var newTheme = Links(themes).First(x => Path(x) == "/theme-form");
-        await PostJson(server.Client, newTheme, "{\"Name\":\"Rows first\",\"Template\":\"<ol id=\\\"rows\\\">{% for row in table.rows %}<li>{{ row.cells[1].text }}{{ row.cells[2].text }}</li>{% endfor %}</ol><h1>{{ reference }}</h1>\"}");
+        await PostJson(server.Client, newTheme, "{\"Name\":\"Rows first\",\"Template\":\"<ol id=\\\"rows\\\">{% for row in table.rows %}<li>{{ row.cells[0].text }}</li>{% endfor %}</ol><h1>{{ reference }}</h1>\"}");
         var theme = ApplicationData.Get(business).OfType<Theme>().Single();
         Assert.Contains("Rows first", await server.Client.GetStringAsync(new Themes { FileID = business }.ToUrl()));
-        transfer.CustomTheme = true;
-        transfer.Theme = theme.Key;
-        ApplicationData.Process(business, transfer);
+        invoice.HasSalesInvoiceCustomTheme = true;
+        invoice.SalesInvoiceCustomTheme = theme.Key;
+        ApplicationData.Process(business, invoice);
         var themed = Printable(await server.Client.GetStringAsync(view));
-        Assert.StartsWith("<ol id=\"rows\"><li>", themed);
-        Assert.EndsWith("<h1>IAT-7</h1>", themed);
-        Assert.Equal(2, Regex.Matches(themed, "1,234.50").Count);
+        Assert.Equal("<ol id=\"rows\"><li>Consulting</li></ol><h1>INV-42</h1>", themed.Trim());
         Assert.DoesNotContain("BusinessName", themed);
     }
 
@@ -262,20 +261,20 @@ public class DocumentsOutTests(Server server)
     }
 
     [Fact]
-    public async Task AFooterDefinedForTheDocumentTypeShowsOnTheDocument()
+    public async Task AFooterDefinedForSalesInvoicesShowsOnTheInvoice()
     {
         var business = await NewBusiness();
         var footers = await server.Client.GetStringAsync(new Footers { FileID = business }.ToUrl());
-        var list = Links(footers).Single(x => Path(x) == "/inter-account-transfer-footers");
-        await PostJson(server.Client, new InterAccountTransferFooterForm { FileID = business }.ToUrl(), "{\"Name\":\"Thanks\",\"Content\":\"Paid **in full**, with thanks.\"}");
-        var footer = ApplicationData.Get(business).OfType<InterAccountTransferFooter>().Single();
+        var list = Links(footers).Single(x => Path(x) == "/sales-invoice-footers");
+        await PostJson(server.Client, new SalesInvoiceFooterForm { FileID = business }.ToUrl(), "{\"Name\":\"Thanks\",\"Content\":\"Paid **in full**, with thanks.\"}");
+        var footer = ApplicationData.Get(business).OfType<SalesInvoiceFooter>().Single();
         Assert.Contains("Thanks", await server.Client.GetStringAsync(list));
-        var transfer = Transfer(business);
-        var view = new InterAccountTransferView { FileID = business, Key = transfer.Key }.ToUrl();
+        var invoice = Invoice(business);
+        var view = new SalesInvoiceView { FileID = business, Key = invoice.Key }.ToUrl();
         Assert.DoesNotContain("in full", await server.Client.GetStringAsync(view));
-        transfer.HasInterAccountTransferFooters = true;
-        transfer.InterAccountTransferFooters = [footer.Key];
-        ApplicationData.Process(business, transfer);
+        invoice.HasSalesInvoiceFooters = true;
+        invoice.SalesInvoiceFooters = [footer.Key];
+        ApplicationData.Process(business, invoice);
         Assert.Contains("<p>Paid <strong>in full</strong>, with thanks.</p>", Printable(await server.Client.GetStringAsync(view)));
     }
 

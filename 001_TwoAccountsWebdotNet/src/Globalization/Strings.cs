@@ -13,6 +13,14 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string Back => "Back";
         public static string Folder => "Folder";
         public static string Folders => "Folders";
+        public static string InventoryItems => "Inventory Items";
+        public static string InventoryTransfers => "Inventory Transfers";
+        public static string NewInventoryTransfer => "New Inventory Transfer";
+        public static string InventoryWriteOffs => "Inventory Write-offs";
+        public static string ProductionOrders => "Production Orders";
+        public static string QtyOnHand => "Qty on hand";
+        public static string Customize => "Customize";
+        public static string Tabs => "Tabs";
         public static string Name => "Name";
         public static string Upgrade_necessary => "Upgrade necessary";
         public static string User => "User";
@@ -149,6 +157,8 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string Amount => "Amount";
         public static string And => "and";
         public static string BalanceSheet => "Balance sheet";
+        public static string Balanced => "Balanced";
+        public static string Less => "Less";
         public static string BankAccount => "Bank account";
         public static string BatchUpdate => "Batch update";
         public static string BulkUpdate => "Bulk update";

@@ -30,6 +30,11 @@ public class SalesInvoice : Transaction
     [ProtoMember(19)] public bool ShowTaxAmountColumn;
     [ProtoMember(20)] public bool ShowItemImages;
     [ProtoMember(21)] public bool TotalAmountInWords;
+    [ProtoMember(22)] public bool HasSalesInvoiceCustomTheme;
+    [ProtoMember(23)] public Guid? SalesInvoiceCustomTheme;
+    /// <summary>The footers (SalesInvoiceFooter keys) printed on the invoice when HasSalesInvoiceFooters.</summary>
+    [ProtoMember(24)] public bool HasSalesInvoiceFooters;
+    [ProtoMember(25)] public Guid[] SalesInvoiceFooters;
 
     [ProtoContract]
     public class Line : SalesLine

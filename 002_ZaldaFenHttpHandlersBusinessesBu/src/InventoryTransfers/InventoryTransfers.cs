@@ -1,16 +1,12 @@
 using HttpFramework.Html;
-using NakedObjects;
-using NakedObjectsWithFutureDateWarning;
-using NakedObjectsWithSorting;
 using ProtoBuf;
 using System;
 using System.Linq;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Attributes;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Attributes;
+using TwoAccountsWebdotNet.Globalization;
 using ZaldaFen.Attributes;
-using static LanlaToWebdotNet.Globalization.Strings;
-using Model = LanlaToWebdotNet.Model;
+using static TwoAccountsWebdotNet.Globalization.Strings;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryTransfers;
 

@@ -1,5 +1,4 @@
 using HttpFramework;
-using HttpFramework.Messages;
 using Markdig;
 using Mjml.Net;
 using Newtonsoft.Json;
@@ -12,30 +11,18 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Web;
-using HttpFramework.Forms;
 using System.Data;
 using FastMember;
-using LanlaToWebdotNet.Model.Sla;
-using static LanlaToWebdotNet.Model.Sla.AppConstants;
-using static LanlaToWebdotNet.Model.Sla.BusinessDashboard;
-using LanlaToWebdotNet.Cryptography;
 using MimeKit;
-using LanlaToWebdotNet.Mail;
 using ZaldaFen.Attributes;
 using ClosedXML.Excel;
-using LanlaToWebdotNet.Web;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Globalization;
 using HttpFramework.Html;
-using LanlaToWebdotNet.IO;
-using HttpFramework.Output;
-using LanlaToWebdotNet.Collections;
-using HttpFramework.HashIDs;
 using ZaldaFen.Extensions;
-using HttpFramework.Parameters;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
 {
-    internal abstract class Report2 : BaseView
+    internal abstract partial class Report2 : BaseView
     {
         /// <summary>Indicates this report was obtained from the parent report</summary>
         [InheritedProtoMember(300)]
@@ -137,11 +124,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
             public bool HideTotals;
 
             /// <summary>Gets the value of the cell formatted appropriately for this column</summary>
-            public string GetText(decimal? value, LanlaToWebdotNet.Model.Currency currency, bool wholeNumbers)
+            public string GetText(decimal? value, TwoAccountsWebdotNet.Model.Currency currency, bool wholeNumbers)
             {
                 return GetText(new Cell { Value = value, TextValue = string.Empty }, currency, wholeNumbers);
             }
-            public string GetText(Cell cell, LanlaToWebdotNet.Model.Currency currency, bool wholeNumbers)
+            public string GetText(Cell cell, TwoAccountsWebdotNet.Model.Currency currency, bool wholeNumbers)
             {
                 if (!string.IsNullOrEmpty(cell.TextValue))
                 {
@@ -186,11 +173,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
             }
 
             /// <summary>Gets the value of the cell formatted appropriately for this column</summary>
-            public string GetTsvText(decimal? value, LanlaToWebdotNet.Model.Currency currency, bool wholeNumbers)
+            public string GetTsvText(decimal? value, TwoAccountsWebdotNet.Model.Currency currency, bool wholeNumbers)
             {
                 return GetTsvText(new Cell { Value = value, TextValue = string.Empty }, currency, wholeNumbers);
             }
-            public string GetTsvText(Cell cell, LanlaToWebdotNet.Model.Currency currency, bool wholeNumbers)
+            public string GetTsvText(Cell cell, TwoAccountsWebdotNet.Model.Currency currency, bool wholeNumbers)
             {
                 if (!string.IsNullOrEmpty(cell.TextValue))
                 {
@@ -486,7 +473,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                 {
                     using (Script(false))
                     {
-                        Write("window.location.href = '" + new LanlaToInit { FileID = FileID }.ToUrl() + "'");
+                        Write("window.location.href = '" + new TwoAccountsInit { FileID = FileID }.ToUrl() + "'");
                     }
                 }
                 return;
@@ -744,7 +731,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                         {
                             using (Span(null, "whitespace-nowrap bg-neutral-400 text-white rounded font-semibold px-2.5 py-0.5", null, "font-size: 12px"))
                             {
-                                if (this is InventoryABCAnalysis.InventoryABCAnalysisView)
+                                if (GetType().Name == "InventoryABCAnalysisView") // by name until the ABC report (inventory) joins the build
                                 {
                                     Write(vm.CustomMessage);
                                 }
@@ -762,13 +749,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
         void InnerGet3(ViewModel viewModel, string referrer)
         {
             var columns = viewModel.Columns.SelectMany(x => x.GetColumns()).ToArray();
-            var currency = LanlaToWebdotNet.ApplicationData.Get(FileID).Single<LanlaToWebdotNet.Model.BaseCurrency>();
+            var currency = TwoAccountsWebdotNet.ApplicationData.Get(FileID).Single<TwoAccountsWebdotNet.Model.BaseCurrency>();
 
             using (Table(null, "print:w-full print:p-0 w-full lg:min-w-[600px] table-striped table-hover", null, null))
             {
                 using (THead())
                 {
-                    string title = LanlaToWebdotNet.ApplicationData.Get(FileID).Single<LanlaToWebdotNet.Model.BusinessDetails>().Name;
+                    string title = TwoAccountsWebdotNet.ApplicationData.Get(FileID).Single<TwoAccountsWebdotNet.Model.BusinessDetails>().Name;
                     if (string.IsNullOrWhiteSpace(title))
                     {
                         title = FileID;
@@ -957,7 +944,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
 
 
             // Writes a row of data
-            void writeRow(BaseRow row, int level, Column[] columns, LanlaToWebdotNet.Model.Currency currency, bool wholeNumbers, bool multiplyByOne, string breadcrumb)
+            void writeRow(BaseRow row, int level, Column[] columns, TwoAccountsWebdotNet.Model.Currency currency, bool wholeNumbers, bool multiplyByOne, string breadcrumb)
             {
                 var padding = "padding-left";
                 if (Languages.IsRightToLeft())

@@ -21,6 +21,12 @@ internal sealed class SalesInvoiceView : View<SalesInvoice>
 
     protected override CopyToOptions GetCopyToOptions() => new() { SalesAndPurchases = true, RecurringSalesInvoices = true };
 
+    protected override Guid GetTheme()
+    {
+        var o = ApplicationData.Get(FileID).SingleOrDefault<SalesInvoice>(Key);
+        return o != null && o.HasSalesInvoiceCustomTheme && o.SalesInvoiceCustomTheme.HasValue ? o.SalesInvoiceCustomTheme.Value : Guid.Empty;
+    }
+
     protected override ViewData GetViewData(SalesInvoice o)
     {
         var database = ApplicationData.Get(FileID);
