@@ -8,5 +8,5 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings;
 [SettingsItemScreenshot("fa-envelope", nameof(EmailSettings))]
 internal sealed class EmailSettingsForm : NakedVueForm<EmailSettings>
 {
-    public EmailSettingsForm() => Key = Object.GetGuidByType(typeof(EmailSettings));
+    public EmailSettingsForm() => Key = TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(EmailSettings));
 }

@@ -8,5 +8,5 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings;
 [SettingsItemScreenshot("fa-cloud-upload", nameof(GoogleDriveIntegration))]
 internal sealed class GoogleDriveIntegrationForm : NakedVueForm<GoogleDriveIntegration>
 {
-    public GoogleDriveIntegrationForm() => Key = Object.GetGuidByType(typeof(GoogleDriveIntegration));
+    public GoogleDriveIntegrationForm() => Key = TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(GoogleDriveIntegration));
 }
