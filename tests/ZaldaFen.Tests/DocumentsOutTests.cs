@@ -12,6 +12,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Attachments;
 using ZaldaFen.HttpHandlers.Businesses.Business.Emails;
 using ZaldaFen.HttpHandlers.Businesses.Business.InterAccountTransfers;
 using ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Footers.SalesInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions.Extensions;
@@ -157,13 +158,12 @@ public class DocumentsOutTests(Server server)
         public void Dispose() => process.Kill();
     }
 
-    static void MailSettings(string business, int port, bool pdf, Action<EmailSettings> more = null)
+    static void MailSettings(string business, int port, bool pdf)
     {
         var settings = Singleton<EmailSettings>();
         settings.EmailAddress = "accounts@business.test";
         settings.SmtpServer = "localhost";
         settings.Port = port;
-        more?.Invoke(settings);
         var pdfSettings = Singleton<PDFsettings>();
         pdfSettings.Enabled = pdf;
         ApplicationData.Process(business, [settings, pdfSettings]);
@@ -228,13 +228,10 @@ public class DocumentsOutTests(Server server)
         var transfer = Transfer(business);
         using var smtp = new Smtp();
         await Listening(smtp.Port);
-        MailSettings(business, smtp.Port, pdf: false, x =>
-        {
-            x.SendCopy = true;
-            x.SendCopyEmail = "archive@business.test";
-            x.ReceiveRepliesAtADifferentAddressThanYouSendFrom = true;
-            x.ReplyTo = "sales@business.test,help@business.test";
-        });
+        // The e-mail settings as the user fills them in on their form, which the Settings page lists.
+        var form = Links(await server.Client.GetStringAsync(new Settings { FileID = business }.ToUrl())).Single(x => Path(x) == "/email-settings-form");
+        Assert.Contains("Smtp Server", await server.Client.GetStringAsync(form));
+        await PostJson(server.Client, form, $"{{\"EmailAddress\":\"accounts@business.test\",\"SmtpServer\":\"localhost\",\"Port\":{smtp.Port},\"SendCopy\":true,\"SendCopyEmail\":\"archive@business.test\",\"ReceiveRepliesAtADifferentAddressThanYouSendFrom\":true,\"ReplyTo\":\"sales@business.test,help@business.test\"}}");
         var page = await server.Client.GetStringAsync(new InterAccountTransferView { FileID = business, Key = transfer.Key }.ToUrl());
         var refused = await SendForm(server.Client, page, x => x["To"] = [" ; "]);
         Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);

@@ -84,6 +84,24 @@ public class PayrollAssetsTests(Server server)
     }
 
     [Fact]
+    public async Task PayingAnEmployeeFromWhatTheyAreOwedReducesIt()
+    {
+        var (business, bank) = await NewBusiness();
+        var wages = new ProfitAndLossStatementAccount { Key = Guid.NewGuid(), Name = "Wages" };
+        var salary = new PayslipEarningsItem { Key = Guid.NewGuid(), Name = "Salary", Account = wages.Key };
+        var employee = new Employee { Key = Guid.NewGuid(), Name = "Ann Lee" };
+        ApplicationData.Process(business, [wages, salary, employee, new Payslip { Key = Guid.NewGuid(), Date = new DateTime(2026, 1, 31), employee = employee.Key, Earnings = [new() { Item = salary.Key, UnitPrice = 1000 }] }]);
+        var toPay = new EmployeesAmountToPay { FileID = business };
+        Assert.Contains(">1,000<", await Row(toPay, "Ann Lee"));
+        // Its New payment starts with a line on the employee clearing account, on which the user names the employee.
+        var page = await server.Client.GetStringAsync(toPay.ToUrl());
+        var form = System.Net.WebUtility.HtmlDecode(Regex.Match(page, "href=\"(/payment-form[^\"]*)\"").Groups[1].Value);
+        Assert.Contains(AccountKeys.EmployeeClearingAccount.ToString(), await server.Client.GetStringAsync(form));
+        await Pay(business, bank, "2026-02-05", AccountKeys.EmployeeClearingAccount, 400, $",\"Employee\":\"{employee.Key}\"");
+        Assert.Contains(">600<", await Row(toPay, "Ann Lee"));
+    }
+
+    [Fact]
     public async Task AFixedAssetIsBoughtDepreciatedAndDisposedOfWithItsGainPosted()
     {
         var (business, bank) = await NewBusiness();

@@ -29,6 +29,8 @@ public abstract class BankLine : ITransactionLine
     [ProtoMember(16)] public Guid? Investment;
     /// <summary>The capital account a line on the capital accounts account belongs to.</summary>
     [ProtoMember(17)] public Guid? CapitalAccount;
+    /// <summary>The employee a line on the employee clearing account pays (or is paid by).</summary>
+    [ProtoMember(18)] public Guid? Employee;
 #pragma warning restore PBN0009
 
     public string GetLineDescription(Transaction transaction) => LineDescription;

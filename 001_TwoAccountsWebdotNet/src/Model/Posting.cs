@@ -120,6 +120,7 @@ internal sealed class Posting
             line.IntangibleAsset = line.GeneralLedgerAccount.IsControlAccountForIntangibleAssets ? database.SingleOrDefault<IntangibleAsset>(bankLine.IntangibleAsset) : null;
             line.Investment = line.GeneralLedgerAccount.IsControlAccountForInvestments ? database.SingleOrDefault<Investment>(bankLine.Investment) : null;
             line.CapitalAccount = line.GeneralLedgerAccount.IsControlAccountForCapitalAccounts ? database.SingleOrDefault<CapitalAccount>(bankLine.CapitalAccount) : null;
+            line.Employee = line.GeneralLedgerAccount.IsEmployeeClearingAccount ? database.SingleOrDefault<Employee>(bankLine.Employee) : null;
             if (line.GeneralLedgerAccount.IsAccountsReceivable)
             {
                 line.Customer = database.SingleOrDefault<Customer>(bankLine.AccountsReceivableCustomer);

@@ -12,6 +12,19 @@ sealed class PaymentForm : NakedVueForm<Model.Payment>
 {
   /// <summary>Made from a supplier (Source), the payment to the tax office of the tax withheld from it: a line on withholding tax payable for that supplier.</summary>
   [ProtoMember(1)] public bool WithholdingTaxPayable;
+  /// <summary>A new payment to employees (EmployeesAmountToPay): it starts with a line on the employee clearing account, whose employee the user names.</summary>
+  [ProtoMember(2)] public bool EmployeeClearingAccount;
+
+  protected override void InnerGet2()
+  {
+    if (EmployeeClearingAccount && Key == null && Data == null)
+    {
+      var stream = new System.IO.MemoryStream();
+      Serializer.Serialize(stream, new Model.Payment { Lines = [new() { Account = Model.Master.AccountKeys.EmployeeClearingAccount }] });
+      Data = stream.ToArray();
+    }
+    base.InnerGet2();
+  }
 
   protected override void OnSource(Model.Payment form, Model.Object source)
   {

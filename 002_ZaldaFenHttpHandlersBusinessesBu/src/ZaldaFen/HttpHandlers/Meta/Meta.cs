@@ -7,12 +7,8 @@ using System.Reflection;
 using System.Threading.Tasks;
 using ZaldaFen.HttpHandlers.Businesses.Business;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports;
-using ZaldaFen.Properties;
-using ZaldaFen.Properties.Minify;
-using ZaldaFen.Services;
-using ZaldaFen.Services.LiveSqlServices;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Meta
 {
@@ -82,7 +78,7 @@ namespace ZaldaFen.HttpHandlers.Meta
                                 // For example, "ZaldaFen.HttpHandlers.Meta" looks up a property
                                 // named "Meta". When one exists, the namespace text is written
                                 // without the inner span.
-                                bool parentExists = typeof(LanlaToWebdotNet.Globalization.Strings).GetProperty(handler.Key.Split('.').Last()) != null;
+                                bool parentExists = typeof(TwoAccountsWebdotNet.Globalization.Strings).GetProperty(handler.Key.Split('.').Last()) != null;
                                 Write("<li data-jstree='{ \"opened\" : true, \"type\" : \"file\" }'>");
                                 // Passes the comma-separated names of the non-abstract handlers in
                                 // this group, for example "A, B". Abstract handlers are left out.
@@ -109,13 +105,13 @@ namespace ZaldaFen.HttpHandlers.Meta
                     {
                         PrintSubTypes(GetSubTypes(typeof(HttpHandler)));
                     }
-                    Write($"<figure class='text-center' style='background: #bfe1ff; padding: 10px; border-radius: 10px; overflow: overlay;'> <blockquote class='blockquote' style='font-weight: bold;'> <p>LanlaTo Web SiteMap Explorer — {typeof(LanlaToWebdotNet.Model.Object).FullName}" +
+                    Write($"<figure class='text-center' style='background: #bfe1ff; padding: 10px; border-radius: 10px; overflow: overlay;'> <blockquote class='blockquote' style='font-weight: bold;'> <p>LanlaTo Web SiteMap Explorer — {typeof(TwoAccountsWebdotNet.Model.Object).FullName}" +
                        $"</p> </blockquote> <figcaption class='blockquote-footer' style='margin-bottom: 0px;'> <div style='font-size: 14px;padding: 10px;text-align: center;font-weight: bolder;'><a href='https://lanlatoweb.com/' style=' color: #0284c7; text-decoration: none; ' target='_blank'> &#169; " + DateTime.Now.Year.ToString() + " LanlaTo <sup style='font-family: sans-serif;border-radius: 15px;border: solid;padding: 3px;border-width: 1px;font-size: 9px;'>web</sup> | Cloud Accounting Software </a>" + typeof(Template).Assembly.GetName().Version.ToString() + "</div></figcaption> </figure>");
                     using (Div($"jsTreeElementObject"))
                     {
-                        PrintSubTypes(GetSubTypes(typeof(LanlaToWebdotNet.Model.Object)));
+                        PrintSubTypes(GetSubTypes(typeof(TwoAccountsWebdotNet.Model.Object)));
                     }
-                    Write($"<figure class='text-center' style='background: #bfe1ff; padding: 10px; border-radius: 10px; overflow: overlay;'> <blockquote class='blockquote' style='font-weight: bold;'> <p>LanlaTo Web Meta Explorer — {typeof(LanlaToWebdotNet.Model.Object).FullName}" +
+                    Write($"<figure class='text-center' style='background: #bfe1ff; padding: 10px; border-radius: 10px; overflow: overlay;'> <blockquote class='blockquote' style='font-weight: bold;'> <p>LanlaTo Web Meta Explorer — {typeof(TwoAccountsWebdotNet.Model.Object).FullName}" +
                       $"</p> </blockquote> <figcaption class='blockquote-footer' style='margin-bottom: 0px;'> <div style='font-size: 14px;padding: 10px;text-align: center;font-weight: bolder;'><a href='https://lanlatoweb.com/' style=' color: #0284c7; text-decoration: none; ' target='_blank'> &#169; " + DateTime.Now.Year.ToString() + " LanlaTo <sup style='font-family: sans-serif;border-radius: 15px;border: solid;padding: 3px;border-width: 1px;font-size: 9px;'>web</sup> | Cloud Accounting Software </a>" + typeof(Template).Assembly.GetName().Version.ToString() + "</div></figcaption> </figure>");
                     using (var outMenu = Table(@class: "table table-bordered table-hover", style: "font-size: 12px"))
                     {
@@ -138,11 +134,11 @@ namespace ZaldaFen.HttpHandlers.Meta
                         // them instead of rescanning the assembly.
                         var controllerTypes = typeof(Form).Assembly.GetTypes().Where(x => !x.IsAbstract && x.IsSubclassOf(typeof(Form))).ToArray();
                         var reportTypes = typeof(BaseView).Assembly.GetTypes().Where(x => !x.IsAbstract && x.IsSubclassOf(typeof(BaseView))).ToArray();
-                        foreach (var model in typeof(LanlaToWebdotNet.Model.Object).Assembly.GetTypes().Where(x => x.IsSubclassOf(typeof(LanlaToWebdotNet.Model.Object))).Where(x => !x.IsAbstract).OrderBy(x => x.Name))
+                        foreach (var model in typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetTypes().Where(x => x.IsSubclassOf(typeof(TwoAccountsWebdotNet.Model.Object))).Where(x => !x.IsAbstract).OrderBy(x => x.Name))
                         {
                             // Keeps only types declared directly in the Object namespace.
                             // Subclasses in sub-namespaces get no row.
-                            if (model.Namespace != typeof(LanlaToWebdotNet.Model.Object).Namespace) continue;
+                            if (model.Namespace != typeof(TwoAccountsWebdotNet.Model.Object).Namespace) continue;
                             using (Tr())
                             {
                                 using (Td())

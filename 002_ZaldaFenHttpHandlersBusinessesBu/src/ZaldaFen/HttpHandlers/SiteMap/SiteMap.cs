@@ -60,7 +60,7 @@ namespace ZaldaFen.HttpHandlers.SiteMap
                     {
                         // True when Strings has a property named after the last namespace segment,
                         // e.g. "A.B.Invoices" checks for Strings.Invoices.
-                        bool key = typeof(LanlaToWebdotNet.Globalization.Strings).GetProperty(item.Key.Split('.').Last()) is not null;
+                        bool key = typeof(TwoAccountsWebdotNet.Globalization.Strings).GetProperty(item.Key.Split('.').Last()) is not null;
 
                         Write("<li data-jstree='{ \"opened\" : true, \"type\" : \"file\" }'>");
 
@@ -89,12 +89,12 @@ namespace ZaldaFen.HttpHandlers.SiteMap
                 using (Div(id: "jsTreeElementHttpHandler"))
                     PrintSubTypes(GetSubTypes(typeof(HttpHandler)));
 
-                Write($"<figure class='text-center' style='background: #bfe1ff; padding: 10px; border-radius: 10px; overflow: overlay;'> <blockquote class='blockquote' style='font-weight: bold;'> <p>LanlaTo Web SiteMap Explorer — {typeof(LanlaToWebdotNet.Model.Object).FullName}</p> </blockquote> <figcaption class='blockquote-footer' style='margin-bottom: 0px;'> <div style='font-size: 14px;padding: 10px;text-align: center;font-weight: bolder;'><a href='https://cloudledger.example/' style=' color: #0284c7; text-decoration: none; ' target='_blank'> &#169; {DateTime.Now.Year} LanlaTo <sup style='font-family: sans-serif;border-radius: 15px;border: solid;padding: 3px;border-width: 1px;font-size: 9px;'>web</sup> | Cloud Accounting Software </a>{typeof(Template).Assembly.GetName().Version}</div></figcaption> </figure>");
+                Write($"<figure class='text-center' style='background: #bfe1ff; padding: 10px; border-radius: 10px; overflow: overlay;'> <blockquote class='blockquote' style='font-weight: bold;'> <p>LanlaTo Web SiteMap Explorer — {typeof(TwoAccountsWebdotNet.Model.Object).FullName}</p> </blockquote> <figcaption class='blockquote-footer' style='margin-bottom: 0px;'> <div style='font-size: 14px;padding: 10px;text-align: center;font-weight: bolder;'><a href='https://cloudledger.example/' style=' color: #0284c7; text-decoration: none; ' target='_blank'> &#169; {DateTime.Now.Year} LanlaTo <sup style='font-family: sans-serif;border-radius: 15px;border: solid;padding: 3px;border-width: 1px;font-size: 9px;'>web</sup> | Cloud Accounting Software </a>{typeof(Template).Assembly.GetName().Version}</div></figcaption> </figure>");
 
                 using (Div(id: "jsTreeElementObject"))
-                    PrintSubTypes(GetSubTypes(typeof(LanlaToWebdotNet.Model.Object)));
+                    PrintSubTypes(GetSubTypes(typeof(TwoAccountsWebdotNet.Model.Object)));
 
-                Write($"<figure class='text-center' style='background: #bfe1ff; padding: 10px; border-radius: 10px; overflow: overlay;'> <blockquote class='blockquote' style='font-weight: bold;'> <p>LanlaTo Web Meta Explorer — {typeof(LanlaToWebdotNet.Model.Object).FullName}</p> </blockquote> <figcaption class='blockquote-footer' style='margin-bottom: 0px;'> <div style='font-size: 14px;padding: 10px;text-align: center;font-weight: bolder;'><a href='https://cloudledger.example/' style=' color: #0284c7; text-decoration: none; ' target='_blank'> &#169; {DateTime.Now.Year} LanlaTo <sup style='font-family: sans-serif;border-radius: 15px;border: solid;padding: 3px;border-width: 1px;font-size: 9px;'>web</sup> | Cloud Accounting Software </a>{typeof(Template).Assembly.GetName().Version}</div></figcaption> </figure>");
+                Write($"<figure class='text-center' style='background: #bfe1ff; padding: 10px; border-radius: 10px; overflow: overlay;'> <blockquote class='blockquote' style='font-weight: bold;'> <p>LanlaTo Web Meta Explorer — {typeof(TwoAccountsWebdotNet.Model.Object).FullName}</p> </blockquote> <figcaption class='blockquote-footer' style='margin-bottom: 0px;'> <div style='font-size: 14px;padding: 10px;text-align: center;font-weight: bolder;'><a href='https://cloudledger.example/' style=' color: #0284c7; text-decoration: none; ' target='_blank'> &#169; {DateTime.Now.Year} LanlaTo <sup style='font-family: sans-serif;border-radius: 15px;border: solid;padding: 3px;border-width: 1px;font-size: 9px;'>web</sup> | Cloud Accounting Software </a>{typeof(Template).Assembly.GetName().Version}</div></figcaption> </figure>");
 
                 using (Table(@class: "table table-bordered table-hover", style: "font-size: 12px"))
                 {
@@ -109,12 +109,12 @@ namespace ZaldaFen.HttpHandlers.SiteMap
                     // every row.
                     var forms = typeof(ZaldaFen.HttpHandlers.Businesses.Business.Form).Assembly.GetTypes().Where(x => !x.IsAbstract && x.IsSubclassOf(typeof(ZaldaFen.HttpHandlers.Businesses.Business.Form))).ToArray()!;
                     var views = typeof(ZaldaFen.HttpHandlers.Businesses.Business.BaseView).Assembly.GetTypes().Where(x => !x.IsAbstract && x.IsSubclassOf(typeof(ZaldaFen.HttpHandlers.Businesses.Business.BaseView))).ToArray()!;
-                    foreach (var item in typeof(LanlaToWebdotNet.Model.Object).Assembly.GetTypes().Where(x => x.IsSubclassOf(typeof(LanlaToWebdotNet.Model.Object))).Where(x => !x.IsAbstract).OrderBy(x => x.Name))
+                    foreach (var item in typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetTypes().Where(x => x.IsSubclassOf(typeof(TwoAccountsWebdotNet.Model.Object))).Where(x => !x.IsAbstract).OrderBy(x => x.Name))
                     {
 
                         // Keeps only types declared directly in the model namespace. Types in
                         // sub-namespaces are skipped even though they are subclasses.
-                        if (item.Namespace != typeof(LanlaToWebdotNet.Model.Object).Namespace) continue;
+                        if (item.Namespace != typeof(TwoAccountsWebdotNet.Model.Object).Namespace) continue;
                         using (Tr ())
                         {
                             using (Td ()) Write(item.FullName);

@@ -1,0 +1,26 @@
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using ZaldaFen.HttpHandlers.Businesses;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports;
+
+/// <summary>The reports as a user opens them, in one business each.</summary>
+[Collection(nameof(Server))]
+public class ReportsTests(Server server)
+{
+    async Task<string> NewBusiness()
+    {
+        var name = Guid.NewGuid().ToString();
+        await server.Client.PostAsync(new Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
+        return ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<BusinessDetails>().Any(d => d.Name == name));
+    }
+
+    // The Reports tab names every report, the financial statements among them.
+    [Fact]
+    public async Task ReportsTabListsEveryReport()
+    {
+        var page = await server.Client.GetStringAsync(new Reports { FileID = await NewBusiness() }.ToUrl());
+        foreach (var name in new[] { "TrialBalance", "BalanceSheet", "ProfitAndLossStatement", "CashFlowStatement", "GeneralLedgerTransactions" })
+            Assert.Contains($"<li>{TwoAccountsWebdotNet.Globalization.Strings.GetPropertyValue(name)}</li>", page);
+        Assert.Equal(Reports.Names.Length, System.Text.RegularExpressions.Regex.Matches(page[page.IndexOf("</h1>")..], "<li>").Count);
+    }
+}
