@@ -74,7 +74,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                     using (A(page.ToUrl()))
                         Write(tab.GetTitle());
                 }
-                // Settings comes last, whatever tabs the business shows.
+                // Reports and Settings come last, whatever tabs the business shows.
+                using (Li(@class: this is Reports.Reports ? "active" : null))
+                using (A(new Reports.Reports { FileID = FileID }.ToUrl()))
+                    Write(TwoAccountsWebdotNet.Globalization.Strings.GetPropertyValue("Reports"));
                 using (Li(@class: this is Settings.Settings ? "active" : null))
                 using (A(new Settings.Settings { FileID = FileID }.ToUrl()))
                     Write(TwoAccountsWebdotNet.Globalization.Strings.GetPropertyValue("Settings"));
