@@ -19,12 +19,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Currencies.ExchangeRate
 [Collection(nameof(Server))]
 public class BankingTests(Server server)
 {
-    async Task<string> NewBusiness()
-    {
-        var name = Guid.NewGuid().ToString();
-        await server.Client.PostAsync(new Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
-        return ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<BusinessDetails>().Any(d => d.Name == name));
-    }
+    Task<string> NewBusiness() => server.NewBusiness();
 
     Task<HttpResponseMessage> Post(BusinessTemplate page, Dictionary<string, string> form) => server.Client.PostAsync(page.ToUrl(), new FormUrlEncodedContent(form));
 

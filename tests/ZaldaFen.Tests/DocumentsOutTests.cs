@@ -27,9 +27,7 @@ public class DocumentsOutTests(Server server)
     /// <summary>A new business, with the settings records that Pdf, SendEmail and GDriveBackup read.</summary>
     async Task<string> NewBusiness()
     {
-        var name = Guid.NewGuid().ToString();
-        await server.Client.PostAsync(new Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
-        var business = ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<BusinessDetails>().Any(d => d.Name == name));
+        var business = await server.NewBusiness();
         ApplicationData.Process(business, [Singleton<PDFsettings>(), Singleton<EmailSettings>(), Singleton<GoogleDriveIntegration>()]);
         return business;
     }

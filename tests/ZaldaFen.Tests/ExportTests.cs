@@ -13,9 +13,7 @@ public class ExportTests(Server server)
     [Fact]
     public async Task ExportWritesATaxCodeMadeInABusinessUnderThatBusiness()
     {
-        var name = Guid.NewGuid().ToString();
-        await server.Client.PostAsync(new Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
-        var business = ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<BusinessDetails>().Any(d => d.Name == name));
+        var business = await server.NewBusiness();
         await server.Client.PostAsync(new TaxCodeForm { FileID = business }.ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string>
             { ["Json"] = "{\"Name\":\"GST 15%\",\"Type\":\"SingleRate\",\"TaxRate\":\"CustomRate\",\"Rate\":15}" }));
         var taxCode = ApplicationData.Get(business).OfType<TaxCode>().Single();

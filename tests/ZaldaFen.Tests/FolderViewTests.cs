@@ -12,12 +12,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsTransa
 [Collection(nameof(Server))]
 public class FolderViewTests(Server server)
 {
-    async Task<string> NewBusiness()
-    {
-        var name = Guid.NewGuid().ToString();
-        await server.Client.PostAsync(new Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
-        return ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<BusinessDetails>().Any(d => d.Name == name));
-    }
+    Task<string> NewBusiness() => server.NewBusiness();
 
     async Task<Folder> NewFolder(string business, string description)
     {

@@ -9,12 +9,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Folders;
 [Collection(nameof(Server))]
 public class FoldersTests(Server server)
 {
-    async Task<string> NewBusiness()
-    {
-        var name = Guid.NewGuid().ToString();
-        await server.Client.PostAsync(new Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
-        return ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<BusinessDetails>().Any(d => d.Name == name));
-    }
+    Task<string> NewBusiness() => server.NewBusiness();
 
     Task<HttpResponseMessage> Save(FolderForm form, string json) =>
         server.Client.PostAsync(form.ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Json"] = json }));

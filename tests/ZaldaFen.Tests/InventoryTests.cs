@@ -9,12 +9,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business;
 [Collection(nameof(Server))]
 public class InventoryTests(Server server)
 {
-    async Task<string> NewBusiness()
-    {
-        var name = Guid.NewGuid().ToString();
-        await server.Client.PostAsync(new Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
-        return ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<BusinessDetails>().Any(d => d.Name == name));
-    }
+    Task<string> NewBusiness() => server.NewBusiness();
 
     static string[] Links(string page) => Regex.Matches(page, "href=\"([^\"]*)\"").Select(x => WebUtility.HtmlDecode(x.Groups[1].Value)).ToArray();
 

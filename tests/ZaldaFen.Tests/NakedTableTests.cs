@@ -53,9 +53,7 @@ public class NakedTableTests(Server server)
     [Fact]
     public async Task TheReflectionBuilderMapsEachTypeToItsColumn()
     {
-        var name = Guid.NewGuid().ToString();
-        await server.Client.PostAsync(new Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
-        var business = ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<BusinessDetails>().Any(d => d.Name == name));
+        var business = await server.NewBusiness();
         var date = new DateTime(2026, 3, 1);
         var page = new Entries { FileID = business, ContentOnly = true, Entered = [new Entry { Name = "Acme & Co", Amount = 1234.5m, Date = date, Stage = Stage.Sent }] };
 

@@ -27,9 +27,7 @@ public class PayrollAssetsTests(Server server)
 {
     async Task<(string Business, BankOrCashAccount Bank)> NewBusiness()
     {
-        var name = Guid.NewGuid().ToString();
-        await server.Client.PostAsync(new Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
-        var business = ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<BusinessDetails>().Any(d => d.Name == name));
+        var business = await server.NewBusiness();
         var bank = new BankOrCashAccount { Key = Guid.NewGuid(), Name = "Bank" };
         ApplicationData.Process(business, bank);
         return (business, bank);

@@ -17,12 +17,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business;
 [Collection(nameof(Server))]
 public class PurgeAndMergeTests(Server server)
 {
-    async Task<string> NewBusiness()
-    {
-        var name = Guid.NewGuid().ToString();
-        await server.Client.PostAsync(new Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
-        return ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<BusinessDetails>().Any(d => d.Name == name));
-    }
+    Task<string> NewBusiness() => server.NewBusiness();
 
     static T Singleton<T>() where T : TwoAccountsWebdotNet.Model.Object, new() => new() { Key = TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(T)) };
 

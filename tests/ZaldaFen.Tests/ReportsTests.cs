@@ -7,12 +7,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Reports;
 [Collection(nameof(Server))]
 public class ReportsTests(Server server)
 {
-    async Task<string> NewBusiness()
-    {
-        var name = Guid.NewGuid().ToString();
-        await server.Client.PostAsync(new Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
-        return ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<BusinessDetails>().Any(d => d.Name == name));
-    }
+    Task<string> NewBusiness() => server.NewBusiness();
 
     // The Reports tab names every report, the financial statements among them.
     [Fact]

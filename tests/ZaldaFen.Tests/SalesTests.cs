@@ -25,9 +25,7 @@ public class SalesTests(Server server)
 
     async Task<string> NewBusiness()
     {
-        var name = Guid.NewGuid().ToString();
-        await server.Client.PostAsync(new Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
-        var business = ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<BusinessDetails>().Any(d => d.Name == name));
+        var business = await server.NewBusiness();
         ApplicationData.Process(business, [sales, vat]);
         return business;
     }

@@ -23,6 +23,14 @@ public sealed class Server : IDisposable
         Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri($"http://localhost:{port}") };
     }
 
+    /// <summary>Creates a business through the businesses page, as a user does, and gives its file id.</summary>
+    public async Task<string> NewBusiness()
+    {
+        var name = Guid.NewGuid().ToString();
+        await Client.PostAsync(new ZaldaFen.HttpHandlers.Businesses.Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
+        return ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<TwoAccountsWebdotNet.Model.BusinessDetails>().Any(d => d.Name == name));
+    }
+
     public void Dispose() => host.StopAsync().Wait();
 }
 

@@ -16,12 +16,7 @@ using Settings = ZaldaFen.HttpHandlers.Businesses.Business.Settings.Settings;
 [Collection(nameof(Server))]
 public class SettingsTests(Server server)
 {
-    async Task<string> NewBusiness()
-    {
-        var name = Guid.NewGuid().ToString();
-        await server.Client.PostAsync(new Businesses().ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = name }));
-        return ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<BusinessDetails>().Any(d => d.Name == name));
-    }
+    Task<string> NewBusiness() => server.NewBusiness();
 
     Task<HttpResponseMessage> Save(string url, string json) =>
         server.Client.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string> { ["Json"] = json }));
