@@ -11,8 +11,7 @@ public class FoldersTests(Server server)
 {
     Task<string> NewBusiness() => server.NewBusiness();
 
-    Task<HttpResponseMessage> Save(FolderForm form, string json) =>
-        server.Client.PostAsync(form.ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Json"] = json }));
+    Task<HttpResponseMessage> Save(FolderForm form, string json) => server.Save(form, json);
 
     [Fact]
     public async Task ANewFolderIsListedAndCanBeEditedCopiedAndDeleted()

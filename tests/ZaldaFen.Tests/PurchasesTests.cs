@@ -16,7 +16,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Suppliers;
 [Collection(nameof(Server))]
 public class PurchasesTests(Server server)
 {
-    // The chart of accounts and the tax codes have no forms in this build: a business gets them as data.
+    // The tests give a business its accounts and tax codes as data.
     readonly ProfitAndLossStatementAccount expenses = new() { Key = Guid.NewGuid(), Name = "Office expenses" };
     readonly TaxCode vat = new() { Key = Guid.NewGuid(), Name = "VAT 10%", TaxRate = TwoAccountsWebdotNet.Model.Enums.TaxRate.CustomRate, Rate = 10 };
 
@@ -27,8 +27,7 @@ public class PurchasesTests(Server server)
         return business;
     }
 
-    Task<HttpResponseMessage> Save(HttpFramework.HttpHandler form, string json) =>
-        server.Client.PostAsync(form.ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Json"] = json }));
+    Task<HttpResponseMessage> Save(HttpFramework.HttpHandler form, string json) => server.Save(form, json);
 
     async Task<Supplier> NewSupplier(string business, string name)
     {

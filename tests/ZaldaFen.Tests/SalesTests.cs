@@ -19,7 +19,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Summary;
 [Collection(nameof(Server))]
 public class SalesTests(Server server)
 {
-    // The chart of accounts and the tax codes have no forms in this build: a business gets them as data.
+    // The tests give a business its accounts and tax codes as data.
     readonly ProfitAndLossStatementAccount sales = new() { Key = Guid.NewGuid(), Name = "Sales" };
     readonly TaxCode vat = new() { Key = Guid.NewGuid(), Name = "VAT 10%", TaxRate = TwoAccountsWebdotNet.Model.Enums.TaxRate.CustomRate, Rate = 10 };
 
@@ -30,8 +30,7 @@ public class SalesTests(Server server)
         return business;
     }
 
-    Task<HttpResponseMessage> Save(HttpFramework.HttpHandler form, string json) =>
-        server.Client.PostAsync(form.ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Json"] = json }));
+    Task<HttpResponseMessage> Save(HttpFramework.HttpHandler form, string json) => server.Save(form, json);
 
     async Task<Customer> NewCustomer(string business, string name)
     {

@@ -31,6 +31,10 @@ public sealed class Server : IDisposable
         return ApplicationData.GetAll().Single(x => ApplicationData.Get(x).OfType<TwoAccountsWebdotNet.Model.BusinessDetails>().Any(d => d.Name == name));
     }
 
+    /// <summary>Posts a record to its form as the page's script does: the record as JSON in the field Json.</summary>
+    public Task<HttpResponseMessage> Save(HttpFramework.HttpHandler form, string json) =>
+        Client.PostAsync(form.ToUrl(), new FormUrlEncodedContent(new Dictionary<string, string> { ["Json"] = json }));
+
     public void Dispose() => host.StopAsync().Wait();
 }
 
