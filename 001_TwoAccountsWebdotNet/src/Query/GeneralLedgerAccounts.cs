@@ -35,6 +35,8 @@ public static class GeneralLedgerAccounts
         () => new BalanceSheetAccount { Key = AccountKeys.CapitalAccounts, Name = Globalization.Strings.GetPropertyValue("CapitalAccounts"), Group = ChartOfAccountGroups.Equity },
         () => new BalanceSheetRetainedEarningsAccount { Key = AccountKeys.RetainedEarnings, Group = ChartOfAccountGroups.Equity },
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.InventorySales, Name = Globalization.Strings.GetPropertyValue("InventorySales") },
+        () => new ProfitAndLossStatementAccount { Key = AccountKeys.InventoryCost, Name = Globalization.Strings.GetPropertyValue("InventoryCost") },
+        () => new ProfitAndLossStatementAccount { Key = AccountKeys.InventoryWriteOffs, Name = Globalization.Strings.GetPropertyValue("InventoryWriteOffs") },
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.LatePaymentFees, Name = Globalization.Strings.GetPropertyValue("LatePaymentFees") },
     ];
 

@@ -23,6 +23,9 @@ public static class AccountKeys
     public static readonly Guid GainLossOnDisposalOfIntangibleAssets = new("b7d9f1a3-5c8e-4bad-8fc0-6c8e0a2c4e79");
     public static readonly Guid InventoryOnHand = new("2b1caf11-db59-49b0-944e-4bea5973782c");
     public static readonly Guid InventorySales = new("6d59df21-1aea-4616-ba09-84b90cacb300");
+    /// <summary>The expenses of inventory: the cost of what is sold, and of what is written off.</summary>
+    public static readonly Guid InventoryCost = new("cb2079e7-b3cb-4bf2-986c-e58305ac6641");
+    public static readonly Guid InventoryWriteOffs = new("7dc723d4-a018-4ca8-8140-15e695377c4b");
     /// <summary>The income account of late payment fees.</summary>
     public static readonly Guid LatePaymentFees = new("7fefd3be-bcf7-4ac9-8219-24c9a378f784");
     public static readonly Guid RetainedEarnings = new("43598fa9-d59e-460d-bb06-5819829222aa");

@@ -54,6 +54,8 @@ public class GeneralLedgerTransaction
     /// <summary>A stock movement whose cost the cost-of-goods-sold calculation works out.</summary>
     public bool IsCostOfGoodsSold;
     public bool IsAutomaticCostOfGoodsSalesTransaction;
+    /// <summary>On the lines CalculateInventoryCostOfGoodsSold costs: the quantity costed, signed as Qty; less than Qty where the stock held less than the line takes.</summary>
+    public decimal? CostOfGoodsSoldQty;
 
     public Customer Customer;
     public Supplier Supplier;
@@ -81,6 +83,8 @@ public class GeneralLedgerTransaction
     public PurchaseOrder PurchaseOrder;
     public GoodsReceipt GoodsReceipt;
     public Receipt Receipt;
+    public InventoryWriteOff InventoryWriteOff;
+    public InventoryTransfer InventoryTransfer;
     public Payment Payment;
     public Division Division;
     public FixedAsset FixedAsset;
