@@ -26,6 +26,7 @@ public static class GeneralLedgerAccounts
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.GainLossOnDisposalOfFixedAssets, Name = Globalization.Strings.GetPropertyValue("GainLossOnDisposalOfFixedAssets") },
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.GainLossOnDisposalOfIntangibleAssets, Name = Globalization.Strings.GetPropertyValue("GainLossOnDisposalOfIntangibleAssets") },
         () => new ProfitAndLossStatementCapitalGainsOnInvestments { Key = Model.Object.GetGuidByType(typeof(ProfitAndLossStatementCapitalGainsOnInvestments)) },
+        () => new ProfitAndLossStatementForeignExchangeGainsLosses { Key = Model.Object.GetGuidByType(typeof(ProfitAndLossStatementForeignExchangeGainsLosses)) },
         () => new ProfitAndLossStatementUnrealizedInvestmentGainsLosses { Key = Model.Object.GetGuidByType(typeof(ProfitAndLossStatementUnrealizedInvestmentGainsLosses)) },
         () => new BalanceSheetAccount { Key = AccountKeys.AccountsPayable, Name = Globalization.Strings.GetPropertyValue("AccountsPayable"), Group = ChartOfAccountGroups.Liabilities },
         () => new BalanceSheetWithholdingTaxPayableAccount { Key = Model.Object.GetGuidByType(typeof(BalanceSheetWithholdingTaxPayableAccount)), Group = ChartOfAccountGroups.Liabilities },

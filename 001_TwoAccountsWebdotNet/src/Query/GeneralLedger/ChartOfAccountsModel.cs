@@ -38,7 +38,8 @@ public class ChartOfAccountsModel
     public ChartOfAccountsModel(string fileId)
     {
         var database = ApplicationData.Get(fileId);
-        var used = new GeneralLedger(database).SelectMany(x => new[] { x.GeneralLedgerAccount.Key, x.BalanceSheetAccount.Key }).ToHashSet();
+        // The accounts the revaluation of foreign currency balances posts to are used too.
+        var used = new GeneralLedger(database).RevaluateForeignExchangeAccounts().SelectMany(x => new[] { x.GeneralLedgerAccount.Key, x.BalanceSheetAccount.Key }).ToHashSet();
         var stored = database.OfType<IGeneralLedgerAccount>().Select(x => x.Key).ToHashSet();
         var accounts = GeneralLedgerAccounts.GetAccounts(database).Where(x => stored.Contains(x.Key) || used.Contains(x.Key)).ToArray();
         var balanceSheetGroups = database.OfType<BalanceSheetGroup>();

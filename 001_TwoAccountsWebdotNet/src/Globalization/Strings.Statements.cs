@@ -1,0 +1,7 @@
+namespace TwoAccountsWebdotNet.Globalization
+{
+    public static partial class Strings
+    {
+        public static string ForeignExchangeGainsLosses => "Foreign exchange gains (losses)";
+    }
+}
