@@ -20,6 +20,9 @@ public abstract class Currency : NamedObject
 
     public override string GetCodeAndName() => CodeAndName(Code, Name);
 
+    /// <summary>How a report heads the amounts in the currency: its code and name.</summary>
+    public string GetDisplayName() => GetCodeAndName();
+
     /// <summary>An amount rounded to the currency's decimal places, half away from zero.</summary>
     public decimal Round(decimal amount) => Math.Round(amount, GetDecimalPlaces(), MidpointRounding.AwayFromZero);
 }

@@ -17,5 +17,8 @@ public class Customer : NamedObject
     [ProtoMember(12)] public Dictionary<Guid, string> CustomFields;
     [ProtoMember(13)] public CustomFields CustomFields2;
 
+    /// <summary>The division the customer summary counts the contact under.</summary>
+    [ProtoMember(14)] public Guid? Division;
+
     public override string GetCodeAndName() => CodeAndName(Code, Name);
 }

@@ -16,5 +16,8 @@ public class Supplier : NamedObject
     [ProtoMember(11)] public Dictionary<Guid, string> CustomFields;
     [ProtoMember(12)] public CustomFields CustomFields2;
 
+    /// <summary>The division the supplier summary counts the contact under.</summary>
+    [ProtoMember(13)] public Guid? Division;
+
     public override string GetCodeAndName() => CodeAndName(Code, Name);
 }

@@ -1,11 +1,10 @@
 using System.Linq;
 using ProtoBuf;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Extensions;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Query.GeneralLedger;
-using Model = LanlaToWebdotNet.Model;
-using Globalization = LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
+using Globalization = TwoAccountsWebdotNet.Globalization;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.BankAccountSummary
 {

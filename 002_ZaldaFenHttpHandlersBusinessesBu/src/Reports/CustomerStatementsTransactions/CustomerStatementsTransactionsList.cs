@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
-using Table = ZaldaFen.HttpHandlers.Businesses.Business.InventoryAccess.Table;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsTransactions
 {
@@ -16,18 +15,18 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsTr
 	{
 		internal override string GetTitle()
 		{
-			return LanlaToWebdotNet.Globalization.Strings.CustomerStatementsTransactions;
+			return TwoAccountsWebdotNet.Globalization.Strings.CustomerStatementsTransactions;
 		}
 
 		protected override Column[] GetColumns()
 		{
 			return new Column[] {
-				new Column( "from" ) { Name = LanlaToWebdotNet.Globalization.Strings.FromDate, Type = typeof(DateTime) },
-				new Column( "to" ) { Name = LanlaToWebdotNet.Globalization.Strings.ToDate, Type = typeof(DateTime) },
-				new Column( "code" ) { Name = LanlaToWebdotNet.Globalization.Strings.Code, IsOptional = true, Type = typeof(int) },
-				new Column( "customer" ) { Name = LanlaToWebdotNet.Globalization.Strings.Customer, Type = typeof(string) },
-				new Column( "transactions" ) { Name = LanlaToWebdotNet.Globalization.Strings.Transactions, Type = typeof(int) },
-				new Column( "balance" ) { Name = LanlaToWebdotNet.Globalization.Strings.Balance, Type = typeof(decimal), IsBold = true }
+				new Column( "from" ) { Name = TwoAccountsWebdotNet.Globalization.Strings.FromDate, Type = typeof(DateTime) },
+				new Column( "to" ) { Name = TwoAccountsWebdotNet.Globalization.Strings.ToDate, Type = typeof(DateTime) },
+				new Column( "code" ) { Name = TwoAccountsWebdotNet.Globalization.Strings.Code, IsOptional = true, Type = typeof(int) },
+				new Column( "customer" ) { Name = TwoAccountsWebdotNet.Globalization.Strings.Customer, Type = typeof(string) },
+				new Column( "transactions" ) { Name = TwoAccountsWebdotNet.Globalization.Strings.Transactions, Type = typeof(int) },
+				new Column( "balance" ) { Name = TwoAccountsWebdotNet.Globalization.Strings.Balance, Type = typeof(decimal), IsBold = true }
 			};
 		}
 
@@ -37,11 +36,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsTr
 				{
 					new TitleButton
 						{
-							Name = LanlaToWebdotNet.Globalization.Strings.SetPeriod,
+							Name = TwoAccountsWebdotNet.Globalization.Strings.SetPeriod,
 							HttpHandler = new CustomerStatementsTransactionsForm()
 								{
 									FileID = FileID,
-									Key = LanlaToWebdotNet.Model.Object.GetGuidByType( typeof(LanlaToWebdotNet.Model.CustomerStatementsTransactions) )
+									Key = TwoAccountsWebdotNet.Model.Object.GetGuidByType( typeof(TwoAccountsWebdotNet.Model.CustomerStatementsTransactions) )
 								}
 						}
 				};
@@ -51,14 +50,14 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsTr
 		{
 			// All three settings come from the single stored CustomerStatementsTransactions
 			// object, so the period applies to every customer row alike.
-			DateTime from = LanlaToWebdotNet.ApplicationData.Get( FileID ).Single<LanlaToWebdotNet.Model.CustomerStatementsTransactions>().FromDate;
-			DateTime to = LanlaToWebdotNet.ApplicationData.Get( FileID ).Single<LanlaToWebdotNet.Model.CustomerStatementsTransactions>().GetToDate();
-			Guid? theme = LanlaToWebdotNet.ApplicationData.Get( FileID ).Single<LanlaToWebdotNet.Model.CustomerStatementsTransactions>().Theme;
+			DateTime from = TwoAccountsWebdotNet.ApplicationData.Get( FileID ).Single<TwoAccountsWebdotNet.Model.CustomerStatementsTransactions>().FromDate;
+			DateTime to = TwoAccountsWebdotNet.ApplicationData.Get( FileID ).Single<TwoAccountsWebdotNet.Model.CustomerStatementsTransactions>().GetToDate();
+			Guid? theme = TwoAccountsWebdotNet.ApplicationData.Get( FileID ).Single<TwoAccountsWebdotNet.Model.CustomerStatementsTransactions>().Theme;
 
 			// Entries up to the end date are grouped per customer, but a group is kept only if it
 			// has at least one entry on or after the start date; the balance still sums all
 			// earlier entries.
-			return ( from x in ( new LanlaToWebdotNet.Query.GeneralLedger.GeneralLedger( FileID ) )
+			return ( from x in ( new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger( FileID ) )
 					.Where( x => x.Date <= to && x.GeneralLedgerAccount.IsAccountsReceivable )
 					.GroupBy( x => x.Customer )
 					.Where( x => x.Any( y => y.Date >= @from ) )

@@ -27,14 +27,14 @@ internal sealed class CustomerStatementsUnpaidInvoicesList : Table
 
             new("code")
             {
-                Name = Code,
+                Name = TwoAccountsWebdotNet.Globalization.Strings.Code,
                 IsOptional = true,
                 Type = typeof(int)
             },
 
             new("customer")
             {
-                Name = Customer,
+                Name = TwoAccountsWebdotNet.Globalization.Strings.Customer,
                 Type = typeof(string)
             },
 

@@ -3,15 +3,15 @@
  * NakedVueForm base.
  */
 using ProtoBuf;
-using LanlaToWebdotNet;
-using Strings = LanlaToWebdotNet.Globalization.Strings;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using Strings = TwoAccountsWebdotNet.Globalization.Strings;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Extensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipSummary
 {
     [ProtoContract]
-    internal sealed class PayslipSummaryForm : NakedVueForm<LanlaToWebdotNet.Model.PayslipSummary>
+    internal sealed class PayslipSummaryForm : NakedVueForm<TwoAccountsWebdotNet.Model.PayslipSummary>
     {
     }
 }

@@ -7,8 +7,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipSummary
 {
@@ -40,7 +40,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipSummary
         {
             // OrderBy is stable, so summaries with the same from date keep their stored order.
             // ToArray runs the query once, before the rows are returned.
-            return ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.PayslipSummary>().OrderBy(x => x.FromDate).Select(x =>
+            return ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.PayslipSummary>().OrderBy(x => x.FromDate).Select(x =>
             {
                 // Edit and View both carry the summary's Key, so both links resolve to the same
                 // saved record.

@@ -1,12 +1,12 @@
-using NakedObjects;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query;
+using Query = TwoAccountsWebdotNet.Query;
 using ZaldaFen.Extensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipSummary

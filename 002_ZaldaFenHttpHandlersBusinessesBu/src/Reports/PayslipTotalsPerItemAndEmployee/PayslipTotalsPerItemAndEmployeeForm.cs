@@ -1,7 +1,5 @@
 using ZaldaFen.Extensions;
-using ZaldaFen.HttpHandlers.APIs.Table;
 using TwoAccountsWebdotNet;
-using TwoAccountsWebdotNet.Extensions;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZaldaFen.Extensions;
-using ZaldaFen.HttpHandlers.APIs.Table;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
 

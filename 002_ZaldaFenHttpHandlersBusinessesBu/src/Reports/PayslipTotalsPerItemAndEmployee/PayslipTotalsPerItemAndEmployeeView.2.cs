@@ -1,16 +1,16 @@
 using System;
 using System.Collections.Generic;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using System.Linq;
 using ZaldaFen.Extensions;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItemAndEmployee
 {
     [ProtoBuf.ProtoContract]
-    internal sealed class PayslipTotalsPerItemAndEmployeeView : Report2<LanlaToWebdotNet.Model.PayslipTotalsPerItemAndEmployee>
+    internal sealed class PayslipTotalsPerItemAndEmployeeView : Report2<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee>
     {
         public override string Name
         {
@@ -44,15 +44,15 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
         }
 
         public override Report2.ViewModel GetViewModel(
-          LanlaToWebdotNet.Model.PayslipTotalsPerItemAndEmployee report)
+          TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee report)
         {
             Report2.ViewModel viewModel = new Report2.ViewModel();
             // Min and Max throw InvalidOperationException when Periods is empty, so a saved report
             // must always hold at least one period.
-            DateTime dateTime1 = ((IEnumerable<LanlaToWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period>)report.Periods).Min<LanlaToWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>((Func<LanlaToWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>)(p => p.FromDate));
+            DateTime dateTime1 = ((IEnumerable<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period>)report.Periods).Min<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>((Func<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>)(p => p.FromDate));
             // The subtitle spans the earliest FromDate to the latest ToDate, so gaps or overlaps
             // between periods are not visible here.
-            DateTime dateTime2 = ((IEnumerable<LanlaToWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period>)report.Periods).Max<LanlaToWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>((Func<LanlaToWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>)(p => p.ToDate));
+            DateTime dateTime2 = ((IEnumerable<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period>)report.Periods).Max<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>((Func<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>)(p => p.ToDate));
             viewModel.Subtitle = string.Format(Strings.For_the_period_from_XXX_to_XXX, (object)dateTime1.ToLocalShortDisplayString(), (object)dateTime2.ToLocalShortDisplayString());
             ((Currency)ApplicationData.Get(FileID).Single<BaseCurrency>()).GetDecimalPlaces();
             // Column keys are one-based, e.g. three periods give Amount1, Amount2 and Amount3, and
@@ -71,7 +71,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
             }
             // Only ledger lines tagged with an employee count, and this filter is shared by the
             // earnings, deduction and contribution sections below.
-            IEnumerable<GeneralLedgerTransaction> source1 = ((IEnumerable<GeneralLedgerTransaction>)new LanlaToWebdotNet.Query.GeneralLedger.GeneralLedger(FileID)).Where<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, bool>)(x => x.Employee != null));
+            IEnumerable<GeneralLedgerTransaction> source1 = ((IEnumerable<GeneralLedgerTransaction>)new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger(FileID)).Where<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, bool>)(x => x.Employee != null));
             // Earnings items are sorted by name; employees inside each item keep the order in
             // which the ledger first yields them.
             foreach (IGrouping<PayslipEarningsItem, GeneralLedgerTransaction> source2 in ((IEnumerable<IGrouping<PayslipEarningsItem, GeneralLedgerTransaction>>)((IEnumerable<GeneralLedgerTransaction>)source1.Where<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, bool>)(x => x.PayslipEarningsItem != null))).GroupBy<GeneralLedgerTransaction, PayslipEarningsItem>((Func<GeneralLedgerTransaction, PayslipEarningsItem>)(x => x.PayslipEarningsItem))).OrderBy<IGrouping<PayslipEarningsItem, GeneralLedgerTransaction>, string>((Func<IGrouping<PayslipEarningsItem, GeneralLedgerTransaction>, string>)(x => x.Key.Name)))
@@ -91,9 +91,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                         Name = source3.Key.Name,
                         ExcludeIfZero = true
                     };
-                    foreach (LanlaToWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period period in report.Periods)
+                    foreach (TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period period in report.Periods)
                     {
-                        LanlaToWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
+                        TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
                         // Both bounds are inclusive, so a transaction on a date shared by two
                         // adjacent periods is counted in both columns.
                         decimal num = source3.Where<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, bool>)(x => x.Date >= c.FromDate && x.Date <= c.ToDate)).Sum<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, Decimal>)(x => x.BaseAmount));
@@ -128,9 +128,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                         Name = source3.Key.Name,
                         ExcludeIfZero = true
                     };
-                    foreach (LanlaToWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period period in report.Periods)
+                    foreach (TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period period in report.Periods)
                     {
-                        LanlaToWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
+                        TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
                         decimal num = source3.Where<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, bool>)(x => x.Date >= c.FromDate && x.Date <= c.ToDate)).Sum<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, Decimal>)(x => x.BaseAmount));
                         simpleRow.Cells.Add(new Report2.Cell()
                         {
@@ -170,9 +170,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                         Name = source3.Key.Name,
                         ExcludeIfZero = true
                     };
-                    foreach (LanlaToWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period period in report.Periods)
+                    foreach (TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period period in report.Periods)
                     {
-                        LanlaToWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
+                        TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
                         decimal num = source3.Where<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, bool>)(x => x.Date >= c.FromDate && x.Date <= c.ToDate)).Sum<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, Decimal>)(x => x.BaseAmount));
                         simpleRow.Cells.Add(new Report2.Cell()
                         {

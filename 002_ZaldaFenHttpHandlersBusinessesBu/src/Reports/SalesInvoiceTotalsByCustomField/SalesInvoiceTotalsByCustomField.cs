@@ -2,15 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.SalesInvoiceTotalsByCustomField;
 
 [ProtoContract]
-sealed class SalesInvoiceTotalsByCustomFieldForm : NakedVueForm<LanlaToWebdotNet.Model.SalesInvoiceTotalsByCustomField>
+sealed class SalesInvoiceTotalsByCustomFieldForm : NakedVueForm<TwoAccountsWebdotNet.Model.SalesInvoiceTotalsByCustomField>
 {
 }
 
@@ -36,7 +36,7 @@ sealed class SalesInvoiceTotalsByCustomFieldList : Table
 	{
 		// Saved reports are listed by name; each row's dates are the earliest start and latest end
 		// across its periods.
-		var l = ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.SalesInvoiceTotalsByCustomField>().OrderBy(x => x.Name).ToArray();
+		var l = ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.SalesInvoiceTotalsByCustomField>().OrderBy(x => x.Name).ToArray();
 		var r = new Row[l.Length];
 
 		for (var i = 0; i < r.Length; i++)

@@ -1,21 +1,21 @@
 using System.Linq;
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.SalesInvoiceTotalsByItem;
 
 [ProtoContract]
-sealed class SalesInvoiceTotalsByItemView : Report2<LanlaToWebdotNet.Model.SalesInvoiceTotalsByItem>
+sealed class SalesInvoiceTotalsByItemView : Report2<TwoAccountsWebdotNet.Model.SalesInvoiceTotalsByItem>
 {
 	public override string Name { get { return Strings.SalesInvoiceTotalsByItem; } }
 	public override BusinessTemplate ParentHandler { get { return new SalesInvoiceTotalsByItemList() { FileID = FileID }; } }
 	public override BusinessTemplate EditHandler { get { return new SalesInvoiceTotalsByItemForm() { FileID = FileID, Key = Key }; } }
 
-	public override Report2.ViewModel GetViewModel(LanlaToWebdotNet.Model.SalesInvoiceTotalsByItem report)
+	public override Report2.ViewModel GetViewModel(TwoAccountsWebdotNet.Model.SalesInvoiceTotalsByItem report)
 	{
 		var vm = new ViewModel();
 

@@ -11,6 +11,8 @@ using TwoAccountsWebdotNet.Query;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.SupplierStatementsTransactions
 {
+	using SupplierStatementsTransactions = TwoAccountsWebdotNet.Model.SupplierStatementsTransactions;
+
 	[ProtoContract]
 	sealed class SupplierStatementsTransactionsForm : NakedVueForm<SupplierStatementsTransactions>
 	{

@@ -3,10 +3,8 @@ using ProtoBuf;
 using System.Linq.Expressions;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
-using TwoAccountsWebdotNet.HttpHandlers;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
-using Table = TwoAccountsWebdotNet.HttpHandlers.Table;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.SupplierStatementsUnpaidInvoices;
 

@@ -1,37 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanlaToWebdotNet;
-using ZaldaFen.HttpHandlers.Shared.Sales.Assignment;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Extensions;
-using ZaldaFen.HttpHandlers.Builders;
-using ZaldaFen.HttpHandlers.Banking.Utilities.EFTSettings.Shared;
-using LanlaToWebdotNet.Model.Validators;
-using LanlaToWebdotNet.Globalization.Validation;
-using LanlaToWebdotNet.Collections;
-using ZaldaFen.HttpHandlers.Builders.Forms;
-using LanlaToWebdotNet.Angular;
-using LanlaToWebdotNet.Model.SalesSettings;
-using LanlaToWebdotNet.HttpFramework;
-using ZaldaFen.HttpHandlers.Shared.Purchases.Assignment;
-using ZaldaFen.HttpHandlers.Shared.Services.Reports;
-using ZaldaFen.HttpHandlers.Shared.Businesses.Business.Services.Reports;
-using LanlaToWebdotNet.Registering;
-using LanlaToWebdotNet.Query.ItemCode;
-using LanlaToWebdotNet.Query.ItemBarcode;
-using ZaldaFen.HttpHandlers.Uploads;
-using ZaldaFen.HttpHandlers.Shared.Items.Stock.Item.Settings.DefaultPricing;
-using ZaldaFen.HttpHandlers.Uploads.Base.Base;
-using LanlaToWebdotNet.FileSystem;
-using LanlaToWebdotNet.Components.Search.ItemSearch;
-using ZaldaFen.HttpHandlers.Businesses.AddBusinesses.AddShortcut;
-using ZaldaFen.HttpHandlers.Builders.Columns;
-using LanlaToWebdotNet.Model.TaxReturns.IncomeTax.Segments.QualifyingEducation;
-using LanlaToWebdotNet.Model.TaxReturns.Other.Segments.Formations;
-using LanlaToWebdotNet.Model.TaxReturns.Other.Segments.Restated;
-using LanlaToWebdotNet.Query.Department;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.SupplierSummary
 {
@@ -93,7 +66,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.SupplierSummary
         {
             // Every saved supplier summary in the file is listed, earliest starting period first;
             // the order among reports with the same FromDate is left to OrderBy's stable sort.
-            var reports = ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.SupplierSummary>().OrderBy(x => x.FromDate);
+            var reports = ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.SupplierSummary>().OrderBy(x => x.FromDate);
 
             return reports.Select(x => new Row()
             {

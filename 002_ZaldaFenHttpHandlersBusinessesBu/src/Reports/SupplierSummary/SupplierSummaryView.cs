@@ -1,48 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanlaToWebdotNet;
-using ZaldaFen.HttpHandlers.Shared.Sales.Assignment;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Extensions;
-using ZaldaFen.HttpHandlers.Builders;
-using ZaldaFen.HttpHandlers.Banking.Utilities.EFTSettings.Shared;
-using LanlaToWebdotNet.Model.Validators;
-using LanlaToWebdotNet.Globalization.Validation;
-using LanlaToWebdotNet.Collections;
-using ZaldaFen.HttpHandlers.Builders.Forms;
-using LanlaToWebdotNet.Angular;
-using LanlaToWebdotNet.Model.SalesSettings;
-using LanlaToWebdotNet.HttpFramework;
-using ZaldaFen.HttpHandlers.Shared.Purchases.Assignment;
-using ZaldaFen.HttpHandlers.Shared.Services.Reports;
-using ZaldaFen.HttpHandlers.Shared.Businesses.Business.Services.Reports;
-using LanlaToWebdotNet.Registering;
-using LanlaToWebdotNet.Query.ItemCode;
-using LanlaToWebdotNet.Query.ItemBarcode;
-using ZaldaFen.HttpHandlers.Uploads;
-using ZaldaFen.HttpHandlers.Shared.Items.Stock.Item.Settings.DefaultPricing;
-using ZaldaFen.HttpHandlers.Uploads.Base.Base;
-using LanlaToWebdotNet.FileSystem;
-using LanlaToWebdotNet.Components.Search.ItemSearch;
-using ZaldaFen.HttpHandlers.Businesses.AddBusinesses.AddShortcut;
-using ZaldaFen.HttpHandlers.Builders.Columns;
-using LanlaToWebdotNet.Model.TaxReturns.IncomeTax.Segments.QualifyingEducation;
-using LanlaToWebdotNet.Model.TaxReturns.Other.Segments.Formations;
-using LanlaToWebdotNet.Model.TaxReturns.Other.Segments.Restated;
-using LanlaToWebdotNet.Query.GeneralLedger;
-using ZaldaFen.HttpHandlers.Shared.Purchases.Query.QuickPurchaseInvoice;
-using LanlaToWebdotNet.MRP;
-using ZaldaFen.HttpHandlers.Shared.Items.Stock.Item.Price.ImportExport;
-using LanlaToWebdotNet.Model.Validation;
-using ZaldaFen.HttpHandlers.Shared.Sales.Invoices;
-using ZaldaFen.HttpHandlers.Shared.Services.Reports.Analysis;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.SupplierSummary
 {
     [ProtoBuf.ProtoContract]
-    internal sealed class SupplierSummaryView : Report2<LanlaToWebdotNet.Model.SupplierSummary>
+    internal sealed class SupplierSummaryView : Report2<TwoAccountsWebdotNet.Model.SupplierSummary>
     {
         public override string Name
         {
@@ -72,7 +40,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.SupplierSummary
             }
         }
 
-        public override Report2.ViewModel GetViewModel(LanlaToWebdotNet.Model.SupplierSummary report)
+        public override Report2.ViewModel GetViewModel(TwoAccountsWebdotNet.Model.SupplierSummary report)
         {
             var viewModel = new Report2.ViewModel();
 

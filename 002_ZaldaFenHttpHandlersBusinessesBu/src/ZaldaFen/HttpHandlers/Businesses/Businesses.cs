@@ -56,7 +56,8 @@ namespace ZaldaFen.HttpHandlers.Businesses
         /// (The built-in accounts are Query.GeneralLedgerAccounts' until the business stores them.)
         /// </summary>
         static readonly Type[] Singletons = [typeof(BaseCurrency), typeof(LockDate), typeof(PDFsettings), typeof(EmailSettings), typeof(GoogleDriveIntegration),
-            typeof(CustomerStatementsUnpaidInvoices), typeof(EmailTemplateForCreditNote), typeof(EmailTemplateForCustomerStatement), typeof(EmailTemplateForDeliveryNote),
+            typeof(CustomerStatementsUnpaidInvoices), typeof(CustomerStatementsTransactions), typeof(SupplierStatementsTransactions), typeof(SupplierStatementsUnpaidInvoices),
+            typeof(EmailTemplateForCreditNote), typeof(EmailTemplateForCustomerStatement), typeof(EmailTemplateForDeliveryNote),
             typeof(EmailTemplateForPayment), typeof(EmailTemplateForReceipt), typeof(EmailTemplateForSalesOrder), typeof(EmailTemplateForSalesQuote),
             typeof(EmailTemplateForPurchaseQuote), typeof(EmailTemplateForPurchaseOrder), typeof(EmailTemplateForPurchaseInvoice),
             typeof(ProfitAndLossStatementUnrealizedInvestmentGainsLosses),
