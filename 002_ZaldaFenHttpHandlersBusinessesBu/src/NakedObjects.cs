@@ -90,7 +90,10 @@ internal abstract class NakedObjects : BusinessTemplateWithTimezone
             decimal number => number.ToNumberString(),
             Tuple<decimal, TwoAccountsWebdotNet.Model.Currency> amount => amount.Item1.ToCurrencyString(amount.Item2),
             Tuple<int, BusinessTemplate> count => count.Item1.ToString(),
+            Tuple<decimal, BusinessTemplate> qty => qty.Item1.ToNumberString(),
+            Tuple<decimal, TwoAccountsWebdotNet.Model.Currency, BusinessTemplate> amount => amount.Item1.ToCurrencyString(amount.Item2),
             bool flag => flag ? "✓" : "",
+            TwoAccountsWebdotNet.Model.NamedObject named => named.NameWithCode,
             var value => value.ToString(),
         };
     }
@@ -175,6 +178,10 @@ internal abstract class NakedObjects : BusinessTemplateWithTimezone
         else if (column.GetValue(row) is Tuple<int, BusinessTemplate> count)
             using (A(count.Item2.ToUrl()))
                 Write(count.Item1.ToString());
+        // A figure with the page that adds it up (a quantity, an amount) links to that page.
+        else if (column.GetValue(row) is System.Runtime.CompilerServices.ITuple { Length: > 1 } figure && figure[figure.Length - 1] is BusinessTemplate link)
+            using (A(link.ToUrl()))
+                Write(WebUtility.HtmlEncode(column.GetValueAsPlainText(row)));
         else
             Write(WebUtility.HtmlEncode(column.GetValueAsPlainText(row)));
     }

@@ -18,7 +18,7 @@ internal abstract class NakedObjectsWithColumnTotals : NakedObjectsWithSorting
         foreach (var column in context.Get<Column[]>().Where(x => x.Attributes.OfType<SumAttribute>().Any()))
         {
             column.EnsureCells(rows);
-            sums[column] = rows.Cast<object>().Sum(x => column.GetValue(x) is Tuple<decimal, TwoAccountsWebdotNet.Model.Currency> amount ? amount.Item1 : Convert.ToDecimal(column.GetValue(x) ?? 0m));
+            sums[column] = rows.Cast<object>().Sum(x => column.GetValue(x) switch { Tuple<decimal, TwoAccountsWebdotNet.Model.Currency> amount => amount.Item1, Tuple<decimal, BusinessTemplate> qty => qty.Item1, var value => Convert.ToDecimal(value ?? 0m) });
         }
         base.InnerGet4(context);
     }

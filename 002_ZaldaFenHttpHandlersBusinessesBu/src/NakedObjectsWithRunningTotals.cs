@@ -5,7 +5,7 @@ using ZaldaFen.Extensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business;
 
-/// <summary>A column marked RunningTotal shows, on each row, the sum of its values down to that row, on every page.</summary>
+/// <summary>A column marked RunningTotal shows, on each row, the sum of its values from the last row up to that row, on every page: the balance after each row of a list newest first.</summary>
 internal abstract class NakedObjectsWithRunningTotals : NakedObjects
 {
     public sealed class RunningTotalAttribute : Attribute;
@@ -19,7 +19,7 @@ internal abstract class NakedObjectsWithRunningTotals : NakedObjects
         {
             column.EnsureCells(rows);
             var sum = 0m;
-            foreach (var row in rows)
+            foreach (var row in rows.Cast<object>().Reverse())
                 runningTotals[(column, row)] = sum += (decimal)column.GetValue(row);
         }
         base.InnerGet4(context);

@@ -127,7 +127,7 @@ public class LedgerTests
 
         var ledger = new GeneralLedger(Business).ToArray();
         Assert.DoesNotContain(ledger, x => x.Transaction is SalesQuote or SalesOrder);
-        var delivered = Assert.Single(ledger, x => x.Transaction is DeliveryNote);
+        var delivered = Assert.Single(ledger, x => x.Transaction is DeliveryNote && x.Customer != null);
         Assert.False(delivered.Transaction.IsGeneralLedgerTransaction());
         Assert.True(delivered.GeneralLedgerAccount.IsInventoryOnHand);
     }

@@ -69,10 +69,10 @@ public class PurchasesLedgerTests
         var receipt = new GoodsReceipt { Key = Guid.NewGuid(), Date = new DateTime(2026, 1, 8), Supplier = supplier.Key, PurchaseOrder = order.Key, Lines = [new() { Item = widget.Key, Qty = 4 }] };
         ApplicationData.Process(Business, [order, receipt]);
 
-        var received = Assert.Single(Post(receipt));
+        var received = Assert.Single(Post(receipt), x => x.Supplier != null);
         Assert.Equal((0m, -4m, widget.Key, order.Key, supplier.Key), (received.BaseAmount, received.Qty.Value, received.InventoryItem.Key, received.PurchaseOrder.Key, received.Supplier.Key));
         // The order's quantity is on its item line only, not repeated on the tax line.
-        Assert.Equal(6, Post(order).Concat(Post(receipt)).Where(x => x.Qty.HasValue).Sum(x => x.Qty.Value));
+        Assert.Equal(6, Post(order).Concat(Post(receipt)).Where(x => x.Qty.HasValue && x.Supplier != null).Sum(x => x.Qty.Value));
     }
 
     [Fact]

@@ -49,9 +49,10 @@ public class DeliveryNote : Transaction
     public override bool IsGeneralLedgerTransaction() => false;
 
     /// <summary>
-    /// One line of no amount for each inventory item delivered, its quantity positive for the
-    /// customer: an invoice of the item posts it negative, and an order it is for negative, so
-    /// the sums give what is left to invoice and to deliver.
+    /// Two lines of no amount for each inventory item delivered: one of the customer, its quantity
+    /// positive (an invoice of the item posts it negative, and an order it is for negative, so the
+    /// sums give what is left to invoice and to deliver), and the goods leaving stock at the note's
+    /// location, of no customer, its quantity negative.
     /// </summary>
     public override GeneralLedgerTransaction[] GetGeneralLedgerTransactions(Database database)
     {
@@ -59,18 +60,22 @@ public class DeliveryNote : Transaction
         var posting = new Posting(database, this, DeliveryDate, customer?.Currency);
         foreach (var line in Lines ?? [])
             if (database.SingleOrDefault<InventoryItem>(line?.Item) is { } item && line.Qty.HasValue)
-            {
-                var delivered = posting.Add(AccountKeys.InventoryOnHand, 0);
-                delivered.Item = delivered.InventoryItem = item;
-                delivered.Qty = line.Qty;
-                delivered.TransactionLine = line;
-            }
+                foreach (var qty in new[] { line.Qty, -line.Qty })
+                {
+                    var delivered = posting.Add(AccountKeys.InventoryOnHand, 0);
+                    (delivered.Item, delivered.InventoryItem, delivered.Qty, delivered.TransactionLine) = (item, item, qty, line);
+                }
+        // Every second line is the goods leaving stock.
+        var leaving = posting.Lines.Where((x, i) => i % 2 == 1).ToArray();
         var order = database.SingleOrDefault<SalesOrder>(SalesOrder);
+        var location = database.SingleOrDefault<InventoryLocation>(InventoryLocation);
         return posting.Finish(x =>
         {
-            x.Customer = customer;
+            x.Customer = leaving.Contains(x) ? null : customer;
             x.Contact = customer?.Name;
             x.SalesOrder = order;
+            x.DeliveryNote = this;
+            x.InventoryLocation = location;
         });
     }
 }

@@ -45,9 +45,10 @@ public class GoodsReceipt : Transaction
     public override bool IsGeneralLedgerTransaction() => false;
 
     /// <summary>
-    /// One line of no amount for each inventory item received, its quantity negative for the
-    /// supplier: a purchase invoice of the item posts it positive, and an order it is for
-    /// positive, so the sums give what is left to receive.
+    /// Two lines of no amount for each inventory item received: one of the supplier, its quantity
+    /// negative (a purchase invoice of the item posts it positive, and an order it is for
+    /// positive, so the sums give what is left to receive), and the goods arriving in stock at the
+    /// receipt's location, of no supplier, its quantity positive.
     /// </summary>
     public override GeneralLedgerTransaction[] GetGeneralLedgerTransactions(Database database)
     {
@@ -55,19 +56,22 @@ public class GoodsReceipt : Transaction
         var posting = new Posting(database, this, Date, supplier?.Currency);
         foreach (var line in Lines ?? [])
             if (database.SingleOrDefault<InventoryItem>(line?.Item) is { } item && line.Qty.HasValue)
-            {
-                var received = posting.Add(AccountKeys.InventoryOnHand, 0);
-                received.Item = received.InventoryItem = item;
-                received.Qty = -line.Qty;
-                received.TransactionLine = line;
-            }
+                foreach (var qty in new[] { -line.Qty, line.Qty })
+                {
+                    var received = posting.Add(AccountKeys.InventoryOnHand, 0);
+                    (received.Item, received.InventoryItem, received.Qty, received.TransactionLine) = (item, item, qty, line);
+                }
+        // Every second line is the goods arriving in stock.
+        var arriving = posting.Lines.Where((x, i) => i % 2 == 1).ToArray();
         var order = database.SingleOrDefault<PurchaseOrder>(PurchaseOrder);
+        var location = database.SingleOrDefault<InventoryLocation>(InventoryLocation);
         return posting.Finish(x =>
         {
-            x.Supplier = supplier;
+            x.Supplier = arriving.Contains(x) ? null : supplier;
             x.Contact = supplier?.Name;
             x.GoodsReceipt = this;
             x.PurchaseOrder = order;
+            x.InventoryLocation = location;
         });
     }
 }

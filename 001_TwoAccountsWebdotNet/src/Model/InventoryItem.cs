@@ -15,6 +15,14 @@ public class InventoryItem : NamedObject, IItem
     [ProtoMember(10)] public decimal DefaultSalesUnitPrice;
     [ProtoMember(11)] public Guid? DefaultTaxCode;
     [ProtoMember(12)] public decimal DefaultPurchaseUnitPrice;
+    [ProtoMember(13)] public bool Inactive;
+    /// <summary>Purchases count in stock when goods receipts receive them, sales when delivery notes deliver them.</summary>
+    [ProtoMember(14)] public bool TrackQuantityToReceive;
+    [ProtoMember(15)] public bool TrackQuantityToDeliver;
+    /// <summary>Where the item comes in production: above every component of the production orders that make it; none is 1.</summary>
+    [ProtoMember(16)] public int? ProductionStage;
+
+    public string ItemName => Name;
 
     Guid IItem.Key => Key;
 

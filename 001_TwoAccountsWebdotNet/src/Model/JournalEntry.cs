@@ -52,6 +52,7 @@ public class JournalEntry : Transaction
                 entry.Supplier = database.SingleOrDefault<Supplier>(line.AccountsPayableSupplier);
                 entry.Item = entry.InventoryItem = database.SingleOrDefault<InventoryItem>(line.InventoryItem);
                 entry.Qty = line.Qty;
+                entry.InventoryLocation = database.SingleOrDefault<InventoryLocation>(line.InventoryLocation);
             }
         return posting.Finish(x => x.Contact = x.Customer?.Name ?? x.Supplier?.Name);
     }

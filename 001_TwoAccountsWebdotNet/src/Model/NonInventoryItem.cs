@@ -14,6 +14,10 @@ public class NonInventoryItem : NamedObject, IItem
     [ProtoMember(9)] public decimal DefaultPurchaseUnitPrice;
     [ProtoMember(10)] public Guid? Obsolete_PurchaseTaxCode;
     [ProtoMember(11)] public Guid? Obsolete_Division;
+    [ProtoMember(12)] public bool HasDefaultLineDescription;
+    [ProtoMember(13)] public string UnitName;
+    [ProtoMember(14)] public bool HasDefaultSalesUnitPrice;
+    [ProtoMember(15)] public bool HasDefaultPurchaseUnitPrice;
 
     Guid IItem.Key => Key;
 

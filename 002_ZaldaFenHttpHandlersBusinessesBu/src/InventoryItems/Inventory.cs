@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
-using TwoAccountsWebdotNet.Http;
-using TwoAccountsWebdotNet.Http.Responses;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Query;
+using GeneralLedger = TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems

@@ -2,11 +2,10 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
-using LanlaToWebdotNet.Extensions;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet.Globalization;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems
 {

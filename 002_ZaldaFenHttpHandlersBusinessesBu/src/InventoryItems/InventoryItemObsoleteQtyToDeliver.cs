@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Table = HttpHandler.Table;
 using ProtoBuf;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
@@ -16,7 +15,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems
     /// when adding fields.
     /// </summary>
     [ProtoContract]
-    sealed class InventoryItemObsoleteQtyToDeliver : ZaldaFen.Table
+    sealed class InventoryItemObsoleteQtyToDeliver : Table
     {
         [ProtoMember(1)] public Guid InventoryItem;
         internal override string? GetTitle() => ApplicationData.Get(FileID)?.SingleOrDefault<InventoryItem>(InventoryItem)?.NameWithCode + " — " + Strings.QtyToDeliver;
@@ -56,7 +55,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems
     /// so row order decides the figures shown.
     /// </summary>
     [ProtoContract]
-    sealed class InventoryItemObsoleteQtyToDeliverTransactions : ZaldaFen.Table
+    sealed class InventoryItemObsoleteQtyToDeliverTransactions : Table
     {
         [ProtoMember(1)] public Guid InventoryItem;
         [ProtoMember(2)] public Guid Customer;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Table = HttpHandler.Table;
 using ProtoBuf;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
@@ -15,7 +14,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems
     /// transaction list. ProtoMember numbers must stay stable.
     /// </summary>
     [ProtoContract]
-    sealed class InventoryItemObsoleteQtyToReceive : ZaldaFen.Table
+    sealed class InventoryItemObsoleteQtyToReceive : Table
     {
         [ProtoMember(1)] public Guid InventoryItem;
         internal override string? GetTitle() => ApplicationData.Get(FileID)?.SingleOrDefault<InventoryItem>(InventoryItem)?.NameWithCode + " — " + Strings.QtyToReceive;
@@ -58,7 +57,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems
     /// decides the running figures.
     /// </summary>
     [ProtoContract]
-    sealed class InventoryItemObsoleteQtyToReceiveTransactions : ZaldaFen.Table
+    sealed class InventoryItemObsoleteQtyToReceiveTransactions : Table
     {
         [ProtoMember(1)] public Guid InventoryItem;
         [ProtoMember(2)] public Guid Supplier;

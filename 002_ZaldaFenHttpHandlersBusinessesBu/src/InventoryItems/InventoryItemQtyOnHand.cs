@@ -5,9 +5,6 @@ using Newtonsoft.Json;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
 using GeneralLedger = TwoAccountsWebdotNet.Query.GeneralLedger;
-using NakedObjects;
-using NakedObjectsWithColumnTotals;
-using NakedObjectsWithRunningTotals;
 using ProtoBuf;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems
@@ -100,7 +97,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems
 
             // A form is opened on the source transaction, not on the ledger line. Several rows
             // from one transaction therefore open the same transaction.
-            var forms = rows.Select(x => Form.GetEdit(x.Transaction, FileID, referrer)).ToArray();
+            var forms = rows.Select(x => ZaldaFen.HttpHandlers.Businesses.Business.Form.GetEdit(x.Transaction, FileID, referrer)).ToArray();
 
             return forms;
         }

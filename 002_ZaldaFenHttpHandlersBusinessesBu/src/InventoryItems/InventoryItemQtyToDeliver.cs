@@ -1,14 +1,8 @@
-using NakedObjects;
-using NakedObjects.MenusAndParameters;
-using NakedObjectsWithCustomFields;
-using NakedObjectsWithSorting;
-using NakedObjectsWithColumnTotals;
 using ProtoBuf;
 using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Data.Common;
-using TwoAccountsWebdotNet.Apis.HttpFramework;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
 using TwoAccountsWebdotNet;
@@ -16,21 +10,15 @@ using TwoAccountsWebdotNet.Attributes;
 using ZaldaFen.Attributes;
 using System.Dynamic;
 using ZaldaFen.HttpHandlers.Businesses.Business.Customers;
-using ZaldaFen.HttpHandlers.Businesses.Business.Purchases;
 using ZaldaFen.HttpHandlers.Businesses.Business.SalesOrders;
 using ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems;
-using ZaldaFen.HttpHandlers.Businesses.Business.Assemblies;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Extensions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Newtonsoft.Json.Linq;
 using Google.Apis.Drive.v3;
-using ZaldaFen.Interfaces;
-using TwoAccountsWebdotNet.Extensions;
 using MimeKit;
-using TwoAccountsWebdotNet.Framework;
-using TwoAccountsWebdotNet.Interfaces;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems {
     [ProtoContract]
@@ -76,7 +64,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems {
             // Ledger quantities come out negative for both orders and deliveries, so both are
             // negated here. Item2 is quantity ordered, Item3 quantity delivered; a row with
             // deliveries but no order lines shows 0 ordered.
-            context.Set(salesOrders.Select(x => new Tuple<SalesOrder, decimal, decimal>(x.Key, x.Value * -1, (deliveryNotes.TryGetValue(x.Key.Key, out decimal value) ? value * -1 : 0))).ToArray());
+            context.Set<Array>(salesOrders.Select(x => new Tuple<SalesOrder, decimal, decimal>(x.Key, x.Value * -1, (deliveryNotes.TryGetValue(x.Key.Key, out decimal value) ? value * -1 : 0))).ToArray());
 
             base.InnerGet4(context);
         }

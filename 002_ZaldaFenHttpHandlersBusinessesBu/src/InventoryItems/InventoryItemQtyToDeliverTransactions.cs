@@ -1,4 +1,3 @@
-using NakedObjects;
 using System;
 using System.Linq;
 using TwoAccountsWebdotNet;

@@ -1,4 +1,3 @@
-using NakedObjects;
 using Newtonsoft.Json;
 using System;
 using System.Linq;

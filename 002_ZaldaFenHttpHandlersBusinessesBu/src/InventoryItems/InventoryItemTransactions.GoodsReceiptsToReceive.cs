@@ -1,6 +1,3 @@
-using NakedObjects;
-using NakedObjects.Parser;
-using NakedObjects.Services;
 using Newtonsoft.Json;
 using ProtoBuf;
 using System;
@@ -8,13 +5,6 @@ using System.Linq;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
-using TwoAccountsWebdotNet.Query.Sales;
-using ZaldaFen.HttpHandlers.Businesses.Business.Invoices;
-using NakedObjectsWithCustomFields;
-using TwoAccountsWebdotNet.Query.Inventory;
-using NakedObjectsWithSearch;
-using NakedObjectsWithSorting;
-using NakedObjectsWithColumnTotals;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.HttpHandlers.Businesses.Business.GoodsReceipts;
 

@@ -1,24 +1,16 @@
 using System;
-using NakedObjects;
 using System.Linq;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;
 using ProtoBuf;
-using SerializationProxies = global::ProtoBuf.Meta.SerializationProxies;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query;
-using LanlaToWebdotNet.Query.GeneralLedger;
-using LanlaToWebdotNet.Query.ProfitAndLoss;
-using LanlaToWebdotNet.Query.Reconciling;
-using LanlaToWebdotNet.Query.Maintenance;
-using LanlaToWebdotNet.Query.Stock;
-using LanlaToWebdotNet.Query.Payroll;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using Globalization = TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Attributes;
-using ZaldaFen.Handlers;
 using ZaldaFen.Extensions;
-using LanlaToClassic.Components;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryWriteOffs
 {

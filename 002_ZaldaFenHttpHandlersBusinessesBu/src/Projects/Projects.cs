@@ -19,7 +19,7 @@ sealed class Projects : NakedObjectsWithAutomaticRows<Project>
 {
     GeneralLedgerTransaction[] ledger;
 
-    GeneralLedgerTransaction[] Ledger() => ledger ??= new GeneralLedger(FileID).Where(x => x.Project != null && x.ProfitAndLossAccount != null).ToArray();
+    GeneralLedgerTransaction[] Ledger() => ledger ??= new GeneralLedger(FileID).CalculateInventoryCostOfGoodsSold().Where(x => x.Project != null && x.ProfitAndLossAccount != null).ToArray();
 
     [Default]
     [Guid("a221881b-89f5-4ecd-a4bf-a53f3be36662")]
@@ -57,7 +57,8 @@ sealed class Projects : NakedObjectsWithAutomaticRows<Project>
 
     protected override void WriteCell(Column column, object row)
     {
-        using (column.MergeTag == nameof(Strings.Income) ? A(new ProjectIncomeTransactions { FileID = FileID, Project = ((Project)row).Key, Referrer = ToUrl() }.ToUrl()) : null)
+        using (column.MergeTag == nameof(Strings.Income) ? A(new ProjectIncomeTransactions { FileID = FileID, Project = ((Project)row).Key, Referrer = ToUrl() }.ToUrl())
+            : column.MergeTag == nameof(GetIncurredCosts)[3..] ? A(new ProjectIncurredCostTransactions { FileID = FileID, Project = ((Project)row).Key, Referrer = ToUrl() }.ToUrl()) : null)
             base.WriteCell(column, row);
     }
 }

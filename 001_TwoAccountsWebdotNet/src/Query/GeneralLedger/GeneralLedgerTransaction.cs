@@ -82,6 +82,7 @@ public class GeneralLedgerTransaction
     /// <summary>The purchase order a line belongs to: its own, or the one a goods receipt is for.</summary>
     public PurchaseOrder PurchaseOrder;
     public GoodsReceipt GoodsReceipt;
+    public DeliveryNote DeliveryNote;
     public Receipt Receipt;
     public InventoryWriteOff InventoryWriteOff;
     public InventoryTransfer InventoryTransfer;

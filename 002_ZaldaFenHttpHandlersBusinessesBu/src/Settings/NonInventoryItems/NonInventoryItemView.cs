@@ -6,7 +6,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.NonInventoryItems
     /// Read-only view of a non-inventory item; editing opens a form on the same file and key.
     /// </summary>
     [ProtoContract]
-    sealed class NonInventoryItemView : NakedView<LanlaToWebdotNet.Model.NonInventoryItem>
+    sealed class NonInventoryItemView : NakedView<TwoAccountsWebdotNet.Model.NonInventoryItem>
     {
         protected override Form GetEditHandler() => new NonInventoryItemForm { FileID = FileID, Key = Key };
         protected override bool CanHaveAttachments() => true;

@@ -1,11 +1,10 @@
-using NakedObjects;
 using ProtoBuf;
 using System;
 using System.Linq;
 using ZaldaFen.Attributes;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
-using static LanlaToWebdotNet.Globalization.Strings;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using static TwoAccountsWebdotNet.Globalization.Strings;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.NonInventoryItems
 {
@@ -16,7 +15,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.NonInventoryItems
     [ProtoContract]
     [NamespaceEntry]
     [Guid("188cbfa3-b79b-413d-b718-7d71bb5ce13a")]
-    [LanlaToWebdotNet.Attributes.Title(nameof(NonInventoryItems))]
+    [TwoAccountsWebdotNet.Attributes.Title(nameof(NonInventoryItems))]
     [SettingsItemScreenshot("fa-th", nameof(NonInventoryItems))]
     sealed class NonInventoryItems : NakedObjectsWithAutomaticRows<NonInventoryItem>
     {
