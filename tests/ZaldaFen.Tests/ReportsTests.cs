@@ -15,7 +15,8 @@ public class ReportsTests(Server server)
     {
         var page = await server.Client.GetStringAsync(new Reports { FileID = await NewBusiness() }.ToUrl());
         foreach (var name in new[] { "TrialBalance", "BalanceSheet", "ProfitAndLossStatement", "CashFlowStatement", "GeneralLedgerTransactions" })
-            Assert.Contains($"<li>{TwoAccountsWebdotNet.Globalization.Strings.GetPropertyValue(name)}</li>", page);
+            // A report that is built links its list.
+            Assert.Matches($"<li>(<a [^>]*>)?{System.Text.RegularExpressions.Regex.Escape(TwoAccountsWebdotNet.Globalization.Strings.GetPropertyValue(name))}(</a>)?</li>", page);
         Assert.Equal(Reports.Names.Length, System.Text.RegularExpressions.Regex.Matches(page[page.IndexOf("</h1>")..], "<li>").Count);
     }
 }

@@ -20,6 +20,7 @@ public static class GeneralLedgerAccounts
         () => new BalanceSheetAccount { Key = AccountKeys.IntangibleAssets, Name = Globalization.Strings.GetPropertyValue("IntangibleAssetsAtCost"), Group = ChartOfAccountGroups.Assets },
         () => new BalanceSheetAccount { Key = AccountKeys.IntangibleAssetsAccumulatedAmortization, Name = Globalization.Strings.GetPropertyValue("IntangibleAssetsAccumulatedAmortization"), Group = ChartOfAccountGroups.Assets },
         () => new BalanceSheetAccount { Key = AccountKeys.Investments, Name = Globalization.Strings.GetPropertyValue("InvestmentsAtCost"), Group = ChartOfAccountGroups.Assets },
+        () => new BalanceSheetInterdivisionalLoan { Key = Model.Object.GetGuidByType(typeof(BalanceSheetInterdivisionalLoan)), Group = ChartOfAccountGroups.Assets },
         () => new BalanceSheetInvestmentsMarketValueIncrement { Key = Model.Object.GetGuidByType(typeof(BalanceSheetInvestmentsMarketValueIncrement)), Group = ChartOfAccountGroups.Assets },
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.Depreciation, Name = Globalization.Strings.GetPropertyValue("Depreciation") },
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.Amortization, Name = Globalization.Strings.GetPropertyValue("Amortization") },

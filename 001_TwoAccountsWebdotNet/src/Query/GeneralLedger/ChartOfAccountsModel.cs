@@ -41,7 +41,9 @@ public class ChartOfAccountsModel
         // The accounts the revaluation of foreign currency balances posts to are used too.
         var used = new GeneralLedger(database).RevaluateForeignExchangeAccounts().SelectMany(x => new[] { x.GeneralLedgerAccount.Key, x.BalanceSheetAccount.Key }).ToHashSet();
         var stored = database.OfType<IGeneralLedgerAccount>().Select(x => x.Key).ToHashSet();
-        var accounts = GeneralLedgerAccounts.GetAccounts(database).Where(x => stored.Contains(x.Key) || used.Contains(x.Key)).ToArray();
+        // A business with divisions has the interdivisional loan, which the statements of a division work out.
+        var divisions = database.OfType<Division>().Any();
+        var accounts = GeneralLedgerAccounts.GetAccounts(database).Where(x => stored.Contains(x.Key) || used.Contains(x.Key) || (divisions && x is BalanceSheetInterdivisionalLoan)).ToArray();
         var balanceSheetGroups = database.OfType<BalanceSheetGroup>();
         var profitAndLossGroups = database.OfType<ProfitAndLossStatementGroup>();
 

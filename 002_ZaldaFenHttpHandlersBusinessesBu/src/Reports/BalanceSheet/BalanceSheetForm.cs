@@ -1,5 +1,5 @@
 using ProtoBuf;
-using LanlaToWebdotNet.Attributes;
+using TwoAccountsWebdotNet.Attributes;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.BalanceSheet
 {
@@ -8,7 +8,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.BalanceSheet
 	/// </summary>
 	[ProtoContract]
 	[Title("BalanceSheet", "Edit")]
-	sealed class BalanceSheetForm : NakedVueForm<LanlaToWebdotNet.Model.BalanceSheet>
+	sealed class BalanceSheetForm : NakedVueForm<TwoAccountsWebdotNet.Model.BalanceSheet>
 	{
 	}
 }

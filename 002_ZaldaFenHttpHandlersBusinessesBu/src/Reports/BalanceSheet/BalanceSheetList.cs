@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProtoBuf;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet;
-using Model = LanlaToWebdotNet.Model;
-using Globalization = LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet;
+using Globalization = TwoAccountsWebdotNet.Globalization;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.BalanceSheet
 {

@@ -1,7 +1,7 @@
 using ProtoBuf;
 using ZaldaFen.HttpHandlers.Businesses.Business.Summary;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.BalanceSheet
 {

@@ -6,6 +6,8 @@ using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet.Model.Master;
+using Master = TwoAccountsWebdotNet.Model.Master;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
 			

@@ -1,6 +1,6 @@
 using ProtoBuf;
-using LanlaToWebdotNet.Model;
-using static LanlaToWebdotNet.Globalization.Strings;
+using TwoAccountsWebdotNet.Model;
+using static TwoAccountsWebdotNet.Globalization.Strings;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerTransactions
 {
@@ -9,7 +9,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerTransac
     /// GeneralLedgerTransactions model.
     /// </summary>
     [ProtoContract]
-    sealed class GeneralLedgerTransactionsForm : NakedVueForm<LanlaToWebdotNet.Model.GeneralLedgerTransactions>
+    sealed class GeneralLedgerTransactionsForm : NakedVueForm<TwoAccountsWebdotNet.Model.GeneralLedgerTransactions>
     {
     }
 }

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Query.GeneralLedger;
-using static LanlaToWebdotNet.Globalization.Strings;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
+using static TwoAccountsWebdotNet.Globalization.Strings;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerTransactions
 {
@@ -13,7 +13,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerTransac
     {
         internal override string GetTitle()
         {
-            return LanlaToWebdotNet.Globalization.Strings.GeneralLedgerTransactions;
+            return TwoAccountsWebdotNet.Globalization.Strings.GeneralLedgerTransactions;
         }
 
         protected override Column[] GetColumns()
@@ -43,7 +43,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerTransac
             var generalLedgerAccounts = new ChartOfAccountsModel(FileID).GetAllGroups().SelectMany(x => x.GetAllAccounts()).ToDictionary(x => x.Key);
             // Saved reports are listed oldest first by FromDate. Each row links to the form for
             // editing and to the view for display.
-            return ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.GeneralLedgerTransactions>()
+            return ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.GeneralLedgerTransactions>()
                 .OrderBy(x => x.FromDate)
                 .Select(x => new Row
                 {

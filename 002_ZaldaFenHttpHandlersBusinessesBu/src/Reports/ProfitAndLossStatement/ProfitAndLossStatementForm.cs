@@ -1,6 +1,4 @@
-using LanlaToWebdotNet.Extensions;
-using LanlaToWebdotNet.HttpData;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStatement
 {
@@ -8,7 +6,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStateme
     /// A form with no members of its own; all behaviour comes from NakedVueForm.
     /// </summary>
     [ProtoBuf.ProtoContract]
-    internal sealed class ProfitAndLossStatementForm : NakedVueForm<LanlaToWebdotNet.Model.ProfitAndLossStatement>
+    internal sealed class ProfitAndLossStatementForm : NakedVueForm<TwoAccountsWebdotNet.Model.ProfitAndLossStatement>
     {
     }
 }

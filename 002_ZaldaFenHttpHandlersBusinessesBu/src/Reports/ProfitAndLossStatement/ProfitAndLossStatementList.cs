@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Extensions;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.HttpData;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStatement
 {
@@ -32,7 +30,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStateme
             // The list is sorted by the first period's FromDate, while the From and To columns
             // show the earliest and latest dates across all periods. Reports with null Periods
             // sort as null and show empty dates.
-            return ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.ProfitAndLossStatement>().OrderBy(x => x.Periods?[0].FromDate).Select(x => new Row()
+            return ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.ProfitAndLossStatement>().OrderBy(x => x.Periods?[0].FromDate).Select(x => new Row()
             {
                 Edit = new ProfitAndLossStatementForm() { FileID = FileID, Key = x.Key },
                 View = new ProfitAndLossStatementView() { FileID = FileID, Key = x.Key },
@@ -40,7 +38,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStateme
                             {
                                 new Cell() { Value = x.Periods?.Min(p => p.FromDate) },
                                 new Cell() { Value = x.Periods?.Max(p => p.ToDate) },
-                                new Cell() { Value = !accountingMethod ? null : x.AccountingMethod is LanlaToWebdotNet.Model.Enums.AccountingBasis.AccrualBasis ? Strings.AccrualBasis : Strings.CashBasis},
+                                new Cell() { Value = !accountingMethod ? null : x.AccountingMethod is TwoAccountsWebdotNet.Model.Enums.AccountingBasis.AccrualBasis ? Strings.AccrualBasis : Strings.CashBasis},
                                 new Cell() { Value = x.Description },
                             }
             }).ToArray();

@@ -1,10 +1,6 @@
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Extensions;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.HttpData;
-using LanlaToWebdotNet.Model;
-using ZaldaFen.HttpHandlers.Businesses.Business.IncomesAndExpenses.Expenses;
-using ZaldaFen.HttpHandlers.Businesses.Business.IncomesAndExpenses.Incomes;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.HttpHandlers.Businesses.Business.Summary;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStatement

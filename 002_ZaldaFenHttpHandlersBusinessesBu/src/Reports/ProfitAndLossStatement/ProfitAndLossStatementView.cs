@@ -7,6 +7,7 @@ using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Model.Enums;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
+using Query = TwoAccountsWebdotNet.Query;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStatement
 {
@@ -172,6 +173,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStateme
                     output.Rows.Add(row);
                 }
             }
+
+            // The statement ends in the net profit, the total of the rows above, when the chart of
+            // accounts gives it no subtotal to end in.
+            if (output.Rows.LastOrDefault() is not TotalRow)
+                output.Rows.Add(new TotalRow { Name = Strings.Net_profit_loss });
 
             output.Footer = report.Footer;
 

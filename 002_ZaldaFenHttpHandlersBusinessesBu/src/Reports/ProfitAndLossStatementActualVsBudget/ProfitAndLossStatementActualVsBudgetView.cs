@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Extensions;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.HttpData;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Native;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStatementActualVsBudget
@@ -17,7 +14,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStateme
     /// actual, budget, percentage of budget used and remaining budget.
     /// </summary>
     [ProtoBuf.ProtoContract]
-    internal sealed class ProfitAndLossStatementActualVsBudgetView : Report2<LanlaToWebdotNet.Model.ProfitAndLossStatementActualVsBudget>
+    internal sealed class ProfitAndLossStatementActualVsBudgetView : Report2<TwoAccountsWebdotNet.Model.ProfitAndLossStatementActualVsBudget>
     {
         public override string Name => Strings.ProfitAndLossStatementActualVsBudget;
 
@@ -25,7 +22,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStateme
 
         public override BusinessTemplate ParentHandler => new ProfitAndLossStatementActualVsBudgetList() { FileID = FileID };
 
-        public override ViewModel GetViewModel(LanlaToWebdotNet.Model.ProfitAndLossStatementActualVsBudget report)
+        public override ViewModel GetViewModel(TwoAccountsWebdotNet.Model.ProfitAndLossStatementActualVsBudget report)
         {
             var viewModel = new ViewModel()
             {
@@ -55,7 +52,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStateme
             // Postings for cost of goods sold, asset disposals, realized investment gains and
             // foreign exchange revaluation are generated before filtering, so they count toward
             // the period totals.
-            var statement = new LanlaToWebdotNet.Query.GeneralLedger.GeneralLedger(FileID)
+            var statement = new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger(FileID)
                 .CalculateInventoryCostOfGoodsSold()
                 .DisposeFixedAssets()
                 .DisposeIntangibleAssets()
@@ -64,7 +61,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStateme
 
             // Cash basis first matches invoices to payments, then converts them, so revenue and
             // expenses land on the payment date rather than the invoice date.
-            if (report.AccountingMethod is LanlaToWebdotNet.Model.Enums.AccountingBasis.CashBasis)
+            if (report.AccountingMethod is TwoAccountsWebdotNet.Model.Enums.AccountingBasis.CashBasis)
             {
                 // The conversion window starts the day before FromDate, so the day just before the
                 // report period is included as the opening point for the conversion.
@@ -114,6 +111,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStateme
                 }
             }
 
+            // The statement ends in the net profit, the total of the rows above, when the chart of
+            // accounts gives it no subtotal to end in.
+            if (viewModel.Rows.LastOrDefault() is not TotalRow)
+                viewModel.Rows.Add(new TotalRow { Name = Strings.Net_profit_loss });
+
             viewModel.Footer = report.Footer;
 
             return viewModel;
@@ -123,7 +125,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStateme
         /// Turns an account into a four-cell row, or a group into a row with its children built
         /// recursively; any other item type throws.
         /// </summary>
-        private BaseRow getRow(ChartOfAccountsModel.Item item, LanlaToWebdotNet.Model.ProfitAndLossStatementActualVsBudget report, Dictionary<Guid, decimal>? baseBalances, bool excludeZeroBalances)
+        private BaseRow getRow(ChartOfAccountsModel.Item item, TwoAccountsWebdotNet.Model.ProfitAndLossStatementActualVsBudget report, Dictionary<Guid, decimal>? baseBalances, bool excludeZeroBalances)
         {
             if (item is ChartOfAccountsModel.Account account)
             {
@@ -165,7 +167,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStateme
                         From = report.FromDate,
                         To = report.ToDate,
                         Division = report.Division,
-                        CashBasis = report.AccountingMethod is LanlaToWebdotNet.Model.Enums.AccountingBasis.CashBasis
+                        CashBasis = report.AccountingMethod is TwoAccountsWebdotNet.Model.Enums.AccountingBasis.CashBasis
                     }
                 });
                 row.Cells.Add(new Cell() { Value = budget });

@@ -4,13 +4,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Extensions;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Enums;
-using LanlaToWebdotNet.Model.Master;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet.Model.Master;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TrialBalance
@@ -20,7 +19,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TrialBalance
     /// first, then a net profit row, then balance sheet accounts.
     /// </summary>
     [ProtoContract]
-    internal sealed class TrialBalanceView : Report2<LanlaToWebdotNet.Model.TrialBalance>
+    internal sealed class TrialBalanceView : Report2<TwoAccountsWebdotNet.Model.TrialBalance>
     {
         public override string Name
         {
@@ -46,7 +45,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TrialBalance
             }
         }
 
-        public override Report2.ViewModel GetViewModel(LanlaToWebdotNet.Model.TrialBalance report)
+        public override Report2.ViewModel GetViewModel(TwoAccountsWebdotNet.Model.TrialBalance report)
         {
             var vm = new Report2.ViewModel();
 
@@ -158,7 +157,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TrialBalance
                 {
                     // Add throws if the interdivisional loan key already has transactions in this
                     // period's balances.
-                    baseBoalances1[i].Add(LanlaToWebdotNet.Model.Object.GetGuidByType(typeof(BalanceSheetInterdivisionalLoan)), debit * -1m);
+                    baseBoalances1[i].Add(TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(BalanceSheetInterdivisionalLoan)), debit * -1m);
                 }
             }
 
@@ -195,7 +194,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TrialBalance
         /// suspense account whose cells are all empty, and throws for an item that is neither an
         /// account nor a group.
         /// </summary>
-        private Report2.BaseRow getProfitAndLossRow(ChartOfAccountsModel.Item item, LanlaToWebdotNet.Model.TrialBalance.Period[] periods, Dictionary<Guid, decimal>[] baseBalances, AccountingBasis accountingBasis, bool showAccountCodes, bool includeFromDate, bool excludeZeroBalances)
+        private Report2.BaseRow getProfitAndLossRow(ChartOfAccountsModel.Item item, TwoAccountsWebdotNet.Model.TrialBalance.Period[] periods, Dictionary<Guid, decimal>[] baseBalances, AccountingBasis accountingBasis, bool showAccountCodes, bool includeFromDate, bool excludeZeroBalances)
         {
             if (item is ChartOfAccountsModel.Account)
             {
@@ -279,7 +278,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TrialBalance
         /// account. The caller passes includeFromDate false, so drill-down shows all history up to
         /// the period end.
         /// </summary>
-        private Report2.BaseRow getBalanceSheetRow(ChartOfAccountsModel.Item item, LanlaToWebdotNet.Model.TrialBalance.Period[] periods, Dictionary<Guid, decimal>[] baseBalances, AccountingBasis accountingBasis, bool showAccountCodes, bool includeFromDate, bool excludeZeroBalances)
+        private Report2.BaseRow getBalanceSheetRow(ChartOfAccountsModel.Item item, TwoAccountsWebdotNet.Model.TrialBalance.Period[] periods, Dictionary<Guid, decimal>[] baseBalances, AccountingBasis accountingBasis, bool showAccountCodes, bool includeFromDate, bool excludeZeroBalances)
         {
             if (item is ChartOfAccountsModel.Account)
             {
