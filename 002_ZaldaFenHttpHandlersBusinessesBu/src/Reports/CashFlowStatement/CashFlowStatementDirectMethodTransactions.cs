@@ -2,10 +2,10 @@ using ProtoBuf;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Enums;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using UbiquityDotNetRemotingInterfaces;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement

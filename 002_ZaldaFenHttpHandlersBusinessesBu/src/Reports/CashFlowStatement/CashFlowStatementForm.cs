@@ -1,8 +1,8 @@
 using HttpFramework;
 using ProtoBuf;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Currencies;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Currencies;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement;
 
@@ -10,6 +10,6 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement;
 /// Create and edit form for a saved cash flow statement; a null Key means a new one.
 /// </summary>
 [ProtoContract]
-internal sealed class CashFlowStatementForm : NakedVueForm<LanlaToWebdotNet.Model.CashFlowStatement>
+internal sealed class CashFlowStatementForm : NakedVueForm<TwoAccountsWebdotNet.Model.CashFlowStatement>
 {
 }

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using HttpFramework;
 using ProtoBuf;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement;
 

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using HttpFramework;
 using ProtoBuf;
-using LanlaToWebdotNet.Query;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet.Query;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement;
 

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using HttpFramework;
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement;
 
@@ -53,7 +53,7 @@ internal sealed class CashFlowStatementList : Table
 	{
 		// Orders by the first period's start, which may differ from the earliest start shown in
 		// the From column; statements with no periods sort as null.
-		return ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.CashFlowStatement>().OrderBy(x => x.Periods?[0].FromDate).Select(x => new Row
+		return ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.CashFlowStatement>().OrderBy(x => x.Periods?[0].FromDate).Select(x => new Row
 		{
 			Edit = new CashFlowStatementForm
 			{

@@ -1,5 +1,5 @@
-using LanlaToWebdotNet.Attributes;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Attributes;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSheet
 {
@@ -8,7 +8,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSh
 	/// </summary>
 	[ProtoBuf.ProtoContract()]
 	[Title( "ConsolidateBalanceSheet", "Edit" )]
-	sealed class ConsolidateBalanceSheetForm : NakedVueForm<LanlaToWebdotNet.Model.ConsolidateBalanceSheet>
+	sealed class ConsolidateBalanceSheetForm : NakedVueForm<TwoAccountsWebdotNet.Model.ConsolidateBalanceSheet>
 	{
 	}
 }

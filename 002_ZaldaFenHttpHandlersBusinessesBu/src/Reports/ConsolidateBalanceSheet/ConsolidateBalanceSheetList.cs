@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Attributes;
-using LanlaToWebdotNet.Extensions;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Attributes;
+using TwoAccountsWebdotNet.Extensions;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Enums;
 using Table = ZaldaFen.HttpHandlers.Businesses.Business.InventoryAccess.Table;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSheet
@@ -52,7 +52,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSh
 
 			// Periods[0] is read for ordering and display, so every report must have at least one
 			// period.
-			return ( from x in ApplicationData.Get( FileID ).OfType<LanlaToWebdotNet.Model.ConsolidateBalanceSheet>().OrderBy( x => x.Periods[ 0 ].Date )
+			return ( from x in ApplicationData.Get( FileID ).OfType<TwoAccountsWebdotNet.Model.ConsolidateBalanceSheet>().OrderBy( x => x.Periods[ 0 ].Date )
 					 select new Row
 					 {
 						 Edit = new ConsolidateBalanceSheetForm() { FileID = FileID, Key = x.Key },

@@ -1,19 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Extensions;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Enums;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Extensions;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
 using UbiquityDotNetRemotingInterfaces;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSheet
 {
     [ProtoBuf.ProtoContract]
-    internal sealed class ConsolidateBalanceSheetView : Report2<LanlaToWebdotNet.Model.ConsolidateBalanceSheet>
+    internal sealed class ConsolidateBalanceSheetView : Report2<TwoAccountsWebdotNet.Model.ConsolidateBalanceSheet>
     {
         public override String Name { get { return Strings.ConsolidatedBalanceSheet; } }
 
@@ -27,10 +27,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSh
             get { return new ConsolidateBalanceSheetForm { FileID = FileID, Key = Key }; }
         }
 
-        public override Report2.ViewModel GetViewModel(LanlaToWebdotNet.Model.ConsolidateBalanceSheet report)
+        public override Report2.ViewModel GetViewModel(TwoAccountsWebdotNet.Model.ConsolidateBalanceSheet report)
         {
             ViewModel reportOutput = new ViewModel();
-            if (report.Rounding == LanlaToWebdotNet.Model.Enums.Rounding.NearestCurrencyUnit)
+            if (report.Rounding == TwoAccountsWebdotNet.Model.Enums.Rounding.NearestCurrencyUnit)
             {
                 reportOutput.WholeNumbers = true;
             }
@@ -84,7 +84,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSh
             Dictionary<Guid, Decimal>[] intercompanyBalances = new Dictionary<Guid, Decimal>[report.Periods.Length];
             for(Int32 i = 0; i < report.Periods.Length; i++)
             {
-                LanlaToWebdotNet.Model.ConsolidateBalanceSheet.Period p = report.Periods[i];
+                TwoAccountsWebdotNet.Model.ConsolidateBalanceSheet.Period p = report.Periods[i];
                 // Foreign exchange accounts are revalued separately for each period's date, so two
                 // columns with different dates can show different revaluations of the same
                 // balances.
@@ -104,7 +104,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSh
                 Decimal intercompanyBalance = balances[i].Sum(x => x.Value);
                 if (intercompanyBalance != Decimal.Zero)
                 {
-                    Guid key = LanlaToWebdotNet.Model.Object.GetGuidByType(typeof(BalanceSheetInterdivisionalLoan));
+                    Guid key = TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(BalanceSheetInterdivisionalLoan));
                     // Add throws if the interdivisional loan key already exists in the balances,
                     // which would happen if ledger transactions posted to that account.
                     balances[i].Add(key, -intercompanyBalance);
@@ -161,7 +161,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSh
         /// then Eliminations (only when showConsolidated), then one cell per period, matching the
         /// column order. reverseSign is passed down but never changes any value here.
         /// </summary>
-        private Report2.BaseRow getRow(ChartOfAccountsModel.Item item, LanlaToWebdotNet.Model.ConsolidateBalanceSheet.Period[] periods, Dictionary<Guid, Decimal>[] baseBalances, Dictionary<Guid, Decimal>[] eliminationBalances, AccountingBasis accountingBasis, Boolean showAccountCodes, Guid[] groupsToCollapse, Boolean reverseSign, Boolean excludeZeroBalances, Boolean showConsolidated)
+        private Report2.BaseRow getRow(ChartOfAccountsModel.Item item, TwoAccountsWebdotNet.Model.ConsolidateBalanceSheet.Period[] periods, Dictionary<Guid, Decimal>[] baseBalances, Dictionary<Guid, Decimal>[] eliminationBalances, AccountingBasis accountingBasis, Boolean showAccountCodes, Guid[] groupsToCollapse, Boolean reverseSign, Boolean excludeZeroBalances, Boolean showConsolidated)
         {
             if (item is ChartOfAccountsModel.Account)
             {
@@ -208,14 +208,14 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSh
                     };
                     // The interdivisional loan balance is generated and not posted in the ledger,
                     // so there are no transactions to drill into.
-                    if(item.Key == LanlaToWebdotNet.Model.Object.GetGuidByType(typeof(BalanceSheetInterdivisionalLoan)))
+                    if(item.Key == TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(BalanceSheetInterdivisionalLoan)))
                     {
                         redirect = null;
                     }
                     row.Cells.Add(new Cell { Value = balance, HttpHandler = redirect });
                 }
 
-                if (account.Key == LanlaToWebdotNet.Model.Master.AccountKeys.Suspense)
+                if (account.Key == TwoAccountsWebdotNet.Model.Master.AccountKeys.Suspense)
                 {
                     // The suspense account is hidden only when every cell is zero, including the
                     // consolidated and elimination cells. Otherwise it always shows, even when

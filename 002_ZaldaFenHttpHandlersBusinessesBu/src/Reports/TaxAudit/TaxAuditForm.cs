@@ -1,6 +1,6 @@
 using ProtoBuf;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Globalization;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxAudit
 {
@@ -8,7 +8,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxAudit
     /// Edits a stored TaxAudit; the class body adds nothing to the base form.
     /// </summary>
     [ProtoContract]
-    sealed class TaxAuditForm : NakedVueForm<LanlaToWebdotNet.Model.TaxAudit>
+    sealed class TaxAuditForm : NakedVueForm<TwoAccountsWebdotNet.Model.TaxAudit>
 	{
     }
 }

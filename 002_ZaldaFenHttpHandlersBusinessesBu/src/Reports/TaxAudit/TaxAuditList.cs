@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Globalization;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxAudit
 {
@@ -38,7 +38,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxAudit
 
 
 			// Reports are listed by start date, earliest first.
-			return ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.TaxAudit>()
+			return ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.TaxAudit>()
 				.OrderBy(x => x.FromDate)
 				.Select(x => new Row
 				{
@@ -48,7 +48,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxAudit
 					{
 						new Cell { Value = x.FromDate },
 						new Cell { Value = x.ToDate },
-						new Cell { Value = accountingMethod ? (x.AccountingMethod == LanlaToWebdotNet.Model.Enums.AccountingBasis.Accrual ? Strings.AccrualBasis : Strings.CashBasis) : null },
+						new Cell { Value = accountingMethod ? (x.AccountingMethod == TwoAccountsWebdotNet.Model.Enums.AccountingBasis.Accrual ? Strings.AccrualBasis : Strings.CashBasis) : null },
 						new Cell { Value = x.Description }
 					}
 				})

@@ -3,9 +3,9 @@ using System.Linq;
 using System.Collections.Generic;
 using ProtoBuf;
 using ZaldaFen.Extensions;
-using LanlaToWebdotNet.Query.GeneralLedger;
-using LanlaToWebdotNet.Util;
-using LanlaToWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet.Util;
+using TwoAccountsWebdotNet.Model.Enums;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxAudit
 {
@@ -33,7 +33,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxAudit
 		protected override IEnumerable<GeneralLedgerTransaction> GetTransactions()
 		{
 			GeneralLedger generalLedger = new GeneralLedger(FileID).CalculateInventoryCostOfGoodsSold();
-			if (AccountingBasis == LanlaToWebdotNet.Model.Enums.AccountingBasis.Cash)
+			if (AccountingBasis == TwoAccountsWebdotNet.Model.Enums.AccountingBasis.Cash)
 			{
 				// Cut-offs are the day before From and To itself, the same pair the reconciliation
 				// uses for this period, so drill-down lines agree with the report cell.

@@ -3,22 +3,22 @@ using System.Linq;
 using System.Collections.Generic;
 using ProtoBuf;
 using ZaldaFen.Extensions;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Query.GeneralLedger;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Globalization;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxReconciliation
 {
     [ProtoContract]
-    sealed class TaxReconciliationView : Report2<LanlaToWebdotNet.Model.TaxReconciliation>
+    sealed class TaxReconciliationView : Report2<TwoAccountsWebdotNet.Model.TaxReconciliation>
     {
 		public override string Name => Strings.TaxReconciliation;
 
 		public override BusinessTemplate ParentHandler => new TaxReconciliationList() { FileID = FileID };
 		public override BusinessTemplate EditHandler => new TaxReconciliationForm() { FileID = FileID, Key = Key };
 
-		public override ViewModel GetViewModel(LanlaToWebdotNet.Model.TaxReconciliation report)
+		public override ViewModel GetViewModel(TwoAccountsWebdotNet.Model.TaxReconciliation report)
 		{
 			ViewModel m = new ViewModel();
 
@@ -35,7 +35,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxReconciliation
 			if (ApplicationData.Get(FileID).OfType<SalesInvoice>().Any() || ApplicationData.Get(FileID).OfType<PurchaseInvoice>().Any())
 			{
 				m.Subtitle2 = Strings.AccrualBasis;
-				if (report.AccountingMethod == LanlaToWebdotNet.Model.Enums.AccountingBasis.Cash)
+				if (report.AccountingMethod == TwoAccountsWebdotNet.Model.Enums.AccountingBasis.Cash)
 				{
 					m.Subtitle2 = Strings.CashBasis;
 				}
@@ -65,7 +65,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxReconciliation
 
 			// Cost of goods sold is worked out first so the cash-basis steps see the full ledger.
 			GeneralLedger generalLedger = new GeneralLedger(FileID).CalculateInventoryCostOfGoodsSold();
-			if (report.AccountingMethod == LanlaToWebdotNet.Model.Enums.AccountingBasis.Cash)
+			if (report.AccountingMethod == TwoAccountsWebdotNet.Model.Enums.AccountingBasis.Cash)
 			{
 				// Each conversion follows its matching step, because invoices are converted using
 				// the receipts and payments matched to them.

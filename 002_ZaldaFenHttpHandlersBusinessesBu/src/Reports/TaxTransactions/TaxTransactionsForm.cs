@@ -5,7 +5,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxTransactions
     /// TaxTransactions model.
     /// </summary>
     [ProtoBuf.ProtoContractAttribute]
-    internal sealed class TaxTransactionsForm : NakedVueForm<LanlaToWebdotNet.Model.TaxTransactions>
+    internal sealed class TaxTransactionsForm : NakedVueForm<TwoAccountsWebdotNet.Model.TaxTransactions>
     {
     }
 }

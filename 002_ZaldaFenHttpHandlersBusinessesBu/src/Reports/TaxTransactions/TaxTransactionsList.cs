@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Enums;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxTransactions
 {
@@ -39,7 +39,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxTransactions
             var accountingMethod = ApplicationData.Get(FileID).OfType<SalesInvoice>().Any() || ApplicationData.Get(FileID).OfType<PurchaseInvoice>().Any();
 
             return ApplicationData.Get(FileID)
-                .OfType<LanlaToWebdotNet.Model.TaxTransactions>()
+                .OfType<TwoAccountsWebdotNet.Model.TaxTransactions>()
                 .OrderBy(x => x.FromDate)
                 .Select(x => new Row { 
                     Edit = new TaxTransactionsForm { FileID = FileID, Key = x.Key },

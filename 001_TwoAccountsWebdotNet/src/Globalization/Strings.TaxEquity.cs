@@ -1,0 +1,22 @@
+namespace TwoAccountsWebdotNet.Globalization
+{
+    /// <summary>Texts of the tax, division, equity and cash flow reports.</summary>
+    public static partial class Strings
+    {
+        public static string NewReport => "New Report";
+        public static string AccountingMethod => "Accounting method";
+        public static string AccrualBasis => "Accrual basis";
+        public static string CashBasis => "Cash basis";
+        public static string For_the_period_from_XXX_to_XXX => "For the period from {0} to {1}";
+        public static string TaxTransactions => "Tax Transactions";
+        public static string TaxAudit => "Tax Audit";
+        public static string TaxReconciliation => "Tax Reconciliation";
+        public static string DivisionExceptionReport => "Division Exception Report";
+        public static string NewTaxLiability => "New tax liability";
+        public static string TaxOnSales => "Tax on sales";
+        public static string TaxOnPurchases => "Tax on purchases";
+        public static string OtherMovements => "Other movements";
+        public static string NoTaxCode => "No tax code";
+        public static string NetAmount => "Net amount";
+    }
+}

@@ -1,0 +1,111 @@
+using System.Net;
+using System.Text.RegularExpressions;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Master;
+using ZaldaFen.HttpHandlers.Businesses.Business;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.DivisionExceptionReport;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxTransactions;
+
+/// <summary>
+/// The tax, division, equity and cash flow reports as a user makes them from the Reports tab, in a
+/// business holding, in January and February 2026: a sales invoice (300 net, 30 of 10% tax; 200 of
+/// it in the Shop division) half received in February, a purchase invoice of 50 rent and 5 tax,
+/// a payment of 10 to the tax account, and a journal entry moving 40 from sales to rent.
+/// </summary>
+[Collection(nameof(Server))]
+public class TaxEquityReportsTests(Server server)
+{
+    readonly ProfitAndLossStatementAccount sales = new() { Key = Guid.NewGuid(), Name = "Sales" };
+    readonly ProfitAndLossStatementAccount rent = new() { Key = Guid.NewGuid(), Name = "Rent" };
+    readonly TaxCode vat = new() { Key = Guid.NewGuid(), Name = "VAT 10%", TaxRate = TwoAccountsWebdotNet.Model.Enums.TaxRate.CustomRate, Rate = 10 };
+    readonly BankOrCashAccount bank = new() { Key = Guid.NewGuid(), Name = "Bank" };
+
+    async Task<string> NewBusiness()
+    {
+        var business = await server.NewBusiness();
+        var shop = new Division { Key = Guid.NewGuid(), Name = "Shop" };
+        var customer = new Customer { Key = Guid.NewGuid(), Name = "Acme" };
+        var supplier = new Supplier { Key = Guid.NewGuid(), Name = "Landlord" };
+        var invoice = new SalesInvoice
+        {
+            Key = Guid.NewGuid(), IssueDate = new(2026, 1, 10), Customer = customer.Key, Reference = "INV-1",
+            Lines = [new() { Account = sales.Key, SalesUnitPrice = 200, TaxCode = vat.Key, Division = shop.Key }, new() { Account = sales.Key, SalesUnitPrice = 100, TaxCode = vat.Key }],
+        };
+        ApplicationData.Process(business, [sales, rent, vat, bank, shop, customer, supplier, invoice,
+            new Receipt { Key = Guid.NewGuid(), Date = new(2026, 2, 5), ReceivedIn = bank.Key, Customer = customer.Key, Lines = [new() { Account = AccountKeys.AccountsReceivable, Amount = 165, AccountsReceivableCustomer = customer.Key, AccountsReceivableSalesInvoice = invoice.Key }] },
+            new PurchaseInvoice { Key = Guid.NewGuid(), IssueDate = new(2026, 2, 3), Supplier = supplier.Key, Reference = "PI-1", Lines = [new() { Account = rent.Key, PurchaseUnitPrice = 50, TaxCode = vat.Key }] },
+            new Payment { Key = Guid.NewGuid(), Date = new(2026, 2, 10), PaidFrom = bank.Key, Lines = [new() { Account = AccountKeys.TaxPayable, Amount = 10 }] },
+            new JournalEntry { Key = Guid.NewGuid(), Date = new(2026, 2, 15), Reference = "JE-1", Lines = [new() { Account = rent.Key, Debit = 40 }, new() { Account = sales.Key, Credit = 40 }] }]);
+        return business;
+    }
+
+    static string Path(string url) => url.Split('?')[0];
+
+    static string[] Links(string page) => Regex.Matches(page, "href=\"([^\"]*)\"").Select(x => WebUtility.HtmlDecode(x.Groups[1].Value)).ToArray();
+
+    /// <summary>
+    /// Opens the report's list from the Reports tab, saves a new report through the form its New
+    /// Report button opens, and gives the view its row links to.
+    /// </summary>
+    async Task<(string Url, string Page)> Create(string business, BusinessTemplate list, Form form, string json)
+    {
+        var listUrl = Links(await server.Client.GetStringAsync(new Reports { FileID = business }.ToUrl())).Single(x => Path(x) == Path(list.ToUrl()));
+        Assert.Contains(Path(form.ToUrl()), Links(await server.Client.GetStringAsync(listUrl)).Select(Path));
+        Assert.True((int)(await server.Save(form, json)).StatusCode < 400);
+        var view = Links(await server.Client.GetStringAsync(listUrl)).Last(x => Path(x).EndsWith("-view"));
+        return (view, await server.Client.GetStringAsync(view));
+    }
+
+    /// <summary>The texts of the cells of the report's row of that name that holds figures, each with the link it has (null for none).</summary>
+    static (string Text, string Url)[] Row(string page, string name) => Regex.Matches(page, $@"<tr[^>]*>(?:(?!</tr>).)*?>{Regex.Escape(name)}</td>((?:(?!</tr>).)*)</tr>", RegexOptions.Singleline)
+        .Select(x => Regex.Matches(x.Groups[1].Value, @"<td[^>]*>(?:<a href=""([^""]*)""[^>]*>)?([^<]*)").Select(y => (WebUtility.HtmlDecode(y.Groups[2].Value), y.Groups[1].Success ? WebUtility.HtmlDecode(y.Groups[1].Value) : null)).ToArray())
+        .FirstOrDefault(x => x.Any(y => y.Item1.Trim().Length > 0)) ?? [];
+
+    static string[] Texts(string page, string name) => Row(page, name).Select(x => x.Text).ToArray();
+
+    /// <summary>Saves other options through the report's edit form (the view's Edit button) and gives the view again.</summary>
+    async Task<string> Edit(string view, Form edit, string json)
+    {
+        Assert.Contains(Path(edit.ToUrl()), Links(await server.Client.GetStringAsync(view)).Select(Path));
+        Assert.True((int)(await server.Save(edit, json)).StatusCode < 400);
+        return await server.Client.GetStringAsync(view);
+    }
+
+    // Profit and loss lines of no division: the sales line of 100 and the journal entry, not the Shop's 200.
+    [Fact]
+    public async Task TheDivisionExceptionReportTotalsWhatNamesNoDivision()
+    {
+        var business = await NewBusiness();
+        var (view, page) = await Create(business, new DivisionExceptionReportList { FileID = business }, new DivisionExceptionReportForm { FileID = business }, "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-02-28\"}");
+        Assert.Equal(["140.00 Cr"], Texts(page, "Sales"));
+        Assert.Equal(["90.00 Dr"], Texts(page, "Rent"));
+        var lines = await server.Client.GetStringAsync(Row(page, "Sales")[0].Url);
+        Assert.Contains("INV-1", lines);
+        Assert.Contains("JE-1", lines);
+        Assert.DoesNotContain("200.00", lines);
+
+        var report = Assert.Single(ApplicationData.Get(business).OfType<TwoAccountsWebdotNet.Model.DivisionExceptionReport>());
+        page = await Edit(view, new DivisionExceptionReportForm { FileID = business, Key = report.Key }, "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\"}");
+        Assert.Equal(["100.00 Cr"], Texts(page, "Sales"));
+        Assert.Empty(Row(page, "Rent"));
+    }
+
+    // On accrual basis the invoices' tax as issued; on cash basis only the half of the sales invoice received, when received.
+    [Fact]
+    public async Task TaxTransactionsListTheInvoicesTaxOnEitherBasis()
+    {
+        var business = await NewBusiness();
+        var (view, page) = await Create(business, new TaxTransactionsList { FileID = business }, new TaxTransactionsForm { FileID = business }, "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-02-28\",\"AccountingMethod\":\"AccrualBasis\"}");
+        Assert.Equal(["300.00 Cr", "30.00 Cr"], Texts(page, "01/10/2026 Sales Invoice INV-1"));
+        Assert.Equal(["50.00 Dr", "5.00 Dr"], Texts(page, "02/03/2026 Purchase Invoice PI-1"));
+        Assert.Contains("INV-1", await server.Client.GetStringAsync(Row(page, "01/10/2026 Sales Invoice INV-1")[1].Url));
+
+        var report = Assert.Single(ApplicationData.Get(business).OfType<TwoAccountsWebdotNet.Model.TaxTransactions>());
+        page = await Edit(view, new TaxTransactionsForm { FileID = business, Key = report.Key }, "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-02-28\",\"AccountingMethod\":\"CashBasis\"}");
+        Assert.Contains("Cash basis", page);
+        Assert.Equal(["150.00 Cr", "15.00 Cr"], Texts(page, "02/05/2026 Sales Invoice INV-1"));
+        Assert.DoesNotContain("PI-1", page);
+    }
+}
