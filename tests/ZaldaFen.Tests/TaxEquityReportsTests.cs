@@ -6,11 +6,14 @@ using TwoAccountsWebdotNet.Model.Master;
 using ZaldaFen.HttpHandlers.Businesses.Business;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.DivisionExceptionReport;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.StatementOfChangesInEquity;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxAudit;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxReconciliation;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxTransactions;
 
 /// <summary>
 /// The tax, division, equity and cash flow reports as a user makes them from the Reports tab, in a
-/// business holding, in January and February 2026: a sales invoice (300 net, 30 of 10% tax; 200 of
+/// business holding, in January and February 2026: shares issued for 1000, a sales invoice (300 net, 30 of 10% tax; 200 of
 /// it in the Shop division) half received in February, a purchase invoice of 50 rent and 5 tax,
 /// a payment of 10 to the tax account, and a journal entry moving 40 from sales to rent.
 /// </summary>
@@ -21,6 +24,7 @@ public class TaxEquityReportsTests(Server server)
     readonly ProfitAndLossStatementAccount rent = new() { Key = Guid.NewGuid(), Name = "Rent" };
     readonly TaxCode vat = new() { Key = Guid.NewGuid(), Name = "VAT 10%", TaxRate = TwoAccountsWebdotNet.Model.Enums.TaxRate.CustomRate, Rate = 10 };
     readonly BankOrCashAccount bank = new() { Key = Guid.NewGuid(), Name = "Bank" };
+    readonly BalanceSheetAccount capital = new() { Key = Guid.NewGuid(), Name = "Share capital", Group = ChartOfAccountGroups.Equity };
 
     async Task<string> NewBusiness()
     {
@@ -33,7 +37,8 @@ public class TaxEquityReportsTests(Server server)
             Key = Guid.NewGuid(), IssueDate = new(2026, 1, 10), Customer = customer.Key, Reference = "INV-1",
             Lines = [new() { Account = sales.Key, SalesUnitPrice = 200, TaxCode = vat.Key, Division = shop.Key }, new() { Account = sales.Key, SalesUnitPrice = 100, TaxCode = vat.Key }],
         };
-        ApplicationData.Process(business, [sales, rent, vat, bank, shop, customer, supplier, invoice,
+        ApplicationData.Process(business, [sales, rent, vat, bank, capital, shop, customer, supplier, invoice,
+            new Receipt { Key = Guid.NewGuid(), Date = new(2026, 1, 2), ReceivedIn = bank.Key, Lines = [new() { Account = capital.Key, Amount = 1000, LineDescription = "Shares issued" }] },
             new Receipt { Key = Guid.NewGuid(), Date = new(2026, 2, 5), ReceivedIn = bank.Key, Customer = customer.Key, Lines = [new() { Account = AccountKeys.AccountsReceivable, Amount = 165, AccountsReceivableCustomer = customer.Key, AccountsReceivableSalesInvoice = invoice.Key }] },
             new PurchaseInvoice { Key = Guid.NewGuid(), IssueDate = new(2026, 2, 3), Supplier = supplier.Key, Reference = "PI-1", Lines = [new() { Account = rent.Key, PurchaseUnitPrice = 50, TaxCode = vat.Key }] },
             new Payment { Key = Guid.NewGuid(), Date = new(2026, 2, 10), PaidFrom = bank.Key, Lines = [new() { Account = AccountKeys.TaxPayable, Amount = 10 }] },
@@ -107,5 +112,66 @@ public class TaxEquityReportsTests(Server server)
         Assert.Contains("Cash basis", page);
         Assert.Equal(["150.00 Cr", "15.00 Cr"], Texts(page, "02/05/2026 Sales Invoice INV-1"));
         Assert.DoesNotContain("PI-1", page);
+    }
+
+    // Per account that taxed lines post to, what each tax code and no code hold; on cash basis the unpaid purchase drops out and the sales received come in.
+    [Fact]
+    public async Task TheTaxAuditSplitsEachAccountByTaxCode()
+    {
+        var business = await NewBusiness();
+        var (view, page) = await Create(business, new TaxAuditList { FileID = business }, new TaxAuditForm { FileID = business }, "{\"FromDate\":\"2026-02-01\",\"ToDate\":\"2026-02-28\"}");
+        Assert.Equal(["50.00 Dr"], Texts(page, "VAT 10%"));
+        Assert.Equal(["40.00 Dr"], Texts(page, "No tax code"));
+        var tax = page[page.IndexOf(">Tax Payable<")..];
+        Assert.Equal(["5.00 Dr"], Texts(tax, "VAT 10%"));
+        Assert.Equal(["10.00 Dr"], Texts(tax, "No tax code"));
+        var lines = await server.Client.GetStringAsync(Row(tax, "VAT 10%")[0].Url);
+        Assert.Contains("PI-1", lines);
+        Assert.DoesNotContain("INV-1", lines);
+        Assert.DoesNotContain(">Sales<", page);
+
+        var report = Assert.Single(ApplicationData.Get(business).OfType<TwoAccountsWebdotNet.Model.TaxAudit>());
+        page = await Edit(view, new TaxAuditForm { FileID = business, Key = report.Key }, "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-02-28\",\"AccountingMethod\":\"CashBasis\"}");
+        Assert.DoesNotContain(">Rent<", page);
+        Assert.Equal(["150.00 Cr"], Texts(page, "VAT 10%"));
+        Assert.Equal(["15.00 Cr"], Texts(page[page.IndexOf(">Tax Payable<")..], "VAT 10%"));
+    }
+
+    // Two periods side by side: January's tax on sales is owed at the start of February, when the tax on the purchase and the payment come in.
+    [Fact]
+    public async Task TheTaxReconciliationComparesTwoPeriods()
+    {
+        var business = await NewBusiness();
+        const string periods = "\"Periods\":[{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\"},{\"FromDate\":\"2026-02-01\",\"ToDate\":\"2026-02-28\"}]";
+        var (view, page) = await Create(business, new TaxReconciliationList { FileID = business }, new TaxReconciliationForm { FileID = business }, "{" + periods + "}");
+        Assert.Equal(["-", "(30.00)"], Texts(page, "Opening balance"));
+        Assert.Equal(["-", "10.00"], Texts(page, "Payments"));
+        Assert.Equal(["(30.00)", "-"], Texts(page, "Tax on sales"));
+        Assert.Equal(["-", "5.00"], Texts(page, "Tax on purchases"));
+        Assert.Contains("INV-1", await server.Client.GetStringAsync(Row(page, "Tax on sales")[0].Url));
+        Assert.Contains(">Payment<", await server.Client.GetStringAsync(Row(page, "Payments")[1].Url));
+
+        var report = Assert.Single(ApplicationData.Get(business).OfType<TwoAccountsWebdotNet.Model.TaxReconciliation>());
+        page = await Edit(view, new TaxReconciliationForm { FileID = business, Key = report.Key }, "{" + periods + ",\"AccountingMethod\":\"CashBasis\"}");
+        Assert.Equal(["-", "(15.00)"], Texts(page, "Tax on sales"));
+        Assert.Equal(["-", "-"], Texts(page, "Tax on purchases"));
+    }
+
+    // Each equity account from its opening balance to its closing one, retained earnings taking each period's profit; rounding is an option of the edit form.
+    [Fact]
+    public async Task TheStatementOfChangesInEquityCarriesProfitIntoRetainedEarnings()
+    {
+        var business = await NewBusiness();
+        const string periods = "\"Periods\":[{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\"},{\"FromDate\":\"2026-02-01\",\"ToDate\":\"2026-02-28\"}]";
+        var (view, page) = await Create(business, new StatementOfChangesInEquityList { FileID = business }, new StatementOfChangesInEquityForm { FileID = business }, "{" + periods + "}");
+        Assert.Equal(["-", "1,000.00"], Texts(page[page.IndexOf(">Share capital<")..], "Balance at beginning of period"));
+        Assert.Equal(["1,000.00", "-"], Texts(page, "Shares issued"));
+        Assert.Equal(["300.00", "(50.00)"], Texts(page, "Profit (loss) for the period"));
+        Assert.Equal(["-", "300.00"], Texts(page[page.IndexOf(">Retained Earnings<")..], "Balance at beginning of period"));
+        Assert.Contains("Shares issued", await server.Client.GetStringAsync(Row(page, "Shares issued")[0].Url));
+
+        var report = Assert.Single(ApplicationData.Get(business).OfType<TwoAccountsWebdotNet.Model.StatementOfChangesInEquity>());
+        page = await Edit(view, new StatementOfChangesInEquityForm { FileID = business, Key = report.Key }, "{" + periods + ",\"Rounding\":\"WholeNumbers\"}");
+        Assert.Equal(["1,000", "-"], Texts(page, "Shares issued"));
     }
 }

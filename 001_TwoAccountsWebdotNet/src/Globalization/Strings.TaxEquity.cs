@@ -18,5 +18,11 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string OtherMovements => "Other movements";
         public static string NoTaxCode => "No tax code";
         public static string NetAmount => "Net amount";
+        public static string StatementOfChangesInEquity => "Statement of Changes in Equity";
+        public static string Equity => "Equity";
+        public static string BalanceAtBeginningOfPeriod => "Balance at beginning of period";
+        public static string BalanceAtEndOfPeriod => "Balance at end of period";
+        public static string ProfitLossForThePeriod => "Profit (loss) for the period";
+        public static string Total_XXX => "Total {0}";
     }
 }

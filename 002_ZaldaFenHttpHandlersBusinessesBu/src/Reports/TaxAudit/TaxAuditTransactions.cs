@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using ProtoBuf;
 using ZaldaFen.Extensions;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
-using TwoAccountsWebdotNet.Util;
 using TwoAccountsWebdotNet.Model.Enums;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxAudit
