@@ -22,6 +22,9 @@ public class ReadOnlyDatabase(IEnumerable<Model.Object> objects)
 
     public Model.Object Single(Guid key) => Single<Model.Object>(key);
 
+    /// <summary>The report optimization of that key, or null.</summary>
+    public Model.ReportOptimization2 GetReportOptimization2(Guid? key) => SingleOrDefault<Model.ReportOptimization2>(key);
+
     /// <summary>The custom fields defined for a record type, in their order.</summary>
     public Model.ICustomField[] GetCustomFields(Type type) => OfType<Model.ICustomField>().Where(x => x.Contains(type)).OrderBy(x => x.Position).ToArray();
 }

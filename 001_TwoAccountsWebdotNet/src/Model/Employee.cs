@@ -12,4 +12,6 @@ public class Employee : NamedObject
     [ProtoMember(7)] public string Address;
     [ProtoMember(8)] public string Email;
     [ProtoMember(9)] public bool Inactive;
+    /// <summary>The values of the classic custom fields, by key.</summary>
+    [ProtoMember(10)] public Dictionary<Guid, string> CustomFields;
 }

@@ -11,7 +11,7 @@ public class ReportOptimization2 : NamedObject
     [ProtoMember(2)] public DateTime ToDate;
     [ProtoMember(3)] public bool HasAccountingMethod;
     [ProtoMember(4)] public bool AccountingMethod;
-    // 5 is AccountingMethodOption, of the reports' AccountingBasis, which comes with the reports.
+    [ProtoMember(5)] public Enums.AccountingBasis AccountingMethodOption;
     [ProtoMember(6)] public bool HasEmployee;
     [ProtoMember(7)] public Guid? Employee;
     [ProtoMember(8)] public ColumnCount Columns;

@@ -17,8 +17,8 @@ public partial class GeneralLedger : IEnumerable<GeneralLedgerTransaction>
     {
     }
 
-    internal GeneralLedger(Database database) : this(database.OfType<Transaction>()
-        .Where(x => x.IsInGeneralLedger).SelectMany(x => x.GetGeneralLedgerTransactions(database)).ToArray(), new CurrencyProvider(database).Get())
+    internal GeneralLedger(Database database) : this(WithReportingCategories(database, database.OfType<Transaction>()
+        .Where(x => x.IsInGeneralLedger).SelectMany(x => x.GetGeneralLedgerTransactions(database)).ToArray()), new CurrencyProvider(database).Get())
     {
         this.database = database;
     }

@@ -94,6 +94,13 @@ public class GeneralLedgerTransaction
     /// <summary>A cost a project incurred: a debit to a profit and loss account on a line of a project.</summary>
     public bool IsProjectCost => Project != null && ProfitAndLossAccount != null && BaseAmount > 0;
     public Project Project;
+    /// <summary>The reporting category the line counts in, and the one it counts in reversed (see IReportingCategory); set as the ledger is read.</summary>
+    public Guid? ReportingCategory;
+    public Guid? ReportingCategoryReversed;
+    /// <summary>A line of a document of the sales side (invoice, credit note, receipt, ...), not of purchases.</summary>
+    public bool IsSale => Transaction is Model.SalesInvoice or CreditNote or Model.Receipt or DeliveryNote or Model.SalesOrder or Model.SalesQuote;
+    /// <summary>The custom fields of the document line, by key.</summary>
+    public Dictionary<Guid, string> CustomFields => TransactionLine?.GetCustomFields();
 
     public Tuple<decimal, Currency> GetTransactionAmountWithCurrency() => new(TransactionAmount, TransactionCurrency);
 

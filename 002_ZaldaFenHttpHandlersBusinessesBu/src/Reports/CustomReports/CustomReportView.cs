@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using HttpFramework.Html;
 using ProtoBuf;
-using TwoAccountsWebdotNet.Model.Reports;
 using TwoAccountsWebdotNet.Model.Enums;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
@@ -18,7 +17,7 @@ using static TwoAccountsWebdotNet.Model.CustomReport;
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomReports
 {
     [ProtoContract]
-    internal sealed class CustomReportView : ZaldaFen.HttpHandlers.Businesses.Business.BaseView
+    internal sealed partial class CustomReportView : ZaldaFen.HttpHandlers.Businesses.Business.BaseView
     {
         internal override string GetTitle()
         {

@@ -1,5 +1,6 @@
 using ProtoBuf;
 using TwoAccountsWebdotNet.Model;
+using Object = TwoAccountsWebdotNet.Model.Object;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ReportOptimizationReports;
 

@@ -14,7 +14,9 @@ using ModelObject = TwoAccountsWebdotNet.Model.Object;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.ReportOptimizations;
 
-abstract class BaseReportOptimizationView : BaseView
+using BusinessDetails = TwoAccountsWebdotNet.Model.BusinessDetails;
+
+abstract partial class BaseReportOptimizationView : BaseView
 {
     internal override void GetHtml()
         => Write("Not implemented");

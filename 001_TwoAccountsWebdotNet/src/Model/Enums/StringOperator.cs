@@ -1,0 +1,4 @@
+namespace TwoAccountsWebdotNet.Model.Enums;
+
+/// <summary>How a custom report's filter compares a text field.</summary>
+public enum StringOperator { Contains, DoesNotContain, HasValue, HasNoValue }
