@@ -26,6 +26,7 @@ public static class GeneralLedgerAccounts
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.GainLossOnDisposalOfFixedAssets, Name = Globalization.Strings.GetPropertyValue("GainLossOnDisposalOfFixedAssets") },
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.GainLossOnDisposalOfIntangibleAssets, Name = Globalization.Strings.GetPropertyValue("GainLossOnDisposalOfIntangibleAssets") },
         () => new ProfitAndLossStatementCapitalGainsOnInvestments { Key = Model.Object.GetGuidByType(typeof(ProfitAndLossStatementCapitalGainsOnInvestments)) },
+        () => new ProfitAndLossStatementForeignExchangeGainsLosses { Key = Model.Object.GetGuidByType(typeof(ProfitAndLossStatementForeignExchangeGainsLosses)) },
         () => new ProfitAndLossStatementUnrealizedInvestmentGainsLosses { Key = Model.Object.GetGuidByType(typeof(ProfitAndLossStatementUnrealizedInvestmentGainsLosses)) },
         () => new BalanceSheetAccount { Key = AccountKeys.AccountsPayable, Name = Globalization.Strings.GetPropertyValue("AccountsPayable"), Group = ChartOfAccountGroups.Liabilities },
         () => new BalanceSheetWithholdingTaxPayableAccount { Key = Model.Object.GetGuidByType(typeof(BalanceSheetWithholdingTaxPayableAccount)), Group = ChartOfAccountGroups.Liabilities },
@@ -35,6 +36,8 @@ public static class GeneralLedgerAccounts
         () => new BalanceSheetAccount { Key = AccountKeys.CapitalAccounts, Name = Globalization.Strings.GetPropertyValue("CapitalAccounts"), Group = ChartOfAccountGroups.Equity },
         () => new BalanceSheetRetainedEarningsAccount { Key = AccountKeys.RetainedEarnings, Group = ChartOfAccountGroups.Equity },
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.InventorySales, Name = Globalization.Strings.GetPropertyValue("InventorySales") },
+        () => new ProfitAndLossStatementAccount { Key = AccountKeys.InventoryCost, Name = Globalization.Strings.GetPropertyValue("InventoryCost") },
+        () => new ProfitAndLossStatementAccount { Key = AccountKeys.InventoryWriteOffs, Name = Globalization.Strings.GetPropertyValue("InventoryWriteOffs") },
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.LatePaymentFees, Name = Globalization.Strings.GetPropertyValue("LatePaymentFees") },
     ];
 
