@@ -17,8 +17,9 @@ public class ReadOnlyDatabase(IEnumerable<Model.Object> objects)
     /// <summary>The single record of a type, whose key is the Guid of the type.</summary>
     public T Single<T>() where T : class => Single<T>(Model.Object.GetGuidByType(typeof(T)));
 
+    /// <summary>The record of that key; for a built-in account the business has not stored, the account as built in.</summary>
     public T Single<T>(Guid key) where T : class =>
-        SingleOrDefault<T>(key) ?? throw new InvalidOperationException($"There is no {typeof(T).Name} {key}.");
+        SingleOrDefault<T>(key) ?? Query.GeneralLedgerAccounts.GetAccounts(this).FirstOrDefault(x => x.Key == key) as T ?? throw new InvalidOperationException($"There is no {typeof(T).Name} {key}.");
 
     public Model.Object Single(Guid key) => Single<Model.Object>(key);
 

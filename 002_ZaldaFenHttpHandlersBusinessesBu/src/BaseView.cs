@@ -34,9 +34,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             var types = typeof(Form).Assembly.GetTypes();
             foreach (var type in types)
             {
-                if (type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(View<>) && type != typeof(CustomerStatementsTransactionsView) && type != typeof(CustomerStatementUnpaidInvoicesView) && type != typeof(SupplierStatementsTransactionsView) && type != typeof(SupplierStatementsUnpaidInvoicesView))
+                if (type.BaseType != null && type.BaseType.IsGenericType && (type.BaseType.GetGenericTypeDefinition() == typeof(View<>) || type.BaseType.GetGenericTypeDefinition() == typeof(Reports.Report2<>)) && type != typeof(CustomerStatementsTransactionsView) && type != typeof(CustomerStatementUnpaidInvoicesView) && type != typeof(SupplierStatementsTransactionsView) && type != typeof(SupplierStatementsUnpaidInvoicesView))
                 {
-                    ViewsByType.Add(type.BaseType.GenericTypeArguments[0], type);
+                    ViewsByType.TryAdd(type.BaseType.GenericTypeArguments[0], type);
                 }
             }
         }      

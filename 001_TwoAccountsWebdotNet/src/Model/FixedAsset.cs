@@ -12,6 +12,10 @@ public class FixedAsset : NamedObject
     [ProtoMember(6)] public string Code;
     [ProtoMember(7)] public bool DisposedFixedAsset;
     [ProtoMember(8)] public DateTime? DisposalDate;
+    // What the depreciation worksheet works the depreciation out from.
+    [ProtoMember(9)] public Enums.DepreciationMethod DepreciationMethod;
+    [ProtoMember(10)] public int? UsefulLifeYears;
+    [ProtoMember(11)] public decimal SalvageValue;
 
     public override string GetCodeAndName() => CodeAndName(Code, Name);
 }

@@ -12,6 +12,8 @@ public class IntangibleAsset : NamedObject
     [ProtoMember(6)] public string Code;
     [ProtoMember(7)] public bool DisposedIntangibleAsset;
     [ProtoMember(8)] public DateTime? DisposalDate;
+    /// <summary>The years the amortization worksheet spreads the cost over, straight line.</summary>
+    [ProtoMember(9)] public int? UsefulLifeYears;
 
     public override string GetCodeAndName() => CodeAndName(Code, Name);
 }

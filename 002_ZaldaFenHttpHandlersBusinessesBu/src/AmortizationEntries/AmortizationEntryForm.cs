@@ -11,7 +11,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.AmortizationEntries;
 [ProtoContract]
 internal sealed class AmortizationEntryForm : NakedVueForm<AmortizationEntry>
 {
-    protected override void OnSource(AmortizationEntry form, Object source)
+    protected override void OnSource(AmortizationEntry form, Model.Object source)
     {
         if (source is AmortizationCalculationWorksheet acw)
         {

@@ -1,5 +1,4 @@
 using HttpFramework;
-using NakedObjects;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
 using TwoAccountsWebdotNet.Model;
-using TwoAccountsWebdotNet.Util.Language;
 using TwoAccountsWebdotNet.Globalization;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.DepreciationCalculationWorksheet

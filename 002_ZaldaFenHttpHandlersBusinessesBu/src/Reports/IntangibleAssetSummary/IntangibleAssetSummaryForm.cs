@@ -1,5 +1,5 @@
 using ProtoBuf;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.IntangibleAssetSummary
 {
@@ -7,7 +7,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.IntangibleAssetSumma
 	/// Edit form for an intangible asset summary report; all behaviour comes from the base form.
 	/// </summary>
 	[ProtoContract]
-	sealed class IntangibleAssetSummaryForm : NakedVueForm<LanlaToWebdotNet.Model.IntangibleAssetSummary>
+	sealed class IntangibleAssetSummaryForm : NakedVueForm<TwoAccountsWebdotNet.Model.IntangibleAssetSummary>
 	{
 	}
 }

@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProtoBuf;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.IntangibleAssetSummary
 {
@@ -48,7 +49,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.IntangibleAssetSumma
 		/// </summary>
 		protected override IEnumerable<Row> GetRows()
 		{
-			return ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.IntangibleAssetSummary>().OrderBy(x => x.FromDate).Select(x => new Row
+			return ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.IntangibleAssetSummary>().OrderBy(x => x.FromDate).Select(x => new Row
 			{
 				Edit = new IntangibleAssetSummaryForm
 				{

@@ -1,21 +1,21 @@
 using System.Linq;
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
-using static LanlaToWebdotNet.Globalization.Strings;
+using static TwoAccountsWebdotNet.Globalization.Strings;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.IntangibleAssetSummary
 {
     [ProtoContract]
-    sealed class IntangibleAssetSummaryView : Report2<LanlaToWebdotNet.Model.IntangibleAssetSummary>
+    sealed class IntangibleAssetSummaryView : Report2<TwoAccountsWebdotNet.Model.IntangibleAssetSummary>
     {
-        public override string Name => LanlaToWebdotNet.Globalization.Strings.IntangibleAssetSummary;
+        public override string Name => TwoAccountsWebdotNet.Globalization.Strings.IntangibleAssetSummary;
         public override BusinessTemplate EditHandler => new IntangibleAssetSummaryForm { FileID = FileID, Key = Key };
         public override BusinessTemplate ParentHandler => new IntangibleAssetSummaryList { FileID = FileID };
 
-        public override ViewModel GetViewModel(LanlaToWebdotNet.Model.IntangibleAssetSummary report)
+        public override ViewModel GetViewModel(TwoAccountsWebdotNet.Model.IntangibleAssetSummary report)
         {
             var result = new ViewModel();
             result.Subtitle = string.Format(For_the_period_from_XXX_to_XXX, report.FromDate.ToLocalShortDisplayString(), report.ToDate.ToLocalShortDisplayString());
@@ -52,11 +52,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.IntangibleAssetSumma
             });
             // Keyed by asset Key, so two assets with the same Key would make ToDictionary throw.
             // Only assets stored in this file are ever reported.
-            var all = ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.IntangibleAsset>().ToDictionary(x => x.Key);
+            var all = ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.IntangibleAsset>().ToDictionary(x => x.Key);
             // Only transactions dated up to ToDate on the two intangible-asset control accounts
             // are kept. ToArray materialises them once, because both filters below enumerate the
             // result.
-            var query = new LanlaToWebdotNet.Query.GeneralLedger.GeneralLedger(FileID).DisposeIntangibleAssets()
+            var query = new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger(FileID).DisposeIntangibleAssets()
                 .Where(x => x.Date <= report.ToDate && (x.GeneralLedgerAccount.IsControlAccountForIntangibleAssets || x.GeneralLedgerAccount.IsControlAccountForIntangibleAssetsAccumulatedAmortization)).ToArray();
             // Cost-account transactions are grouped per asset, so each asset's cost movements can
             // be looked up directly inside the loop.
@@ -68,7 +68,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.IntangibleAssetSumma
                 .Where(x => x.GeneralLedgerAccount.IsControlAccountForIntangibleAssetsAccumulatedAmortization)
                 .ToArray();
             // Rows come out alphabetically by ItemName, whatever order the assets are stored in.
-            foreach (var intangibleAsset in all.Values.OrderBy(x => x.ItemName))
+            foreach (var intangibleAsset in all.Values.OrderBy(x => x.Name))
             {
                 // An asset with no cost-account transaction up to ToDate gets no row, even if it
                 // has amortization entries.
@@ -82,15 +82,18 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.IntangibleAssetSumma
                     // Additions and disposals split the period's cost movements by sign. For
                     // example, +200 and -300 give additions 200 and disposals -300, and a zero
                     // amount counts toward neither.
-                    var additions = transactions.Where(x => x.Date >= report.FromDate && x.AccountAmount > 0).Sum(x => x.AccountAmount);
-                    var disposalAcquisition = transactions.Where(x => x.Date >= report.FromDate && x.AccountAmount < 0).Sum(x => x.AccountAmount);
-                    var amortization = generalLedgerAccumulatedAmortizationIntangibleAssetTransactions.Where(x => x.IntangibleAsset.Key == intangibleAsset.Key && x.Date >= report.FromDate).Sum(x => x.AccountAmount);
-                    var disposalAccumulatedAmortization = generalLedgerAccumulatedAmortizationIntangibleAssetTransactions.Where(x => x.IntangibleAsset.Key == intangibleAsset.Key && x.Date >= report.FromDate).Sum(x => x.AccountAmount);
-                    var profitLoss = transactions.Where(x => x.Date >= report.FromDate).Sum(x => x.AccountAmount);
-                    var closingBalanceOfIntangibleAssetAcquisition = openingBalanceOfIntangibleAssetAcquisition + additions + profitLoss;
+                    var additions = transactions.Where(x => x.Date >= report.FromDate && x.AccountAmount > 0 && x.Transaction != null).Sum(x => x.AccountAmount);
+                    // Mended: the disposal's own lines (no document) were counted with the sale and
+                    // the amortization entries, and again in profit/loss, so closing balances took
+                    // the period's movements twice; now each line counts in one column.
+                    var disposalAcquisition = transactions.Where(x => x.Date >= report.FromDate && x.AccountAmount < 0 && x.Transaction != null).Sum(x => x.AccountAmount);
+                    var amortization = generalLedgerAccumulatedAmortizationIntangibleAssetTransactions.Where(x => x.IntangibleAsset.Key == intangibleAsset.Key && x.Date >= report.FromDate && x.Transaction != null).Sum(x => x.AccountAmount);
+                    var disposalAccumulatedAmortization = generalLedgerAccumulatedAmortizationIntangibleAssetTransactions.Where(x => x.IntangibleAsset.Key == intangibleAsset.Key && x.Date >= report.FromDate && x.Transaction == null).Sum(x => x.AccountAmount);
+                    var profitLoss = transactions.Where(x => x.Date >= report.FromDate && x.Transaction == null).Sum(x => x.AccountAmount);
+                    var closingBalanceOfIntangibleAssetAcquisition = openingBalanceOfIntangibleAssetAcquisition + additions + disposalAcquisition + profitLoss;
                     var closingBalanceOfIntangibleAssetAccumulatedAmortization = openingBalanceOfIntangibleAssetAccumulatedAmortization + amortization + disposalAccumulatedAmortization;
 
-                    var intangibleAssetRow = new GroupRow { Name = intangibleAsset.ItemName };
+                    var intangibleAssetRow = new GroupRow { Name = intangibleAsset.Name };
                     // ExcludeIfZero lets a line with nothing to show drop out, for example an
                     // asset with no amortization.
                     var acquisitionRow = new SimpleRow { Name = AtCost, ExcludeIfZero = true };

@@ -1,5 +1,5 @@
 using ProtoBuf;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryABCAnalysis
 {
@@ -7,7 +7,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryABCAnalysis
 	/// Edit form for an ABC analysis report; all behaviour comes from the base form.
 	/// </summary>
 	[ProtoContract]
-	sealed class InventoryABCAnalysisForm : NakedVueForm<LanlaToWebdotNet.Model.InventoryABCAnalysis>
+	sealed class InventoryABCAnalysisForm : NakedVueForm<TwoAccountsWebdotNet.Model.InventoryABCAnalysis>
 	{
 	}
 }

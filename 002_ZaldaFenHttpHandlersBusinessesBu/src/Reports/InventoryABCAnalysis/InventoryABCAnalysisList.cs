@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProtoBuf;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryABCAnalysis
 {
@@ -48,7 +48,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryABCAnalysis
 		/// </summary>
 		protected override IEnumerable<Row> GetRows()
 		{
-			return ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.InventoryABCAnalysis>().OrderByDescending(x => x.FromDate).Select(x => new Row
+			return ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.InventoryABCAnalysis>().OrderByDescending(x => x.FromDate).Select(x => new Row
 			{
 				Edit = new InventoryABCAnalysisForm
 				{

@@ -2,16 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProtoBuf;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
-using BaseCurrency = LanlaToWebdotNet.Model.BaseCurrency;
+using BaseCurrency = TwoAccountsWebdotNet.Model.BaseCurrency;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryABCAnalysis
 {
 	[ProtoContract]
-	sealed class InventoryABCAnalysisView : Report2<LanlaToWebdotNet.Model.InventoryABCAnalysis>
+	sealed class InventoryABCAnalysisView : Report2<TwoAccountsWebdotNet.Model.InventoryABCAnalysis>
 	{
 		public override string Name => Strings.InventoryABCAnalysis;
 
@@ -24,7 +24,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryABCAnalysis
 		/// ClassAPercentage 80 and ClassBPercentage 15, a row whose running share is 80.00 or less
 		/// is A, up to 95.00 is B, and the rest are C.
 		/// </summary>
-		public override ViewModel GetViewModel(LanlaToWebdotNet.Model.InventoryABCAnalysis report)
+		public override ViewModel GetViewModel(TwoAccountsWebdotNet.Model.InventoryABCAnalysis report)
 		{
 			var viewModel = new ViewModel
 			{
@@ -94,7 +94,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryABCAnalysis
 		/// are counted. Quantity is summed only from general-ledger transactions, with a missing
 		/// Qty counting as 0, while cost is summed from every matching line.
 		/// </summary>
-		List<InventoryItemValue> GetInventoryItemsWithValues(LanlaToWebdotNet.Model.InventoryABCAnalysis report)
+		List<InventoryItemValue> GetInventoryItemsWithValues(TwoAccountsWebdotNet.Model.InventoryABCAnalysis report)
 		{
 			var database = ApplicationData.Get(FileID);
 

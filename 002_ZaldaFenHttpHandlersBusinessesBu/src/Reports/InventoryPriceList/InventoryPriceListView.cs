@@ -1,16 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using ProtoBuf;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using ZaldaFen.HttpHandlers.Businesses.Business.CustomFields;
-using ZaldaFen.HttpHandlers.Businesses.Business.Inventory;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.HttpHandlers.Businesses.Business.SalesQuotes;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryPriceList
 {
 	[ProtoContract]
-	sealed class InventoryPriceListView : Report2<LanlaToWebdotNet.Model.InventoryPriceList>
+	sealed class InventoryPriceListView : Report2<TwoAccountsWebdotNet.Model.InventoryPriceList>
 	{
 		public override string Name => Strings.InventoryPriceList;
 
@@ -40,7 +38,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryPriceList
 			];
 		}
 
-		public override ViewModel GetViewModel(LanlaToWebdotNet.Model.InventoryPriceList report)
+		public override ViewModel GetViewModel(TwoAccountsWebdotNet.Model.InventoryPriceList report)
 		{
 			var viewModel = new ViewModel
 			{
@@ -67,7 +65,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryPriceList
 		/// zero. When FilterByCustomField is set, an item is kept only if it has the chosen custom
 		/// field and its value equals Filter exactly.
 		/// </summary>
-		public static InventoryItem[] GetInventoryItems(string fileId, LanlaToWebdotNet.Model.InventoryPriceList report)
+		public static InventoryItem[] GetInventoryItems(string fileId, TwoAccountsWebdotNet.Model.InventoryPriceList report)
 		{
 			var inventoryItems = new List<InventoryItem>();
 			foreach (var inventoryItem in ApplicationData.Get(fileId).OfType<InventoryItem>().ToArray().OrderBy(x => x.NameWithCode))

@@ -5,8 +5,6 @@ using ProtoBuf;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
-using ZaldaFen.HttpHandlers.BusinessTemplates.Reports._Reports;
-using ZaldaFen.Models.BusinessTemplate;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryPriceList
 {

@@ -4,11 +4,9 @@ using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Globalization;
 using ZaldaFen.Extensions;
-using ZaldaFen.HttpHandlers.BusinessTemplates.Reports._Reports;
 using System.Linq;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
 using System.Collections.Generic;
-using ZaldaFen.Internal_Documents.Reports;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryProfitMargin
 {

@@ -1,6 +1,6 @@
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ProtoBuf;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryQuantityByLocation

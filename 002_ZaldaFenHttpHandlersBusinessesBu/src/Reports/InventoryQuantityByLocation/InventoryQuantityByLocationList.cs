@@ -1,10 +1,9 @@
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using System;
 using System.Linq;
-using NakedObjects;
-using LanlaToWebdotNet;
+using TwoAccountsWebdotNet;
 using ProtoBuf;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryQuantityByLocation

@@ -1,4 +1,3 @@
-using NakedObjects;
 using ProtoBuf;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;

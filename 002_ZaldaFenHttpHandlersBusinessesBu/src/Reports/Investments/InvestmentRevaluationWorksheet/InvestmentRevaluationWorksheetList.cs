@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using NakedObjects;
 using ProtoBuf;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;

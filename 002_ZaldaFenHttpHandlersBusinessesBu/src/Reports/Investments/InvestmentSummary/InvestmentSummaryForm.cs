@@ -1,8 +1,7 @@
-using likenakedobjects;
 using ProtoBuf;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentSummary;
 
 [ProtoContract]
-internal sealed class InvestmentSummaryForm : NakedVueForm<LanlaToWebdotNet.Model.InvestmentSummary>;
+internal sealed class InvestmentSummaryForm : NakedVueForm<TwoAccountsWebdotNet.Model.InvestmentSummary>;

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using likenakedobjects;
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentSummary;
 
@@ -28,7 +27,7 @@ internal sealed class InvestmentSummaryList : Table
     protected override IEnumerable<Row> GetRows()
     {
         // Summaries are listed oldest first by their as-at date.
-        var investmentSummaries = ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.InvestmentSummary>().OrderBy(x => x.Date).ToArray();
+        var investmentSummaries = ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.InvestmentSummary>().OrderBy(x => x.Date).ToArray();
 
         var rows = new List<Table.Row>();
 

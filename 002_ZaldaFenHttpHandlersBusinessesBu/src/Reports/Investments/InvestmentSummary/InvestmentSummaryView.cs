@@ -1,16 +1,15 @@
 using System.Linq;
-using likenakedobjects;
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentSummary;
 
 [ProtoContract]
-internal sealed class InvestmentSummaryView : Report2<LanlaToWebdotNet.Model.InvestmentSummary>
+internal sealed class InvestmentSummaryView : Report2<TwoAccountsWebdotNet.Model.InvestmentSummary>
 {
     #region Overrides of Report2<InvestmentSummary>
 
@@ -18,7 +17,7 @@ internal sealed class InvestmentSummaryView : Report2<LanlaToWebdotNet.Model.Inv
     public override BusinessTemplate ParentHandler => new InvestmentSummaryList { FileID = FileID };
     public override BusinessTemplate EditHandler => new InvestmentSummaryForm { FileID = FileID, Key = Key };
 
-    public override ViewModel GetViewModel(LanlaToWebdotNet.Model.InvestmentSummary report)
+    public override ViewModel GetViewModel(TwoAccountsWebdotNet.Model.InvestmentSummary report)
     {
         var vm = new ViewModel
         {

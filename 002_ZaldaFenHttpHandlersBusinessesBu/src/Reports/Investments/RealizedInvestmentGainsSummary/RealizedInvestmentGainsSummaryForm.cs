@@ -1,7 +1,6 @@
-using likenakedobjects;
 using ProtoBuf;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.RealizedInvestmentGainsSummary;
 
 [ProtoContract]
-internal sealed class RealizedInvestmentGainsSummaryForm : NakedVueForm<LanlaToWebdotNet.Model.RealizedInvestmentGainsSummary>;
+internal sealed class RealizedInvestmentGainsSummaryForm : NakedVueForm<TwoAccountsWebdotNet.Model.RealizedInvestmentGainsSummary>;

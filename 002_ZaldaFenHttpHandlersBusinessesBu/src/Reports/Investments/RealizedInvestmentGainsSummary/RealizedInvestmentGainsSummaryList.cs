@@ -1,15 +1,13 @@
 using System;
 using System.Linq;
-using likenakedobjects;
-using NakedObjects;
 using ProtoBuf;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.RealizedInvestmentGainsSummary;
 
 [ProtoContract]
-internal sealed class RealizedInvestmentGainsSummaryList : NakedObjectsWithAutomaticRows<LanlaToWebdotNet.Model.RealizedInvestmentGainsSummary>
+internal sealed class RealizedInvestmentGainsSummaryList : NakedObjectsWithAutomaticRows<TwoAccountsWebdotNet.Model.RealizedInvestmentGainsSummary>
 {
     internal override string GetTitle() => Strings.RealizedInvestmentGainsLosses;
 
@@ -19,14 +17,14 @@ internal sealed class RealizedInvestmentGainsSummaryList : NakedObjectsWithAutom
     [Center]
     [MinWidth]
     [WhitespaceNoWrap]
-    public DateTime[] GetFromDate(LanlaToWebdotNet.Model.RealizedInvestmentGainsSummary[] rows) => rows.Select(x => x.FromDate).ToArray();
+    public DateTime[] GetFromDate(TwoAccountsWebdotNet.Model.RealizedInvestmentGainsSummary[] rows) => rows.Select(x => x.FromDate).ToArray();
 
     [Default]
     [Center]
     [MinWidth]
     [WhitespaceNoWrap]
-    public DateTime[] GetToDate(LanlaToWebdotNet.Model.RealizedInvestmentGainsSummary[] rows) => rows.Select(x => x.ToDate).ToArray();
+    public DateTime[] GetToDate(TwoAccountsWebdotNet.Model.RealizedInvestmentGainsSummary[] rows) => rows.Select(x => x.ToDate).ToArray();
 
     [Default]
-    public string[] GetDescription(LanlaToWebdotNet.Model.RealizedInvestmentGainsSummary[] rows) => rows.Select(x => string.Empty).ToArray();
+    public string[] GetDescription(TwoAccountsWebdotNet.Model.RealizedInvestmentGainsSummary[] rows) => rows.Select(x => string.Empty).ToArray();
 }

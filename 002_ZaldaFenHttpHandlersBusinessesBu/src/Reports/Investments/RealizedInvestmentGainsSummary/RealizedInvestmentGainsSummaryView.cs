@@ -1,16 +1,15 @@
 using System.Linq;
-using likenakedobjects;
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.RealizedInvestmentGainsSummary;
 
 [ProtoContract]
-internal sealed class RealizedInvestmentGainsSummaryView : Report2<LanlaToWebdotNet.Model.RealizedInvestmentGainsSummary>
+internal sealed class RealizedInvestmentGainsSummaryView : Report2<TwoAccountsWebdotNet.Model.RealizedInvestmentGainsSummary>
 {
     #region Overrides of Report2<RealizedInvestmentGainsSummary>
 
@@ -18,7 +17,7 @@ internal sealed class RealizedInvestmentGainsSummaryView : Report2<LanlaToWebdot
     public override BusinessTemplate ParentHandler => new RealizedInvestmentGainsSummaryList { FileID = FileID };
     public override BusinessTemplate EditHandler => new RealizedInvestmentGainsSummaryForm { FileID = FileID, Key = Key };
 
-    public override ViewModel GetViewModel(LanlaToWebdotNet.Model.RealizedInvestmentGainsSummary report)
+    public override ViewModel GetViewModel(TwoAccountsWebdotNet.Model.RealizedInvestmentGainsSummary report)
     {
         var baseCurrency = ApplicationData.Get(FileID).Single<BaseCurrency>();
 

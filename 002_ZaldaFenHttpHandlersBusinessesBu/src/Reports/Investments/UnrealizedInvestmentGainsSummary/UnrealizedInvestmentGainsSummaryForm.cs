@@ -1,5 +1,5 @@
 using ProtoBuf;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.UnrealizedInvestmentGainsSummary
 {

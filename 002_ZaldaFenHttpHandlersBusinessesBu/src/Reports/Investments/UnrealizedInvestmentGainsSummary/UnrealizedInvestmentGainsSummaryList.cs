@@ -1,8 +1,7 @@
 using System.Linq;
 using ProtoBuf;
-using LanlaToWebdotNet.Globalization;
-using NakedObjects;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.UnrealizedInvestmentGainsSummary
 {

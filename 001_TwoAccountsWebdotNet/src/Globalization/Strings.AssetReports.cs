@@ -1,0 +1,45 @@
+namespace TwoAccountsWebdotNet.Globalization
+{
+    /// <summary>The texts of the asset, investment and inventory reports.</summary>
+    public static partial class Strings
+    {
+        public static string NewReport => "New Report";
+        public static string For_the_period_from_XXX_to_XXX => "For the period from {0} to {1}";
+        public static string As_at_XXX => "As at {0}";
+        public static string Difference => "Difference";
+        public static string Method => "Method";
+        public static string AverageCost => "Average cost";
+        public static string TotalCost => "Total cost";
+        public static string MarketPrice => "Market price";
+        public static string MarketValue => "Market value";
+        public static string ConsiderationReceived => "Consideration received";
+        public static string AcquisitionCost => "Acquisition cost";
+        public static string AtCost => "At cost";
+        public static string ProfitLoss => "Profit (loss)";
+        public static string Amortization => "Amortization";
+        public static string AccumulatedAmortization => "Accumulated amortization";
+        public static string AccumulatedDepreciation => "Accumulated depreciation";
+        public static string FixedAssetSummary => "Fixed Asset Summary";
+        public static string IntangibleAssetSummary => "Intangible Asset Summary";
+        public static string DepreciationCalculationWorksheet => "Depreciation Calculation Worksheet";
+        public static string AmortizationCalculationWorksheet => "Amortization Calculation Worksheet";
+        public static string RecalculatedDepreciation => "Recalculated depreciation";
+        public static string RecalculatedAmortization => "Recalculated amortization";
+        public static string DepreciationEntries => "Depreciation Entries";
+        public static string AmortizationEntries => "Amortization Entries";
+        public static string NewDepreciationEntry => "New Depreciation Entry";
+        public static string UsefulLifeYears => "Useful life (years)";
+        public static string InvestmentRevaluationWorksheet => "Investment Revaluation Worksheet";
+        public static string InvestmentSummary => "Investment Summary";
+        public static string RealizedInvestmentGainsLosses => "Realized Investment Gains (Losses)";
+        public static string UnrealizedInvestmentGainsLosses => "Unrealized Investment Gains (Losses)";
+        public static string NewInvestmentRevaluation => "New Investment Revaluation";
+        public static string CurrentValue => "Current value";
+        public static string RecalculatedValue => "Recalculated value";
+        public static string UnrealizedGains => "Unrealized gains";
+        public static string RealizedGainsLosses => "Realized gains (losses)";
+        public static string OpeningUnrealizedGainsLosses => "Opening unrealized gains (losses)";
+        public static string IncrementsOrDecrementsForThePeriod => "Increments (decrements) for the period";
+        public static string ClosingUnrealizedGainsLosses => "Closing unrealized gains (losses)";
+    }
+}

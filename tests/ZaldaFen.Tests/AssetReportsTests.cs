@@ -1,0 +1,171 @@
+using System.Text.RegularExpressions;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Master;
+using ZaldaFen.HttpHandlers.Businesses.Business;
+using ZaldaFen.HttpHandlers.Businesses.Business.AmortizationEntries;
+using ZaldaFen.HttpHandlers.Businesses.Business.DepreciationEntries;
+using ZaldaFen.HttpHandlers.Businesses.Business.FixedAssets;
+using ZaldaFen.HttpHandlers.Businesses.Business.IntangibleAssets;
+using ZaldaFen.HttpHandlers.Businesses.Business.InvestmentRevaluations;
+using ZaldaFen.HttpHandlers.Businesses.Business.Investments;
+using ZaldaFen.HttpHandlers.Businesses.Business.Payments;
+using ZaldaFen.HttpHandlers.Businesses.Business.Receipts;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.AmortizationCalculationWorksheet;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.FixedAssetSummary;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.IntangibleAssetSummary;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentRevaluationWorksheet;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentSummary;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.RealizedInvestmentGainsSummary;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.UnrealizedInvestmentGainsSummary;
+
+/// <summary>The asset, investment and inventory reports as a user makes them from the Reports tab, in one business each.</summary>
+[Collection(nameof(Server))]
+public class AssetReportsTests(Server server)
+{
+    async Task<(string Business, BankOrCashAccount Bank)> NewBusiness()
+    {
+        var business = await server.NewBusiness();
+        var bank = new BankOrCashAccount { Key = Guid.NewGuid(), Name = "Bank" };
+        ApplicationData.Process(business, bank);
+        return (business, bank);
+    }
+
+    async Task Save(Form form, string json) => Assert.True((int)(await server.Save(form, json)).StatusCode < 400);
+
+    static T Single<T>(string business) => Assert.Single(ApplicationData.Get(business).OfType<T>());
+
+    static string PathOf(HttpFramework.HttpHandler page) => page.ToUrl().Split('?')[0];
+
+    /// <summary>
+    /// Makes a report as a user does: the Reports tab links its list, the list's New Report button
+    /// opens its form, and the saved report is viewed; gives the view.
+    /// </summary>
+    async Task<string> Report<T>(string business, string name, Form form, string json, Func<Guid, BaseView> view) where T : TwoAccountsWebdotNet.Model.Object
+    {
+        var list = (BusinessTemplate)Activator.CreateInstance(Reports.GetList(name))!;
+        list.FileID = business;
+        Assert.Contains(PathOf(list) + "?", await server.Client.GetStringAsync(new Reports { FileID = business }.ToUrl()));
+        form.FileID = business;
+        Assert.Contains(PathOf(form) + "?", await server.Client.GetStringAsync(list.ToUrl()));
+        await Save(form, json);
+        var page = view(Single<T>(business).Key);
+        page.FileID = business;
+        Assert.Contains(PathOf(page) + "?", await server.Client.GetStringAsync(list.ToUrl()));
+        return await server.Client.GetStringAsync(page.ToUrl());
+    }
+
+    /// <summary>The figures of the report's row of that name, as shown.</summary>
+    static string[] Row(string page, string name) =>
+        Regex.Matches(Regex.Match(page, $@"<tr>\s*<td[^>]*>{Regex.Escape(name)}</td>(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value, @"<td[^>]*>(?:<a[^>]*>)?([^<]*)")
+            .Skip(1).Select(x => x.Groups[1].Value.Trim()).ToArray();
+
+    Task Pay(string business, BankOrCashAccount bank, string date, Guid account, decimal amount, string line) =>
+        Save(new PaymentForm { FileID = business }, $"{{\"Date\":\"{date}\",\"PaidFrom\":\"{bank.Key}\",\"Lines\":[{{\"Account\":\"{account}\",\"Amount\":{amount}{line}}}]}}");
+
+    Task Receive(string business, BankOrCashAccount bank, string date, Guid account, decimal amount, string line) =>
+        Save(new ReceiptForm { FileID = business }, $"{{\"Date\":\"{date}\",\"ReceivedIn\":\"{bank.Key}\",\"Lines\":[{{\"Account\":\"{account}\",\"Amount\":{amount}{line}}}]}}");
+
+    [Fact]
+    public async Task FixedAssetSummaryShowsCostAndDepreciationMovementsUpToTheDisposal()
+    {
+        var (business, bank) = await NewBusiness();
+        await Save(new FixedAssetForm { FileID = business }, "{\"Name\":\"Van\"}");
+        var van = Single<FixedAsset>(business);
+        await Pay(business, bank, "2026-01-05", AccountKeys.FixedAssets, 1000, $",\"FixedAsset\":\"{van.Key}\"");
+        await Save(new DepreciationEntryForm { FileID = business }, $"{{\"Date\":\"2026-06-30\",\"Lines\":[{{\"FixedAsset\":\"{van.Key}\",\"Amount\":300}}]}}");
+        await Receive(business, bank, "2026-07-01", AccountKeys.FixedAssets, 800, $",\"FixedAsset\":\"{van.Key}\"");
+        await Save(new FixedAssetForm { FileID = business, Key = van.Key }, "{\"Name\":\"Van\",\"DisposedFixedAsset\":true,\"DisposalDate\":\"2026-07-01\"}");
+
+        var page = await Report<FixedAssetSummary>(business, "FixedAssetSummary", new FixedAssetSummaryForm(), "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-12-31\"}", key => new FixedAssetSummaryView { Key = key });
+
+        Assert.Equal(["-", "1,000.00", "(800.00)", "", "(200.00)", "-"], Row(page, "At cost"));
+        Assert.Equal(["-", "", "", "(300.00)", "300.00", "-"], Row(page, "Accumulated depreciation"));
+    }
+
+    [Fact]
+    public async Task IntangibleAssetSummaryShowsCostAmortizationAndBookValue()
+    {
+        var (business, bank) = await NewBusiness();
+        await Save(new IntangibleAssetForm { FileID = business }, "{\"Name\":\"Patent\"}");
+        var patent = Single<IntangibleAsset>(business);
+        await Pay(business, bank, "2025-06-01", AccountKeys.IntangibleAssets, 500, $",\"IntangibleAsset\":\"{patent.Key}\"");
+        await Pay(business, bank, "2026-01-05", AccountKeys.IntangibleAssets, 100, $",\"IntangibleAsset\":\"{patent.Key}\"");
+        await Save(new AmortizationEntryForm { FileID = business }, $"{{\"Date\":\"2026-12-31\",\"Lines\":[{{\"IntangibleAsset\":\"{patent.Key}\",\"Amount\":120}}]}}");
+
+        var page = await Report<IntangibleAssetSummary>(business, "IntangibleAssetSummary", new IntangibleAssetSummaryForm(), "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-12-31\"}", key => new IntangibleAssetSummaryView { Key = key });
+
+        Assert.Equal(["500.00", "100.00", "-", "", "-", "600.00"], Row(page, "At cost"));
+        Assert.Equal(["-", "", "", "(120.00)", "-", "(120.00)"], Row(page, "Accumulated amortization"));
+    }
+
+    // 3,650 over a year is 10 a day: 310 for January, of which 100 is entered; the worksheet's
+    // button opens an amortization entry of the 210 still due.
+    [Fact]
+    public async Task AmortizationCalculationWorksheetGivesWhatIsDueAndEntersIt()
+    {
+        var (business, bank) = await NewBusiness();
+        await Save(new IntangibleAssetForm { FileID = business }, "{\"Name\":\"Licence\",\"UsefulLifeYears\":1}");
+        var licence = Single<IntangibleAsset>(business);
+        await Pay(business, bank, "2026-01-01", AccountKeys.IntangibleAssets, 3650, $",\"IntangibleAsset\":\"{licence.Key}\"");
+        await Save(new AmortizationEntryForm { FileID = business }, $"{{\"Date\":\"2026-01-15\",\"Lines\":[{{\"IntangibleAsset\":\"{licence.Key}\",\"Amount\":100}}]}}");
+
+        var page = await Report<AmortizationCalculationWorksheet>(business, "AmortizationCalculationWorksheet", new AmortizationCalculationWorksheetForm(), "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\"}", key => new AmortizationCalculationWorksheetView { Key = key });
+        Assert.Equal(["1", "310.00", "100.00", "210.00"], Row(page, "Licence"));
+
+        var worksheet = Single<AmortizationCalculationWorksheet>(business);
+        var entry = new AmortizationEntryForm { FileID = business, Source = worksheet.Key };
+        Assert.Contains(PathOf(entry) + "?", page);
+        var form = await server.Client.GetStringAsync(entry.ToUrl());
+        Assert.Contains("\\\"Amount\\\":210.0", form);
+        Assert.Contains("\\\"Date\\\":\\\"2026-01-31\\\"", form);
+    }
+
+    /// <summary>10 shares bought for 1,000, 4 sold for 700 (a gain of 300 on their cost of 400), a market price of 150 at the end of the year.</summary>
+    async Task<(string Business, Investment Shares)> Shares()
+    {
+        var (business, bank) = await NewBusiness();
+        await Save(new InvestmentForm { FileID = business }, "{\"Name\":\"Shares\"}");
+        var shares = Single<Investment>(business);
+        await Pay(business, bank, "2026-01-05", AccountKeys.Investments, 1000, $",\"Investment\":\"{shares.Key}\",\"Qty\":10");
+        await Receive(business, bank, "2026-03-05", AccountKeys.Investments, 700, $",\"Investment\":\"{shares.Key}\",\"Qty\":4");
+        ApplicationData.Process(business, new InvestmentMarketPrice { Key = Guid.NewGuid(), Investment = shares.Key, Date = new DateTime(2026, 12, 31), MarketPrice = 150 });
+        return (business, shares);
+    }
+
+    [Fact]
+    public async Task InvestmentRevaluationWorksheetOffersTheRevaluationToMarketValue()
+    {
+        var (business, _) = await Shares();
+        var page = await Report<InvestmentRevaluationWorksheet>(business, "Investments.InvestmentRevaluationWorksheet", new InvestmentRevaluationWorksheetForm(), "{\"Date\":\"2026-12-31\"}", key => new InvestmentRevaluationWorksheetView { Key = key });
+        Assert.Equal(["600.00", "6", "150.00", "900.00", "300.00"], Row(page, "Shares"));
+        Assert.Contains(PathOf(new InvestmentRevaluationForm()), page);
+    }
+
+    [Fact]
+    public async Task InvestmentSummaryShowsWhatIsHeldAtCostAndAtMarketValue()
+    {
+        var (business, _) = await Shares();
+        var page = await Report<InvestmentSummary>(business, "Investments.InvestmentSummary", new InvestmentSummaryForm(), "{\"Date\":\"2026-12-31\"}", key => new InvestmentSummaryView { Key = key });
+        Assert.Equal(["6", "100.00", "600.00", "150.00", "900.00", "300.00"], Row(page, "Shares"));
+    }
+
+    [Fact]
+    public async Task RealizedInvestmentGainsSummaryShowsTheGainOnWhatWasSold()
+    {
+        var (business, _) = await Shares();
+        var page = await Report<RealizedInvestmentGainsSummary>(business, "Investments.RealizedInvestmentGainsSummary", new RealizedInvestmentGainsSummaryForm(), "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-12-31\"}", key => new RealizedInvestmentGainsSummaryView { Key = key });
+        Assert.Equal(["4", "100.00", "400.00", "700.00", "300.00"], Row(page, "Shares"));
+    }
+
+    [Fact]
+    public async Task UnrealizedInvestmentGainsSummarySplitsRevaluationsBeforeAndInThePeriod()
+    {
+        var (business, shares) = await Shares();
+        await Save(new InvestmentRevaluationForm { FileID = business }, $"{{\"Date\":\"2026-06-30\",\"Lines\":[{{\"Investment\":\"{shares.Key}\",\"UnrealizedGains\":120}}]}}");
+        await Save(new InvestmentRevaluationForm { FileID = business }, $"{{\"Date\":\"2026-12-31\",\"Lines\":[{{\"Investment\":\"{shares.Key}\",\"UnrealizedGains\":180}}]}}");
+        var page = await Report<UnrealizedInvestmentGainsSummary>(business, "Investments.UnrealizedInvestmentGainsSummary", new UnrealizedInvestmentGainsSummaryForm(), "{\"FromDate\":\"2026-07-01\",\"ToDate\":\"2026-12-31\"}", key => new UnrealizedInvestmentGainsSummaryView { Key = key });
+        Assert.Equal(["6", "150.00", "900.00", "100.00", "600.00", "120.00", "180.00", "300.00"], Row(page, "Shares"));
+    }
+}
