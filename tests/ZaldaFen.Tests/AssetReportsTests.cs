@@ -13,6 +13,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Payments;
 using ZaldaFen.HttpHandlers.Businesses.Business.Receipts;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.AmortizationCalculationWorksheet;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.DepreciationCalculationWorksheet;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.FixedAssetSummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.IntangibleAssetSummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentRevaluationWorksheet;
@@ -98,6 +99,26 @@ public class AssetReportsTests(Server server)
 
         Assert.Equal(["500.00", "100.00", "-", "", "-", "600.00"], Row(page, "At cost"));
         Assert.Equal(["-", "", "", "(120.00)", "-", "(120.00)"], Row(page, "Accumulated amortization"));
+    }
+
+    // Straight line on a 360-day year: (10,000 - 1,000 salvage) / 5 years is 1,800 for 2026, of
+    // which 1,500 is entered; the worksheet's button opens a depreciation entry of the 300 left.
+    [Fact]
+    public async Task DepreciationCalculationWorksheetGivesTheDifferenceAndEntersIt()
+    {
+        var (business, bank) = await NewBusiness();
+        await Save(new FixedAssetForm { FileID = business }, "{\"Name\":\"Machine\",\"DepreciationMethod\":\"StraightLine\",\"UsefulLifeYears\":5,\"SalvageValue\":1000}");
+        var machine = Single<FixedAsset>(business);
+        await Pay(business, bank, "2026-01-01", AccountKeys.FixedAssets, 10000, $",\"FixedAsset\":\"{machine.Key}\"");
+        await Save(new DepreciationEntryForm { FileID = business }, $"{{\"Date\":\"2026-06-30\",\"Lines\":[{{\"FixedAsset\":\"{machine.Key}\",\"Amount\":1500}}]}}");
+
+        var page = await Report<DepreciationCalculationWorksheet>(business, "DepreciationCalculationWorksheet", new DepreciationCalculationWorksheetForm(), "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-12-31\"}", key => new DepreciationCalculationWorksheetView { Key = key });
+        Assert.Equal(["StraightLine", "1,800.00", "1,500.00", "300.00"], Row(page, "Machine"));
+
+        var button = Regex.Match(page, @"<form[^>]*action=""([^""]*)""[^>]*><input type=""hidden"" name=""Form"" value=""([^""]*)""").Groups;
+        var opened = await server.Client.PostAsync(System.Net.WebUtility.HtmlDecode(button[1].Value), new FormUrlEncodedContent(new Dictionary<string, string> { ["Form"] = button[2].Value }));
+        var form = await server.Client.GetStringAsync(opened.Headers.Location);
+        Assert.Contains($"\\\"FixedAsset\\\":\\\"{machine.Key}\\\",\\\"Amount\\\":300.0", form);
     }
 
     // 3,650 over a year is 10 a day: 310 for January, of which 100 is entered; the worksheet's

@@ -175,6 +175,13 @@ namespace ZaldaFen.HttpHandlers
         protected override async Task InnerPost()
         {
             var form = await Request.ReadFormAsync();
+            // A report's button posts the new record it has filled (Form, base64 protobuf): the form opens with it (Data).
+            if (form.ContainsKey("Form"))
+            {
+                Data = Convert.FromBase64String(form["Form"]);
+                Response.Redirect(ToUrl());
+                return;
+            }
             if (Key != null && form["Delete"] == "true")
                 ApplicationData.Process(FileID, Key.Value);
             else
