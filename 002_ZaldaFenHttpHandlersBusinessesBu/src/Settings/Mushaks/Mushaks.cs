@@ -1,8 +1,8 @@
 using ProtoBuf;
 using ZaldaFen.Attributes;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
-using static LanlaToWebdotNet.Globalization.Strings;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using static TwoAccountsWebdotNet.Globalization.Strings;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks
 {
@@ -11,7 +11,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks
     /// </summary>
     [ProtoContract]
     [NamespaceEntry]
-    [LanlaToWebdotNet.Attributes.Title(nameof(Mushaks))]
+    [TwoAccountsWebdotNet.Attributes.Title(nameof(Mushaks))]
     [SettingsItemScreenshot("fa-scroll-old", nameof(Mushaks))]
     sealed class Mushaks : NakedNamespaces { }
 }

@@ -1,9 +1,9 @@
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
 using ProtoBuf;
 using ZaldaFen.Attributes;
 using ZaldaFen.Extensions;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Globalization;
 using System.Threading.Tasks;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s {

@@ -7,11 +7,11 @@ using System.Text.RegularExpressions;
 using ClosedXML.Excel;
 using HttpFramework.Html;
 using ProtoBuf;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Enums;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
@@ -44,7 +44,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
 
             if (o == null || !o.Item.HasValue) return;
 
-            var companyInfo = ApplicationData.Get(FileID).Single<BusinessDetails>();
+            var companyInfo = ApplicationData.Get(FileID).Single<Model.BusinessDetails>();
             var CompanyName = companyInfo.Name;
             var CompanyAddress = "";
             var CompanyBin = "";

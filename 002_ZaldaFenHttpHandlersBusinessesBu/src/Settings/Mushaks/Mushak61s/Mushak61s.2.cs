@@ -1,12 +1,12 @@
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProtoBuf;
 using ZaldaFen.Attributes;
 using ZaldaFen.Extensions;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Globalization;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s {
 	[NamespaceEntry]

@@ -1,12 +1,9 @@
 using ProtoBuf;
 using System.Threading.Tasks;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.HttpHandlers;
-using LanlaToWebdotNet.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Attributes;
-using ZaldaFen.HttpHandlers.Businesses.Business.Settings.VATReturns.VATCodeIDs;
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s;
 
 /// <summary>

@@ -43,7 +43,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
             // nothing.
             if (o == null || o.Item == null) { return; }
 
-            BusinessDetails businessDetails = ApplicationData.Get(FileID).Single<BusinessDetails>();
+            Model.BusinessDetails businessDetails = ApplicationData.Get(FileID).Single<Model.BusinessDetails>();
             string shopName = businessDetails.Name;
             if (string.IsNullOrWhiteSpace(shopName)) 
             {

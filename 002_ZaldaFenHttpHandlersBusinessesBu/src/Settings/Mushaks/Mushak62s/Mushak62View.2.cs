@@ -10,6 +10,10 @@ using System.Data;
 using System.Transactions;
 using ClosedXML;
 using ClosedXML.Excel;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using ZaldaFen.Extensions;
+using Query = TwoAccountsWebdotNet.Query;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
 {
@@ -662,7 +666,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
             // language is "bn", and if the template file is missing the page body is empty.
             var defaultPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "En", "Mushak_6.2_en.html");
 
-            if (LanlaToWebdotNet.Globalization.Languages.GetLanguage() == "bn")
+            if (TwoAccountsWebdotNet.Globalization.Languages.GetLanguage() == "bn")
                 defaultPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Bn", "Mushak_6.2_bn.html");
 
             if (System.IO.File.Exists(defaultPath))
@@ -690,7 +694,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
                 this.Write(ReportContent);
                 // This replaces the page's own Print button, matched by its English or Bengali
                 // label, with one that prints every form block, each followed by a page break.
-                this.Write("<script type=\"text/javascript\">Array.from(document.querySelectorAll('td button')).forEach((element, index) => { if (element.innerText == 'Print' || element.innerText == 'মুদ্রণ') { element.parentElement.insertAdjacentHTML('beforeend', '<button class=\"btn btn-default btn-sm\" style=\"font-weight: bold; margin-right: 5px\" onclick=\"printDivMushak()\">" + LanlaToWebdotNet.Globalization.Strings.PrintMushak + "</button>'); element.remove() } }); /* print */ function printDivMushak() { var printContents = ''; Array.from(document.querySelectorAll('.htmlTemplateMushak_6_2')).forEach((element, index) => { printContents += element.innerHTML + '<p style=\"page-break-after:always;\"></p>'; }); var winPrint = window.open('', '', 'left=0,top=0,width=800,height=600,toolbar=0,scrollbars=0,status=0'); winPrint.document.write(printContents); winPrint.document.close(); winPrint.focus(); winPrint.print(); winPrint.close(); }</script>");
+                this.Write("<script type=\"text/javascript\">Array.from(document.querySelectorAll('td button')).forEach((element, index) => { if (element.innerText == 'Print' || element.innerText == 'মুদ্রণ') { element.parentElement.insertAdjacentHTML('beforeend', '<button class=\"btn btn-default btn-sm\" style=\"font-weight: bold; margin-right: 5px\" onclick=\"printDivMushak()\">" + TwoAccountsWebdotNet.Globalization.Strings.PrintMushak + "</button>'); element.remove() } }); /* print */ function printDivMushak() { var printContents = ''; Array.from(document.querySelectorAll('.htmlTemplateMushak_6_2')).forEach((element, index) => { printContents += element.innerHTML + '<p style=\"page-break-after:always;\"></p>'; }); var winPrint = window.open('', '', 'left=0,top=0,width=800,height=600,toolbar=0,scrollbars=0,status=0'); winPrint.document.write(printContents); winPrint.document.close(); winPrint.focus(); winPrint.print(); winPrint.close(); }</script>");
             }
         }
     }

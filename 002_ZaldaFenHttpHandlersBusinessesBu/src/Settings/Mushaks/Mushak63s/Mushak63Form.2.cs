@@ -5,9 +5,8 @@ using HttpFramework.Html;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 using ProtoBuf;
-using LanlaToWeb;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Attributes;
 using ZaldaFen.Extensions;
 
@@ -15,7 +14,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
 {
     [ProtoContract]
     [SettingsItemScreenshot("fa-scroll-old", "Mushak63s")]
-    sealed class Mushak63Form : NakedVueForm<LanlaToWebdotNet.Model.Mushak63>
+    sealed class Mushak63Form : NakedVueForm<TwoAccountsWebdotNet.Model.Mushak63>
     {
         public override System.Threading.Tasks.Task ProcessRequest()
         {
@@ -37,7 +36,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
                     {
                     }
 
-                    var mushaks = ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.Mushak63>().ToArray();
+                    var mushaks = ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.Mushak63>().ToArray();
 
                     foreach (var mushak in mushaks)
                     {

@@ -7,13 +7,13 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Enums;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
-using static LanlaToWebdotNet.Model.DateAndNumberFormat;
+using static TwoAccountsWebdotNet.Model.DateAndNumberFormat;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
 {
@@ -57,7 +57,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
                 return;
             }
 
-            var bd = ApplicationData.Get(FileID).Single<BusinessDetails>();
+            var bd = ApplicationData.Get(FileID).Single<Model.BusinessDetails>();
 
             var bankName = bd.Name ?? "";
 

@@ -1,5 +1,5 @@
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
 using ZaldaFen.Attributes;
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s;
 
@@ -8,19 +8,19 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s;
 internal sealed class Mushak63s : Table
 {
     #region Overridden methods
-    internal override string GetTitle() => LanlaToWebdotNet.Globalization.Strings.Mushak63s;
+    internal override string GetTitle() => TwoAccountsWebdotNet.Globalization.Strings.Mushak63s;
 
     /// <summary>
     /// The table counts as empty only when the file holds no Mushak63 at all, whatever tabs are
     /// passed.
     /// </summary>
-    internal override bool IsEmpty(Extensions.TabsExtensions.Item[] tabs) => !ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.Mushak63>().Any();
+    internal override bool IsEmpty(Extensions.TabsExtensions.Item[] tabs) => !ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.Mushak63>().Any();
 
     protected override TitleButton[] GetPrimaryButtons() => [
         new()
         {
             // The new-invoice form gets only FileID and no Key, unlike the per-row edit form.
-            Name = LanlaToWebdotNet.Globalization.Strings.NewMushak63,
+            Name = TwoAccountsWebdotNet.Globalization.Strings.NewMushak63,
             HttpHandler = new Mushak63Form
             {
                 FileID = FileID
@@ -29,15 +29,15 @@ internal sealed class Mushak63s : Table
     ];
 
     protected override Column[] GetColumns() => [
-        new("reference"){Name=LanlaToWebdotNet.Globalization.Strings.Reference},
-        new("customer"){Name=LanlaToWebdotNet.Globalization.Strings.Customer}
+        new("reference"){Name=TwoAccountsWebdotNet.Globalization.Strings.Reference},
+        new("customer"){Name=TwoAccountsWebdotNet.Globalization.Strings.Customer}
     ];
 
     protected override IEnumerable<Row> GetRows()
     {
         // Sorted once by Reference and materialised, so row order, edit links, view links and
         // cells all index the same snapshot.
-        var myMushak63s = ApplicationData.Get(FileID).OfType<LanlaToWebdotNet.Model.Mushak63>().OrderBy(x => x.Reference).ToArray();
+        var myMushak63s = ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.Mushak63>().OrderBy(x => x.Reference).ToArray();
         var myRows = new Row[myMushak63s.Length];
         for (var myI = 0; myI < myRows.Length; myI++)
         {
@@ -54,7 +54,7 @@ internal sealed class Mushak63s : Table
             };
             myRows[myI].Cells = [
                 new Cell{Value = myMushak63s[myI].Reference},
-                new Cell{Value = ApplicationData.Get(FileID).SingleOrDefault<LanlaToWebdotNet.Model.Customer>(myMushak63s[myI].Customer!)?.Name}
+                new Cell{Value = ApplicationData.Get(FileID).SingleOrDefault<TwoAccountsWebdotNet.Model.Customer>(myMushak63s[myI].Customer!)?.Name}
             ];
         }
         return myRows;
