@@ -15,6 +15,14 @@ public class InventoryItem : NamedObject, IItem
     [ProtoMember(10)] public decimal DefaultSalesUnitPrice;
     [ProtoMember(11)] public Guid? DefaultTaxCode;
     [ProtoMember(12)] public decimal DefaultPurchaseUnitPrice;
+    [ProtoMember(13)] public bool HasDefaultPurchaseUnitPrice;
+    [ProtoMember(14)] public string UnitName;
+    [ProtoMember(15)] public Dictionary<Guid, string> CustomFields;
+    [ProtoMember(16)] public bool HasDefaultLineDescription;
+    [ProtoMember(17)] public bool HasDefaultSalesUnitPrice;
+    [ProtoMember(18)] public bool HasDefaultTaxCode;
+
+    public string ItemName => Name;
 
     Guid IItem.Key => Key;
 

@@ -14,6 +14,7 @@ public class JournalEntry : Transaction
     [ProtoMember(7)] public string Reference;
     [ProtoMember(8)] public string Narration;
     [ProtoMember(9)] public bool QuantityColumn;
+    [ProtoMember(10)] public Enums.TaxTransactionType ForTaxPurposesThisIs;
 
     [ProtoContract]
     public class Line : ITransactionLine

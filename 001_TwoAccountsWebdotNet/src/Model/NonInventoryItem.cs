@@ -14,6 +14,7 @@ public class NonInventoryItem : NamedObject, IItem
     [ProtoMember(9)] public decimal DefaultPurchaseUnitPrice;
     [ProtoMember(10)] public Guid? Obsolete_PurchaseTaxCode;
     [ProtoMember(11)] public Guid? Obsolete_Division;
+    [ProtoMember(12)] public string UnitName;
 
     Guid IItem.Key => Key;
 

@@ -94,6 +94,7 @@ internal sealed class Posting
                 var tax = Add(rates[i].Account, sign * taxes[i]);
                 Describe(tax, item, taxCode, posted, taxLinesCarryQty ? qty : null, each);
                 tax.IsTaxTransaction = true;
+                tax.TaxComponent = taxCode.Type == Enums.TaxRateType.MultipleRates ? rates[i].Name : null;
             }
             if (stockLines && item is InventoryItem && qty.HasValue)
             {

@@ -51,6 +51,8 @@ public class GeneralLedgerTransaction
     /// <summary>The document's own control-account line (the receivable of an invoice, the bank line of a receipt).</summary>
     public bool IsBalancing;
     public bool IsTaxTransaction;
+    /// <summary>On a tax line of a tax code of several rates: the name of its component.</summary>
+    public string TaxComponent;
     /// <summary>A stock movement whose cost the cost-of-goods-sold calculation works out.</summary>
     public bool IsCostOfGoodsSold;
     public bool IsAutomaticCostOfGoodsSalesTransaction;

@@ -1,22 +1,23 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanlaToWebdotNet;
+using TwoAccountsWebdotNet;
 using Sentry;
-using static HttpFramework.Html;
-using LanlaToWebdotNet.Globalization;
+using HttpFramework.Html;
+using TwoAccountsWebdotNet.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using ClosedXML.Excel;
-using LanlaToWebdotNet.Query.GeneralLedger;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Enums;
 using System.Globalization;
 using ZaldaFen.Extensions;
 using WrittenNumber;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak610s
 {
+    using BusinessDetails = TwoAccountsWebdotNet.Model.BusinessDetails;
     using ProtoBuf;
 
     [ProtoContract]

@@ -1,10 +1,8 @@
 using HttpFramework;
 using HttpFramework.Html;
-using HttpFramework.Media;
 using ProtoBuf;
 using ZaldaFen.Attributes;
 using TwoAccountsWebdotNet;
-using TwoAccountsWebdotNet.Extensions;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
 

@@ -9,20 +9,20 @@ using HttpFramework;
 using HttpFramework.Html;
 using Newtonsoft.Json;
 using ProtoBuf;
-using LanlaToWeb;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Attributes;
 using ZaldaFen.Extensions;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
 {
+    using Globalization = TwoAccountsWebdotNet.Globalization;
     [ProtoContract]
-    sealed class Mushak64View : NakedView<global::LanlaToWebdotNet.Model.Mushak64>
+    sealed class Mushak64View : NakedView<global::TwoAccountsWebdotNet.Model.Mushak64>
     {
         internal override string GetTitle()
         {
-            return ApplicationData.Get(FileID).SingleOrDefault<global::LanlaToWebdotNet.Model.Mushak64>(Key)?.Reference;
+            return ApplicationData.Get(FileID).SingleOrDefault<global::TwoAccountsWebdotNet.Model.Mushak64>(Key)?.Reference;
         }
 
         protected override Form GetEditHandler()
@@ -30,12 +30,12 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
             return new Mushak64Form { FileID = FileID, Key = Key };
         }
 
-        protected override void InnerGet3(global::LanlaToWebdotNet.Model.Mushak64 o, string name)
+        protected override void InnerGet3(global::TwoAccountsWebdotNet.Model.Mushak64 o, string name)
         {
             if (o == null || !o.ProductionOrder.HasValue)
                 return;
 
-            var businessDetails = ApplicationData.Get(FileID).Single<global::LanlaToWebdotNet.Model.BusinessDetails>();
+            var businessDetails = ApplicationData.Get(FileID).Single<global::TwoAccountsWebdotNet.Model.BusinessDetails>();
 
             var nameOfOrginazation = businessDetails.Name ?? "";
             var binOfOriginazation = "";
@@ -46,7 +46,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
                     if (customField.Key.ToString() == "8987235c-6236-4317-94c6-b1cefadfbb5d")
                         binOfOriginazation = customField.Value.ToString();
 
-            var baseCurrency = ApplicationData.Get(FileID).Single<global::LanlaToWebdotNet.Model.BaseCurrency>();
+            var baseCurrency = ApplicationData.Get(FileID).Single<global::TwoAccountsWebdotNet.Model.BaseCurrency>();
             var noOfDecimal = baseCurrency.DecimalPlaces.ToString();
             if (string.IsNullOrWhiteSpace(noOfDecimal))
                 noOfDecimal = "2";
@@ -58,7 +58,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
             if (o.Contractor.ToString() == "Customer")
                 if (o.Customer.HasValue && o.Customer.HasValue)
                 {
-                    var c = ApplicationData.Get(FileID).SingleOrDefault<global::LanlaToWebdotNet.Model.Customer>(o.Customer.Value);
+                    var c = ApplicationData.Get(FileID).SingleOrDefault<global::TwoAccountsWebdotNet.Model.Customer>(o.Customer.Value);
 
                     conTractorName = c.Name ?? "";
 
@@ -73,7 +73,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
             if (o.Contractor.ToString() == "Supplier")
                 if (o.Supplier.HasValue && o.Supplier.HasValue)
                 {
-                    var c = ApplicationData.Get(FileID).SingleOrDefault<global::LanlaToWebdotNet.Model.Supplier>(o.Supplier.Value);
+                    var c = ApplicationData.Get(FileID).SingleOrDefault<global::TwoAccountsWebdotNet.Model.Supplier>(o.Supplier.Value);
 
                     conTractorName = c.Name ?? "";
 
@@ -96,22 +96,22 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
             var db = ApplicationData.Get(FileID);
             // The production order is taken as present because of the HasValue check above; its
             // Reference, Date and BillOfMaterials are read without null checks.
-            var productionOrder = ApplicationData.Get(FileID).SingleOrDefault<global::LanlaToWebdotNet.Model.ProductionOrder>(o.ProductionOrder);
+            var productionOrder = ApplicationData.Get(FileID).SingleOrDefault<global::TwoAccountsWebdotNet.Model.ProductionOrder>(o.ProductionOrder);
 
             var referenceAndDate = (!string.IsNullOrWhiteSpace(productionOrder.Reference) ? productionOrder.Reference + " — " : null) + productionOrder.Date.ToShortDateString();
             var productionDate = productionOrder.Date.ToLocalShortDisplayString();
             var printedDateTime = DateTime.Now.ToString("ddd dd MMM yyy hh:mm:ss tt");
 
-            var mushkArray = ApplicationData.Get(FileID).OfType<global::LanlaToWebdotNet.Model.Mushak64>().ToArray();
+            var mushkArray = ApplicationData.Get(FileID).OfType<global::TwoAccountsWebdotNet.Model.Mushak64>().ToArray();
 
-            var _DateAndNumberFormat = db.Single<global::LanlaToWebdotNet.Model.DateAndNumberFormat>();
+            var _DateAndNumberFormat = db.Single<global::TwoAccountsWebdotNet.Model.DateAndNumberFormat>();
 
             var noSeparator = "";
             if (!string.IsNullOrWhiteSpace(_DateAndNumberFormat.NumberFormat))
             {
                 using (var memoryStream = new MemoryStream(Convert.FromBase64String(_DateAndNumberFormat.NumberFormat)))
                 {
-                    var numberParts = ProtoBuf.Serializer.Deserialize<global::LanlaToWebdotNet.Model.DateAndNumberFormat.NumberFormatParts>(memoryStream);
+                    var numberParts = ProtoBuf.Serializer.Deserialize<global::TwoAccountsWebdotNet.Model.DateAndNumberFormat.NumberFormatParts>(memoryStream);
 
                     var numberFormatInfo = new NumberFormatInfo
                     {
@@ -140,10 +140,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
             var sl = 1;
             foreach (var bom in productionOrder.BillOfMaterials)
             {
-                var bomItem = db.SingleOrDefault<global::LanlaToWebdotNet.Model.InventoryItem>(bom.BillOfMaterials);
+                var bomItem = db.SingleOrDefault<global::TwoAccountsWebdotNet.Model.InventoryItem>(bom.BillOfMaterials);
                 // The finished item is the same for every row, yet it is looked up again on each
                 // pass.
-                var productionItem = db.SingleOrDefault<global::LanlaToWebdotNet.Model.InventoryItem>(productionOrder.FinishedInventoryItem);
+                var productionItem = db.SingleOrDefault<global::TwoAccountsWebdotNet.Model.InventoryItem>(productionOrder.FinishedInventoryItem);
 
                 worksheet.Cell(sl, 1).Value = sl.ToString();
                 worksheet.Cell(sl, 2).Value = $"{bomItem?.NameWithCode ?? ""}";

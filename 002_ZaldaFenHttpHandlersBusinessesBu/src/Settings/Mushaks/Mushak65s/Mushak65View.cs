@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.IO;
 using System;
 using TwoAccountsWebdotNet;
-using TwoAccountsWebdotNet.Extensions;
 using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Extensions;
 using ClosedXML.Excel;

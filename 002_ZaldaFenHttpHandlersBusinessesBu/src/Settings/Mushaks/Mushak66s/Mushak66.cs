@@ -29,6 +29,7 @@ using System.Net.Security;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak66s
 {
+    using BusinessDetails = TwoAccountsWebdotNet.Model.BusinessDetails;
     [ProtoContract]
     [SettingsItemScreenshot("fa-scroll-old", nameof(Mushak66s))]
     sealed class Mushak66Form : NakedVueForm<Mushak66>

@@ -1,7 +1,7 @@
 using ClosedXML.Excel;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Model;
-using LanlaToWebdotNet.Query.GeneralLedger;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
 using HttpFramework.Html;
 using System.Globalization;
@@ -9,6 +9,8 @@ using System.Globalization;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
 {
+    using BusinessDetails = TwoAccountsWebdotNet.Model.BusinessDetails;
+    using Globalization = TwoAccountsWebdotNet.Globalization;
 	[ProtoBuf.ProtoContract]
 	internal sealed class Mushak67View : NakedView<Model.Mushak67>
 	{

@@ -1,8 +1,9 @@
-using LanlaToWebdotNet;
+using TwoAccountsWebdotNet;
 using ZaldaFen.Attributes;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
 {
+    using Globalization = TwoAccountsWebdotNet.Globalization;
     [ProtoBuf.ProtoContract]
     [NamespaceEntry]
     internal sealed class Mushak67s : Table

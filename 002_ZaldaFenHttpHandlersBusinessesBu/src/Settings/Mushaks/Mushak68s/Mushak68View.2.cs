@@ -13,11 +13,11 @@ using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Query;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Attributes;
-using ZaldaFen.BO.Spreadsheets;
 using ZaldaFen.Extensions;
 using static TwoAccountsWebdotNet.Model.DateAndNumberFormat;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s {
+    using BusinessDetails = TwoAccountsWebdotNet.Model.BusinessDetails;
 	[ProtoBuf.ProtoContract]
 	internal sealed class Mushak68View : NakedView<Mushak68> {
 

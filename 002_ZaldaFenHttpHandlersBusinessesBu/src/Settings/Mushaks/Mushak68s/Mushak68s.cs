@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using ZaldaFen.Attributes;
 using ZaldaFen.Extensions;
-using LanlaToWebdotNet;
-using LanlaToWebdotNet.Globalization;
-using LanlaToWebdotNet.Model;
-using static LanlaToWebdotNet.Globalization.Strings;
+using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
+using TwoAccountsWebdotNet.Model;
+using static TwoAccountsWebdotNet.Globalization.Strings;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s
 {
@@ -25,14 +25,14 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s
         /// </summary>
         internal override bool IsEmpty(TabsExtensions.Item[] tabs) => !ApplicationData.Get(FileID).OfType<Mushak68>().Any();
 
-        protected override TitleButton[] GetPrimaryButtons() => new TitleButton[] { new TitleButton { Name = LanlaToWebdotNet.Globalization.Strings.NewMushak68, HttpHandler = new Mushak68Form() { FileID = FileID } } };
+        protected override TitleButton[] GetPrimaryButtons() => new TitleButton[] { new TitleButton { Name = TwoAccountsWebdotNet.Globalization.Strings.NewMushak68, HttpHandler = new Mushak68Form() { FileID = FileID } } };
 
         /// <summary>
         /// The column key is "customer" while its header reads Supplier; cells are matched to
         /// columns by position.
         /// </summary>
-        protected override Column[] GetColumns() => new Column[] { new Column("reference") { Name = LanlaToWebdotNet.Globalization.Strings.Reference },
-                                                                   new Column("customer") { Name = LanlaToWebdotNet.Globalization.Strings.Supplier } };
+        protected override Column[] GetColumns() => new Column[] { new Column("reference") { Name = TwoAccountsWebdotNet.Globalization.Strings.Reference },
+                                                                   new Column("customer") { Name = TwoAccountsWebdotNet.Globalization.Strings.Supplier } };
 
         protected override IEnumerable<Row> GetRows()
         {
