@@ -2,16 +2,33 @@ using System.Net;
 using System.Text.RegularExpressions;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
+using ZaldaFen.HttpHandlers.Businesses.Business.CreditNotes;
 using ZaldaFen.HttpHandlers.Businesses.Business.Customers;
+using ZaldaFen.HttpHandlers.Businesses.Business.DebitNotes;
 using ZaldaFen.HttpHandlers.Businesses.Business.ProductionOrders;
+using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices;
+using ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak610s;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak66s;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s;
+using ZaldaFen.HttpHandlers.Businesses.Business.Suppliers;
 
 /// <summary>The Mushak (VAT) forms 6.4 to 6.10, each made from its list and printed from its view, in one business each.</summary>
 [Collection(nameof(Server))]
 public class Mushak2Tests(Server server)
 {
     // The business's BIN and a customer's, kept in custom fields of fixed keys.
-    const string BusinessBin = "8987235c-6236-4317-94c6-b1cefadfbb5d", CustomerBin = "5730592d-e968-45c8-91d8-ff2b31738fc2";
+    const string BusinessBin = "8987235c-6236-4317-94c6-b1cefadfbb5d", CustomerBin = "5730592d-e968-45c8-91d8-ff2b31738fc2", SupplierBin = "8a8d00c5-30a9-43d8-bbce-87c1ac31aa40";
+    // The supplementary duty rate (percent) of an inventory item and of a non-inventory item, in their custom fields.
+    const string ItemDuty = "86bb8708-45e4-4ae0-bc8e-e9fd216d73ca", NonInventoryItemDuty = "6d977ff3-d90d-4eb6-bdc5-93c5a1b196cc";
+
+    readonly ProfitAndLossStatementAccount sales = new() { Key = Guid.NewGuid(), Name = "Sales" }, purchases = new() { Key = Guid.NewGuid(), Name = "Purchases" };
+    readonly TaxCode vat = new() { Key = Guid.NewGuid(), Name = "VAT 15%", TaxRate = TwoAccountsWebdotNet.Model.Enums.TaxRate.CustomRate, Rate = 15 };
+    // Cement bears 10% supplementary duty; transport a duty that is no number, which counts as none.
+    readonly InventoryItem cement = new() { Key = Guid.NewGuid(), Name = "Cement", UnitName = "bag", CustomFields = new() { [new Guid(ItemDuty)] = "10" } };
+    readonly NonInventoryItem transport = new() { Key = Guid.NewGuid(), Name = "Transport", CustomFields = new() { [new Guid(NonInventoryItemDuty)] = "n/a" } };
 
     /// <summary>A business with its base currency (2 decimals) and numbers grouped by threes, as the views read them.</summary>
     async Task<string> NewBusiness()
@@ -21,7 +38,7 @@ public class Mushak2Tests(Server server)
         details.CustomFields = new() { [new Guid(BusinessBin)] = "000111222-0101" };
         var parts = new MemoryStream();
         ProtoBuf.Serializer.Serialize(parts, new DateAndNumberFormat.NumberFormatParts { GroupSeparator = ",", GroupSizes = [3] });
-        ApplicationData.Process(business, [details,
+        ApplicationData.Process(business, [details, sales, purchases, vat, cement, transport,
             new BaseCurrency { Key = TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(BaseCurrency)), DecimalPlaces = 2 },
             new DateAndNumberFormat { Key = TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(DateAndNumberFormat)), NumberFormat = Convert.ToBase64String(parts.ToArray()) }]);
         return business;
@@ -30,6 +47,30 @@ public class Mushak2Tests(Server server)
     static string[] Links(string page) => Regex.Matches(page, "href=\"([^\"]*)\"").Select(x => WebUtility.HtmlDecode(x.Groups[1].Value)).ToArray();
 
     static string Path(string url) => url.Split('?')[0];
+
+    async Task<Supplier> NewSupplier(string business)
+    {
+        await server.Save(new SupplierForm { FileID = business }, $"{{\"Name\":\"Rahim Traders\",\"Address\":\"Chattogram\",\"CustomFields\":{{\"{SupplierBin}\":\"555444333-0303\"}}}}");
+        return ApplicationData.Get(business).OfType<Supplier>().Single();
+    }
+
+    async Task<Customer> NewCustomer(string business)
+    {
+        await server.Save(new CustomerForm { FileID = business }, $"{{\"Name\":\"Acme Ltd\",\"BillingAddress\":\"Dhaka\",\"CustomFields\":{{\"{CustomerBin}\":\"999888777-0202\"}}}}");
+        return ApplicationData.Get(business).OfType<Customer>().Single();
+    }
+
+    /// <summary>A document line of an item on an account, taxed with VAT 15% unless untaxed.</summary>
+    string Line(IItem item, Guid account, decimal qty, decimal price, string priceField, bool taxed = true) =>
+        $"{{\"Account\":\"{account}\",\"Item\":\"{item.Key}\",\"Qty\":{qty},\"{priceField}\":{price}" + (taxed ? $",\"TaxCode\":\"{vat.Key}\"" : "") + "}";
+
+    /// <summary>A purchase invoice PI-1 from the supplier: 4 bags of cement at 250 (1,000) and transport for 200, both with VAT.</summary>
+    async Task<PurchaseInvoice> NewPurchaseInvoice(string business, Supplier supplier)
+    {
+        await server.Save(new PurchaseInvoiceForm { FileID = business }, $"{{\"Supplier\":\"{supplier.Key}\",\"IssueDate\":\"2026-02-10\",\"Reference\":\"PI-1\",\"Lines\":["
+            + Line(cement, purchases.Key, 4, 250, "PurchaseUnitPrice") + "," + Line(transport, purchases.Key, 1, 200, "PurchaseUnitPrice") + "]}");
+        return ApplicationData.Get(business).OfType<PurchaseInvoice>().Single();
+    }
 
     /// <summary>Opens the list, its New button's form (which must offer the options given), saves the record there and opens the view of the one row.</summary>
     async Task<string> CreateAndView(string list, string json, params string[] options)
@@ -61,7 +102,6 @@ public class Mushak2Tests(Server server)
         var view = await CreateAndView(new Mushak64s { FileID = business }.ToUrl(),
             $"{{\"Reference\":\"M64-1\",\"ProductionOrder\":\"{order.Key}\",\"Contractor\":\"Customer\",\"Customer\":\"{customer.Key}\"}}",
             ">Customer<", ">Supplier<", ">Other<", "Frames for Acme", "Acme Ltd");
-        File.WriteAllText("/tmp/mush2/v64.html", view);
         Assert.Contains("htmlTemplateMushak_6_4", view);
         Assert.Contains("Acme Ltd", view);
         Assert.Contains("999888777-0202", view);
@@ -70,5 +110,91 @@ public class Mushak2Tests(Server server)
         Assert.Matches(@">Steel</td> <td[^>]*>Rolled kg</td> <td[^>]*>2.5</td>", view);
         Assert.Matches(@">Bolt</td> <td[^>]*> pcs</td> <td[^>]*>4</td>", view);
         Assert.Matches(@"Total :</td> <td[^>]*>6.5</td>", view);
+    }
+
+    /// <summary>
+    /// 6.6: the VAT deducted at source from a purchase invoice. Each line's value takes its supplementary duty
+    /// (cement 1,000 + 10% = 1,100, transport 200 + none), the VAT is 15% of that (165 + 30), shown with the supplier's
+    /// BIN and the number and date of the supplier's Mushak 6.3.
+    /// </summary>
+    [Fact]
+    public async Task Mushak66CertifiesTheVatOfThePurchaseInvoice()
+    {
+        var business = await NewBusiness();
+        var supplier = await NewSupplier(business);
+        var invoice = await NewPurchaseInvoice(business, supplier);
+        var view = await CreateAndView(new Mushak66s { FileID = business }.ToUrl(),
+            $"{{\"Date\":\"2026-02-15\",\"Reference\":\"C-66\",\"Supplier\":\"{supplier.Key}\",\"PurchaseInvoice\":\"{invoice.Key}\",\"Mushak63Received\":true,\"Mushak63ReceivedNumber\":\"63-55\",\"Mushak63ReceivedIssueDate\":\"2026-02-10\"}}",
+            "Rahim Traders", invoice.Key.ToString());
+        Assert.Contains("htmlTemplateMushak_6_6", view);
+        Assert.Contains("C-66", view);
+        Assert.Matches(@">1</td> <td[^>]*>Rahim Traders</td> <td[^>]*>555444333-0303</td> <td[^>]*>63-55</td> <td[^>]*>02/10/2026</td> <td[^>]*>1,300.00</td> <td[^>]*>195.00</td> <td[^>]*>195.00</td>", view);
+        Assert.Matches(@"Total :</td> <td[^>]*>1,300.00</td> <td[^>]*>195.00</td> <td[^>]*>195.00</td>", view);
+    }
+
+    /// <summary>
+    /// 6.7: a credit note against a sales invoice, beside what the invoice supplied: 10 bags at 100 (1,000, duty 100,
+    /// VAT 15% of 1,100 = 165) and the 2 bags credited (200, duty 20, VAT 33), with the vehicle the record names.
+    /// </summary>
+    [Fact]
+    public async Task Mushak67SetsTheCreditNoteAgainstItsInvoice()
+    {
+        var business = await NewBusiness();
+        var customer = await NewCustomer(business);
+        ApplicationData.Process(business, cement);
+        await server.Save(new SalesInvoiceForm { FileID = business }, $"{{\"Customer\":\"{customer.Key}\",\"IssueDate\":\"2026-02-01\",\"Reference\":\"SI-9\",\"Lines\":[{Line(cement, sales.Key, 10, 100, "SalesUnitPrice")}]}}");
+        var invoice = ApplicationData.Get(business).OfType<SalesInvoice>().Single();
+        await server.Save(new CreditNoteForm { FileID = business }, $"{{\"Customer\":\"{customer.Key}\",\"SalesInvoice\":\"{invoice.Key}\",\"IssueDate\":\"2026-02-20\",\"Reference\":\"CN-3\",\"Description\":\"Damaged bags\",\"Lines\":[{Line(cement, sales.Key, 2, 100, "SalesUnitPrice")}]}}");
+        var note = ApplicationData.Get(business).OfType<CreditNote>().Single();
+        var view = await CreateAndView(new Mushak67s { FileID = business }.ToUrl(),
+            $"{{\"Reference\":\"M67-1\",\"Customer\":\"{customer.Key}\",\"CreditNote\":\"{note.Key}\",\"CustomFields\":{{\"75d29fa8-2dce-4450-a450-0273c6e946fc\":\"Truck DHA-1234\"}}}}",
+            "Acme Ltd", note.Key.ToString());
+        Assert.Contains("htmlTemplateMushak_6_7", view);
+        Assert.Contains("Truck DHA-1234", view);
+        Assert.Contains("999888777-0202", view);
+        Assert.Contains("CN-3 — ", view);
+        Assert.Matches(@">SI-9 — [^<]*</td> <td[^>]*>Damaged bags</td> <td[^>]*>1,000.00</td> <td[^>]*>10</td> <td[^>]*>165.00</td> <td[^>]*>100.00</td> <td[^>]*>200.00</td> <td[^>]*>2</td> <td[^>]*>33.00</td> <td[^>]*>20.00</td>", view);
+    }
+
+    /// <summary>
+    /// 6.8: a debit note against a purchase invoice: the invoice's 4 bags and transport (1,200, duty 100, VAT 15% of
+    /// 1,300 = 195) beside the bag returned (250, duty 25, VAT 41.25).
+    /// </summary>
+    [Fact]
+    public async Task Mushak68SetsTheDebitNoteAgainstItsInvoice()
+    {
+        var business = await NewBusiness();
+        var supplier = await NewSupplier(business);
+        var invoice = await NewPurchaseInvoice(business, supplier);
+        await server.Save(new DebitNoteForm { FileID = business }, $"{{\"Supplier\":\"{supplier.Key}\",\"PurchaseInvoice\":\"{invoice.Key}\",\"IssueDate\":\"2026-02-25\",\"Reference\":\"DN-4\",\"Description\":\"Torn bag\",\"Lines\":[{Line(cement, purchases.Key, 1, 250, "PurchaseUnitPrice")}]}}");
+        var note = ApplicationData.Get(business).OfType<DebitNote>().Single();
+        var view = await CreateAndView(new Mushak68s { FileID = business }.ToUrl(),
+            $"{{\"Reference\":\"M68-1\",\"Supplier\":\"{supplier.Key}\",\"DebitNote\":\"{note.Key}\"}}",
+            "Rahim Traders", note.Key.ToString());
+        Assert.Contains("htmlTemplateMushak_6_8", view);
+        Assert.Contains("555444333-0303", view);
+        Assert.Matches(@">PI-1 — [^<]*</td> <td[^>]*>Torn bag</td> <td[^>]*>1,200.00</td> <td[^>]*>5</td> <td[^>]*>195.00</td> <td[^>]*>100.00</td> <td[^>]*>250.00</td> <td[^>]*>1</td> <td[^>]*>41.25</td> <td[^>]*>25.00</td>", view);
+    }
+
+    /// <summary>
+    /// 6.10: the purchases and sales of the period of more than Tk 200,000: a purchase of 250,000 and a sale of 300,000
+    /// are listed with their parties; a purchase of 150,000 and a sale after the period are not.
+    /// </summary>
+    [Fact]
+    public async Task Mushak610ListsTheInvoicesOverTwoLakh()
+    {
+        var business = await NewBusiness();
+        var supplier = await NewSupplier(business);
+        var customer = await NewCustomer(business);
+        foreach (var (reference, amount) in new[] { ("PI-BIG", 250000), ("PI-SMALL", 150000) })
+            await server.Save(new PurchaseInvoiceForm { FileID = business }, $"{{\"Supplier\":\"{supplier.Key}\",\"IssueDate\":\"2026-03-10\",\"Reference\":\"{reference}\",\"Lines\":[{Line(cement, purchases.Key, 1, amount, "PurchaseUnitPrice", false)}]}}");
+        foreach (var (reference, date) in new[] { ("SI-BIG", "2026-03-12"), ("SI-LATE", "2026-04-02") })
+            await server.Save(new SalesInvoiceForm { FileID = business }, $"{{\"Customer\":\"{customer.Key}\",\"IssueDate\":\"{date}\",\"Reference\":\"{reference}\",\"Lines\":[{Line(transport, sales.Key, 1, 300000, "SalesUnitPrice", false)}]}}");
+        var view = await CreateAndView(new Mushak610s { FileID = business }.ToUrl(), "{\"Description\":\"March\",\"FromDate\":\"2026-03-01\",\"ToDate\":\"2026-03-31\"}");
+        Assert.Contains("htmlTemplateMushak_6_10", view);
+        Assert.Matches(@">1</td> <td[^>]*>PI-BIG — [^<]*</td> <td[^>]*>03/10/2026</td> <td[^>]*>250,000</td> <td[^>]*>Rahim Traders</td> <td[^>]*>Chattogram</td> <td[^>]*>555444333-0303</td>", view);
+        Assert.Matches(@">1</td> <td[^>]*>SI-BIG — [^<]*</td> <td[^>]*>03/12/2026</td> <td[^>]*>300,000</td> <td[^>]*>Acme Ltd</td> <td[^>]*>Dhaka</td> <td[^>]*>999888777-0202</td>", view);
+        Assert.DoesNotContain("PI-SMALL", view);
+        Assert.DoesNotContain("SI-LATE", view);
     }
 }

@@ -13,6 +13,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s;
 /// A form to save a mushak 6.7
 /// </summary>
 [ProtoContract()]
+[Attributes.SettingsItemScreenshot("fa-scroll-old", "Mushak67s")] // from Mushak67Form.2.cs, the repeat left out
 internal sealed class Mushak67Form : NakedVueForm<Mushak67>
 {
 	public override Task ProcessRequest()
