@@ -5,11 +5,13 @@ using TwoAccountsWebdotNet.Model;
 using ZaldaFen.HttpHandlers.Businesses.Business.CreditNotes;
 using ZaldaFen.HttpHandlers.Businesses.Business.Customers;
 using ZaldaFen.HttpHandlers.Businesses.Business.DebitNotes;
+using ZaldaFen.HttpHandlers.Businesses.Business.InventoryTransfers;
 using ZaldaFen.HttpHandlers.Businesses.Business.ProductionOrders;
 using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak610s;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak65s;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak66s;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s;
@@ -196,5 +198,31 @@ public class Mushak2Tests(Server server)
         Assert.Matches(@">1</td> <td[^>]*>SI-BIG — [^<]*</td> <td[^>]*>03/12/2026</td> <td[^>]*>300,000</td> <td[^>]*>Acme Ltd</td> <td[^>]*>Dhaka</td> <td[^>]*>999888777-0202</td>", view);
         Assert.DoesNotContain("PI-SMALL", view);
         Assert.DoesNotContain("SI-LATE", view);
+    }
+
+    /// <summary>
+    /// 6.5: goods moved between two of the business's locations, each valued at its item's sales price with its
+    /// tax code's VAT: 4 bags of cement at 250 (1,000, VAT 150) and 2 rods at 120.50 (241, VAT 36.15).
+    /// </summary>
+    [Fact]
+    public async Task Mushak65ValuesTheGoodsTransferred()
+    {
+        var business = await NewBusiness();
+        InventoryLocation factory = new() { Key = Guid.NewGuid(), Name = "Factory" }, depot = new() { Key = Guid.NewGuid(), Name = "Depot" };
+        InventoryItem bag = new() { Key = Guid.NewGuid(), Name = "Cement", UnitName = "bag", HasDefaultSalesUnitPrice = true, DefaultSalesUnitPrice = 250, HasDefaultTaxCode = true, DefaultTaxCode = vat.Key },
+            rod = new() { Key = Guid.NewGuid(), ItemCode = "R1", Name = "Rod", UnitName = "pcs", HasDefaultSalesUnitPrice = true, DefaultSalesUnitPrice = 120.5m, HasDefaultTaxCode = true, DefaultTaxCode = vat.Key };
+        ApplicationData.Process(business, [factory, depot, bag, rod]);
+        await server.Save(new InventoryTransferForm { FileID = business }, $"{{\"Date\":\"2026-03-02\",\"Reference\":\"TR-5\",\"InventoryLocation\":\"{factory.Key}\",\"ToInventoryLocation\":\"{depot.Key}\","
+            + $"\"Lines\":[{{\"Item\":\"{bag.Key}\",\"Qty\":4,\"LineDescription\":\"Sealed\"}},{{\"Item\":\"{rod.Key}\",\"Qty\":2}}]}}");
+        var transfer = ApplicationData.Get(business).OfType<InventoryTransfer>().Single();
+        var view = await CreateAndView(new Mushak65s { FileID = business }.ToUrl(),
+            $"{{\"IssueDate\":\"2026-03-02\",\"Reference\":\"M65-1\",\"InventoryTransfer\":\"{transfer.Key}\"}}", transfer.Key.ToString());
+        Assert.Contains("htmlTemplateMushak_6_5", view);
+        Assert.Contains(": Factory<", view);
+        Assert.Contains(": Depot<", view);
+        Assert.Contains("TR-5 — ", view);
+        Assert.Matches(@">1</td> <td[^>]*>Cement \(bag\)</td> <td[^>]*>4</td> <td[^>]*>1,000.00</td> <td[^>]*>150.00</td> <td[^>]*>Sealed</td>", view);
+        Assert.Matches(@">2</td> <td[^>]*>R1 - Rod \(pcs\)</td> <td[^>]*>2</td> <td[^>]*>241.00</td> <td[^>]*>36.15</td>", view);
+        Assert.Matches(@"Total :</td> <td[^>]*>6</td> <td[^>]*>1,241.00</td> <td[^>]*>186.15</td>", view);
     }
 }

@@ -17,6 +17,7 @@ using System.Globalization;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak65s
 {
+    using BusinessDetails = TwoAccountsWebdotNet.Model.BusinessDetails;
     [ProtoContract]
     internal sealed class Mushak65View : NakedView<Mushak65>
     {
