@@ -21,6 +21,12 @@ public class InventoryItem : NamedObject, IItem
     [ProtoMember(15)] public bool TrackQuantityToDeliver;
     /// <summary>Where the item comes in production: above every component of the production orders that make it; none is 1.</summary>
     [ProtoMember(16)] public int? ProductionStage;
+    [ProtoMember(17)] public bool HasDefaultPurchaseUnitPrice;
+    [ProtoMember(18)] public string UnitName;
+    [ProtoMember(19)] public Dictionary<Guid, string> CustomFields;
+    [ProtoMember(20)] public bool HasDefaultLineDescription;
+    [ProtoMember(21)] public bool HasDefaultSalesUnitPrice;
+    [ProtoMember(22)] public bool HasDefaultTaxCode;
 
     public string ItemName => Name;
 
