@@ -9,14 +9,11 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string CapitalAccountsSummary => "Capital Accounts Summary";
         public static string CashAtTheBeginningOfThePeriod => "Cash at the beginning of the period";
         public static string CashAtTheEndOfThePeriod => "Cash at the end of the period";
-        public static string Code => "Code";
         public static string CreditNotes => "Credit Notes";
         public static string CustomerSummary => "Customer Summary";
         public static string DebitNotes => "Debit Notes";
-        public static string Division => "Division";
         public static string EmployeeSummary => "Employee Summary";
         public static string ExpenseClaimsSummary => "Expense Claims Summary";
-        public static string For_the_period_from_XXX_to_XXX => "For the period from {0} to {1}";
         public static string ForeignExchangeGain => "Foreign exchange gain (loss) on cash";
         public static string GrossPay => "Gross pay";
         public static string Hours => "Hours";
@@ -24,8 +21,6 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string JournalEntries => "Journal Entries";
         public static string NetIncreaseOrDecreaseInCashHeld => "Net increase (decrease) in cash held";
         public static string NetPay => "Net pay";
-        public static string Net_movement => "Net movement";
-        public static string NewReport => "New Report";
         public static string PayslipContributionItems => "Contributions";
         public static string PayslipDeductionItems => "Deductions";
         public static string PayslipEarningsItems => "Earnings";
