@@ -21,7 +21,9 @@ public class SummaryReportsTests(Server server)
     /// 15 Feb, which settles INV-1 first. Mill invoices 300 on 5 Jan and is paid 120 on 20 Feb.
     /// The owner puts 5,000 into the bank on 2 Jan. Ann is paid 2 × 1,000 less 300 tax with a
     /// pension of 200 on 31 Jan, and 1,000 less 150 on 28 Feb. Bob claims 60 of travel on 3 Feb.
-    /// Acme's billable time is 3 hours and 2 hours at 50 in February.
+    /// Acme's billable time is 3 hours and 2 hours at 50 in February. INV-2's line is of the item
+    /// Design; INV-1's Region is North and INV-2's South. The owner's 5,000 are capital
+    /// contributions and 400 are drawn on 5 Mar.
     /// </summary>
     async Task<Books> NewBooks()
     {
@@ -40,12 +42,18 @@ public class SummaryReportsTests(Server server)
         var salary = new PayslipEarningsItem { Key = Guid.NewGuid(), Name = "Salary", Account = wages.Key };
         var tax = new PayslipDeductionItem { Key = Guid.NewGuid(), Name = "Income tax", Account = withheld.Key };
         var pension = new PayslipContributionItem { Key = Guid.NewGuid(), Name = "Pension", ExpenseAccount = wages.Key, LiabilityAccount = withheld.Key };
-        SalesInvoice Invoice(string reference, DateTime date, decimal amount) =>
-            new() { Key = Guid.NewGuid(), Customer = acme.Key, IssueDate = date, Reference = reference, Lines = [new() { Account = sales.Key, SalesUnitPrice = amount }] };
-        var inv1 = Invoice("INV-1", new(2026, 1, 10), 100);
-        var inv2 = Invoice("INV-2", new(2026, 2, 10), 250);
-        ApplicationData.Process(business, [sales, stock, travel, wages, withheld, acme, mill, bank, owner, ann, bob, salary, tax, pension, inv1, inv2,
-            new Receipt { Key = Guid.NewGuid(), Date = new(2026, 1, 2), ReceivedIn = bank.Key, Lines = [new() { Account = AccountKeys.CapitalAccounts, CapitalAccount = owner.Key, Amount = 5000 }] },
+        var design = new NonInventoryItem { Key = Guid.NewGuid(), Name = "Design" };
+        var region = new CustomField { Key = Guid.NewGuid(), Name = "Region", Obsolete_FormType = TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(SalesInvoice)) };
+        var contributions = new SubAccount { Key = Guid.NewGuid(), Name = "Contributions" };
+        var drawings = new SubAccount { Key = Guid.NewGuid(), Name = "Drawings" };
+        SalesInvoice Invoice(string reference, DateTime date, decimal amount, string inRegion, Guid? item = null) =>
+            new() { Key = Guid.NewGuid(), Customer = acme.Key, IssueDate = date, Reference = reference, Lines = [new() { Account = sales.Key, Item = item, SalesUnitPrice = amount }],
+                CustomFields = new() { Strings = new() { [region.Key] = inRegion } } };
+        var inv1 = Invoice("INV-1", new(2026, 1, 10), 100, "North");
+        var inv2 = Invoice("INV-2", new(2026, 2, 10), 250, "South", design.Key);
+        ApplicationData.Process(business, [sales, stock, travel, wages, withheld, acme, mill, bank, owner, ann, bob, salary, tax, pension, design, region, contributions, drawings, inv1, inv2,
+            new Receipt { Key = Guid.NewGuid(), Date = new(2026, 1, 2), ReceivedIn = bank.Key, Lines = [new() { Account = AccountKeys.CapitalAccounts, CapitalAccount = owner.Key, CapitalSubaccount = contributions.Key, Amount = 5000 }] },
+            new Payment { Key = Guid.NewGuid(), Date = new(2026, 3, 5), PaidFrom = bank.Key, Lines = [new() { Account = AccountKeys.CapitalAccounts, CapitalAccount = owner.Key, CapitalSubaccount = drawings.Key, Amount = 400 }] },
             new Receipt { Key = Guid.NewGuid(), Date = new(2026, 2, 15), ReceivedIn = bank.Key, Lines = [new() { Account = AccountKeys.AccountsReceivable, AccountsReceivableCustomer = acme.Key, Amount = 80 }] },
             new PurchaseInvoice { Key = Guid.NewGuid(), Supplier = mill.Key, IssueDate = new(2026, 1, 5), Reference = "PI-1", Lines = [new() { Account = stock.Key, PurchaseUnitPrice = 300 }] },
             new Payment { Key = Guid.NewGuid(), Date = new(2026, 2, 20), PaidFrom = bank.Key, Lines = [new() { Account = AccountKeys.AccountsPayable, AccountsPayableSupplier = mill.Key, Amount = 120 }] },
@@ -215,5 +223,70 @@ public class SummaryReportsTests(Server server)
         var page = await Report(books.Business, "SupplierStatementsUnpaidInvoices", Strings.SetDate, "{\"Date\":\"2026-03-31\"}");
         Assert.Contains("PI-1", page);
         Assert.Contains("180.00", page);
+    }
+
+    [Fact]
+    public async Task CapitalAccountsSummaryShowsEachSubaccountsMovements()
+    {
+        var books = await NewBooks();
+        var page = await Report(books.Business, "CapitalAccountsSummary", Strings.NewReport,
+            "{\"Title\":\"Owners\",\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-03-31\",\"ReverseSigns\":true}");
+        // Opening nothing, 5,000 contributed, 400 drawn: 4,600 at the end.
+        Assert.Equal(["-", "5000.00", "(400.00)", "4600.00"], Row(page, "Owner"));
+        Assert.Contains(">Drawings<", page);
+    }
+
+    [Fact]
+    public async Task SalesInvoiceTotalsByItemGiveWhatEachItemSoldForAPeriod()
+    {
+        var books = await NewBooks();
+        var page = await Report(books.Business, "SalesInvoiceTotalsByItem", Strings.NewReport,
+            "{\"Description\":\"Items\",\"Periods\":[{\"FromDate\":\"2026-02-01\",\"ToDate\":\"2026-02-28\"},{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\"}]}");
+        Assert.Equal(["250.00", "-"], Row(page, "Design"));
+    }
+
+    [Fact]
+    public async Task SalesInvoiceTotalsByCustomFieldGiveTheInvoicesOfEachValue()
+    {
+        var books = await NewBooks();
+        var field = ApplicationData.Get(books.Business).OfType<CustomField>().Single();
+        var page = await Report(books.Business, "SalesInvoiceTotalsByCustomField", Strings.NewReport,
+            $"{{\"Name\":\"Regions\",\"CustomField\":\"{field.Key}\",\"Periods\":[{{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\",\"ColumnName\":\"Jan\"}},{{\"FromDate\":\"2026-02-01\",\"ToDate\":\"2026-02-28\",\"ColumnName\":\"Feb\"}}]}}");
+        Assert.Equal(["100.00", "-"], Row(page, "North"));
+        Assert.Equal(["-", "250.00"], Row(page, "South"));
+        // A cell opens the invoices it adds up.
+        var south = Regex.Match(page, "<tr>(?:(?!</tr>).)*>South<(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
+        Assert.Contains("INV-2", await server.Client.GetStringAsync(Link(south, "250.00")));
+    }
+
+    /// <summary>A business whose customer Zed holds an invoice of each amount, issued and due on each date.</summary>
+    async Task<string> Invoiced(params (string Date, decimal Amount)[] invoices)
+    {
+        var business = await server.NewBusiness();
+        var sales = new ProfitAndLossStatementAccount { Key = Guid.NewGuid(), Name = "Sales" };
+        var zed = new Customer { Key = Guid.NewGuid(), Name = "Zed" };
+        ApplicationData.Process(business, [sales, zed, .. invoices.Select(x => new SalesInvoice { Key = Guid.NewGuid(), Customer = zed.Key, IssueDate = DateTime.Parse(x.Date),
+            Reference = "Z" + x.Amount, Lines = [new() { Account = sales.Key, SalesUnitPrice = x.Amount }] })]);
+        return business;
+    }
+
+    // A period holds both its first and its last day; what came before its first day is the opening balance.
+    [Fact]
+    public async Task APeriodRunsFromItsFirstToItsLastDayBothIncluded()
+    {
+        var business = await Invoiced(("2026-01-31", 5), ("2026-02-01", 10), ("2026-02-28", 20), ("2026-03-01", 40));
+        var page = await Report(business, "CustomerSummary", Strings.NewReport, "{\"FromDate\":\"2026-02-01\",\"ToDate\":\"2026-02-28\"}");
+        Assert.Equal(["5.00", "30.00", "35.00"], Row(page, "Zed"));
+    }
+
+    // An invoice is current until its due date is past; then 1-30, 31-60, 61-90 and over 90 days overdue.
+    [Fact]
+    public async Task UnpaidInvoicesAreAgedByTheDaysSinceTheyFellDue()
+    {
+        var business = await Invoiced(("2026-06-30", 1), ("2026-05-31", 2), ("2026-05-30", 4), ("2026-04-01", 8), ("2026-03-31", 16));
+        var page = await Report(business, "CustomerStatementsUnpaidInvoices", Strings.SetDate, "{\"Date\":\"2026-06-30\"}");
+        foreach (var (bucket, amount) in new[] { (Strings.Current, "1.00"), (Strings._1_30_days_overdue, "2.00"), (Strings._31_60_days_overdue, "4.00"),
+            (Strings._61_90_days_overdue, "8.00"), (Strings._90plus_days_overdue, "16.00"), (Strings.Total, "31.00") })
+            Assert.Contains(amount, Rows(page).First(x => x.Contains(bucket)));
     }
 }

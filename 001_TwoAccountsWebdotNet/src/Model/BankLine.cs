@@ -31,6 +31,8 @@ public abstract class BankLine : ITransactionLine
     [ProtoMember(17)] public Guid? CapitalAccount;
     /// <summary>The employee a line on the employee clearing account pays (or is paid by).</summary>
     [ProtoMember(18)] public Guid? Employee;
+    /// <summary>The subaccount (SubAccount) of the capital account a line on the capital accounts account moves.</summary>
+    [ProtoMember(19)] public Guid? CapitalSubaccount;
 #pragma warning restore PBN0009
 
     public string GetLineDescription(Transaction transaction) => LineDescription;

@@ -121,6 +121,7 @@ internal sealed class Posting
             line.IntangibleAsset = line.GeneralLedgerAccount.IsControlAccountForIntangibleAssets ? database.SingleOrDefault<IntangibleAsset>(bankLine.IntangibleAsset) : null;
             line.Investment = line.GeneralLedgerAccount.IsControlAccountForInvestments ? database.SingleOrDefault<Investment>(bankLine.Investment) : null;
             line.CapitalAccount = line.GeneralLedgerAccount.IsControlAccountForCapitalAccounts ? database.SingleOrDefault<CapitalAccount>(bankLine.CapitalAccount) : null;
+            line.CapitalSubaccount = line.CapitalAccount == null ? null : database.SingleOrDefault<SubAccount>(bankLine.CapitalSubaccount);
             line.Employee = line.GeneralLedgerAccount.IsEmployeeClearingAccount ? database.SingleOrDefault<Employee>(bankLine.Employee) : null;
             if (line.GeneralLedgerAccount.IsAccountsReceivable)
             {

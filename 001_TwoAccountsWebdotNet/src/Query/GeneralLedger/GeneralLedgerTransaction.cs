@@ -65,6 +65,8 @@ public class GeneralLedgerTransaction
     public ExpenseClaimsPayer ExpenseClaimPayer;
     public Employee Employee;
     public CapitalAccount CapitalAccount;
+    /// <summary>The capital account's subaccount the line moves (none: suspense).</summary>
+    public SubAccount CapitalSubaccount;
     public TaxCode TaxCode;
     public IItem Item;
     public InventoryItem InventoryItem;
