@@ -23,7 +23,7 @@ public class SummaryReportsTests(Server server)
     /// pension of 200 on 31 Jan, and 1,000 less 150 on 28 Feb. Bob claims 60 of travel on 3 Feb.
     /// Acme's billable time is 3 hours and 2 hours at 50 in February. INV-2's line is of the item
     /// Design; INV-1's Region is North and INV-2's South. The owner's 5,000 are capital
-    /// contributions and 400 are drawn on 5 Mar.
+    /// contributions and 400 are drawn on 5 Mar. Bob is paid 50 on 2 Mar.
     /// </summary>
     async Task<Books> NewBooks()
     {
@@ -60,6 +60,7 @@ public class SummaryReportsTests(Server server)
             new Payslip { Key = Guid.NewGuid(), Date = new(2026, 1, 31), employee = ann.Key, Earnings = [new() { Item = salary.Key, Units = 2, UnitPrice = 1000 }],
                 Deductions = [new() { Item = tax.Key, DeductionAmount = 300 }], Contributions = [new() { Item = pension.Key, ContributionAmount = 200 }] },
             new Payslip { Key = Guid.NewGuid(), Date = new(2026, 2, 28), employee = ann.Key, Earnings = [new() { Item = salary.Key, UnitPrice = 1000 }], Deductions = [new() { Item = tax.Key, DeductionAmount = 150 }] },
+            new Payment { Key = Guid.NewGuid(), Date = new(2026, 3, 2), PaidFrom = bank.Key, Lines = [new() { Account = AccountKeys.ExpenseClaims, ExpenseClaimsPayer = bob.Key, Amount = 50 }] },
             new ExpenseClaim { Key = Guid.NewGuid(), Date = new(2026, 2, 3), PaidBy = bob.Key, Lines = [new() { Account = travel.Key, Amount = 60 }] },
             new BillableTimeEntry { Key = Guid.NewGuid(), Date = new(2026, 2, 2), Customer = acme.Key, Hours = 3, HourlyRate = 50 },
             new BillableTimeEntry { Key = Guid.NewGuid(), Date = new(2026, 2, 9), Customer = acme.Key, Hours = 2, HourlyRate = 50 }]);
@@ -172,8 +173,9 @@ public class SummaryReportsTests(Server server)
     public async Task ExpenseClaimsSummaryShowsWhatEachPayerIsOwed()
     {
         var books = await NewBooks();
-        var page = await Report(books.Business, "ExpenseClaimsSummary", Strings.NewReport, "{\"FromDate\":\"2026-02-01\",\"ToDate\":\"2026-02-28\"}");
-        Assert.Equal(["-", "60.00", "-", "60.00", "60.00"], Row(page, "Bob"));
+        var page = await Report(books.Business, "ExpenseClaimsSummary", Strings.NewReport, "{\"FromDate\":\"2026-02-01\",\"ToDate\":\"2026-03-31\"}");
+        // Claimed 60 and paid 50: 10 still owed.
+        Assert.Equal(["-", "60.00", "-50.00", "10.00", "10.00"], Row(page, "Bob"));
     }
 
     [Fact]

@@ -33,6 +33,8 @@ public abstract class BankLine : ITransactionLine
     [ProtoMember(18)] public Guid? Employee;
     /// <summary>The subaccount (SubAccount) of the capital account a line on the capital accounts account moves.</summary>
     [ProtoMember(19)] public Guid? CapitalSubaccount;
+    /// <summary>The expense claims payer a line on the expense claims account pays (or is paid by).</summary>
+    [ProtoMember(20)] public Guid? ExpenseClaimsPayer;
 #pragma warning restore PBN0009
 
     public string GetLineDescription(Transaction transaction) => LineDescription;

@@ -123,6 +123,7 @@ internal sealed class Posting
             line.CapitalAccount = line.GeneralLedgerAccount.IsControlAccountForCapitalAccounts ? database.SingleOrDefault<CapitalAccount>(bankLine.CapitalAccount) : null;
             line.CapitalSubaccount = line.CapitalAccount == null ? null : database.SingleOrDefault<SubAccount>(bankLine.CapitalSubaccount);
             line.Employee = line.GeneralLedgerAccount.IsEmployeeClearingAccount ? database.SingleOrDefault<Employee>(bankLine.Employee) : null;
+            line.ExpenseClaimPayer = line.GeneralLedgerAccount.Key == AccountKeys.ExpenseClaims ? database.SingleOrDefault<ExpenseClaimsPayer>(bankLine.ExpenseClaimsPayer) : null;
             if (line.GeneralLedgerAccount.IsAccountsReceivable)
             {
                 line.Customer = database.SingleOrDefault<Customer>(bankLine.AccountsReceivableCustomer);
