@@ -121,5 +121,111 @@ public class InventoryItemsTests(Server server)
         // 9 left of the 10 bought: the write-off took 12 off the 120.
         Assert.Contains("Widget 9 0 0 12.00 108.00", Text(await Get(new InventoryItems { FileID = b.Id })));
         Assert.Contains("02/02/2026 Shop Store W-1 - Widget", Text(await Get(new InventoryTransfers { FileID = b.Id })));
+        var transfer = ApplicationData.Get(b.Id).OfType<InventoryTransfer>().Single();
+        Assert.Contains("W-1 Widget 4 From Shop To Store", Text(await Get(new InventoryTransferView { FileID = b.Id, Key = transfer.Key })));
+    }
+
+    [Fact]
+    public async Task GoodsReceiptsAndDeliveryNotesOfOrdersCountInStockAndShowWhatIsLeftToReceiveAndDeliver()
+    {
+        var b = await NewBusiness();
+        await Save(new PurchaseOrderForm { FileID = b.Id }, $"{{\"Supplier\":\"{b.Supplier.Key}\",\"Date\":\"2026-02-01\",\"Reference\":\"PO-1\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":10,\"PurchaseUnitPrice\":10}}]}}");
+        await Save(new SalesOrderForm { FileID = b.Id }, $"{{\"Customer\":\"{b.Customer.Key}\",\"Date\":\"2026-02-01\",\"Reference\":\"SO-1\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":5,\"SalesUnitPrice\":50}}]}}");
+        var (po, so) = (ApplicationData.Get(b.Id).OfType<PurchaseOrder>().Single(), ApplicationData.Get(b.Id).OfType<SalesOrder>().Single());
+        await Save(new GoodsReceiptForm { FileID = b.Id }, $"{{\"Supplier\":\"{b.Supplier.Key}\",\"PurchaseOrder\":\"{po.Key}\",\"Date\":\"2026-02-02\",\"Reference\":\"GR-1\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":6}}]}}");
+        await Save(new DeliveryNoteForm { FileID = b.Id }, $"{{\"Customer\":\"{b.Customer.Key}\",\"SalesOrder\":\"{so.Key}\",\"DeliveryDate\":\"2026-02-03\",\"Reference\":\"DN-1\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":2}}]}}");
+        var tab = await Get(new InventoryItems { FileID = b.Id });
+        // 6 received less 2 delivered on hand, 4 left to receive, 3 to deliver.
+        Assert.Contains("Widget 4 4 3", Text(tab));
+        Assert.Contains("Delivery Note W-1 - Widget", await Follow(tab, "/inventory-item-qty-on-hand"));
+        var toReceive = await Get(new InventoryItemQtyToReceive { FileID = b.Id, InventoryItem = b.Item.Key });
+        Assert.Contains("Purchase Order W-1 - Widget Sam 10 6 4", Text(toReceive));
+        Assert.Contains("GR-1", await Follow(toReceive, "/inventory-item-qty-to-receive-transactions"));
+        var toDeliver = await Get(new InventoryItemQtyToDeliver { FileID = b.Id, InventoryItem = b.Item.Key });
+        Assert.Contains("Sales Order W-1 - Widget Carla 5 2 3", Text(toDeliver));
+        Assert.Contains("DN-1", await Follow(toDeliver, "/inventory-item-qty-to-deliver-transactions"));
+    }
+
+    [Fact]
+    public async Task ItemsTrackingQuantitiesShowWhatIsLeftToReceiveBySupplierAndToDeliverByCustomer()
+    {
+        var b = await NewBusiness();
+        await Save(new InventoryItemForm { FileID = b.Id, Key = b.Item.Key }, "{\"Name\":\"Widget\",\"ItemCode\":\"W-1\",\"TrackQuantityToReceive\":true,\"TrackQuantityToDeliver\":true}");
+        await Buy(b, "2026-02-01", 10, 10);
+        await Sell(b, "2026-02-02", 5);
+        await Save(new GoodsReceiptForm { FileID = b.Id }, $"{{\"Supplier\":\"{b.Supplier.Key}\",\"Date\":\"2026-02-03\",\"Reference\":\"GR-1\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":4}}]}}");
+        await Save(new DeliveryNoteForm { FileID = b.Id }, $"{{\"Customer\":\"{b.Customer.Key}\",\"DeliveryDate\":\"2026-02-04\",\"Reference\":\"DN-1\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":2}}]}}");
+        Assert.Contains("Sam 6", Text(await Get(new InventoryItemObsoleteQtyToReceive { FileID = b.Id, InventoryItem = b.Item.Key })));
+        var toDeliver = await Get(new InventoryItemObsoleteQtyToDeliver { FileID = b.Id, InventoryItem = b.Item.Key });
+        Assert.Contains("Carla 3", Text(toDeliver));
+        Assert.Contains("Delivery Note 3 Edit View 02/02/2026 Sales Invoice 5", await Follow(toDeliver, "/inventory-item-obsolete-qty-to-deliver-transactions"));
+        // What was received less what was delivered, where no location is given.
+        Assert.Contains("Unspecified location 2", Text(await Get(new InventoryItemObsoleteQtyOnHand { FileID = b.Id, InventoryItem = b.Item.Key })));
+    }
+
+    [Fact]
+    public async Task NonInventoryItemOnAnInvoiceLinePostsToTheAccountItNames()
+    {
+        var b = await NewBusiness();
+        var fees = new ProfitAndLossStatementAccount { Key = Guid.NewGuid(), Name = "Consulting fees" };
+        ApplicationData.Process(b.Id, [fees]);
+        var service = await New<NonInventoryItem>(b.Id, new NonInventoryItemForm { FileID = b.Id },
+            $"{{\"Name\":\"Consulting\",\"Code\":\"C-1\",\"WhenSold\":\"{fees.Key}\",\"HasDefaultSalesUnitPrice\":true,\"DefaultSalesUnitPrice\":80}}", x => x.Code == "C-1");
+        var settings = await Get(new Settings { FileID = b.Id });
+        Assert.Contains("Non-Inventory Items New Non-Inventory Item Search", await Follow(settings, "/non-inventory-items"));
+        Assert.Contains("Consulting 80.00", Text(await Get(new NonInventoryItems { FileID = b.Id })));
+        await Save(new SalesInvoiceForm { FileID = b.Id }, $"{{\"Customer\":\"{b.Customer.Key}\",\"IssueDate\":\"2026-02-01\",\"Reference\":\"S-1\",\"Lines\":[{{\"Item\":\"{service.Key}\",\"Qty\":2,\"SalesUnitPrice\":80}}]}}");
+        var line = new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger(b.Id).CalculateInventoryCostOfGoodsSold().Single(x => x.Item?.Key == service.Key);
+        Assert.Equal((fees.Key, -160m, 2m), (line.GeneralLedgerAccount.Key, line.BaseAmount, -line.Qty.Value));
+    }
+
+    [Fact]
+    public async Task ProductionOrderMakesTheFinishedItemOfItsComponentsCostAndRaisesItsStage()
+    {
+        var b = await NewBusiness();
+        var kit = await New<InventoryItem>(b.Id, new InventoryItemForm { FileID = b.Id }, "{\"Name\":\"Kit\",\"ItemCode\":\"K-1\"}", x => x.ItemCode == "K-1");
+        await Buy(b, "2026-02-01", 10, 12);
+        await Save(new ProductionOrderForm { FileID = b.Id }, $"{{\"Date\":\"2026-02-02\",\"Reference\":\"PR-1\",\"FinishedInventoryItem\":\"{kit.Key}\",\"Qty\":2,\"BillOfMaterials\":[{{\"BillOfMaterials\":\"{b.Item.Key}\",\"Qty\":4}}]}}");
+        var tab = await Get(new InventoryItems { FileID = b.Id });
+        // The 4 widgets used (48) make the 2 kits.
+        Assert.Contains("Kit 2 0 0 24.00 48.00", Text(tab));
+        Assert.Contains("Widget 6 0 0 12.00 72.00", Text(tab));
+        // Both are at stage 1: the kit must come above its component.
+        var stages = await Follow(tab, "/inventory-item-production-stages");
+        Assert.Contains("K-1 Kit 1 2", stages);
+        var url = Links(await Get(new InventoryItems { FileID = b.Id })).First(x => Path(x) == "/inventory-item-production-stages");
+        await server.Client.PostAsync(url, new FormUrlEncodedContent([new("Keys", kit.Key.ToString())]));
+        Assert.Equal(2, ApplicationData.Get(b.Id).SingleOrDefault<InventoryItem>(kit.Key).ProductionStage);
+        Assert.DoesNotContain("/inventory-item-production-stages", Links(await Get(new InventoryItems { FileID = b.Id })).Select(Path));
+    }
+
+    [Fact]
+    public async Task FindAndMergeJoinsTwoItemsOfOneCode()
+    {
+        var b = await NewBusiness();
+        var copy = await New<InventoryItem>(b.Id, new InventoryItemForm { FileID = b.Id }, "{\"Name\":\"Widget copy\",\"ItemCode\":\"W-1\"}", x => x.Name == "Widget copy");
+        await Buy(b, "2026-02-01", 10, 10);
+        await Save(new SalesInvoiceForm { FileID = b.Id }, $"{{\"Customer\":\"{b.Customer.Key}\",\"IssueDate\":\"2026-02-02\",\"Reference\":\"S-1\",\"Lines\":[{{\"Item\":\"{copy.Key}\",\"Qty\":3,\"SalesUnitPrice\":50}}]}}");
+        var tab = await Get(new InventoryItems { FileID = b.Id });
+        var url = Links(tab).First(x => Path(x) == "/inventory-items-find-and-merge");
+        var page = Text(await server.Client.GetStringAsync(url));
+        Assert.Contains("Widget copy", page);
+        var merged = await server.Client.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string> { ["Name"] = "W-1" }));
+        Assert.Equal(HttpStatusCode.Found, merged.StatusCode);
+        var item = Assert.Single(ApplicationData.Get(b.Id).OfType<InventoryItem>());
+        Assert.Equal(item.Key, ApplicationData.Get(b.Id).OfType<SalesInvoice>().Single().Lines[0].Item);
+        Assert.Contains("Widget 7", Text(await Get(new InventoryItems { FileID = b.Id })));
+    }
+
+    [Fact]
+    public async Task ProjectCollectsTheCostOfTheGoodsItSold()
+    {
+        var b = await NewBusiness();
+        var project = await New<Project>(b.Id, new ProjectForm { FileID = b.Id }, "{\"Name\":\"Alpha\"}", x => x.Name == "Alpha");
+        await Buy(b, "2026-02-01", 10, 12);
+        await Save(new SalesInvoiceForm { FileID = b.Id }, $"{{\"Customer\":\"{b.Customer.Key}\",\"IssueDate\":\"2026-02-02\",\"Reference\":\"S-1\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":3,\"SalesUnitPrice\":50,\"Project\":\"{project.Key}\"}}]}}");
+        var projects = await Get(new Projects { FileID = b.Id });
+        Assert.Contains("Alpha 150.00 36.00 114.00", Text(projects));
+        Assert.Contains("Sales Invoice", await Follow(projects, "/project-incurred-cost-transactions"));
     }
 }

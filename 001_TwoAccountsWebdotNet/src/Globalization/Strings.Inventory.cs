@@ -16,5 +16,8 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string InventoryTransfer => "Inventory Transfer";
         public static string InventoryWriteOff => "Inventory Write-off";
         public static string Code => "Code";
+        public static string NewInventoryWriteOff => "New Inventory Write-off";
+        public static string NonInventoryItems => "Non-Inventory Items";
+        public static string NewNonInventoryItem => "New Non-Inventory Item";
     }
 }
