@@ -111,15 +111,16 @@ public class InventoryItemsTests(Server server)
         await Save(new GoodsReceiptForm { FileID = b.Id }, $"{{\"Supplier\":\"{b.Supplier.Key}\",\"Date\":\"2026-02-01\",\"Reference\":\"GR-1\",\"InventoryLocation\":\"{shop.Key}\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":10}}]}}");
         await Save(new InventoryTransferForm { FileID = b.Id }, $"{{\"Date\":\"2026-02-02\",\"Reference\":\"T-1\",\"InventoryLocation\":\"{shop.Key}\",\"ToInventoryLocation\":\"{store.Key}\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":4}}]}}");
         await Save(new InventoryWriteOffForm { FileID = b.Id }, $"{{\"Date\":\"2026-02-03\",\"Reference\":\"W-1\",\"InventoryLocation\":\"{store.Key}\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":1}}]}}");
-        var byLocation = Text(await Get(new InventoryItemObsoleteQtyOnHand { FileID = b.Id, InventoryItem = b.Item.Key }));
+        var tab = await Get(new InventoryItems { FileID = b.Id });
+        // 9 left of the 10 bought (the write-off took 12 off the 120), 9 by location, none to receive from Sam.
+        Assert.Contains("Widget 9 0 0 12.00 108.00 9 0", Text(tab));
+        var byLocation = await Follow(tab, "/inventory-item-obsolete-qty-on-hand");
         Assert.Contains("Shop 6 Store 3", byLocation);
         Assert.Contains("Inventory Transfer 4", Text(await Get(new InventoryItemObsoleteQtyOnHandTransactions { FileID = b.Id, InventoryItem = b.Item.Key, InventoryLocation = store.Key })));
         var writeOff = ApplicationData.Get(b.Id).OfType<InventoryWriteOff>().Single();
         var view = Text(await Get(new InventoryWriteOffView { FileID = b.Id, Key = writeOff.Key }));
         Assert.Contains("1 W-1 Widget 12.00", view);
         Assert.Contains("Inventory Write-offs", view);
-        // 9 left of the 10 bought: the write-off took 12 off the 120.
-        Assert.Contains("Widget 9 0 0 12.00 108.00", Text(await Get(new InventoryItems { FileID = b.Id })));
         Assert.Contains("02/02/2026 Shop Store W-1 - Widget", Text(await Get(new InventoryTransfers { FileID = b.Id })));
         var transfer = ApplicationData.Get(b.Id).OfType<InventoryTransfer>().Single();
         Assert.Contains("W-1 Widget 4 From Shop To Store", Text(await Get(new InventoryTransferView { FileID = b.Id, Key = transfer.Key })));
@@ -155,12 +156,14 @@ public class InventoryItemsTests(Server server)
         await Sell(b, "2026-02-02", 5);
         await Save(new GoodsReceiptForm { FileID = b.Id }, $"{{\"Supplier\":\"{b.Supplier.Key}\",\"Date\":\"2026-02-03\",\"Reference\":\"GR-1\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":4}}]}}");
         await Save(new DeliveryNoteForm { FileID = b.Id }, $"{{\"Customer\":\"{b.Customer.Key}\",\"DeliveryDate\":\"2026-02-04\",\"Reference\":\"DN-1\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":2}}]}}");
-        Assert.Contains("Sam 6", Text(await Get(new InventoryItemObsoleteQtyToReceive { FileID = b.Id, InventoryItem = b.Item.Key })));
-        var toDeliver = await Get(new InventoryItemObsoleteQtyToDeliver { FileID = b.Id, InventoryItem = b.Item.Key });
+        var tab = await Get(new InventoryItems { FileID = b.Id });
+        // On hand what was received less what was delivered; 3 to deliver to Carla, 6 to receive from Sam.
+        Assert.Contains("Widget 5 0 0 10.00 50.00 2 3 6", Text(tab));
+        Assert.Contains("Sam 6", await Follow(tab, "/inventory-item-obsolete-qty-to-receive"));
+        var toDeliver = await server.Client.GetStringAsync(Links(tab).First(x => Path(x) == "/inventory-item-obsolete-qty-to-deliver"));
         Assert.Contains("Carla 3", Text(toDeliver));
         Assert.Contains("Delivery Note 3 Edit View 02/02/2026 Sales Invoice 5", await Follow(toDeliver, "/inventory-item-obsolete-qty-to-deliver-transactions"));
-        // What was received less what was delivered, where no location is given.
-        Assert.Contains("Unspecified location 2", Text(await Get(new InventoryItemObsoleteQtyOnHand { FileID = b.Id, InventoryItem = b.Item.Key })));
+        Assert.Contains("Unspecified location 2", await Follow(tab, "/inventory-item-obsolete-qty-on-hand"));
     }
 
     [Fact]

@@ -13,9 +13,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems;
 /// <summary>
 /// The Inventory Items tab: each inventory item with its code and name, the quantities on hand, to
 /// receive and to deliver, each opening the page that adds it up, and the cost of what is on hand.
-/// Columns not shown at first give the quantities as items that track quantities to receive and
-/// to deliver count them (by location, customer and supplier). Production-stage and find-and-merge
-/// pages are reached from here.
+/// Where the business has locations, or items that track quantities to receive or to deliver, the
+/// quantities as those count them (by location, by supplier, by customer) show too. Production-stage
+/// and find-and-merge pages are reached from here.
 /// </summary>
 [ProtoContract]
 internal sealed class InventoryItems : NakedObjectsWithAutomaticRows<InventoryItem>
@@ -81,7 +81,7 @@ internal sealed class InventoryItems : NakedObjectsWithAutomaticRows<InventoryIt
     }
 
     /// <summary>The quantity on hand of InventoryItemObsoleteQtyOnHand, by location.</summary>
-    [NakedObjects.Guid("1d9ff26b-5a41-4232-b3af-7ba09b85ff52")]
+    [NakedObjects.Default, NakedObjects.Guid("1d9ff26b-5a41-4232-b3af-7ba09b85ff52")]
     public Tuple<decimal, BusinessTemplate>[] GetQtyOnHandByLocation(InventoryItem[] rows)
     {
         var movements = Movements().Where(x => x.Qty != 0).ToLookup(x => x.InventoryItem.Key);
@@ -91,7 +91,7 @@ internal sealed class InventoryItems : NakedObjectsWithAutomaticRows<InventoryIt
     }
 
     /// <summary>The quantity to deliver of InventoryItemObsoleteQtyToDeliver, by customer.</summary>
-    [NakedObjects.Guid("c86c9aeb-c84a-4656-9179-5faddfe18da2")]
+    [NakedObjects.Default, NakedObjects.Guid("c86c9aeb-c84a-4656-9179-5faddfe18da2")]
     public Tuple<decimal, BusinessTemplate>[] GetQtyToDeliverByCustomer(InventoryItem[] rows)
     {
         var qty = Movements().Where(x => x.Customer != null).GroupBy(x => x.InventoryItem.Key).ToDictionary(x => x.Key, x => -x.Sum(y => y.Qty.Value));
@@ -99,11 +99,25 @@ internal sealed class InventoryItems : NakedObjectsWithAutomaticRows<InventoryIt
     }
 
     /// <summary>The quantity to receive of InventoryItemObsoleteQtyToReceive, by supplier.</summary>
-    [NakedObjects.Guid("db3f4a62-ccfb-4b3b-b0b6-6d27a40df328")]
+    [NakedObjects.Default, NakedObjects.Guid("db3f4a62-ccfb-4b3b-b0b6-6d27a40df328")]
     public Tuple<decimal, BusinessTemplate>[] GetQtyToReceiveBySupplier(InventoryItem[] rows)
     {
         var qty = Movements().Where(x => x.Supplier != null).GroupBy(x => x.InventoryItem.Key).ToDictionary(x => x.Key, x => x.Sum(y => y.Qty.Value));
         return rows.Select(x => Tuple.Create(qty.GetValueOrDefault(x.Key), (BusinessTemplate)new InventoryItemObsoleteQtyToReceive { FileID = FileID, InventoryItem = x.Key, Referrer = ToUrl() })).ToArray();
+    }
+
+    /// <summary>The columns, but for those of quantities the business does not track.</summary>
+    internal override Column[] GetColumns()
+    {
+        var database = ApplicationData.Get(FileID);
+        var items = database.OfType<InventoryItem>().ToArray();
+        var untracked = new[]
+        {
+            (nameof(GetQtyOnHandByLocation), !database.OfType<InventoryLocation>().Any() && !items.Any(x => x.TrackQuantityToReceive || x.TrackQuantityToDeliver)),
+            (nameof(GetQtyToReceiveBySupplier), !items.Any(x => x.TrackQuantityToReceive)),
+            (nameof(GetQtyToDeliverByCustomer), !items.Any(x => x.TrackQuantityToDeliver)),
+        }.Where(x => x.Item2).Select(x => x.Item1[3..]).ToArray();
+        return base.GetColumns().Where(x => !untracked.Contains(x.MergeTag)).ToArray();
     }
 
     /// <summary>The ledger's item movements: not tax lines, nor the stock lines a sale adds for its cost.</summary>
