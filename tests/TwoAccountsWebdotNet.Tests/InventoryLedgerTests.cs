@@ -94,4 +94,26 @@ public class InventoryLedgerTests
         var expense = lines.Single(x => x.InventoryItem == null);
         Assert.Equal((AccountKeys.InventoryWriteOffs, 36m), (expense.GeneralLedgerAccount.Key, expense.BaseAmount));
     }
+
+    [Fact]
+    public void OnOneDateGoodsComeInBeforeTheyGoOut()
+    {
+        var sale = Sell(1, 4);
+        Save(sale, Buy(1, 10, 10));
+        Assert.Equal(-40m, Costed().Single(x => x.Transaction.Key == sale.Key && x.GeneralLedgerAccount.IsInventoryOnHand).BaseAmount);
+    }
+
+    [Fact]
+    public void ProductionOrderGivesTheFinishedItemTheCostOfItsComponents()
+    {
+        var kit = new InventoryItem { Key = Guid.NewGuid(), Name = "Kit" };
+        var order = new ProductionOrder { Key = Guid.NewGuid(), Date = new(2026, 3, 2), FinishedInventoryItem = kit.Key, Qty = 2, BillOfMaterials = [new() { BillOfMaterials = widget.Key, Qty = 4 }] };
+        Save(kit, Buy(1, 10, 12), order);
+        var lines = Costed().Where(x => x.Transaction.Key == order.Key).ToArray();
+        var used = lines.Single(x => x.IsCostOfGoodsSold);
+        var made = lines.Single(x => !x.IsCostOfGoodsSold);
+        Assert.Equal((widget.Key, -4m, -48m), (used.InventoryItem.Key, used.Qty.Value, used.BaseAmount));
+        Assert.Equal((kit.Key, 2m, 48m), (made.InventoryItem.Key, made.Qty.Value, made.BaseAmount));
+        Assert.DoesNotContain(Costed(), x => x.GeneralLedgerAccount.Key == AccountKeys.InventoryCost);
+    }
 }
