@@ -171,4 +171,23 @@ public class StatementsReportsTests(Server server)
         Assert.DoesNotContain("01/15/2026", page);
         Assert.Contains("/general-ledger-transactions-form?", page);
     }
+
+    // A balance in a foreign currency stands at the rate in force at the period's end; the gain is
+    // the period's, and its figure opens the revaluation line.
+    [Fact]
+    public async Task TrialBalanceRevaluesForeignBalancesAndTheGainOpensItsLine()
+    {
+        var business = await server.NewBusiness();
+        var euro = new ForeignCurrency { Key = Guid.NewGuid(), Code = "EUR", Name = "Euro" };
+        ApplicationData.Process(business, [sales, euro, new BankOrCashAccount { Key = bank.Key, Name = "Euro account", Currency = euro.Key },
+            new ExchangeRate { Key = Guid.NewGuid(), Currency = euro.Key, Date = new DateTime(2026, 1, 1), ExchangeRateValue = 1.1m },
+            new ExchangeRate { Key = Guid.NewGuid(), Currency = euro.Key, Date = new DateTime(2026, 2, 1), ExchangeRateValue = 1.2m },
+            new Receipt { Key = Guid.NewGuid(), Date = new DateTime(2026, 1, 10), ReceivedIn = bank.Key, Lines = [new() { Account = sales.Key, Amount = 100 }] }]);
+        var page = await Get((await Create<TrialBalance>(business, $"{{\"Periods\":{Periods}}}")).View);
+
+        Assert.Equal(["110.00", "", "120.00", ""], Row(page, "Cash At Bank").Cells);
+        var (gain, lines) = Row(page, "Foreign exchange gains (losses)");
+        Assert.Equal(["", "", "", "10.00"], gain);
+        Assert.Matches(@">02/28/2026<(?:(?!</tr>).)*>Foreign exchange gains \(losses\)<(?:(?!</tr>).)*>10<", await Get(Assert.Single(lines)));
+    }
 }

@@ -49,14 +49,20 @@ internal abstract class BaseGeneralLedgerAccountView<TSelf> : TransactionViewer 
         return !chart.GetAllGroups().Where(x => x.IsExpenseGroup).SelectMany(x => x.GetAllAccounts()).Any(x => x.Key == ProfitAndLossAccount);
     }
 
-    /// <summary>The ledger a statement sums, with receivables and payables turned to cash basis when asked.</summary>
+    /// <summary>
+    /// The ledger a statement sums: with the lines the statements' ledger steps add (cost of goods
+    /// sold, disposals, realized gains, the foreign exchange revaluation of the period), and with
+    /// receivables and payables turned to cash basis when asked.
+    /// </summary>
     internal static GeneralLedger GetGeneralLedger(string fileId, bool cashBasis, DateTime? from, DateTime? to)
     {
-        var ledger = new GeneralLedger(fileId);
-        if (!cashBasis)
-            return ledger;
-        var dates = new[] { from?.AddDays(-1), to }.Where(x => x.HasValue).Select(x => x.Value).ToArray();
-        return ledger.AutomaticallyMatchSalesInvoices().AutomaticallyMatchPurchaseInvoices().ConvertSalesInvoicesToCashBasis2(dates).ConvertPurchaseInvoicesToCashBasis2(dates);
+        var ledger = new GeneralLedger(fileId).CalculateInventoryCostOfGoodsSold().DisposeFixedAssets().DisposeIntangibleAssets().CalculateRealizedInvestmentGains();
+        if (cashBasis)
+        {
+            var dates = new[] { from?.AddDays(-1), to }.Where(x => x.HasValue).Select(x => x.Value).ToArray();
+            ledger = ledger.AutomaticallyMatchSalesInvoices().AutomaticallyMatchPurchaseInvoices().ConvertSalesInvoicesToCashBasis2(dates).ConvertPurchaseInvoicesToCashBasis2(dates);
+        }
+        return ledger.RevaluateForeignExchangeAccounts(from, to ?? DateTime.MaxValue);
     }
 
     protected override IEnumerable<GeneralLedgerTransaction> GetTransactions() => GetGeneralLedger(FileID, CashBasis, From, To)
