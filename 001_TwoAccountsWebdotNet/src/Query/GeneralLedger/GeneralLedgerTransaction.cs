@@ -51,6 +51,8 @@ public class GeneralLedgerTransaction
     /// <summary>The document's own control-account line (the receivable of an invoice, the bank line of a receipt).</summary>
     public bool IsBalancing;
     public bool IsTaxTransaction;
+    /// <summary>On a tax line of a tax code of several rates: the name of its component.</summary>
+    public string TaxComponent;
     /// <summary>A stock movement whose cost the cost-of-goods-sold calculation works out.</summary>
     public bool IsCostOfGoodsSold;
     public bool IsAutomaticCostOfGoodsSalesTransaction;
@@ -82,6 +84,7 @@ public class GeneralLedgerTransaction
     /// <summary>The purchase order a line belongs to: its own, or the one a goods receipt is for.</summary>
     public PurchaseOrder PurchaseOrder;
     public GoodsReceipt GoodsReceipt;
+    public DeliveryNote DeliveryNote;
     public Receipt Receipt;
     public InventoryWriteOff InventoryWriteOff;
     public InventoryTransfer InventoryTransfer;
@@ -98,6 +101,13 @@ public class GeneralLedgerTransaction
     /// <summary>A cost a project incurred: a debit to a profit and loss account on a line of a project.</summary>
     public bool IsProjectCost => Project != null && ProfitAndLossAccount != null && BaseAmount > 0;
     public Project Project;
+    /// <summary>The reporting category the line counts in, and the one it counts in reversed (see IReportingCategory); set as the ledger is read.</summary>
+    public Guid? ReportingCategory;
+    public Guid? ReportingCategoryReversed;
+    /// <summary>A line of a document of the sales side (invoice, credit note, receipt, ...), not of purchases.</summary>
+    public bool IsSale => Transaction is Model.SalesInvoice or CreditNote or Model.Receipt or DeliveryNote or Model.SalesOrder or Model.SalesQuote;
+    /// <summary>The custom fields of the document line, by key.</summary>
+    public Dictionary<Guid, string> CustomFields => TransactionLine?.GetCustomFields();
 
     public Tuple<decimal, Currency> GetTransactionAmountWithCurrency() => new(TransactionAmount, TransactionCurrency);
 

@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.IO;
 using System;
 using TwoAccountsWebdotNet;
-using TwoAccountsWebdotNet.Extensions;
 using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Extensions;
 using ClosedXML.Excel;
@@ -18,6 +17,7 @@ using System.Globalization;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak65s
 {
+    using BusinessDetails = TwoAccountsWebdotNet.Model.BusinessDetails;
     [ProtoContract]
     internal sealed class Mushak65View : NakedView<Mushak65>
     {
