@@ -6,6 +6,8 @@ using TwoAccountsWebdotNet.Model.Enums;
 using TwoAccountsWebdotNet.Model.Master;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.BalanceSheet;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.ForecastProfitAndLossStatement;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Forecasts;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerSummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerTransactions;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStatement;
@@ -189,5 +191,24 @@ public class StatementsReportsTests(Server server)
         var (gain, lines) = Row(page, "Foreign exchange gains (losses)");
         Assert.Equal(["", "", "", "10.00"], gain);
         Assert.Matches(@">02/28/2026<(?:(?!</tr>).)*>Foreign exchange gains \(losses\)<(?:(?!</tr>).)*>10<", await Get(Assert.Single(lines)));
+    }
+
+    // Forecasts made in the settings recur each month; the statement sums them a period and copies the first to a budget.
+    [Fact]
+    public async Task ForecastProfitAndLossSumsTheMonthlyForecastsOfEachPeriod()
+    {
+        var business = await NewBusiness();
+        var forecasts = new Forecasts { FileID = business }.ToUrl();
+        var form = Links(await Get(forecasts)).First(x => x.StartsWith("/forecast-form?"));
+        await Post(form, $"{{\"Description\":\"Sales\",\"Account\":\"{sales.Key}\",\"Amount\":500,\"StartDate\":\"2026-01-15\"}}");
+        await Post(form, $"{{\"Description\":\"Rent\",\"Account\":\"{rent.Key}\",\"Amount\":-200,\"StartDate\":\"2026-01-01\",\"EndDate\":\"2026-01-31\"}}");
+        var page = await Get((await Create<ForecastProfitAndLossStatement>(business, $"{{\"Periods\":{Periods}}}")).View);
+
+        var (sold, lines) = Row(page, "Sales");
+        Assert.Equal(["500.00", "500.00"], sold);
+        Assert.Equal(["(200.00)", "-"], Row(page, "Rent").Cells);
+        Assert.Equal(["300.00", "500.00"], Row(page, "Net profit (loss)").Cells);
+        Assert.Contains("02/15/2026", await Get(lines[1]));
+        Assert.Contains("Copy to budget", page);
     }
 }

@@ -10,7 +10,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ForecastProfitAndLos
     /// This form has no members of its own. All of its behaviour comes from NakedVueForm.
     /// </summary>
     [ProtoContract]
-    internal sealed class ForecastProfitAndLossStatementForm : NakedVueForm<ProfitAndLossStatement>
+    internal sealed class ForecastProfitAndLossStatementForm : NakedVueForm<TwoAccountsWebdotNet.Model.ForecastProfitAndLossStatement>
     {
     }
 }

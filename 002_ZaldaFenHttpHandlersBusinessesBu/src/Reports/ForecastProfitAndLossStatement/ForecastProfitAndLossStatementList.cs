@@ -39,7 +39,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ForecastProfitAndLos
             // When Periods is null, the null conditional makes the sort key null, and OrderBy
             // places such statements first. The date cells are then empty.
             return list
-                .OfType<ProfitAndLossStatement>()
+                .OfType<TwoAccountsWebdotNet.Model.ForecastProfitAndLossStatement>()
                 .OrderBy(x => x.Periods?[0].FromDate)
                 .Select(x => new Row
                 {

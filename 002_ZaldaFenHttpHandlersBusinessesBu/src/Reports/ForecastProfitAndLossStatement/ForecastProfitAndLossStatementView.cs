@@ -89,6 +89,11 @@ sealed class ForecastProfitAndLossStatementView : Report2<TwoAccountsWebdotNet.M
             }
         }
 
+        // The statement ends in the net profit, the total of the rows above, when the chart of
+        // accounts gives it no subtotal to end in.
+        if (viewModel.Rows.LastOrDefault() is not TotalRow)
+            viewModel.Rows.Add(new TotalRow { Name = Strings.Net_profit_loss });
+
         viewModel.Footer = report.Footer;
 
         // The first period's displayed amounts are serialized into a new budget and handed to the
