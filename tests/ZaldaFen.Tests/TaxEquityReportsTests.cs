@@ -5,6 +5,7 @@ using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Model.Master;
 using ZaldaFen.HttpHandlers.Businesses.Business;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.DivisionExceptionReport;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.StatementOfChangesInEquity;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxAudit;
@@ -173,5 +174,27 @@ public class TaxEquityReportsTests(Server server)
         var report = Assert.Single(ApplicationData.Get(business).OfType<TwoAccountsWebdotNet.Model.StatementOfChangesInEquity>());
         page = await Edit(view, new StatementOfChangesInEquityForm { FileID = business, Key = report.Key }, "{" + periods + ",\"Rounding\":\"WholeNumbers\"}");
         Assert.Equal(["1,000", "-"], Texts(page, "Shares issued"));
+    }
+
+    // Both methods explain the change in cash: 1000 of shares in January; in February 165 received less 10 of tax paid.
+    [Fact]
+    public async Task TheCashFlowStatementsMovementIsTheChangeInCash()
+    {
+        var business = await NewBusiness();
+        const string periods = "\"Periods\":[{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\"},{\"FromDate\":\"2026-02-01\",\"ToDate\":\"2026-02-28\"}]";
+        var (view, page) = await Create(business, new CashFlowStatementList { FileID = business }, new CashFlowStatementForm { FileID = business }, "{" + periods + "}");
+        Assert.Equal(["300.00", "(50.00)"], Texts(page, "Net profit (loss)"));
+        Assert.Equal(["(330.00)", "165.00"], Texts(page, "Accounts receivable"));
+        Assert.Equal(["1,000.00", "155.00"], Texts(page, "Net increase (decrease) in cash held"));
+        Assert.Equal(["-", "1,000.00"], Texts(page, "Cash at the beginning of the period"));
+        Assert.Equal(["1,000.00", "1,155.00"], Texts(page, "Cash at the end of the period"));
+        Assert.Contains(">Receipt<", await server.Client.GetStringAsync(Row(page, "Accounts receivable")[1].Url));
+
+        var report = Assert.Single(ApplicationData.Get(business).OfType<TwoAccountsWebdotNet.Model.CashFlowStatement>());
+        page = await Edit(view, new CashFlowStatementForm { FileID = business, Key = report.Key }, "{" + periods + ",\"Method\":\"DirectMethod\"}");
+        Assert.Contains("Direct Method", page);
+        Assert.Empty(Row(page, "Accounts receivable"));
+        Assert.Equal(["-", "5.00"], Texts(page, "Tax Payable"));
+        Assert.Equal(["1,000.00", "155.00"], Texts(page, "Net increase (decrease) in cash held"));
     }
 }

@@ -24,5 +24,19 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string BalanceAtEndOfPeriod => "Balance at end of period";
         public static string ProfitLossForThePeriod => "Profit (loss) for the period";
         public static string Total_XXX => "Total {0}";
+        public static string CashFlowStatement => "Cash Flow Statement";
+        public static string OperatingActivities => "Cash flows from operating activities";
+        public static string InvestingActivities => "Cash flows from investing activities";
+        public static string FinancingActivities => "Cash flows from financing activities";
+        public static string CashFlowsFromUsedInOperatingActivities => "Net cash from (used in) operating activities";
+        public static string CashFlowsFromUsedInInvestingActivities => "Net cash from (used in) investing activities";
+        public static string CashFlowsFromUsedInFinancingActivities => "Net cash from (used in) financing activities";
+        public static string Net_profit_loss => "Net profit (loss)";
+        public static string AdjustmentsToReconcileNetProfitLossToNetCashFromOperatingActivities => "Adjustments to reconcile net profit (loss) to net cash from operating activities";
+        public static string ChangesInWorkingCapital => "Changes in working capital";
+        public static string NetIncreaseOrDecreaseInCashHeld => "Net increase (decrease) in cash held";
+        public static string CashAtTheBeginningOfThePeriod => "Cash at the beginning of the period";
+        public static string CashAtTheEndOfThePeriod => "Cash at the end of the period";
+        public static string ForeignExchangeGain => "Foreign exchange gain (loss) on cash";
     }
 }

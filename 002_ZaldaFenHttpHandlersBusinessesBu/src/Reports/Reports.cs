@@ -27,9 +27,12 @@ internal sealed class Reports : BusinessTemplate
 
     internal override string GetTitle() => TwoAccountsWebdotNet.Globalization.Strings.GetPropertyValue("Reports");
 
-    /// <summary>The list page of a report: the Table of its folder's namespace, or null when none is built.</summary>
-    internal static System.Type GetList(string name) => typeof(Reports).Assembly.GetTypes()
-        .FirstOrDefault(x => x.Namespace == typeof(Reports).Namespace + "." + name && typeof(Table).IsAssignableFrom(x) && !x.IsAbstract);
+    /// <summary>
+    /// The list page of a report: the Table (or NakedObjects list) of its folder's namespace, the one
+    /// named …List before its drill-down tables, or null when none is built.
+    /// </summary>
+    internal static System.Type GetList(string name) => typeof(Reports).Assembly.GetTypes().OrderBy(x => !x.Name.EndsWith("List"))
+        .FirstOrDefault(x => x.Namespace == typeof(Reports).Namespace + "." + name && (typeof(Table).IsAssignableFrom(x) || typeof(NakedObjects).IsAssignableFrom(x)) && !x.IsAbstract);
 
     protected override void InnerGet2()
     {

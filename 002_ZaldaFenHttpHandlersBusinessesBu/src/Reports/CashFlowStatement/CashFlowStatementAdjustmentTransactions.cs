@@ -6,7 +6,6 @@ using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Model.Enums;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
-using UbiquityDotNetRemotingInterfaces;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement
 {
@@ -43,7 +42,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement
                 .CalculateRealizedInvestmentGains()
                 .RevaluateForeignExchangeAccounts(From, To)
                 .Where(x => x.GeneralLedgerAccount.Key == Account)
-                .Where(x => x.GeneralLedgerAccount.CashFlowStatementCategory != CashFlowStatementCategories.Operating || !x.IsCashFlowStatementIndirectMethodTransaction)
+                .Where(x => x.GeneralLedgerAccount.CashFlowStatementCategory != CashFlowStatementCategory.OperatingActivities || !x.IsCashFlowStatementIndirectMethodTransaction)
                 .Where(x => x.Date >= From && x.Date <= To);
         }
     }

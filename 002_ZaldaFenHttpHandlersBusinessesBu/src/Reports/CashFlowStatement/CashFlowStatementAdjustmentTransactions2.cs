@@ -6,7 +6,6 @@ using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Model.Enums;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
-using UbiquityDotNetRemotingInterfaces;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement
 {
@@ -40,7 +39,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement
                 .RevaluateForeignExchangeAccounts(From, To)
                 .Where(x => x.GeneralLedgerAccount.GetCashFlowStatementGroup() == CashFlowStatementGroup)
                 .Where(x => x.GeneralLedgerAccount.IsProfitAndLossAccount)
-                .Where(x => x.GeneralLedgerAccount.CashFlowStatementCategory != CashFlowStatementCategories.Operating || !x.IsCashFlowStatementIndirectMethodTransaction)
+                .Where(x => x.GeneralLedgerAccount.CashFlowStatementCategory != CashFlowStatementCategory.OperatingActivities || !x.IsCashFlowStatementIndirectMethodTransaction)
                 .Where(x => x.Date >= From && x.Date <= To);
         }
     }

@@ -6,7 +6,6 @@ using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Model.Enums;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
-using UbiquityDotNetRemotingInterfaces;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement
 {

@@ -1,7 +1,6 @@
 using HttpFramework;
 using ProtoBuf;
 using TwoAccountsWebdotNet.Model;
-using TwoAccountsWebdotNet.Model.Currencies;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Extensions;
 using ProtoBuf;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
@@ -8,7 +7,6 @@ using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Model.Enums;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
-using Money = Extensions.Money;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement
 {
