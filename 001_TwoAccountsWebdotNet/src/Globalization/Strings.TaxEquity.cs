@@ -3,11 +3,6 @@ namespace TwoAccountsWebdotNet.Globalization
     /// <summary>Texts of the tax, division, equity and cash flow reports.</summary>
     public static partial class Strings
     {
-        public static string NewReport => "New Report";
-        public static string AccountingMethod => "Accounting method";
-        public static string AccrualBasis => "Accrual basis";
-        public static string CashBasis => "Cash basis";
-        public static string For_the_period_from_XXX_to_XXX => "For the period from {0} to {1}";
         public static string TaxTransactions => "Tax Transactions";
         public static string TaxAudit => "Tax Audit";
         public static string TaxReconciliation => "Tax Reconciliation";
@@ -22,7 +17,6 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string Equity => "Equity";
         public static string BalanceAtBeginningOfPeriod => "Balance at beginning of period";
         public static string BalanceAtEndOfPeriod => "Balance at end of period";
-        public static string ProfitLossForThePeriod => "Profit (loss) for the period";
         public static string Total_XXX => "Total {0}";
         public static string CashFlowStatement => "Cash Flow Statement";
         public static string OperatingActivities => "Cash flows from operating activities";
@@ -31,7 +25,6 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string CashFlowsFromUsedInOperatingActivities => "Net cash from (used in) operating activities";
         public static string CashFlowsFromUsedInInvestingActivities => "Net cash from (used in) investing activities";
         public static string CashFlowsFromUsedInFinancingActivities => "Net cash from (used in) financing activities";
-        public static string Net_profit_loss => "Net profit (loss)";
         public static string AdjustmentsToReconcileNetProfitLossToNetCashFromOperatingActivities => "Adjustments to reconcile net profit (loss) to net cash from operating activities";
         public static string ChangesInWorkingCapital => "Changes in working capital";
         public static string NetIncreaseOrDecreaseInCashHeld => "Net increase (decrease) in cash held";

@@ -14,6 +14,7 @@ public class JournalEntry : Transaction
     [ProtoMember(7)] public string Reference;
     [ProtoMember(8)] public string Narration;
     [ProtoMember(9)] public bool QuantityColumn;
+    [ProtoMember(10)] public Enums.TaxTransactionType ForTaxPurposesThisIs;
 
     [ProtoContract]
     public class Line : ITransactionLine
@@ -52,6 +53,7 @@ public class JournalEntry : Transaction
                 entry.Supplier = database.SingleOrDefault<Supplier>(line.AccountsPayableSupplier);
                 entry.Item = entry.InventoryItem = database.SingleOrDefault<InventoryItem>(line.InventoryItem);
                 entry.Qty = line.Qty;
+                entry.InventoryLocation = database.SingleOrDefault<InventoryLocation>(line.InventoryLocation);
             }
         return posting.Finish(x => x.Contact = x.Customer?.Name ?? x.Supplier?.Name);
     }

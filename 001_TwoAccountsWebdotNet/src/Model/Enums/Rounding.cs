@@ -1,4 +1,4 @@
 namespace TwoAccountsWebdotNet.Model.Enums;
 
-/// <summary>How a report shows its figures: as they are, or in whole currency units (the files name that value four ways).</summary>
+/// <summary>Whether a report shows its amounts with their decimals or rounded to whole numbers; the files name the rounding several ways.</summary>
 public enum Rounding { None, WholeNumbers, Whole = WholeNumbers, NoDecimals = WholeNumbers, NearestCurrencyUnit = WholeNumbers }
