@@ -2,10 +2,13 @@ using System.Net;
 using System.Text.RegularExpressions;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
+using TwoAccountsWebdotNet.Model.Enums;
 using TwoAccountsWebdotNet.Model.Master;
 using ZaldaFen.HttpHandlers.Businesses.Business.JournalEntries;
 using ZaldaFen.HttpHandlers.Businesses.Business.Payments;
 using ZaldaFen.HttpHandlers.Businesses.Business.Receipts;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomReports;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.ReportOptimizationReports;
 using ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings;
@@ -88,5 +91,112 @@ public class CustomReportsTests(Server server)
         page = await server.Client.GetStringAsync(view);
         Assert.Equal(["0"], Figures(page, "Sales"));
         Assert.Equal(["4"], Figures(page, "Input tax"));
+    }
+
+    /// <summary>The rows of a custom report's table but the blank ones, each as its cells' texts joined by "|".</summary>
+    static string[] Rows(string page) => Regex.Matches(page[page.IndexOf("<tbody>")..], @"<tr>(.*?)</tr>", RegexOptions.Singleline)
+        .Select(x => string.Join("|", Regex.Matches(x.Groups[1].Value, @"<td[^>]*>(.*?)</td>").Select(c => WebUtility.HtmlDecode(c.Groups[1].Value)))).Where(x => !string.IsNullOrWhiteSpace(x)).ToArray();
+
+    [Fact]
+    public async Task ACustomReportMadeFromTheReportsTabShowsTheLedgerLinesItPicks()
+    {
+        var business = await NewBusiness();
+        var list = Link(await server.Client.GetStringAsync(new Reports { FileID = business }.ToUrl()), "/custom-reports");
+        Assert.Contains("/custom-report-form?", await server.Client.GetStringAsync(list));
+        const string columns = "\"Select\":[{\"SelectPrimaryField\":\"Date\"},{\"SelectPrimaryField\":\"Account\"},{\"SelectPrimaryField\":\"Debit\"},{\"SelectPrimaryField\":\"Credit\"}]";
+        await Save(new CustomReportForm { FileID = business }, "{\"Name\":\"Sales lines\",\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-12-31\"," + columns
+            + ",\"HasWhere\":true,\"Where\":[{\"WherePrimaryField\":\"Account\",\"StringOperator\":\"Contains\",\"String\":\"Sales\"}]}");
+        var report = Assert.Single(ApplicationData.Get(business).OfType<CustomReport>());
+        var page = await server.Client.GetStringAsync(list);
+        Assert.Contains("Sales lines", page);
+        var view = Link(page, "/custom-report-view");
+        page = await server.Client.GetStringAsync(view);
+        Assert.Contains(">Account</th>", page);
+        Assert.Equal(["01/10/2026|Sales||100", "02/05/2026|Sales||15", "||0|115"], Rows(page));
+
+        // The edit form drops the filter and groups by account, each group summed on one row.
+        Assert.Contains("/custom-report-form?", Link(page, "/custom-report-form"));
+        await Save(new CustomReportForm { FileID = business, Key = report.Key }, "{\"Name\":\"By account\",\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\"," + columns
+            + ",\"HasGroupBy\":true,\"GroupsToCollapse\":true,\"GroupBy\":[{\"GroupByPrimaryField\":\"Account\"}]}");
+        page = await server.Client.GetStringAsync(view);
+        Assert.Contains("By account", page);
+        Assert.Equal(["01/10/2026|Sales||100", "01/10/2026|Tax Payable|4|10", "01/10/2026|Accounts receivable|110|110", "01/20/2026|Cash At Bank|110|44", "01/25/2026|Rent|40|", "||264|264"], Rows(page));
+    }
+
+    static CustomReport Report(params CustomReport.WhereElement[] where) => new()
+    {
+        FromDate = new DateTime(2026, 1, 1), ToDate = new DateTime(2026, 12, 31), HasWhere = true, Where = where,
+        Select = [new() { SelectPrimaryField = new() { Name = "Account" } }, new() { SelectPrimaryField = new() { Name = "BaseAmount" } }],
+    };
+
+    static MemberInfo Field(string name) => new() { Name = name };
+
+    /// <summary>The lines a report keeps, as "account amount".</summary>
+    static string[] Lines(string business, CustomReport report) =>
+        CustomReportView.GetViewModel(report, business).Rows.Select(x => string.Join(" ", x.Cells.Select(c => c is decimal d ? d.ToString("0.##") : c))).ToArray();
+
+    [Fact]
+    public async Task EachFilterKeepsTheLinesItsOperatorSays()
+    {
+        var business = await NewBusiness();
+        int count(CustomReport.WhereElement where) => Lines(business, Report(where)).Length;
+        Assert.Equal(10, Lines(business, Report()).Length);
+
+        // Text: contains is case-sensitive; an empty text filters nothing.
+        Assert.Equal(["Rent 40", "Rent 15"], Lines(business, Report(new CustomReport.WhereElement { WherePrimaryField = Field("Account"), String = "Rent" })));
+        Assert.Equal(0, count(new() { WherePrimaryField = Field("Account"), String = "rent" }));
+        Assert.Equal(8, count(new() { WherePrimaryField = Field("Account"), StringOperator = StringOperator.DoesNotContain, String = "Rent" }));
+        Assert.Equal(10, count(new() { WherePrimaryField = Field("Account"), StringOperator = StringOperator.DoesNotContain }));
+        Assert.Equal((10, 0), (count(new() { WherePrimaryField = Field("Account"), StringOperator = StringOperator.HasValue }), count(new() { WherePrimaryField = Field("Account"), StringOperator = StringOperator.HasNoValue })));
+
+        // Numbers: a missing value counts as zero.
+        Assert.Equal(["Accounts receivable 110", "Cash At Bank 110"], Lines(business, Report(new CustomReport.WhereElement { WherePrimaryField = Field("Debit"), DecimalOperator = DecimalOperator.GreaterThan, Decimal = 100 })));
+        Assert.Equal(6, count(new() { WherePrimaryField = Field("Debit"), DecimalOperator = DecimalOperator.LessThan, Decimal = 10 }));
+        Assert.Equal((5, 5), (count(new() { WherePrimaryField = Field("Credit"), DecimalOperator = DecimalOperator.HasValue }), count(new() { WherePrimaryField = Field("Credit"), DecimalOperator = DecimalOperator.HasNoValue })));
+
+        // Records: equal, not equal, with and without one; a record's own field through the secondary field.
+        var ofCustomer = count(new() { WherePrimaryField = Field("Customer"), Object = customer.Key });
+        Assert.InRange(ofCustomer, 1, 9);
+        Assert.Equal(10 - ofCustomer, count(new() { WherePrimaryField = Field("Customer"), ObjectOperator = ObjectOperator.DoesNotEqual, Object = customer.Key }));
+        Assert.Equal((ofCustomer, 10 - ofCustomer), (count(new() { WherePrimaryField = Field("Customer"), ObjectOperator = ObjectOperator.HasValue }), count(new() { WherePrimaryField = Field("Customer"), ObjectOperator = ObjectOperator.HasNoValue })));
+        Assert.Equal(ofCustomer, count(new() { WherePrimaryField = Field("Customer"), WhereSecondaryField = Field("Name"), String = "Acme" }));
+
+        // Yes/no and dates (both ends kept); filters add up.
+        Assert.Equal(["Tax Payable -10", "Tax Payable 4"], Lines(business, Report(new CustomReport.WhereElement { WherePrimaryField = Field("IsTaxTransaction") })));
+        Assert.Equal(8, count(new() { WherePrimaryField = Field("IsTaxTransaction"), BooleanOperator = BooleanOperator.IsNot }));
+        var january20To25 = new CustomReport.WhereElement { WherePrimaryField = Field("Date"), StartDate = new DateTime(2026, 1, 20), EndDate = new DateTime(2026, 1, 25) };
+        Assert.Equal(5, count(january20To25));
+        Assert.Equal(["Rent 40"], Lines(business, Report(january20To25, new() { WherePrimaryField = Field("Account"), String = "Rent" })));
+        // A filter of a field the ledger line has not is left out.
+        Assert.Equal(10, count(new() { WherePrimaryField = Field("Nothing"), String = "x" }));
+    }
+
+    [Fact]
+    public async Task GroupsNestAndCollapseAndTheOrderSortsWithinThem()
+    {
+        var business = await NewBusiness();
+        var report = Report();
+        (report.HasGroupBy, report.GroupBy) = (true, [new() { GroupByPrimaryField = Field("Date") }, new() { GroupByPrimaryField = Field("Account") }]);
+        (report.HasOrderBy, report.OrderBy) = (true, [new() { OrderByPrimaryField = Field("BaseAmount"), SortOrder = SortOrder.Descending }]);
+
+        // Two levels: each date holds a group of each account, whose lines are listed; groups come
+        // in the order of their first line, the lines sorted down by amount.
+        var groups = CustomReportView.GetViewModel(report, business).Groups.ToArray();
+        Assert.Equal([new DateTime(2026, 1, 10), new DateTime(2026, 1, 20), new DateTime(2026, 1, 25), new DateTime(2026, 2, 5)], groups.Select(x => (DateTime)x.Value));
+        Assert.Equal(["Rent", "Tax Payable", "Cash At Bank"], groups[2].Groups.Select(x => (string)x.Value));
+        Assert.Equal(-44m, Assert.Single(groups[2].Groups.Last().Rows).Cells.Last());
+
+        // Collapsed, the last level sums each group on one row; by one field only, there are no headers.
+        report.GroupsToCollapse = true;
+        groups = CustomReportView.GetViewModel(report, business).Groups.ToArray();
+        Assert.Null(groups[0].Groups);
+        Assert.Equal(["Accounts receivable 110", "Tax Payable -10", "Sales -100"], groups[0].Rows.Select(x => string.Join(" ", x.Cells.Select(c => c is decimal d ? d.ToString("0.##") : c))));
+        report.GroupBy = [new() { GroupByPrimaryField = Field("Account") }];
+        Assert.Equal(["Accounts receivable 0", "Cash At Bank 66", "Rent 55", "Tax Payable -6", "Sales -115"], Lines(business, report));
+
+        // A group of a field the ledger line has not is left out: plain lines, sorted down by amount.
+        report.GroupBy = [new() { GroupByPrimaryField = Field("Nothing") }];
+        Assert.Equal("Accounts receivable 110", Lines(business, report)[0]);
+        Assert.Equal("Accounts receivable -110", Lines(business, report)[^1]);
     }
 }

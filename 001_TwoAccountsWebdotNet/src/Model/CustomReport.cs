@@ -19,7 +19,8 @@ public class CustomReport : Object
     [ProtoMember(7)] public bool HasWhere;
     [ProtoMember(8)] public WhereElement[] Where;
     [ProtoMember(9)] public bool HasGroupBy;
-    [ProtoMember(10)] public GroupByElement[] GroupBy;
+    /// <summary>Never null: the report's view reads it whether or not it groups.</summary>
+    [ProtoMember(10)] public GroupByElement[] GroupBy = [];
     /// <summary>The last level of grouping shows one summed line per group instead of the lines.</summary>
     [ProtoMember(11)] public bool GroupsToCollapse;
     [ProtoMember(12)] public bool HasOrderBy;
