@@ -199,4 +199,63 @@ public class CustomReportsTests(Server server)
         Assert.Equal("Accounts receivable 110", Lines(business, report)[0]);
         Assert.Equal("Accounts receivable -110", Lines(business, report)[^1]);
     }
+
+    [Fact]
+    public async Task OnCashBasisAnInvoicesSalesCountWhenItIsReceived()
+    {
+        var business = await NewBusiness();
+        var report = Report(new CustomReport.WhereElement { WherePrimaryField = Field("Account"), String = "Sales" });
+        (report.AccountingMethod, report.ToDate) = (AccountingBasis.Cash, new DateTime(2026, 1, 19));
+        Assert.Empty(Lines(business, report));
+        report.ToDate = new DateTime(2026, 1, 20);
+        Assert.Equal(["Sales -100"], Lines(business, report));
+        (report.AccountingMethod, report.ToDate) = (AccountingBasis.Accrual, new DateTime(2026, 1, 19));
+        Assert.Equal(["Sales -100"], Lines(business, report));
+    }
+
+    /// <summary>The texts of the cells of a report optimization's row, and whether the row is hidden.</summary>
+    static (string[] Cells, bool Hidden) Row(string page, string name)
+    {
+        var row = Regex.Match(page, $@"<tr( style=""display: none"")?><td[^>]*><div class=""rowName""[^>]*>{Regex.Escape(name)}</div></td>(.*?)</tr>", RegexOptions.Singleline);
+        Assert.True(row.Success, name);
+        return (Regex.Matches(row.Groups[2].Value, @"<td[^>]*>(.*?)</td>", RegexOptions.Singleline).Select(x => Regex.Replace(x.Groups[1].Value, "<[^>]*>", "")).ToArray(), row.Groups[1].Success);
+    }
+
+    [Fact]
+    public async Task AReportOptimizationsFiguresFollowTheirMarkersAndItsAccountingBasis()
+    {
+        var business = await NewBusiness();
+        var reversed = new TaxCodeReversedReportingCategory { Key = Guid.NewGuid(), Name = "Net reversed", TaxCodes = [vat.Key] };
+        var net = new TaxCodeReportingCategory { Key = Guid.NewGuid(), Name = "Net", TaxCodes = [vat.Key] };
+        var none = new TaxAmountReportingCategory { Key = Guid.NewGuid(), Name = "No tax code" };
+        var label = new ReportOptimizationLabel { Key = Guid.NewGuid(), Name = "Box" };
+        ApplicationData.Process(business, [reversed, net, none, label]);
+        string figures(params object[] keys) => "[" + string.Join(",", keys.Select(x => $"\"{(x is Type type ? TwoAccountsWebdotNet.Model.Object.GetGuidByType(type) : x)}\"")) + "]";
+        var items = "[{\"Name\":\"Returns\\n---\"},"
+            + $"{{\"Name\":\"Reversed\",\"Column1\":{figures(reversed.Key)},\"Column2\":{figures(label.Key, reversed.Key)}}},"
+            + $"{{\"Name\":\"Zeroed\",\"Column1\":{figures(net.Key, typeof(SetZeroIfNegativeReportingCategory))}}},"
+            + $"{{\"Name\":\"Hidden\",\"Column1\":{figures(none.Key, typeof(HideIfEmptyReportingCategory))},\"Column2\":{figures(typeof(HideIfEmptyReportingCategory))}}},"
+            + $"{{\"Name\":\"Period\",\"Column1\":{figures(typeof(ReportTranformationFromDate))},\"Column2\":{figures(typeof(ReportTranformationToDate))}}}]";
+        await Save(new ReportOptimizationForm { FileID = business }, $"{{\"Name\":\"Checks\",\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-15\",\"Columns\":\"One\",\"Items2\":{items}}}");
+        var optimization = Assert.Single(ApplicationData.Get(business).OfType<ReportOptimization2>());
+        var view = new ReportOptimizationView { FileID = business, Key = optimization.Key }.ToUrl();
+        var page = await server.Client.GetStringAsync(view);
+
+        Assert.Contains(">Returns</td>", page);
+        // The invoice's sales of VAT (the payment's rent is after the period) read reversed; a label joins a figure as text.
+        var row = Row(page, "Reversed");
+        Assert.Equal(["100", "Box 100"], row.Cells);
+        Assert.False(row.Hidden);
+        Assert.Equal("0", Row(page, "Zeroed").Cells[0]);
+        Assert.True(Row(page, "Hidden").Hidden);
+        Assert.Equal(["01/01/2026", "01/15/2026"], Row(page, "Period").Cells);
+
+        // On cash basis the invoice, not yet received on 15 January, counts for nothing.
+        optimization.HasAccountingMethod = optimization.AccountingMethod = true;
+        optimization.AccountingMethodOption = AccountingBasis.Cash;
+        await Save(new ReportOptimizationForm { FileID = business, Key = optimization.Key }, Newtonsoft.Json.JsonConvert.SerializeObject(optimization));
+        page = await server.Client.GetStringAsync(view);
+        Assert.Contains($">{TwoAccountsWebdotNet.Globalization.Strings.CashBasis}</th>", page);
+        Assert.Equal("0", Row(page, "Reversed").Cells[0]);
+    }
 }
