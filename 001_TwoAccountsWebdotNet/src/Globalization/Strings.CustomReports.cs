@@ -6,6 +6,5 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string CustomReports => "Custom Reports";
         public static string Until => "Until";
         public static string ReportOptimizations => "Report Optimizations";
-        // Shared with the other reports; kept here until one copy lands on main.
     }
 }
