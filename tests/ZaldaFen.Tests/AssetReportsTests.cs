@@ -20,6 +20,11 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentRe
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentSummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.RealizedInvestmentGainsSummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.UnrealizedInvestmentGainsSummary;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryProfitMargin;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryQuantitySummary;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryValueSummary;
+using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices;
+using ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices;
 
 /// <summary>The asset, investment and inventory reports as a user makes them from the Reports tab, in one business each.</summary>
 [Collection(nameof(Server))]
@@ -188,5 +193,51 @@ public class AssetReportsTests(Server server)
         await Save(new InvestmentRevaluationForm { FileID = business }, $"{{\"Date\":\"2026-12-31\",\"Lines\":[{{\"Investment\":\"{shares.Key}\",\"UnrealizedGains\":180}}]}}");
         var page = await Report<UnrealizedInvestmentGainsSummary>(business, "Investments.UnrealizedInvestmentGainsSummary", new UnrealizedInvestmentGainsSummaryForm(), "{\"FromDate\":\"2026-07-01\",\"ToDate\":\"2026-12-31\"}", key => new UnrealizedInvestmentGainsSummaryView { Key = key });
         Assert.Equal(["6", "150.00", "900.00", "100.00", "600.00", "120.00", "180.00", "300.00"], Row(page, "Shares"));
+    }
+
+    /// <summary>Widgets: 10 bought for 100 on 1 March (3 more for 36 in February), 4 sold for 200 on 5 March.</summary>
+    async Task<string> Widgets()
+    {
+        var (business, _) = await NewBusiness();
+        var widget = new InventoryItem { Key = Guid.NewGuid(), Name = "Widget" };
+        var customer = new Customer { Key = Guid.NewGuid(), Name = "Carla" };
+        var supplier = new Supplier { Key = Guid.NewGuid(), Name = "Sam" };
+        ApplicationData.Process(business, [widget, customer, supplier]);
+        await Save(new PurchaseInvoiceForm { FileID = business }, $"{{\"Supplier\":\"{supplier.Key}\",\"IssueDate\":\"2026-02-10\",\"Lines\":[{{\"Item\":\"{widget.Key}\",\"Qty\":3,\"PurchaseUnitPrice\":12}}]}}");
+        await Save(new PurchaseInvoiceForm { FileID = business }, $"{{\"Supplier\":\"{supplier.Key}\",\"IssueDate\":\"2026-03-01\",\"Lines\":[{{\"Item\":\"{widget.Key}\",\"Qty\":10,\"PurchaseUnitPrice\":10}}]}}");
+        await Save(new SalesInvoiceForm { FileID = business }, $"{{\"Customer\":\"{customer.Key}\",\"IssueDate\":\"2026-03-05\",\"Lines\":[{{\"Item\":\"{widget.Key}\",\"Qty\":4,\"SalesUnitPrice\":50}}]}}");
+        return business;
+    }
+
+    const string March = "{\"FromDate\":\"2026-03-01\",\"ToDate\":\"2026-03-31\"}";
+
+    // The 4 sold cost 4 x 136 / 13 = 41.85 at average cost: a profit of 158.15, 79.08%.
+    [Fact]
+    public async Task InventoryProfitMarginShowsSalesCostProfitAndMarginOfEachItem()
+    {
+        var business = await Widgets();
+        var page = await Report<InventoryProfitMargin>(business, "InventoryProfitMargin", new InventoryProfitMarginForm(), March, key => new InventoryProfitMarginView { Key = key });
+        Assert.Equal(["200.00", "-41.85", "158.15", "79.08%"], Row(page, "Widget"));
+    }
+
+    [Fact]
+    public async Task InventoryQuantitySummaryShowsOpeningMovementsAndClosingQuantities()
+    {
+        var business = await Widgets();
+        var page = await Report<InventoryQuantityMovement>(business, "InventoryQuantitySummary", new InventoryQuantitySummaryForm(), March, key => new InventoryQuantitySummaryView { Key = key });
+        Assert.Equal(["3", "10", "-4", "9"], Row(page, "Widget"));
+        var sales = new InventoryQuantitySummaryTransactions { FileID = business, InventoryItem = Single<InventoryItem>(business).Key, From = new(2026, 3, 1), To = new(2026, 3, 31), Sales = true };
+        Assert.Contains(PathOf(sales) + "?", page);
+        var lines = await server.Client.GetStringAsync(sales.ToUrl());
+        Assert.Contains(">-4<", lines);
+        Assert.DoesNotContain(">10<", lines);
+    }
+
+    [Fact]
+    public async Task InventoryValueSummaryShowsQuantitiesAndValuesAtAverageCost()
+    {
+        var business = await Widgets();
+        var page = await Report<InventoryValueSummary>(business, "InventoryValueSummary", new InventoryValueSummaryForm(), March, key => new InventoryValueSummaryView { Key = key });
+        Assert.Equal(["3", "36.00", "10", "100.00", "4", "41.85", "9", "94.15"], Row(page, "Widget"));
     }
 }

@@ -41,5 +41,32 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string OpeningUnrealizedGainsLosses => "Opening unrealized gains (losses)";
         public static string IncrementsOrDecrementsForThePeriod => "Increments (decrements) for the period";
         public static string ClosingUnrealizedGainsLosses => "Closing unrealized gains (losses)";
+        public static string InventoryABCAnalysis => "Inventory ABC Analysis";
+        public static string InventoryPriceList => "Inventory Price List";
+        public static string InventoryProfitMargin => "Inventory Profit Margin";
+        public static string InventoryQuantityByLocation => "Inventory Quantity by Location";
+        public static string InventoryQuantitySummary => "Inventory Quantity Summary";
+        public static string InventoryValueSummary => "Inventory Value Summary";
+        public static string ABC_Class => "ABC class";
+        public static string QtyOwned => "Qty owned";
+        public static string PercentageOfTotal => "% of total";
+        public static string CumulativePercentage => "Cumulative %";
+        public static string SalePrice => "Sale price";
+        public static string Filter => "Filter";
+        public static string Sales => "Sales";
+        public static string CostOfSales => "Cost of sales";
+        public static string Profit => "Profit";
+        public static string Margin => "Margin";
+        public static string Purchases => "Purchases";
+        public static string DebitNotes => "Debit Notes";
+        public static string JournalEntries => "Journal Entries";
+        public static string Transactions => "Transactions";
+        public static string Unspecified => "Unspecified";
+        public static string QtyIn => "Qty in";
+        public static string QtyOut => "Qty out";
+        public static string OpeningQty => "Opening qty";
+        public static string ClosingQty => "Closing qty";
+        public static string ValueIn => "Value in";
+        public static string ValueOut => "Value out";
     }
 }

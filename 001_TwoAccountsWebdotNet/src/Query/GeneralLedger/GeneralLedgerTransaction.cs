@@ -99,6 +99,10 @@ public class GeneralLedgerTransaction
     public bool IsProjectCost => Project != null && ProfitAndLossAccount != null && BaseAmount > 0;
     public Project Project;
 
+    /// <summary>A line of a sales document (a sales invoice, credit note, delivery note or receipt), not of a purchase.</summary>
+    public bool IsSale => Transaction is Model.SalesInvoice or Model.CreditNote or Model.DeliveryNote or Model.Receipt;
+    public CreditNote CreditNote => Transaction as Model.CreditNote;
+
     public Tuple<decimal, Currency> GetTransactionAmountWithCurrency() => new(TransactionAmount, TransactionCurrency);
 
     public Tuple<decimal, Currency> GetReversedTransactionAmountWithCurrency() => new(-TransactionAmount, TransactionCurrency);

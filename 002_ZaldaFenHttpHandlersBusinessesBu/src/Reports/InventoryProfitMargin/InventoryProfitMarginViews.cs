@@ -136,7 +136,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryProfitMargi
             // Inventory-on-hand and tax lines are dropped so only the sale amount and the
             // cost-of-goods-sold posting remain, and zero amounts add no empty groups.
             foreach (var transactions in new GeneralLedger(this.FileID).CalculateInventoryCostOfGoodsSold()
-                .Where(x => x.InventoryItem is not null || x.InventoryKit is not null)
+                .Where(x => x.InventoryItem is not null) // no inventory kits in this build
                 .Where(x => !x.GeneralLedgerAccount.IsInventoryOnHand && !x.IsTaxTransaction && x.AccountAmount != 0)
 
                 .Where(x =>
@@ -249,8 +249,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryProfitMargi
 
                 result.Add(new Table.Row
                 {
-                    Edit = GetEditHandler(this.FileID, transactions.Key),
-                    View = GetViewHandler(this.FileID, transactions.Key),
+                    Edit = TransactionViewer.GetEditHandler(this.FileID, transactions.Key),
+                    View = TransactionViewer.GetViewHandler(this.FileID, transactions.Key),
                     Cells =
                     [
                         new Cell { Value = transactions.Min(x => x.Date) },

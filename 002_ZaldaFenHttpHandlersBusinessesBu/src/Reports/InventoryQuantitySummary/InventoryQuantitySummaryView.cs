@@ -5,7 +5,6 @@ using System.Linq;
 using System.Web;
 using ZaldaFen.Extensions;
 using TwoAccountsWebdotNet;
-using TwoAccountsWebdotNet.ClassExtensions;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
