@@ -20,7 +20,12 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentRe
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentSummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.RealizedInvestmentGainsSummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.UnrealizedInvestmentGainsSummary;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryABCAnalysis;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryPriceList;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryProfitMargin;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryQuantityByLocation;
+using ZaldaFen.HttpHandlers.Businesses.Business.InventoryTransfers;
+using ZaldaFen.HttpHandlers.Businesses.Business.SalesQuotes;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryQuantitySummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryValueSummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices;
@@ -239,5 +244,47 @@ public class AssetReportsTests(Server server)
         var business = await Widgets();
         var page = await Report<InventoryValueSummary>(business, "InventoryValueSummary", new InventoryValueSummaryForm(), March, key => new InventoryValueSummaryView { Key = key });
         Assert.Equal(["3", "36.00", "10", "100.00", "4", "41.85", "9", "94.15"], Row(page, "Widget"));
+    }
+
+    // Widgets cost 58.15 of the 68.15 that came in in March (85.33%), gadgets 10: with class A up
+    // to 90%, widgets are A and gadgets, which take the share to 100%, C.
+    [Fact]
+    public async Task InventoryABCAnalysisClassesItemsByTheirShareOfCost()
+    {
+        var business = await Widgets();
+        var gadget = new InventoryItem { Key = Guid.NewGuid(), Name = "Gadget" };
+        ApplicationData.Process(business, gadget);
+        await Save(new PurchaseInvoiceForm { FileID = business }, $"{{\"Supplier\":\"{Single<Supplier>(business).Key}\",\"IssueDate\":\"2026-03-02\",\"Lines\":[{{\"Item\":\"{gadget.Key}\",\"Qty\":2,\"PurchaseUnitPrice\":5}}]}}");
+        var page = await Report<InventoryABCAnalysis>(business, "InventoryABCAnalysis", new InventoryABCAnalysisForm(), "{\"FromDate\":\"2026-03-01\",\"ToDate\":\"2026-03-31\",\"ClassAPercentage\":90,\"ClassBPercentage\":5}", key => new InventoryABCAnalysisView { Key = key });
+        Assert.Equal(["A", "6.00", "9.691666666666666666666666667", "58.15", "85.33", "85.33%"], Row(page, "Widget"));
+        Assert.Equal(["C", "2.00", "5.00", "10.00", "14.67", "100%"], Row(page, "Gadget"));
+    }
+
+    // Items with no sales price are left off; the list's New Sales Quote opens a quote of its items at their prices.
+    [Fact]
+    public async Task InventoryPriceListListsSalesPricesAndMakesASalesQuote()
+    {
+        var (business, _) = await NewBusiness();
+        var widget = new InventoryItem { Key = Guid.NewGuid(), Name = "Widget", DefaultSalesUnitPrice = 50 };
+        ApplicationData.Process(business, [widget, new InventoryItem { Key = Guid.NewGuid(), Name = "Gadget" }]);
+        var page = await Report<InventoryPriceList>(business, "InventoryPriceList", new InventoryPriceListForm(), "{\"Name\":\"Retail\"}", key => new InventoryPriceListView { Key = key });
+        Assert.Equal(["50.00"], Row(page, "Widget"));
+        Assert.Empty(Row(page, "Gadget"));
+        var quote = new SalesQuoteForm { FileID = business, Source = Single<InventoryPriceList>(business).Key };
+        Assert.Contains(System.Net.WebUtility.HtmlEncode(quote.ToUrl()), page);
+        Assert.Contains($"\\\"Item\\\":\\\"{widget.Key}\\\"", await server.Client.GetStringAsync(quote.ToUrl()));
+    }
+
+    // 5 of the 9 widgets held move to the shop: 4 are left where purchases put them (no location).
+    [Fact]
+    public async Task InventoryQuantityByLocationShowsEachItemsQuantityAtEachLocation()
+    {
+        var business = await Widgets();
+        var shop = new InventoryLocation { Key = Guid.NewGuid(), Name = "Shop" };
+        ApplicationData.Process(business, shop);
+        await Save(new InventoryTransferForm { FileID = business }, $"{{\"Date\":\"2026-03-10\",\"ToInventoryLocation\":\"{shop.Key}\",\"Lines\":[{{\"Item\":\"{Single<InventoryItem>(business).Key}\",\"Qty\":5}}]}}");
+        var page = await Report<InventoryQuantityByLocation>(business, "InventoryQuantityByLocation", new InventoryQuantityByLocationForm(), "{\"Date\":\"2026-03-31\"}", key => new InventoryQuantityByLocationView { Key = key });
+        Assert.Equal(["4", "5", "9"], Row(page, "Widget"));
+        Assert.Contains(">Shop<", page);
     }
 }

@@ -3,13 +3,8 @@ namespace TwoAccountsWebdotNet.Globalization
     /// <summary>The texts of the asset, investment and inventory reports.</summary>
     public static partial class Strings
     {
-        public static string NewReport => "New Report";
-        public static string For_the_period_from_XXX_to_XXX => "For the period from {0} to {1}";
-        public static string As_at_XXX => "As at {0}";
         public static string Difference => "Difference";
         public static string Method => "Method";
-        public static string AverageCost => "Average cost";
-        public static string TotalCost => "Total cost";
         public static string MarketPrice => "Market price";
         public static string MarketValue => "Market value";
         public static string ConsiderationReceived => "Consideration received";

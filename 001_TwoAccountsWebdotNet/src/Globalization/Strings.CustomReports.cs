@@ -7,7 +7,5 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string Until => "Until";
         public static string ReportOptimizations => "Report Optimizations";
         // Shared with the other reports; kept here until one copy lands on main.
-        public static string NewReport => "New Report";
-        public static string For_the_period_from_XXX_to_XXX => "For the period from {0} to {1}";
     }
 }

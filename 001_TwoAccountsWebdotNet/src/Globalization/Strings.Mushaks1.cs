@@ -5,7 +5,6 @@ namespace TwoAccountsWebdotNet.Globalization
         // Shared by all the Mushak forms.
         public static string Mushaks => "Mushaks";
         public static string PrintMushak => "Print Mushak";
-        public static string ItemName => "Item Name";
         public static string FinishedInventoryItem => "Finished Inventory Item";
         public static string Mushak43 => "Mushak 4.3";
         public static string Mushak43s => "Mushak 4.3";

@@ -3,7 +3,6 @@ namespace TwoAccountsWebdotNet.Globalization
     public static partial class Strings
     {
         public static string Contractor => "Contractor";
-        public static string InventoryTransfer => "Inventory Transfer";
         public static string Mushak64 => "Mushak 6.4";
         public static string Mushak64s => "Mushak 6.4";
         public static string NewMushak64 => "New Mushak 6.4";

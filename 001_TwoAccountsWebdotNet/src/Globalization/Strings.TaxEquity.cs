@@ -3,11 +3,6 @@ namespace TwoAccountsWebdotNet.Globalization
     /// <summary>Texts of the tax, division, equity and cash flow reports.</summary>
     public static partial class Strings
     {
-        public static string NewReport => "New Report";
-        public static string AccountingMethod => "Accounting method";
-        public static string AccrualBasis => "Accrual basis";
-        public static string CashBasis => "Cash basis";
-        public static string For_the_period_from_XXX_to_XXX => "For the period from {0} to {1}";
         public static string TaxTransactions => "Tax Transactions";
         public static string TaxAudit => "Tax Audit";
         public static string TaxReconciliation => "Tax Reconciliation";
@@ -22,7 +17,6 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string Equity => "Equity";
         public static string BalanceAtBeginningOfPeriod => "Balance at beginning of period";
         public static string BalanceAtEndOfPeriod => "Balance at end of period";
-        public static string ProfitLossForThePeriod => "Profit (loss) for the period";
         public static string Total_XXX => "Total {0}";
     }
 }

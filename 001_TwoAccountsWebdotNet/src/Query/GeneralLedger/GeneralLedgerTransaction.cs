@@ -105,12 +105,11 @@ public class GeneralLedgerTransaction
     public Guid? ReportingCategory;
     public Guid? ReportingCategoryReversed;
     /// <summary>A line of a document of the sales side (invoice, credit note, receipt, ...), not of purchases.</summary>
-    public bool IsSale => Transaction is Model.SalesInvoice or CreditNote or Model.Receipt or DeliveryNote or Model.SalesOrder or Model.SalesQuote;
+    public bool IsSale => Transaction is Model.SalesInvoice or Model.CreditNote or Model.Receipt or Model.DeliveryNote or Model.SalesOrder or Model.SalesQuote;
     /// <summary>The custom fields of the document line, by key.</summary>
     public Dictionary<Guid, string> CustomFields => TransactionLine?.GetCustomFields();
 
-    /// <summary>A line of a sales document (a sales invoice, credit note, delivery note or receipt), not of a purchase.</summary>
-    public bool IsSale => Transaction is Model.SalesInvoice or Model.CreditNote or Model.DeliveryNote or Model.Receipt;
+    /// <summary>The credit note a line comes from.</summary>
     public CreditNote CreditNote => Transaction as Model.CreditNote;
 
     public Tuple<decimal, Currency> GetTransactionAmountWithCurrency() => new(TransactionAmount, TransactionCurrency);
