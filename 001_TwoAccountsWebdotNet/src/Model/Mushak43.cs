@@ -14,9 +14,10 @@ public class Mushak43 : Object
     /// <summary>The date of the first delivery of the goods, printed when FirstDeliveryDateOfGoods.</summary>
     [ProtoMember(5)] public bool FirstDeliveryDateOfGoods;
     [ProtoMember(6)] public DateTime Date;
-    [ProtoMember(7)] public BillOfMaterialsLine[] BillOfMaterials;
-    [ProtoMember(8)] public ExpenseLine[] DirectExpenseItems;
-    [ProtoMember(9)] public ExpenseLine[] IndirectExpenseItems;
+    // The lines start empty, not null: storage gives back no lines for an empty list, and the view reads each list.
+    [ProtoMember(7)] public BillOfMaterialsLine[] BillOfMaterials = [];
+    [ProtoMember(8)] public ExpenseLine[] DirectExpenseItems = [];
+    [ProtoMember(9)] public ExpenseLine[] IndirectExpenseItems = [];
     [ProtoMember(10)] public decimal ExpectedProfit;
 
     /// <summary>A material: BillOfMaterials names the inventory item, DamagedQty what of Qty is wasted.</summary>

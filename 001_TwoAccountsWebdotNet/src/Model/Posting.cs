@@ -94,7 +94,9 @@ internal sealed class Posting
                 var tax = Add(rates[i].Account, sign * taxes[i]);
                 Describe(tax, item, taxCode, posted, taxLinesCarryQty ? qty : null, each);
                 tax.IsTaxTransaction = true;
-                tax.TaxComponent = taxCode.Type == Enums.TaxRateType.MultipleRates ? rates[i].Name : null;
+                // A tax line names its rate (component) and belongs to its document line, as the Mushak forms read it.
+                tax.TaxComponent = rates[i].Name;
+                tax.TransactionLine = posted.Line;
             }
             if (stockLines && item is InventoryItem && qty.HasValue)
             {

@@ -32,7 +32,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.PurchaseOrders
             // Only ledger transactions with a TransactionLine are kept, so every row in this table
             // belongs to a purchase order line; the column getters below read TransactionLine
             // without a null check and rely on this filter.
-            GeneralLedgerTransaction[] purchaseOrders = database.OfType<TwoAccountsWebdotNet.Model.PurchaseOrder>().SelectMany(x => x.GetGeneralLedgerTransactions(database)).Where(x => x.TransactionLine != null).ToArray();
+            GeneralLedgerTransaction[] purchaseOrders = database.OfType<TwoAccountsWebdotNet.Model.PurchaseOrder>().SelectMany(x => x.GetGeneralLedgerTransactions(database)).Where(x => x.TransactionLine != null && !x.IsTaxTransaction).ToArray(); // Tax lines carry their document line too (the Mushak forms group by it): they are no line of their own.
 
             // The row set is handed to the base class through the context before base.InnerGet4
             // runs, so the base rendering works on these rows.

@@ -50,7 +50,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Receipts {
             var transactions = allReceipts.SelectMany(x => x.GetGeneralLedgerTransactions(database));
             // Only entries backed by a transaction line are listed, and cost of goods sold entries
             // are left out, so each row maps to one line the user entered.
-            var rows = transactions.Where(x => x.TransactionLine != null && !x.IsCostOfGoodsSold).ToArray();
+            // Tax lines carry their document line too (the Mushak forms group by it): they are no line of their own.
+            var rows = transactions.Where(x => x.TransactionLine != null && !x.IsCostOfGoodsSold && !x.IsTaxTransaction).ToArray();
             context.Set<Array>(rows);
             base.InnerGet4(context);
         }

@@ -178,7 +178,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.SalesOrders
             GeneralLedgerTransaction[] array =
                      database.OfType<SalesOrder>()
                              .SelectMany(x => x.GetGeneralLedgerTransactions(database))
-                             .Where(x => x.TransactionLine is not null &&
+                             // Tax lines carry their document line too (the Mushak forms group by it): they are no line of their own.
+                             .Where(x => x.TransactionLine is not null && !x.IsTaxTransaction &&
                                          !x.IsCostOfGoodsSold)
                              .ToArray();
 

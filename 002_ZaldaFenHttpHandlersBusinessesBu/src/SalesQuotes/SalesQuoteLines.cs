@@ -38,7 +38,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.SalesQuotes
                     .SelectMany(
                         x => x.GetGeneralLedgerTransactions(db)
                     )
-                    .Where(x => x.TransactionLine != null && !x.IsCostOfGoodsSold)
+                    // Tax lines carry their document line too (the Mushak forms group by it): they are no line of their own.
+                    .Where(x => x.TransactionLine != null && !x.IsCostOfGoodsSold && !x.IsTaxTransaction)
                     .ToArray();
 
             // The rows must be set on the context before the base call, which reads them to build
