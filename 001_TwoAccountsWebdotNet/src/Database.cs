@@ -17,10 +17,14 @@ public class ReadOnlyDatabase(IEnumerable<Model.Object> objects)
     /// <summary>The single record of a type, whose key is the Guid of the type.</summary>
     public T Single<T>() where T : class => Single<T>(Model.Object.GetGuidByType(typeof(T)));
 
+    /// <summary>The record of that key; for a built-in account the business has not stored, the account as built in.</summary>
     public T Single<T>(Guid key) where T : class =>
-        SingleOrDefault<T>(key) ?? throw new InvalidOperationException($"There is no {typeof(T).Name} {key}.");
+        SingleOrDefault<T>(key) ?? Query.GeneralLedgerAccounts.GetAccounts(this).FirstOrDefault(x => x.Key == key) as T ?? throw new InvalidOperationException($"There is no {typeof(T).Name} {key}.");
 
     public Model.Object Single(Guid key) => Single<Model.Object>(key);
+
+    /// <summary>The report optimization of that key, or null.</summary>
+    public Model.ReportOptimization2 GetReportOptimization2(Guid? key) => SingleOrDefault<Model.ReportOptimization2>(key);
 
     /// <summary>The custom fields defined for a record type, in their order.</summary>
     public Model.ICustomField[] GetCustomFields(Type type) => OfType<Model.ICustomField>().Where(x => x.Contains(type)).OrderBy(x => x.Position).ToArray();

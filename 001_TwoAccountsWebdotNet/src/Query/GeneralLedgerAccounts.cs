@@ -20,12 +20,14 @@ public static class GeneralLedgerAccounts
         () => new BalanceSheetAccount { Key = AccountKeys.IntangibleAssets, Name = Globalization.Strings.GetPropertyValue("IntangibleAssetsAtCost"), Group = ChartOfAccountGroups.Assets },
         () => new BalanceSheetAccount { Key = AccountKeys.IntangibleAssetsAccumulatedAmortization, Name = Globalization.Strings.GetPropertyValue("IntangibleAssetsAccumulatedAmortization"), Group = ChartOfAccountGroups.Assets },
         () => new BalanceSheetAccount { Key = AccountKeys.Investments, Name = Globalization.Strings.GetPropertyValue("InvestmentsAtCost"), Group = ChartOfAccountGroups.Assets },
+        () => new BalanceSheetInterdivisionalLoan { Key = Model.Object.GetGuidByType(typeof(BalanceSheetInterdivisionalLoan)), Group = ChartOfAccountGroups.Assets },
         () => new BalanceSheetInvestmentsMarketValueIncrement { Key = Model.Object.GetGuidByType(typeof(BalanceSheetInvestmentsMarketValueIncrement)), Group = ChartOfAccountGroups.Assets },
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.Depreciation, Name = Globalization.Strings.GetPropertyValue("Depreciation") },
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.Amortization, Name = Globalization.Strings.GetPropertyValue("Amortization") },
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.GainLossOnDisposalOfFixedAssets, Name = Globalization.Strings.GetPropertyValue("GainLossOnDisposalOfFixedAssets") },
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.GainLossOnDisposalOfIntangibleAssets, Name = Globalization.Strings.GetPropertyValue("GainLossOnDisposalOfIntangibleAssets") },
         () => new ProfitAndLossStatementCapitalGainsOnInvestments { Key = Model.Object.GetGuidByType(typeof(ProfitAndLossStatementCapitalGainsOnInvestments)) },
+        () => new ProfitAndLossStatementForeignExchangeGainsLosses { Key = Model.Object.GetGuidByType(typeof(ProfitAndLossStatementForeignExchangeGainsLosses)) },
         () => new ProfitAndLossStatementUnrealizedInvestmentGainsLosses { Key = Model.Object.GetGuidByType(typeof(ProfitAndLossStatementUnrealizedInvestmentGainsLosses)) },
         () => new BalanceSheetAccount { Key = AccountKeys.AccountsPayable, Name = Globalization.Strings.GetPropertyValue("AccountsPayable"), Group = ChartOfAccountGroups.Liabilities },
         () => new BalanceSheetWithholdingTaxPayableAccount { Key = Model.Object.GetGuidByType(typeof(BalanceSheetWithholdingTaxPayableAccount)), Group = ChartOfAccountGroups.Liabilities },
@@ -35,6 +37,8 @@ public static class GeneralLedgerAccounts
         () => new BalanceSheetAccount { Key = AccountKeys.CapitalAccounts, Name = Globalization.Strings.GetPropertyValue("CapitalAccounts"), Group = ChartOfAccountGroups.Equity },
         () => new BalanceSheetRetainedEarningsAccount { Key = AccountKeys.RetainedEarnings, Group = ChartOfAccountGroups.Equity },
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.InventorySales, Name = Globalization.Strings.GetPropertyValue("InventorySales") },
+        () => new ProfitAndLossStatementAccount { Key = AccountKeys.InventoryCost, Name = Globalization.Strings.GetPropertyValue("InventoryCost") },
+        () => new ProfitAndLossStatementAccount { Key = AccountKeys.InventoryWriteOffs, Name = Globalization.Strings.GetPropertyValue("InventoryWriteOffs") },
         () => new ProfitAndLossStatementAccount { Key = AccountKeys.LatePaymentFees, Name = Globalization.Strings.GetPropertyValue("LatePaymentFees") },
     ];
 

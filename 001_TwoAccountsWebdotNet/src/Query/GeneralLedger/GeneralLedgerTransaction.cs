@@ -56,6 +56,8 @@ public class GeneralLedgerTransaction
     /// <summary>A stock movement whose cost the cost-of-goods-sold calculation works out.</summary>
     public bool IsCostOfGoodsSold;
     public bool IsAutomaticCostOfGoodsSalesTransaction;
+    /// <summary>On the lines CalculateInventoryCostOfGoodsSold costs: the quantity costed, signed as Qty; less than Qty where the stock held less than the line takes.</summary>
+    public decimal? CostOfGoodsSoldQty;
 
     public Customer Customer;
     public Supplier Supplier;
@@ -82,7 +84,10 @@ public class GeneralLedgerTransaction
     /// <summary>The purchase order a line belongs to: its own, or the one a goods receipt is for.</summary>
     public PurchaseOrder PurchaseOrder;
     public GoodsReceipt GoodsReceipt;
+    public DeliveryNote DeliveryNote;
     public Receipt Receipt;
+    public InventoryWriteOff InventoryWriteOff;
+    public InventoryTransfer InventoryTransfer;
     public Payment Payment;
     public Division Division;
     public FixedAsset FixedAsset;
@@ -96,6 +101,13 @@ public class GeneralLedgerTransaction
     /// <summary>A cost a project incurred: a debit to a profit and loss account on a line of a project.</summary>
     public bool IsProjectCost => Project != null && ProfitAndLossAccount != null && BaseAmount > 0;
     public Project Project;
+    /// <summary>The reporting category the line counts in, and the one it counts in reversed (see IReportingCategory); set as the ledger is read.</summary>
+    public Guid? ReportingCategory;
+    public Guid? ReportingCategoryReversed;
+    /// <summary>A line of a document of the sales side (invoice, credit note, receipt, ...), not of purchases.</summary>
+    public bool IsSale => Transaction is Model.SalesInvoice or CreditNote or Model.Receipt or DeliveryNote or Model.SalesOrder or Model.SalesQuote;
+    /// <summary>The custom fields of the document line, by key.</summary>
+    public Dictionary<Guid, string> CustomFields => TransactionLine?.GetCustomFields();
 
     public Tuple<decimal, Currency> GetTransactionAmountWithCurrency() => new(TransactionAmount, TransactionCurrency);
 
