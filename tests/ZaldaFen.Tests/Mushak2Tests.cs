@@ -1,8 +1,10 @@
 using System.Net;
 using System.Text.RegularExpressions;
 using TwoAccountsWebdotNet;
+using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
 using ZaldaFen.HttpHandlers.Businesses.Business.CreditNotes;
+using ZaldaFen.HttpHandlers;
 using ZaldaFen.HttpHandlers.Businesses.Business.Customers;
 using ZaldaFen.HttpHandlers.Businesses.Business.DebitNotes;
 using ZaldaFen.HttpHandlers.Businesses.Business.InventoryTransfers;
@@ -224,5 +226,88 @@ public class Mushak2Tests(Server server)
         Assert.Matches(@">1</td> <td[^>]*>Cement \(bag\)</td> <td[^>]*>4</td> <td[^>]*>1,000.00</td> <td[^>]*>150.00</td> <td[^>]*>Sealed</td>", view);
         Assert.Matches(@">2</td> <td[^>]*>R1 - Rod \(pcs\)</td> <td[^>]*>2</td> <td[^>]*>241.00</td> <td[^>]*>36.15</td>", view);
         Assert.Matches(@"Total :</td> <td[^>]*>6</td> <td[^>]*>1,241.00</td> <td[^>]*>186.15</td>", view);
+    }
+
+    /// <summary>A production order of 0.5 kg of steel, and a 6.4 of it with a contractor of the kind given.</summary>
+    async Task<string> Mushak64View(string business, string contractor)
+    {
+        InventoryItem steel = new() { Key = Guid.NewGuid(), Name = "Steel", UnitName = "kg" };
+        var order = new ProductionOrder { Key = Guid.NewGuid(), Date = new DateTime(2026, 3, 5), Reference = "PO-8", BillOfMaterials = [new() { BillOfMaterials = steel.Key, Qty = 0.5m }] };
+        ApplicationData.Process(business, [steel, order]);
+        return await CreateAndView(new Mushak64s { FileID = business }.ToUrl(), $"{{\"Reference\":\"M64-2\",\"ProductionOrder\":\"{order.Key}\",{contractor}}}");
+    }
+
+    /// <summary>
+    /// The contractor of a 6.4 is a supplier (with the supplier's BIN and address) or, for Other, the name, BIN and address
+    /// typed on the record.
+    /// </summary>
+    [Fact]
+    public async Task Mushak64NamesASupplierOrAnyOtherContractor()
+    {
+        var business = await NewBusiness();
+        var supplier = await NewSupplier(business);
+        var view = await Mushak64View(business, $"\"Contractor\":\"Supplier\",\"Supplier\":\"{supplier.Key}\"");
+        Assert.Contains(": Rahim Traders<", view);
+        Assert.Contains(": 555444333-0303<", view);
+        Assert.Contains(": Chattogram<", view);
+
+        business = await NewBusiness();
+        view = await Mushak64View(business, "\"Contractor\":\"Other\",\"Contact\":\"Karim Works\",\"OtherContactBin\":\"123123123-0404\",\"OtherContactAddress\":\"Khulna\"");
+        Assert.Contains(": Karim Works<", view);
+        Assert.Contains(": 123123123-0404<", view);
+        Assert.Contains(": Khulna<", view);
+    }
+
+    /// <summary>In Bengali the views print the Bengali form: the 6.4 with its Bengali title and headings.</summary>
+    [Fact]
+    public async Task InBengaliTheFormIsPrintedInBengali()
+    {
+        var business = await NewBusiness();
+        var switchLanguage = new SwitchLanguage().ToUrl();
+        try
+        {
+            await server.Client.PostAsync(switchLanguage, new FormUrlEncodedContent(new Dictionary<string, string> { ["Language"] = "বাংলা", ["Location"] = "/" }));
+            var view = await Mushak64View(business, "\"Contractor\":\"Other\",\"Contact\":\"Karim Works\"");
+            Assert.Contains("চুক্তিভিত্তিক উৎপাদনের চালানপত্র", view);
+            Assert.Contains("মূসক-6.4", view);
+            Assert.DoesNotContain("Challan of Contractual Production", view);
+        }
+        finally
+        {
+            await server.Client.PostAsync(switchLanguage, new FormUrlEncodedContent(new Dictionary<string, string> { ["Language"] = "English", ["Location"] = "/" }));
+        }
+        Assert.Equal("en", Languages.GetLanguage());
+    }
+
+    /// <summary>
+    /// A form prints nothing when its document has nothing to set out: a 6.7 of a credit note that names no sales
+    /// invoice, and a 6.10 of a period without an invoice over Tk 200,000.
+    /// </summary>
+    [Fact]
+    public async Task NothingIsPrintedWithoutTheDocumentsAFormSetsOut()
+    {
+        var business = await NewBusiness();
+        var customer = await NewCustomer(business);
+        await server.Save(new CreditNoteForm { FileID = business }, $"{{\"Customer\":\"{customer.Key}\",\"IssueDate\":\"2026-02-20\",\"Reference\":\"CN-5\",\"Lines\":[{Line(cement, sales.Key, 2, 100, "SalesUnitPrice")}]}}");
+        var note = ApplicationData.Get(business).OfType<CreditNote>().Single();
+        var view = await CreateAndView(new Mushak67s { FileID = business }.ToUrl(), $"{{\"Reference\":\"M67-2\",\"Customer\":\"{customer.Key}\",\"CreditNote\":\"{note.Key}\"}}");
+        Assert.DoesNotContain("htmlTemplateMushak_6_7\"", view);
+        Assert.DoesNotContain("printDivMushak", view);
+
+        await server.Save(new SalesInvoiceForm { FileID = business }, $"{{\"Customer\":\"{customer.Key}\",\"IssueDate\":\"2026-03-12\",\"Reference\":\"SI-1\",\"Lines\":[{Line(transport, sales.Key, 1, 200000, "SalesUnitPrice", false)}]}}");
+        view = await CreateAndView(new Mushak610s { FileID = business }.ToUrl(), "{\"Description\":\"March\",\"FromDate\":\"2026-03-01\",\"ToDate\":\"2026-03-31\"}");
+        Assert.DoesNotContain("htmlTemplateMushak_6_10\"", view);
+    }
+
+    /// <summary>An amount under one keeps its leading zero where the number format would drop it: VAT of 15% on 3 is 0.45, not .45.</summary>
+    [Fact]
+    public async Task AnAmountUnderOneKeepsItsLeadingZero()
+    {
+        var business = await NewBusiness();
+        var supplier = await NewSupplier(business);
+        await server.Save(new PurchaseInvoiceForm { FileID = business }, $"{{\"Supplier\":\"{supplier.Key}\",\"IssueDate\":\"2026-02-10\",\"Reference\":\"PI-2\",\"Lines\":[{Line(transport, purchases.Key, 1, 3, "PurchaseUnitPrice")}]}}");
+        var invoice = ApplicationData.Get(business).OfType<PurchaseInvoice>().Single();
+        var view = await CreateAndView(new Mushak66s { FileID = business }.ToUrl(), $"{{\"Date\":\"2026-02-15\",\"Reference\":\"C-67\",\"Supplier\":\"{supplier.Key}\",\"PurchaseInvoice\":\"{invoice.Key}\"}}");
+        Assert.Matches(@"Total :</td> <td[^>]*>3.00</td> <td[^>]*>0.45</td> <td[^>]*>0.45</td>", view);
     }
 }
