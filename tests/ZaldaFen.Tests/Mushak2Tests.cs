@@ -310,4 +310,14 @@ public class Mushak2Tests(Server server)
         var view = await CreateAndView(new Mushak66s { FileID = business }.ToUrl(), $"{{\"Date\":\"2026-02-15\",\"Reference\":\"C-67\",\"Supplier\":\"{supplier.Key}\",\"PurchaseInvoice\":\"{invoice.Key}\"}}");
         Assert.Matches(@"Total :</td> <td[^>]*>3.00</td> <td[^>]*>0.45</td> <td[^>]*>0.45</td>", view);
     }
+
+    /// <summary>The business's Settings page links to the list of each of these forms.</summary>
+    [Fact]
+    public async Task TheSettingsPageLinksEachForm()
+    {
+        var business = await NewBusiness();
+        var links = Links(await server.Client.GetStringAsync(new ZaldaFen.HttpHandlers.Businesses.Business.Settings.Settings { FileID = business }.ToUrl())).Select(Path);
+        foreach (var list in new[] { "/mushak64s", "/mushak65s", "/mushak66s", "/mushak67s", "/mushak68s", "/mushak610s" })
+            Assert.Contains(list, links);
+    }
 }

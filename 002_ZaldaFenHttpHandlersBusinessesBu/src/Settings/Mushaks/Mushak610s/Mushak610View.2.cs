@@ -412,7 +412,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak610s
                 html = regex.Replace(html, "");
             }
 
-            using (Div export = Div(id: "mushakPrint", css: "padding: 30px;width: 0px;"))
+            // The class, as Mushak610View.cs (left out) and the other forms write it (SendEmail knows a form by it); the padding is a style.
+            using (Div export = Div(@class: "mushakPrint", style: "padding: 30px;width: 0px;"))
             {
                 Write(html);
 

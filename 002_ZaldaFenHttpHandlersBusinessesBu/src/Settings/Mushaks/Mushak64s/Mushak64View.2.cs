@@ -264,7 +264,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
                 production_order_html = reg.Replace(production_order_html, "");
             }
 
-            using (var div = Div(id: "mushakPrint", style: "padding: 30px;width: 0px;"))
+            // The class, as Mushak64View.cs (left out) and the other forms write it: SendEmail knows a form by it.
+            using (var div = Div(@class: "mushakPrint", style: "padding: 30px;width: 0px;"))
             {
                 Write(production_order_html);
                 // The page's own Print button is found by its English or Bengali label and swapped
