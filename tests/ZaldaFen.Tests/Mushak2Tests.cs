@@ -311,13 +311,16 @@ public class Mushak2Tests(Server server)
         Assert.Matches(@"Total :</td> <td[^>]*>3.00</td> <td[^>]*>0.45</td> <td[^>]*>0.45</td>", view);
     }
 
-    /// <summary>The business's Settings page links to the list of each of these forms.</summary>
+    /// <summary>The business's Settings page and its Mushaks page link to the list of each of these forms.</summary>
     [Fact]
-    public async Task TheSettingsPageLinksEachForm()
+    public async Task TheSettingsAndMushaksPagesLinkEachForm()
     {
         var business = await NewBusiness();
-        var links = Links(await server.Client.GetStringAsync(new ZaldaFen.HttpHandlers.Businesses.Business.Settings.Settings { FileID = business }.ToUrl())).Select(Path);
-        foreach (var list in new[] { "/mushak64s", "/mushak65s", "/mushak66s", "/mushak67s", "/mushak68s", "/mushak610s" })
-            Assert.Contains(list, links);
+        foreach (var page in new HttpFramework.HttpHandler[] { new ZaldaFen.HttpHandlers.Businesses.Business.Settings.Settings { FileID = business }, new ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushaks { FileID = business } })
+        {
+            var links = Links(await server.Client.GetStringAsync(page.ToUrl())).Select(Path);
+            foreach (var list in new[] { "/mushak64s", "/mushak65s", "/mushak66s", "/mushak67s", "/mushak68s", "/mushak610s" })
+                Assert.Contains(list, links);
+        }
     }
 }
