@@ -11,14 +11,12 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string CashAtTheEndOfThePeriod => "Cash at the end of the period";
         public static string CreditNotes => "Credit Notes";
         public static string CustomerSummary => "Customer Summary";
-        public static string DebitNotes => "Debit Notes";
         public static string EmployeeSummary => "Employee Summary";
         public static string ExpenseClaimsSummary => "Expense Claims Summary";
         public static string ForeignExchangeGain => "Foreign exchange gain (loss) on cash";
         public static string GrossPay => "Gross pay";
         public static string Hours => "Hours";
         public static string Invoices => "Invoices";
-        public static string JournalEntries => "Journal Entries";
         public static string NetIncreaseOrDecreaseInCashHeld => "Net increase (decrease) in cash held";
         public static string NetPay => "Net pay";
         public static string PayslipContributionItems => "Contributions";
@@ -35,7 +33,6 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string SupplierSummary => "Supplier Summary";
         public static string TotalContributions => "Total contributions";
         public static string TotalDeductions => "Total deductions";
-        public static string Transactions => "Transactions";
         public static string UnpaidInvoices => "Unpaid invoices";
     }
 }

@@ -27,9 +27,5 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string CashFlowsFromUsedInFinancingActivities => "Net cash from (used in) financing activities";
         public static string AdjustmentsToReconcileNetProfitLossToNetCashFromOperatingActivities => "Adjustments to reconcile net profit (loss) to net cash from operating activities";
         public static string ChangesInWorkingCapital => "Changes in working capital";
-        public static string NetIncreaseOrDecreaseInCashHeld => "Net increase (decrease) in cash held";
-        public static string CashAtTheBeginningOfThePeriod => "Cash at the beginning of the period";
-        public static string CashAtTheEndOfThePeriod => "Cash at the end of the period";
-        public static string ForeignExchangeGain => "Foreign exchange gain (loss) on cash";
     }
 }
