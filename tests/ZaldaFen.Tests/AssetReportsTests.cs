@@ -20,6 +20,16 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentRe
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.InvestmentSummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.RealizedInvestmentGainsSummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.UnrealizedInvestmentGainsSummary;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryABCAnalysis;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryPriceList;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryProfitMargin;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryQuantityByLocation;
+using ZaldaFen.HttpHandlers.Businesses.Business.InventoryTransfers;
+using ZaldaFen.HttpHandlers.Businesses.Business.SalesQuotes;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryQuantitySummary;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryValueSummary;
+using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices;
+using ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices;
 
 /// <summary>The asset, investment and inventory reports as a user makes them from the Reports tab, in one business each.</summary>
 [Collection(nameof(Server))]
@@ -188,5 +198,93 @@ public class AssetReportsTests(Server server)
         await Save(new InvestmentRevaluationForm { FileID = business }, $"{{\"Date\":\"2026-12-31\",\"Lines\":[{{\"Investment\":\"{shares.Key}\",\"UnrealizedGains\":180}}]}}");
         var page = await Report<UnrealizedInvestmentGainsSummary>(business, "Investments.UnrealizedInvestmentGainsSummary", new UnrealizedInvestmentGainsSummaryForm(), "{\"FromDate\":\"2026-07-01\",\"ToDate\":\"2026-12-31\"}", key => new UnrealizedInvestmentGainsSummaryView { Key = key });
         Assert.Equal(["6", "150.00", "900.00", "100.00", "600.00", "120.00", "180.00", "300.00"], Row(page, "Shares"));
+    }
+
+    /// <summary>Widgets: 10 bought for 100 on 1 March (3 more for 36 in February), 4 sold for 200 on 5 March.</summary>
+    async Task<string> Widgets()
+    {
+        var (business, _) = await NewBusiness();
+        var widget = new InventoryItem { Key = Guid.NewGuid(), Name = "Widget" };
+        var customer = new Customer { Key = Guid.NewGuid(), Name = "Carla" };
+        var supplier = new Supplier { Key = Guid.NewGuid(), Name = "Sam" };
+        ApplicationData.Process(business, [widget, customer, supplier]);
+        await Save(new PurchaseInvoiceForm { FileID = business }, $"{{\"Supplier\":\"{supplier.Key}\",\"IssueDate\":\"2026-02-10\",\"Lines\":[{{\"Item\":\"{widget.Key}\",\"Qty\":3,\"PurchaseUnitPrice\":12}}]}}");
+        await Save(new PurchaseInvoiceForm { FileID = business }, $"{{\"Supplier\":\"{supplier.Key}\",\"IssueDate\":\"2026-03-01\",\"Lines\":[{{\"Item\":\"{widget.Key}\",\"Qty\":10,\"PurchaseUnitPrice\":10}}]}}");
+        await Save(new SalesInvoiceForm { FileID = business }, $"{{\"Customer\":\"{customer.Key}\",\"IssueDate\":\"2026-03-05\",\"Lines\":[{{\"Item\":\"{widget.Key}\",\"Qty\":4,\"SalesUnitPrice\":50}}]}}");
+        return business;
+    }
+
+    const string March = "{\"FromDate\":\"2026-03-01\",\"ToDate\":\"2026-03-31\"}";
+
+    // The 4 sold cost 4 x 136 / 13 = 41.85 at average cost: a profit of 158.15, 79.08%.
+    [Fact]
+    public async Task InventoryProfitMarginShowsSalesCostProfitAndMarginOfEachItem()
+    {
+        var business = await Widgets();
+        var page = await Report<InventoryProfitMargin>(business, "InventoryProfitMargin", new InventoryProfitMarginForm(), March, key => new InventoryProfitMarginView { Key = key });
+        Assert.Equal(["200.00", "-41.85", "158.15", "79.08%"], Row(page, "Widget"));
+    }
+
+    [Fact]
+    public async Task InventoryQuantitySummaryShowsOpeningMovementsAndClosingQuantities()
+    {
+        var business = await Widgets();
+        var page = await Report<InventoryQuantityMovement>(business, "InventoryQuantitySummary", new InventoryQuantitySummaryForm(), March, key => new InventoryQuantitySummaryView { Key = key });
+        Assert.Equal(["3", "10", "-4", "9"], Row(page, "Widget"));
+        var sales = new InventoryQuantitySummaryTransactions { FileID = business, InventoryItem = Single<InventoryItem>(business).Key, From = new(2026, 3, 1), To = new(2026, 3, 31), Sales = true };
+        Assert.Contains(PathOf(sales) + "?", page);
+        var lines = await server.Client.GetStringAsync(sales.ToUrl());
+        Assert.Contains(">-4<", lines);
+        Assert.DoesNotContain(">10<", lines);
+    }
+
+    [Fact]
+    public async Task InventoryValueSummaryShowsQuantitiesAndValuesAtAverageCost()
+    {
+        var business = await Widgets();
+        var page = await Report<InventoryValueSummary>(business, "InventoryValueSummary", new InventoryValueSummaryForm(), March, key => new InventoryValueSummaryView { Key = key });
+        Assert.Equal(["3", "36.00", "10", "100.00", "4", "41.85", "9", "94.15"], Row(page, "Widget"));
+    }
+
+    // Widgets cost 58.15 of the 68.15 that came in in March (85.33%), gadgets 10: with class A up
+    // to 90%, widgets are A and gadgets, which take the share to 100%, C.
+    [Fact]
+    public async Task InventoryABCAnalysisClassesItemsByTheirShareOfCost()
+    {
+        var business = await Widgets();
+        var gadget = new InventoryItem { Key = Guid.NewGuid(), Name = "Gadget" };
+        ApplicationData.Process(business, gadget);
+        await Save(new PurchaseInvoiceForm { FileID = business }, $"{{\"Supplier\":\"{Single<Supplier>(business).Key}\",\"IssueDate\":\"2026-03-02\",\"Lines\":[{{\"Item\":\"{gadget.Key}\",\"Qty\":2,\"PurchaseUnitPrice\":5}}]}}");
+        var page = await Report<InventoryABCAnalysis>(business, "InventoryABCAnalysis", new InventoryABCAnalysisForm(), "{\"FromDate\":\"2026-03-01\",\"ToDate\":\"2026-03-31\",\"ClassAPercentage\":90,\"ClassBPercentage\":5}", key => new InventoryABCAnalysisView { Key = key });
+        Assert.Equal(["A", "6.00", "9.691666666666666666666666667", "58.15", "85.33", "85.33%"], Row(page, "Widget"));
+        Assert.Equal(["C", "2.00", "5.00", "10.00", "14.67", "100%"], Row(page, "Gadget"));
+    }
+
+    // Items with no sales price are left off; the list's New Sales Quote opens a quote of its items at their prices.
+    [Fact]
+    public async Task InventoryPriceListListsSalesPricesAndMakesASalesQuote()
+    {
+        var (business, _) = await NewBusiness();
+        var widget = new InventoryItem { Key = Guid.NewGuid(), Name = "Widget", DefaultSalesUnitPrice = 50 };
+        ApplicationData.Process(business, [widget, new InventoryItem { Key = Guid.NewGuid(), Name = "Gadget" }]);
+        var page = await Report<InventoryPriceList>(business, "InventoryPriceList", new InventoryPriceListForm(), "{\"Name\":\"Retail\"}", key => new InventoryPriceListView { Key = key });
+        Assert.Equal(["50.00"], Row(page, "Widget"));
+        Assert.Empty(Row(page, "Gadget"));
+        var quote = new SalesQuoteForm { FileID = business, Source = Single<InventoryPriceList>(business).Key };
+        Assert.Contains(System.Net.WebUtility.HtmlEncode(quote.ToUrl()), page);
+        Assert.Contains($"\\\"Item\\\":\\\"{widget.Key}\\\"", await server.Client.GetStringAsync(quote.ToUrl()));
+    }
+
+    // 5 of the 9 widgets held move to the shop: 4 are left where purchases put them (no location).
+    [Fact]
+    public async Task InventoryQuantityByLocationShowsEachItemsQuantityAtEachLocation()
+    {
+        var business = await Widgets();
+        var shop = new InventoryLocation { Key = Guid.NewGuid(), Name = "Shop" };
+        ApplicationData.Process(business, shop);
+        await Save(new InventoryTransferForm { FileID = business }, $"{{\"Date\":\"2026-03-10\",\"ToInventoryLocation\":\"{shop.Key}\",\"Lines\":[{{\"Item\":\"{Single<InventoryItem>(business).Key}\",\"Qty\":5}}]}}");
+        var page = await Report<InventoryQuantityByLocation>(business, "InventoryQuantityByLocation", new InventoryQuantityByLocationForm(), "{\"Date\":\"2026-03-31\"}", key => new InventoryQuantityByLocationView { Key = key });
+        Assert.Equal(["4", "5", "9"], Row(page, "Widget"));
+        Assert.Contains(">Shop<", page);
     }
 }

@@ -6,6 +6,8 @@ using TwoAccountsWebdotNet.Model.Enums;
 using TwoAccountsWebdotNet.Model.Master;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.BalanceSheet;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.ForecastProfitAndLossStatement;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Forecasts;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerSummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerTransactions;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStatement;
@@ -170,5 +172,43 @@ public class StatementsReportsTests(Server server)
         Assert.Contains("02/05/2026", page);
         Assert.DoesNotContain("01/15/2026", page);
         Assert.Contains("/general-ledger-transactions-form?", page);
+    }
+
+    // A balance in a foreign currency stands at the rate in force at the period's end; the gain is
+    // the period's, and its figure opens the revaluation line.
+    [Fact]
+    public async Task TrialBalanceRevaluesForeignBalancesAndTheGainOpensItsLine()
+    {
+        var business = await server.NewBusiness();
+        var euro = new ForeignCurrency { Key = Guid.NewGuid(), Code = "EUR", Name = "Euro" };
+        ApplicationData.Process(business, [sales, euro, new BankOrCashAccount { Key = bank.Key, Name = "Euro account", Currency = euro.Key },
+            new ExchangeRate { Key = Guid.NewGuid(), Currency = euro.Key, Date = new DateTime(2026, 1, 1), ExchangeRateValue = 1.1m },
+            new ExchangeRate { Key = Guid.NewGuid(), Currency = euro.Key, Date = new DateTime(2026, 2, 1), ExchangeRateValue = 1.2m },
+            new Receipt { Key = Guid.NewGuid(), Date = new DateTime(2026, 1, 10), ReceivedIn = bank.Key, Lines = [new() { Account = sales.Key, Amount = 100 }] }]);
+        var page = await Get((await Create<TrialBalance>(business, $"{{\"Periods\":{Periods}}}")).View);
+
+        Assert.Equal(["110.00", "", "120.00", ""], Row(page, "Cash At Bank").Cells);
+        var (gain, lines) = Row(page, "Foreign exchange gains (losses)");
+        Assert.Equal(["", "", "", "10.00"], gain);
+        Assert.Matches(@">02/28/2026<(?:(?!</tr>).)*>Foreign exchange gains \(losses\)<(?:(?!</tr>).)*>10<", await Get(Assert.Single(lines)));
+    }
+
+    // Forecasts made in the settings recur each month; the statement sums them a period and copies the first to a budget.
+    [Fact]
+    public async Task ForecastProfitAndLossSumsTheMonthlyForecastsOfEachPeriod()
+    {
+        var business = await NewBusiness();
+        var forecasts = new Forecasts { FileID = business }.ToUrl();
+        var form = Links(await Get(forecasts)).First(x => x.StartsWith("/forecast-form?"));
+        await Post(form, $"{{\"Description\":\"Sales\",\"Account\":\"{sales.Key}\",\"Amount\":500,\"StartDate\":\"2026-01-15\"}}");
+        await Post(form, $"{{\"Description\":\"Rent\",\"Account\":\"{rent.Key}\",\"Amount\":-200,\"StartDate\":\"2026-01-01\",\"EndDate\":\"2026-01-31\"}}");
+        var page = await Get((await Create<ForecastProfitAndLossStatement>(business, $"{{\"Periods\":{Periods}}}")).View);
+
+        var (sold, lines) = Row(page, "Sales");
+        Assert.Equal(["500.00", "500.00"], sold);
+        Assert.Equal(["(200.00)", "-"], Row(page, "Rent").Cells);
+        Assert.Equal(["300.00", "500.00"], Row(page, "Net profit (loss)").Cells);
+        Assert.Contains("02/15/2026", await Get(lines[1]));
+        Assert.Contains("Copy to budget", page);
     }
 }
