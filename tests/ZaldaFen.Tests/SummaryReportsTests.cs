@@ -156,6 +156,15 @@ public class SummaryReportsTests(Server server)
         Assert.Equal(["120.00"], Row(page, Strings.AccountsPayable, last: true));
         Assert.Equal(["5000.00"], Row(page, Strings.CashAtTheBeginningOfThePeriod));
         Assert.Equal(["4960.00"], Row(page, Strings.CashAtTheEndOfThePeriod));
+        // The inflow opens the receipt's line, read positive as in the summary; the outflow the payment's.
+        var cells = Regex.Matches(page, "<a href=\"([^\"]*bank-account-summary-transactions[^\"]*)\"[^>]*>(80\\.00|120\\.00)</a>").Select(x => WebUtility.HtmlDecode(x.Groups[1].Value)).ToArray();
+        Assert.Equal(2, cells.Length);
+        var inflow = Rows(await server.Client.GetStringAsync(cells[0]));
+        Assert.Contains(inflow, x => x.Contains("Receipt") && x[^2..].SequenceEqual(["80", "80"]));
+        Assert.DoesNotContain(inflow, x => x.Contains("Payment"));
+        var outflow = Rows(await server.Client.GetStringAsync(cells[1]));
+        Assert.Contains(outflow, x => x.Contains("Payment") && x[^2..].SequenceEqual(["120", "120"]));
+        Assert.DoesNotContain(outflow, x => x.Contains("Receipt"));
     }
 
     [Fact]
