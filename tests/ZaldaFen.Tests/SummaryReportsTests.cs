@@ -81,6 +81,7 @@ public class SummaryReportsTests(Server server)
         Assert.NotEmpty(list);
         var form = Link(await server.Client.GetStringAsync(list), button);
         Assert.NotEmpty(form);
+        Assert.Equal(HttpStatusCode.OK, (await server.Client.GetAsync(form)).StatusCode);
         Assert.True((int)(await server.Client.PostAsync(form, new FormUrlEncodedContent(new Dictionary<string, string> { ["Json"] = json }))).StatusCode < 400);
         var view = Link(await server.Client.GetStringAsync(list), "View");
         Assert.NotEmpty(view);
