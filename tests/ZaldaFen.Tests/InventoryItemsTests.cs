@@ -8,6 +8,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business.GoodsReceipts;
 using ZaldaFen.HttpHandlers.Businesses.Business.ProductionOrders;
 using ZaldaFen.HttpHandlers.Businesses.Business.Projects;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.InventoryLocations;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.NonInventoryItems;
 using ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems;
 using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices;
@@ -104,8 +105,10 @@ public class InventoryItemsTests(Server server)
     public async Task TransferMovesQuantityBetweenLocationsAndWriteOffLowersIt()
     {
         var b = await NewBusiness();
-        var (shop, store) = (new InventoryLocation { Key = Guid.NewGuid(), Name = "Shop" }, new InventoryLocation { Key = Guid.NewGuid(), Name = "Store" });
-        ApplicationData.Process(b.Id, [shop, store]);
+        var locations = await Follow(await Get(new Settings { FileID = b.Id }), "/inventory-locations");
+        Assert.Contains("Inventory Locations New Inventory Location", locations);
+        var shop = await New<InventoryLocation>(b.Id, new InventoryLocationForm { FileID = b.Id }, "{\"Name\":\"Shop\"}", x => x.Name == "Shop");
+        var store = await New<InventoryLocation>(b.Id, new InventoryLocationForm { FileID = b.Id }, "{\"Name\":\"Store\"}", x => x.Name == "Store");
         await Save(new InventoryItemForm { FileID = b.Id, Key = b.Item.Key }, $"{{\"Name\":\"Widget\",\"ItemCode\":\"W-1\",\"TrackQuantityToReceive\":true}}");
         await Buy(b, "2026-02-01", 10, 12);
         await Save(new GoodsReceiptForm { FileID = b.Id }, $"{{\"Supplier\":\"{b.Supplier.Key}\",\"Date\":\"2026-02-01\",\"Reference\":\"GR-1\",\"InventoryLocation\":\"{shop.Key}\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":10}}]}}");

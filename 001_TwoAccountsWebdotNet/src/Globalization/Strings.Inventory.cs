@@ -17,6 +17,8 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string InventoryWriteOff => "Inventory Write-off";
         public static string Code => "Code";
         public static string NewInventoryWriteOff => "New Inventory Write-off";
+        public static string InventoryLocations => "Inventory Locations";
+        public static string NewInventoryLocation => "New Inventory Location";
         public static string NonInventoryItems => "Non-Inventory Items";
         public static string NewNonInventoryItem => "New Non-Inventory Item";
     }
