@@ -17,6 +17,9 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string InventoryWriteOff => "Inventory Write-off";
         public static string Code => "Code";
         public static string NewInventoryWriteOff => "New Inventory Write-off";
+        public static string QtyOnHandByLocation => "Qty on hand by location";
+        public static string QtyToDeliverByCustomer => "Qty to deliver by customer";
+        public static string QtyToReceiveBySupplier => "Qty to receive by supplier";
         public static string InventoryLocations => "Inventory Locations";
         public static string NewInventoryLocation => "New Inventory Location";
         public static string NonInventoryItems => "Non-Inventory Items";
