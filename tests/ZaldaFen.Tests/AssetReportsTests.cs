@@ -131,6 +131,25 @@ public class AssetReportsTests(Server server)
         Assert.Contains($"\\\"FixedAsset\\\":\\\"{machine.Key}\\\",\\\"Amount\\\":300.0", form);
     }
 
+    // Sold for 500 in 2026 and disposed of: the sale and the disposal's own lines take cost and
+    // amortization to nothing, each counted once.
+    [Fact]
+    public async Task IntangibleAssetSummaryClosesADisposedAssetAtNothing()
+    {
+        var (business, bank) = await NewBusiness();
+        await Save(new IntangibleAssetForm { FileID = business }, "{\"Name\":\"Patent\"}");
+        var patent = Single<IntangibleAsset>(business);
+        await Pay(business, bank, "2025-06-01", AccountKeys.IntangibleAssets, 600, $",\"IntangibleAsset\":\"{patent.Key}\"");
+        await Save(new AmortizationEntryForm { FileID = business }, $"{{\"Date\":\"2025-12-31\",\"Lines\":[{{\"IntangibleAsset\":\"{patent.Key}\",\"Amount\":120}}]}}");
+        await Receive(business, bank, "2026-03-01", AccountKeys.IntangibleAssets, 500, $",\"IntangibleAsset\":\"{patent.Key}\"");
+        await Save(new IntangibleAssetForm { FileID = business, Key = patent.Key }, "{\"Name\":\"Patent\",\"DisposedIntangibleAsset\":true,\"DisposalDate\":\"2026-03-01\"}");
+
+        var page = await Report<IntangibleAssetSummary>(business, "IntangibleAssetSummary", new IntangibleAssetSummaryForm(), "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-12-31\"}", key => new IntangibleAssetSummaryView { Key = key });
+
+        Assert.Equal(["600.00", "-", "(500.00)", "", "(100.00)", "-"], Row(page, "At cost"));
+        Assert.Equal(["(120.00)", "", "", "-", "120.00", "-"], Row(page, "Accumulated amortization"));
+    }
+
     // 3,650 over a year is 10 a day: 310 for January, of which 100 is entered; the worksheet's
     // button opens an amortization entry of the 210 still due.
     [Fact]
@@ -286,5 +305,34 @@ public class AssetReportsTests(Server server)
         var page = await Report<InventoryQuantityByLocation>(business, "InventoryQuantityByLocation", new InventoryQuantityByLocationForm(), "{\"Date\":\"2026-03-31\"}", key => new InventoryQuantityByLocationView { Key = key });
         Assert.Equal(["4", "5", "9"], Row(page, "Widget"));
         Assert.Contains(">Shop<", page);
+    }
+
+    // Filtered on a custom field, the list keeps only the items whose field holds the filter.
+    [Fact]
+    public async Task InventoryPriceListFilteredByACustomFieldKeepsTheItemsThatMatch()
+    {
+        var (business, _) = await NewBusiness();
+        var colour = Guid.NewGuid();
+        ApplicationData.Process(business, [
+            new InventoryItem { Key = Guid.NewGuid(), Name = "Red pen", DefaultSalesUnitPrice = 2, CustomFields = new() { [colour] = "Red" } },
+            new InventoryItem { Key = Guid.NewGuid(), Name = "Blue pen", DefaultSalesUnitPrice = 3, CustomFields = new() { [colour] = "Blue" } },
+            new InventoryItem { Key = Guid.NewGuid(), Name = "Pencil", DefaultSalesUnitPrice = 1 }]);
+        var page = await Report<InventoryPriceList>(business, "InventoryPriceList", new InventoryPriceListForm(), $"{{\"Name\":\"Reds\",\"FilterByCustomField\":true,\"CustomField\":\"{colour}\",\"Filter\":\"Red\"}}", key => new InventoryPriceListView { Key = key });
+        Assert.Equal(["2.00"], Row(page, "Red pen"));
+        Assert.Empty(Row(page, "Blue pen"));
+        Assert.Empty(Row(page, "Pencil"));
+    }
+
+    // Chosen locations are the only columns: no column for goods with no location, and no total.
+    [Fact]
+    public async Task InventoryQuantityByLocationWithChosenLocationsShowsOnlyThose()
+    {
+        var business = await Widgets();
+        var shop = new InventoryLocation { Key = Guid.NewGuid(), Name = "Shop" };
+        ApplicationData.Process(business, [shop, new InventoryLocation { Key = Guid.NewGuid(), Name = "Store" }]);
+        await Save(new InventoryTransferForm { FileID = business }, $"{{\"Date\":\"2026-03-10\",\"ToInventoryLocation\":\"{shop.Key}\",\"Lines\":[{{\"Item\":\"{Single<InventoryItem>(business).Key}\",\"Qty\":5}}]}}");
+        var page = await Report<InventoryQuantityByLocation>(business, "InventoryQuantityByLocation", new InventoryQuantityByLocationForm(), $"{{\"Date\":\"2026-03-31\",\"CustomInventoryLocations\":true,\"InventoryLocations\":[\"{shop.Key}\"]}}", key => new InventoryQuantityByLocationView { Key = key });
+        Assert.Equal(["5"], Row(page, "Widget"));
+        Assert.DoesNotContain(">Store<", page);
     }
 }

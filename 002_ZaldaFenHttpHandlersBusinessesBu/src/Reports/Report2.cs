@@ -731,7 +731,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                         {
                             using (Span(null, "whitespace-nowrap bg-neutral-400 text-white rounded font-semibold px-2.5 py-0.5", null, "font-size: 12px"))
                             {
-                                if (GetType().Name == "InventoryABCAnalysisView") // by name until the ABC report (inventory) joins the build
+                                if (this is InventoryABCAnalysis.InventoryABCAnalysisView)
                                 {
                                     Write(vm.CustomMessage);
                                 }
