@@ -13,8 +13,6 @@ abstract class BaseReportOptimizationFigures : BaseReportOptimizationTransaction
     /// <summary>The page of the ledger lines of one category.</summary>
     protected virtual BaseReportOptimizationTransactions GetTransactionsHandler() => new ReportOptimizationTransactions();
 
-    protected override TitleButton[] GetPrimaryButtons() => [];
-
     protected override Column[] GetColumns() =>
     [
         new("name") { Name = Strings.Name },
