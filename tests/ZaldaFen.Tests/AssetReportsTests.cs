@@ -124,6 +124,9 @@ public class AssetReportsTests(Server server)
 
         var page = await Report<DepreciationCalculationWorksheet>(business, "DepreciationCalculationWorksheet", new DepreciationCalculationWorksheetForm(), "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-12-31\"}", key => new DepreciationCalculationWorksheetView { Key = key });
         Assert.Equal(["StraightLine", "1,800.00", "1,500.00", "300.00"], Row(page, "Machine"));
+        var entries = new DepreciationCalculationWorksheetDepreciationEntries { FileID = business, FixedAsset = machine.Key, FromDate = new(2026, 1, 1), ToDate = new(2026, 12, 31) };
+        Assert.Contains(PathOf(entries) + "?", page);
+        Assert.Contains(">-1,500<", await server.Client.GetStringAsync(entries.ToUrl()));
 
         var button = Regex.Match(page, @"<form[^>]*action=""([^""]*)""[^>]*><input type=""hidden"" name=""Form"" value=""([^""]*)""").Groups;
         var opened = await server.Client.PostAsync(System.Net.WebUtility.HtmlDecode(button[1].Value), new FormUrlEncodedContent(new Dictionary<string, string> { ["Form"] = button[2].Value }));
