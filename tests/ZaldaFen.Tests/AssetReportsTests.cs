@@ -175,6 +175,25 @@ public class AssetReportsTests(Server server)
         Assert.Contains("\\\"Date\\\":\\\"2026-01-31\\\"", form);
     }
 
+    // An asset with no useful life is due nothing (what was entered shows as too much); one
+    // disposed of before the period is left out.
+    [Fact]
+    public async Task AmortizationCalculationWorksheetSkipsAssetsWithNoLifeOrDisposedOfBefore()
+    {
+        var (business, bank) = await NewBusiness();
+        await Save(new IntangibleAssetForm { FileID = business }, "{\"Name\":\"Goodwill\"}");
+        await Save(new IntangibleAssetForm { FileID = business }, "{\"Name\":\"Old licence\",\"UsefulLifeYears\":1,\"DisposedIntangibleAsset\":true,\"DisposalDate\":\"2025-12-31\"}");
+        foreach (var asset in ApplicationData.Get(business).OfType<IntangibleAsset>())
+            await Pay(business, bank, "2025-01-01", AccountKeys.IntangibleAssets, 1000, $",\"IntangibleAsset\":\"{asset.Key}\"");
+        var goodwill = ApplicationData.Get(business).OfType<IntangibleAsset>().Single(x => x.Name == "Goodwill");
+        await Save(new AmortizationEntryForm { FileID = business }, $"{{\"Date\":\"2026-01-15\",\"Lines\":[{{\"IntangibleAsset\":\"{goodwill.Key}\",\"Amount\":100}}]}}");
+
+        var page = await Report<AmortizationCalculationWorksheet>(business, "AmortizationCalculationWorksheet", new AmortizationCalculationWorksheetForm(), "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\"}", key => new AmortizationCalculationWorksheetView { Key = key });
+        Assert.Equal(["", "-", "100.00", "-100.00"], Row(page, "Goodwill"));
+        Assert.Empty(Row(page, "Old licence"));
+        Assert.DoesNotContain("\\\"Amount\\\"", await server.Client.GetStringAsync(new AmortizationEntryForm { FileID = business, Source = Single<AmortizationCalculationWorksheet>(business).Key }.ToUrl()));
+    }
+
     /// <summary>10 shares bought for 1,000, 4 sold for 700 (a gain of 300 on their cost of 400), a market price of 150 at the end of the year.</summary>
     async Task<(string Business, Investment Shares)> Shares()
     {
