@@ -109,6 +109,9 @@ public class GeneralLedgerTransaction
     /// <summary>The custom fields of the document line, by key.</summary>
     public Dictionary<Guid, string> CustomFields => TransactionLine?.GetCustomFields();
 
+    /// <summary>The credit note a line comes from.</summary>
+    public CreditNote CreditNote => Transaction as Model.CreditNote;
+
     public Tuple<decimal, Currency> GetTransactionAmountWithCurrency() => new(TransactionAmount, TransactionCurrency);
 
     public Tuple<decimal, Currency> GetReversedTransactionAmountWithCurrency() => new(-TransactionAmount, TransactionCurrency);
