@@ -196,6 +196,9 @@ public class InventoryItemsTests(Server server)
         // The 4 widgets used (48) make the 2 kits.
         Assert.Contains("Kit 2 0 0 24.00 48.00", Text(tab));
         Assert.Contains("Widget 6 0 0 12.00 72.00", Text(tab));
+        var onHand = Text(await Get(new InventoryItemQtyOnHand { FileID = b.Id, InventoryItem = b.Item.Key }));
+        Assert.Contains("Production Order W-1 - Widget 6 Edit View 02/01/2026 Purchase Invoice W-1 - Widget Sam 10", onHand);
+        Assert.Contains("Production Order 2 24 48", Text(await Get(new InventoryItemTransactions { FileID = b.Id, InventoryItem = kit.Key })));
         // Both are at stage 1: the kit must come above its component.
         var stages = await Follow(tab, "/inventory-item-production-stages");
         Assert.Contains("K-1 Kit 1 2", stages);
