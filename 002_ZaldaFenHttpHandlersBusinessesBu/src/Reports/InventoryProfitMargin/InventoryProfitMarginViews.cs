@@ -136,7 +136,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryProfitMargi
             // Inventory-on-hand and tax lines are dropped so only the sale amount and the
             // cost-of-goods-sold posting remain, and zero amounts add no empty groups.
             foreach (var transactions in new GeneralLedger(this.FileID).CalculateInventoryCostOfGoodsSold()
-                .Where(x => x.InventoryItem is not null) // no inventory kits in this build
+                .Where(x => x.InventoryItem is not null || x.InventoryKit is not null)
                 .Where(x => !x.GeneralLedgerAccount.IsInventoryOnHand && !x.IsTaxTransaction && x.AccountAmount != 0)
 
                 .Where(x =>
