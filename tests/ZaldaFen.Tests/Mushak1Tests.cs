@@ -8,7 +8,10 @@ using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak43s;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s;
+using ZaldaFen.HttpHandlers.Businesses.Business.ProductionOrders;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s;
 using ZaldaFen.HttpHandlers.Businesses.Business.Suppliers;
 
@@ -191,5 +194,49 @@ public class Mushak1Tests(Server server)
         await SellChairs(business, await NewCustomer(business), "2026-02-10");
         var (list, _) = await CreateFromList(business, "/mushak621s", $"{{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\",\"Item\":\"{chair.Key}\"}}");
         Assert.DoesNotContain("htmlTemplateMushak_6_2_1\"", await View(list, "/mushak621-view"));
+    }
+
+    /// <summary>10 kg of wood bought at 20 with VAT 15%; 4 kg made into 2 chairs.</summary>
+    async Task<Supplier> BuyWoodAndMakeChairs(string business)
+    {
+        await server.Save(new SupplierForm { FileID = business }, $"{{\"Name\":\"Timber Co\",\"Address\":\"Khulna\",\"CustomFields\":{{\"{SupplierBin}\":\"BIN-0003\"}}}}");
+        var supplier = ApplicationData.Get(business).OfType<Supplier>().Single();
+        await server.Save(new PurchaseInvoiceForm { FileID = business }, $"{{\"Supplier\":\"{supplier.Key}\",\"IssueDate\":\"2026-01-10\",\"Reference\":\"PI-1\",\"Lines\":[{{\"Item\":\"{wood.Key}\",\"Qty\":10,\"PurchaseUnitPrice\":20,\"TaxCode\":\"{vat.Key}\"}}]}}");
+        await server.Save(new ProductionOrderForm { FileID = business }, $"{{\"Date\":\"2026-01-15\",\"Reference\":\"PO-1\",\"FinishedInventoryItem\":\"{chair.Key}\",\"Qty\":2,\"BillOfMaterials\":[{{\"BillOfMaterials\":\"{wood.Key}\",\"Qty\":4}}]}}");
+        return supplier;
+    }
+
+    [Fact]
+    public async Task Mushak61RegistersThePurchasesOfTheItem()
+    {
+        var business = await NewBusiness();
+        await BuyWoodAndMakeChairs(business);
+        var (list, form) = await CreateFromList(business, "/mushak61s", $"{{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\",\"Item\":\"{wood.Key}\",\"Description\":\"January\"}}");
+        Assert.Contains("W1 - Wood", form);
+        Assert.Contains("January", list);
+        // Bought 10 for 200 with VAT of 30; none used: 10 and 200 at the close.
+        var row = Rows(await View(list, "/mushak61-view")).Single(x => x[0] == "1");
+        Assert.Equal(["Timber Co", "Khulna", "BIN-0003"], row[6..9]);
+        Assert.Equal(["10", "200", "0", "30", "10", "200.00", "0", "0.00", "10", "200.00", "PurchaseInvoice"], row[10..]);
+        // The register of the chairs shows what their production used: 4 kg of wood at its cost of 80.
+        var (chairs, _) = await CreateFromList(business, "/mushak61s", $"{{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\",\"Item\":\"{chair.Key}\",\"Description\":\"Chairs\"}}");
+        row = Rows(await server.Client.GetStringAsync(Links(chairs).Where(x => Path(x) == "/mushak61-view").Last())).Single(x => x[0] == "1");
+        Assert.Equal(["PO-1 — ", "4", "80.00", "ProductionOrder"], [row[4][..7], row[16], row[17], row[20]]);
+    }
+
+    [Fact]
+    public async Task Mushak62RegistersWhatWasMadeAndSoldOfTheItem()
+    {
+        var business = await NewBusiness();
+        await BuyWoodAndMakeChairs(business);
+        await SellChairs(business, await NewCustomer(business));
+        var (list, form) = await CreateFromList(business, "/mushak62s", $"{{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\",\"Item\":\"{chair.Key}\",\"Description\":\"January\"}}");
+        Assert.Contains("C1 - Chair", form);
+        Assert.Contains("January", list);
+        var rows = Rows(await View(list, "/mushak62-view"));
+        // 2 chairs made at the cost of the 4 kg of wood (80), then sold for 200 with supplementary duty of 20 and VAT of 33.
+        Assert.Equal(["0", "0", "2", "80.00", "2", "80.00"], rows.Single(x => x[0] == "1")[2..8]);
+        Assert.Equal(["2", "80.00", "0", "0.00", "2", "80.00", "Acme Ltd", "Chittagong", "BIN-0002"], rows.Single(x => x[0] == "2")[2..11]);
+        Assert.Equal(["2", "200", "20", "33", "0", "-120.00", "SalesInvoice"], rows.Single(x => x[0] == "2")[14..]);
     }
 }
