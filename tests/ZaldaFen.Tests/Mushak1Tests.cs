@@ -239,4 +239,15 @@ public class Mushak1Tests(Server server)
         Assert.Equal(["2", "80.00", "0", "0.00", "2", "80.00", "Acme Ltd", "Chittagong", "BIN-0002"], rows.Single(x => x[0] == "2")[2..11]);
         Assert.Equal(["2", "200", "20", "33", "0", "-120.00", "SalesInvoice"], rows.Single(x => x[0] == "2")[14..]);
     }
+
+    /// <summary>A new business, with no number format set, prints the amounts as plain numbers.</summary>
+    [Fact]
+    public async Task WithoutANumberFormatAmountsArePlainNumbers()
+    {
+        var business = await server.NewBusiness();
+        ApplicationData.Process(business, [sales, vat, chair]);
+        var invoice = await SellChairs(business, await NewCustomer(business));
+        var (list, _) = await CreateFromList(business, "/mushak63s", $"{{\"Reference\":\"M63-3\",\"Customer\":\"{invoice.Customer}\",\"SalesInvoice\":\"{invoice.Key}\"}}");
+        Assert.Equal(["200", "", "200", "10%", "20", "15%", "33", "253"], Rows(await View(list, "/mushak63-view")).Single(x => x[0] == "1")[5..]);
+    }
 }

@@ -55,7 +55,7 @@ namespace ZaldaFen.HttpHandlers.Businesses
         /// with Single&lt;T&gt;(), which throws for a missing one, so a new business holds each from the start.
         /// (The built-in accounts are Query.GeneralLedgerAccounts' until the business stores them.)
         /// </summary>
-        static readonly Type[] Singletons = [typeof(BaseCurrency), typeof(LockDate), typeof(PDFsettings), typeof(EmailSettings), typeof(GoogleDriveIntegration),
+        static readonly Type[] Singletons = [typeof(BaseCurrency), typeof(DateAndNumberFormat), typeof(LockDate), typeof(PDFsettings), typeof(EmailSettings), typeof(GoogleDriveIntegration),
             typeof(CustomerStatementsUnpaidInvoices), typeof(EmailTemplateForCreditNote), typeof(EmailTemplateForCustomerStatement), typeof(EmailTemplateForDeliveryNote),
             typeof(EmailTemplateForPayment), typeof(EmailTemplateForReceipt), typeof(EmailTemplateForSalesOrder), typeof(EmailTemplateForSalesQuote),
             typeof(EmailTemplateForPurchaseQuote), typeof(EmailTemplateForPurchaseOrder), typeof(EmailTemplateForPurchaseInvoice),
