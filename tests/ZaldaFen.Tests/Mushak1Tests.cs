@@ -4,18 +4,13 @@ using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
 using ZaldaFen.HttpHandlers.Businesses.Business;
 using ZaldaFen.HttpHandlers.Businesses.Business.Customers;
+using ZaldaFen.HttpHandlers.Businesses.Business.ProductionOrders;
 using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings;
-using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak43s;
-using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s;
-using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s;
-using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s;
-using ZaldaFen.HttpHandlers.Businesses.Business.ProductionOrders;
-using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s;
 using ZaldaFen.HttpHandlers.Businesses.Business.Suppliers;
 
-/// <summary>The Mushak (VAT) forms 4.3, 6.2.1 and 6.3, each created from its list and printed, in one business each.</summary>
+/// <summary>The Mushak (VAT) forms 4.3, 6.1, 6.2, 6.2.1 and 6.3, each created from its list (reached from Settings and Mushaks) and printed, in one business each.</summary>
 [Collection(nameof(Server))]
 public class Mushak1Tests(Server server)
 {
