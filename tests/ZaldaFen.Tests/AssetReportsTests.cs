@@ -124,11 +124,33 @@ public class AssetReportsTests(Server server)
 
         var page = await Report<DepreciationCalculationWorksheet>(business, "DepreciationCalculationWorksheet", new DepreciationCalculationWorksheetForm(), "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-12-31\"}", key => new DepreciationCalculationWorksheetView { Key = key });
         Assert.Equal(["StraightLine", "1,800.00", "1,500.00", "300.00"], Row(page, "Machine"));
+        var entries = new DepreciationCalculationWorksheetDepreciationEntries { FileID = business, FixedAsset = machine.Key, FromDate = new(2026, 1, 1), ToDate = new(2026, 12, 31) };
+        Assert.Contains(PathOf(entries) + "?", page);
+        Assert.Contains(">-1,500<", await server.Client.GetStringAsync(entries.ToUrl()));
 
         var button = Regex.Match(page, @"<form[^>]*action=""([^""]*)""[^>]*><input type=""hidden"" name=""Form"" value=""([^""]*)""").Groups;
         var opened = await server.Client.PostAsync(System.Net.WebUtility.HtmlDecode(button[1].Value), new FormUrlEncodedContent(new Dictionary<string, string> { ["Form"] = button[2].Value }));
         var form = await server.Client.GetStringAsync(opened.Headers.Location);
         Assert.Contains($"\\\"FixedAsset\\\":\\\"{machine.Key}\\\",\\\"Amount\\\":300.0", form);
+    }
+
+    // Sold for 500 in 2026 and disposed of: the sale and the disposal's own lines take cost and
+    // amortization to nothing, each counted once.
+    [Fact]
+    public async Task IntangibleAssetSummaryClosesADisposedAssetAtNothing()
+    {
+        var (business, bank) = await NewBusiness();
+        await Save(new IntangibleAssetForm { FileID = business }, "{\"Name\":\"Patent\"}");
+        var patent = Single<IntangibleAsset>(business);
+        await Pay(business, bank, "2025-06-01", AccountKeys.IntangibleAssets, 600, $",\"IntangibleAsset\":\"{patent.Key}\"");
+        await Save(new AmortizationEntryForm { FileID = business }, $"{{\"Date\":\"2025-12-31\",\"Lines\":[{{\"IntangibleAsset\":\"{patent.Key}\",\"Amount\":120}}]}}");
+        await Receive(business, bank, "2026-03-01", AccountKeys.IntangibleAssets, 500, $",\"IntangibleAsset\":\"{patent.Key}\"");
+        await Save(new IntangibleAssetForm { FileID = business, Key = patent.Key }, "{\"Name\":\"Patent\",\"DisposedIntangibleAsset\":true,\"DisposalDate\":\"2026-03-01\"}");
+
+        var page = await Report<IntangibleAssetSummary>(business, "IntangibleAssetSummary", new IntangibleAssetSummaryForm(), "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-12-31\"}", key => new IntangibleAssetSummaryView { Key = key });
+
+        Assert.Equal(["600.00", "-", "(500.00)", "", "(100.00)", "-"], Row(page, "At cost"));
+        Assert.Equal(["(120.00)", "", "", "-", "120.00", "-"], Row(page, "Accumulated amortization"));
     }
 
     // 3,650 over a year is 10 a day: 310 for January, of which 100 is entered; the worksheet's
@@ -151,6 +173,25 @@ public class AssetReportsTests(Server server)
         var form = await server.Client.GetStringAsync(entry.ToUrl());
         Assert.Contains("\\\"Amount\\\":210.0", form);
         Assert.Contains("\\\"Date\\\":\\\"2026-01-31\\\"", form);
+    }
+
+    // An asset with no useful life is due nothing (what was entered shows as too much); one
+    // disposed of before the period is left out.
+    [Fact]
+    public async Task AmortizationCalculationWorksheetSkipsAssetsWithNoLifeOrDisposedOfBefore()
+    {
+        var (business, bank) = await NewBusiness();
+        await Save(new IntangibleAssetForm { FileID = business }, "{\"Name\":\"Goodwill\"}");
+        await Save(new IntangibleAssetForm { FileID = business }, "{\"Name\":\"Old licence\",\"UsefulLifeYears\":1,\"DisposedIntangibleAsset\":true,\"DisposalDate\":\"2025-12-31\"}");
+        foreach (var asset in ApplicationData.Get(business).OfType<IntangibleAsset>())
+            await Pay(business, bank, "2025-01-01", AccountKeys.IntangibleAssets, 1000, $",\"IntangibleAsset\":\"{asset.Key}\"");
+        var goodwill = ApplicationData.Get(business).OfType<IntangibleAsset>().Single(x => x.Name == "Goodwill");
+        await Save(new AmortizationEntryForm { FileID = business }, $"{{\"Date\":\"2026-01-15\",\"Lines\":[{{\"IntangibleAsset\":\"{goodwill.Key}\",\"Amount\":100}}]}}");
+
+        var page = await Report<AmortizationCalculationWorksheet>(business, "AmortizationCalculationWorksheet", new AmortizationCalculationWorksheetForm(), "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\"}", key => new AmortizationCalculationWorksheetView { Key = key });
+        Assert.Equal(["", "-", "100.00", "-100.00"], Row(page, "Goodwill"));
+        Assert.Empty(Row(page, "Old licence"));
+        Assert.DoesNotContain("\\\"Amount\\\"", await server.Client.GetStringAsync(new AmortizationEntryForm { FileID = business, Source = Single<AmortizationCalculationWorksheet>(business).Key }.ToUrl()));
     }
 
     /// <summary>10 shares bought for 1,000, 4 sold for 700 (a gain of 300 on their cost of 400), a market price of 150 at the end of the year.</summary>
@@ -286,5 +327,34 @@ public class AssetReportsTests(Server server)
         var page = await Report<InventoryQuantityByLocation>(business, "InventoryQuantityByLocation", new InventoryQuantityByLocationForm(), "{\"Date\":\"2026-03-31\"}", key => new InventoryQuantityByLocationView { Key = key });
         Assert.Equal(["4", "5", "9"], Row(page, "Widget"));
         Assert.Contains(">Shop<", page);
+    }
+
+    // Filtered on a custom field, the list keeps only the items whose field holds the filter.
+    [Fact]
+    public async Task InventoryPriceListFilteredByACustomFieldKeepsTheItemsThatMatch()
+    {
+        var (business, _) = await NewBusiness();
+        var colour = Guid.NewGuid();
+        ApplicationData.Process(business, [
+            new InventoryItem { Key = Guid.NewGuid(), Name = "Red pen", DefaultSalesUnitPrice = 2, CustomFields = new() { [colour] = "Red" } },
+            new InventoryItem { Key = Guid.NewGuid(), Name = "Blue pen", DefaultSalesUnitPrice = 3, CustomFields = new() { [colour] = "Blue" } },
+            new InventoryItem { Key = Guid.NewGuid(), Name = "Pencil", DefaultSalesUnitPrice = 1 }]);
+        var page = await Report<InventoryPriceList>(business, "InventoryPriceList", new InventoryPriceListForm(), $"{{\"Name\":\"Reds\",\"FilterByCustomField\":true,\"CustomField\":\"{colour}\",\"Filter\":\"Red\"}}", key => new InventoryPriceListView { Key = key });
+        Assert.Equal(["2.00"], Row(page, "Red pen"));
+        Assert.Empty(Row(page, "Blue pen"));
+        Assert.Empty(Row(page, "Pencil"));
+    }
+
+    // Chosen locations are the only columns: no column for goods with no location, and no total.
+    [Fact]
+    public async Task InventoryQuantityByLocationWithChosenLocationsShowsOnlyThose()
+    {
+        var business = await Widgets();
+        var shop = new InventoryLocation { Key = Guid.NewGuid(), Name = "Shop" };
+        ApplicationData.Process(business, [shop, new InventoryLocation { Key = Guid.NewGuid(), Name = "Store" }]);
+        await Save(new InventoryTransferForm { FileID = business }, $"{{\"Date\":\"2026-03-10\",\"ToInventoryLocation\":\"{shop.Key}\",\"Lines\":[{{\"Item\":\"{Single<InventoryItem>(business).Key}\",\"Qty\":5}}]}}");
+        var page = await Report<InventoryQuantityByLocation>(business, "InventoryQuantityByLocation", new InventoryQuantityByLocationForm(), $"{{\"Date\":\"2026-03-31\",\"CustomInventoryLocations\":true,\"InventoryLocations\":[\"{shop.Key}\"]}}", key => new InventoryQuantityByLocationView { Key = key });
+        Assert.Equal(["5"], Row(page, "Widget"));
+        Assert.DoesNotContain(">Store<", page);
     }
 }
