@@ -113,6 +113,11 @@ public class CustomReportsTests(Server server)
         page = await server.Client.GetStringAsync(view);
         Assert.Contains(">Account</th>", page);
         Assert.Equal(["01/10/2026|Sales||100", "02/05/2026|Sales||15", "||0|115"], Rows(page));
+        // Its Export button sends the table's text, which comes back as a file to download.
+        var export = Regex.Match(WebUtility.HtmlDecode(page), @"f\.action = '([^']*)'").Groups[1].Value;
+        var file = await server.Client.PostAsync(export, new FormUrlEncodedContent(new Dictionary<string, string> { ["filename"] = "Sales lines.csv", ["content"] = "\"Sales\",\"100\"" }));
+        Assert.Equal("Sales lines.csv", file.Content.Headers.ContentDisposition?.FileNameStar);
+        Assert.Equal("\"Sales\",\"100\"", await file.Content.ReadAsStringAsync());
 
         // The edit form drops the filter and groups by account, each group summed on one row.
         Assert.Contains("/custom-report-form?", Link(page, "/custom-report-form"));
