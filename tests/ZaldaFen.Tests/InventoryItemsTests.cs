@@ -8,6 +8,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business.GoodsReceipts;
 using ZaldaFen.HttpHandlers.Businesses.Business.ProductionOrders;
 using ZaldaFen.HttpHandlers.Businesses.Business.Projects;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.InventoryLocations;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.NonInventoryItems;
 using ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems;
 using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices;
@@ -104,8 +105,10 @@ public class InventoryItemsTests(Server server)
     public async Task TransferMovesQuantityBetweenLocationsAndWriteOffLowersIt()
     {
         var b = await NewBusiness();
-        var (shop, store) = (new InventoryLocation { Key = Guid.NewGuid(), Name = "Shop" }, new InventoryLocation { Key = Guid.NewGuid(), Name = "Store" });
-        ApplicationData.Process(b.Id, [shop, store]);
+        var locations = await Follow(await Get(new Settings { FileID = b.Id }), "/inventory-locations");
+        Assert.Contains("Inventory Locations New Inventory Location", locations);
+        var shop = await New<InventoryLocation>(b.Id, new InventoryLocationForm { FileID = b.Id }, "{\"Name\":\"Shop\"}", x => x.Name == "Shop");
+        var store = await New<InventoryLocation>(b.Id, new InventoryLocationForm { FileID = b.Id }, "{\"Name\":\"Store\"}", x => x.Name == "Store");
         await Save(new InventoryItemForm { FileID = b.Id, Key = b.Item.Key }, $"{{\"Name\":\"Widget\",\"ItemCode\":\"W-1\",\"TrackQuantityToReceive\":true}}");
         await Buy(b, "2026-02-01", 10, 12);
         await Save(new GoodsReceiptForm { FileID = b.Id }, $"{{\"Supplier\":\"{b.Supplier.Key}\",\"Date\":\"2026-02-01\",\"Reference\":\"GR-1\",\"InventoryLocation\":\"{shop.Key}\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":10}}]}}");
@@ -193,6 +196,9 @@ public class InventoryItemsTests(Server server)
         // The 4 widgets used (48) make the 2 kits.
         Assert.Contains("Kit 2 0 0 24.00 48.00", Text(tab));
         Assert.Contains("Widget 6 0 0 12.00 72.00", Text(tab));
+        var onHand = Text(await Get(new InventoryItemQtyOnHand { FileID = b.Id, InventoryItem = b.Item.Key }));
+        Assert.Contains("Production Order W-1 - Widget 6 Edit View 02/01/2026 Purchase Invoice W-1 - Widget Sam 10", onHand);
+        Assert.Contains("Production Order 2 24 48", Text(await Get(new InventoryItemTransactions { FileID = b.Id, InventoryItem = kit.Key })));
         // Both are at stage 1: the kit must come above its component.
         var stages = await Follow(tab, "/inventory-item-production-stages");
         Assert.Contains("K-1 Kit 1 2", stages);
