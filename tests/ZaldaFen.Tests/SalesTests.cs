@@ -75,6 +75,18 @@ public class SalesTests(Server server)
         Assert.Contains("INV-1", owed);
     }
 
+    /// <summary>A custom field placed on customers is a text box of the customer form, bound to its value by the field's key.</summary>
+    [Fact]
+    public async Task TheCustomerFormEditsTheCustomFieldsPlacedOnCustomers()
+    {
+        var business = await NewBusiness();
+        var bin = new CustomField { Key = Guid.NewGuid(), Name = "BIN", Placement = [TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(Customer))] };
+        ApplicationData.Process(business, [bin, new CustomField { Key = Guid.NewGuid(), Name = "Colour", Placement = [TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(InventoryItem))] }]);
+        var form = WebUtility.HtmlDecode(await server.Client.GetStringAsync(new CustomerForm { FileID = business }.ToUrl()));
+        Assert.Contains($"v-model=\"model.CustomFields['{bin.Key}']\"", form);
+        Assert.DoesNotContain("Colour", form);
+    }
+
     [Fact]
     public async Task TheSummaryShowsReceivablesAndSalesWhichOpenTheirLedgerLines()
     {

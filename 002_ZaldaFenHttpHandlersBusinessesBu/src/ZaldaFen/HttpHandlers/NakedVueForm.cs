@@ -75,6 +75,14 @@ namespace ZaldaFen.HttpHandlers
             // Lines start as empty lists, so the browser can add to them.
             foreach (var field in typeof(T).GetFields().Where(x => x.FieldType.IsArray && x.GetValue(record) == null))
                 field.SetValue(record, Array.CreateInstance(field.FieldType.GetElementType(), 0));
+            // Custom fields start with a value each, so the browser sees every one it edits.
+            foreach (var field in typeof(T).GetFields().Where(x => x.FieldType == typeof(Dictionary<Guid, string>)))
+            {
+                var values = (Dictionary<Guid, string>)field.GetValue(record) ?? [];
+                foreach (var customField in GetCustomFields())
+                    values.TryAdd(customField.Key, "");
+                field.SetValue(record, values);
+            }
             Script("resources/vue/vue.js");
             using (Div(id: "app"))
             using (PostForm())
@@ -146,6 +154,13 @@ namespace ZaldaFen.HttpHandlers
                 Tag("input", ("type", "checkbox"), ("v-model", model));
             else if (type == typeof(DateTime))
                 Tag("input", ("type", "date"), ("v-model", model));
+            else if (type == typeof(Dictionary<Guid, string>))
+                foreach (var customField in model.StartsWith("model.") ? GetCustomFields() : [])
+                    using (Div())
+                    {
+                        Write(HttpUtility.HtmlEncode(customField.Name) + " ");
+                        Tag("input", ("type", "text"), ("v-model", $"{model}['{customField.Key}']"));
+                    }
             else if (type.IsEnum)
                 using (Element("select", ("v-model", model)))
                     foreach (var name in Enum.GetNames(type))
@@ -158,7 +173,7 @@ namespace ZaldaFen.HttpHandlers
 
         /// <summary>
         /// The records a key field may name: the accounts for a field named …Account, the records of
-        /// the type the field is named after, else every named record.
+        /// the type the field is named after, else every named record; a document shows by its reference and description.
         /// </summary>
         protected virtual (Guid, string)[] GetReferences(string field)
         {
@@ -167,8 +182,12 @@ namespace ZaldaFen.HttpHandlers
             if (field.EndsWith("Account") && type == null)
                 return GeneralLedgerAccounts.GetAccounts(FileID).Select(x => (x.Key, x.GetCodeAndName())).ToArray();
             var records = ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.Object>().Where(x => type != null && type.IsSubclassOf(typeof(TwoAccountsWebdotNet.Model.Object)) ? type.IsInstanceOfType(x) : x is NamedObject);
-            return records.Select(x => (x.Key, (x as NamedObject)?.GetCodeAndName() ?? x.GetType().GetField("Description")?.GetValue(x) as string ?? x.Key.ToString())).OrderBy(x => x.Item2).ToArray();
+            return records.Select(x => (x.Key, (x as NamedObject)?.GetCodeAndName() ?? (string.Join(" - ", new[] { "Reference", "Description" }.Select(y => x.GetType().GetField(y)?.GetValue(x) as string).Where(y => !string.IsNullOrEmpty(y))) is { Length: > 0 } text ? text : x.Key.ToString()))).OrderBy(x => x.Item2).ToArray();
         }
+
+        /// <summary>The custom fields placed on this kind of record.</summary>
+        TwoAccountsWebdotNet.Model.CustomField[] GetCustomFields() => ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.CustomField>()
+            .Where(x => x.Contains(typeof(T)) || x.Placement?.Contains(TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(T))) == true).OrderBy(x => x.Position).ToArray();
 
         void Tag(string name, params (string, object)[] attributes) => Write(HttpFramework.Html.Element.StartTag(name, attributes));
 
