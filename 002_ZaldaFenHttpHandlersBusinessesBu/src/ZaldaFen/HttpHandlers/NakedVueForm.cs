@@ -22,7 +22,7 @@ namespace ZaldaFen.HttpHandlers
     /// </summary>
     internal abstract class NakedVueForm<T> : VueForm<T> where T : TwoAccountsWebdotNet.Model.Object, new()
     {
-        static readonly JsonSerializerSettings json = new() { Converters = { new IsoDateTimeConverter { DateTimeFormat = "yyyy-MM-dd" } } };
+        static readonly JsonSerializerSettings json = new() { Converters = { new IsoDateTimeConverter { DateTimeFormat = "yyyy-MM-dd" }, new StringEnumConverter() } };
 
         internal override string GetTitle() => Strings.GetPropertyValue(typeof(T).Name);
 
@@ -94,7 +94,12 @@ namespace ZaldaFen.HttpHandlers
                             using (Td())
                                 Write(Strings.GetPropertyValue(field.Name));
                             using (Td())
-                                if (field.FieldType.IsArray)
+                                // A list of keys is a list box of the records of the type it names (InventoryLocations: InventoryLocation).
+                                if (field.FieldType == typeof(Guid[]))
+                                    using (Element("select", ("multiple", "multiple"), ("v-model", "model." + field.Name)))
+                                        foreach (var (key, name) in GetReferences(field.Name.TrimEnd('s')))
+                                            Option(value: key.ToString(), text: name);
+                                else if (field.FieldType.IsArray)
                                     WriteLines(field);
                                 else
                                     WriteInput(field, "model." + field.Name);
