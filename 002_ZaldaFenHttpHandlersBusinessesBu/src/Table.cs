@@ -118,8 +118,13 @@ internal abstract class Table : BusinessTemplate
         var batch = GetCustomBatchOperationName();
         using (Div(@class: "mb-4 print:hidden"))
             foreach (var button in GetPrimaryButtons())
+            {
+                // Mended: a form opened from a list (New Report, Edit) went back to the summary page when saved, not to the list.
+                if (button.HttpHandler is BusinessTemplate { Referrer: null } template)
+                    template.Referrer = ToUrl();
                 using (A(button.HttpHandler.ToUrl(), @class: "btn btn-success"))
                     Write(button.Name);
+            }
         foreach (var (column, i) in columns.Select((x, i) => (x, i)).Where(x => x.x.Banner))
             using (Div(@class: "font-bold"))
                 Write($"{WebUtility.HtmlEncode(column.Name)}: {Format(totals[i], column)}");
@@ -149,8 +154,11 @@ internal abstract class Table : BusinessTemplate
                     if (hasEdit)
                         using (Td())
                             if (row.Edit != null)
+                            {
+                                row.Edit.Referrer ??= ToUrl();
                                 using (A(row.Edit.ToUrl()))
                                     Write("Edit");
+                            }
                     if (hasView)
                         using (Td())
                             if ((row.View ?? row.View2) is { } view)

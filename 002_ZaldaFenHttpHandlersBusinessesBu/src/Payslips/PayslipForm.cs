@@ -14,4 +14,9 @@ sealed class PayslipForm : NakedVueForm<Model.Payslip>
     if (source == null) return;
     Copy(source, form);
   }
+
+  // Mended: a line's item offered the inventory and non-inventory items, not the payslip items.
+  protected override (Guid, string)[] GetReferences(string field) => field == nameof(Model.Payslip.Earned.Item)
+    ? [.. base.GetReferences(nameof(Model.PayslipEarningsItem)), .. base.GetReferences(nameof(Model.PayslipDeductionItem)), .. base.GetReferences(nameof(Model.PayslipContributionItem))]
+    : base.GetReferences(field);
 }

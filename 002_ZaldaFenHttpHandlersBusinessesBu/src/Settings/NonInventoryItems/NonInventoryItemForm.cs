@@ -12,5 +12,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.NonInventoryItems
     sealed class NonInventoryItemForm : NakedVueForm<NonInventoryItem>
     {
         protected override bool CanHaveImage() => true;
+
+        // Mended: the accounts the item posts to when sold or purchased offered every named record, not the accounts.
+        protected override (Guid, string)[] GetReferences(string field) => field is nameof(NonInventoryItem.WhenSold) or nameof(NonInventoryItem.WhenPurchased) ? base.GetReferences("Account") : base.GetReferences(field);
     }
 }

@@ -183,10 +183,15 @@ namespace ZaldaFen.HttpHandlers
         protected virtual (Guid, string)[] GetReferences(string field)
         {
             // A field named after a record type that ends in Account (CapitalAccount) names those records.
-            var type = typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetType(typeof(TwoAccountsWebdotNet.Model.Object).Namespace + "." + field);
+            var type = typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetType(typeof(TwoAccountsWebdotNet.Model.Object).Namespace + "." + field, false, true);
             if (field.EndsWith("Account") && type == null)
                 return GeneralLedgerAccounts.GetAccounts(FileID).Select(x => (x.Key, x.GetCodeAndName())).ToArray();
-            var records = ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.Object>().Where(x => type != null && type.IsSubclassOf(typeof(TwoAccountsWebdotNet.Model.Object)) ? type.IsInstanceOfType(x) : x is NamedObject);
+            // Mended: a field with words before its type (ToInventoryLocation, DefaultTaxCode, PurchaseInvoiceCustomTheme), one in lower case (employee) or an Item (IItem) offered every named record.
+            for (var i = 1; type == null && i < field.Length; i++)
+                if (char.IsUpper(field[i]))
+                    type = typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetType(typeof(TwoAccountsWebdotNet.Model.Object).Namespace + "." + field[i..]);
+            type ??= typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetType(typeof(TwoAccountsWebdotNet.Model.Object).Namespace + ".I" + field);
+            var records = ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.Object>().Where(x => type != null && (type.IsInterface || type.IsSubclassOf(typeof(TwoAccountsWebdotNet.Model.Object))) ? type.IsInstanceOfType(x) : x is NamedObject);
             return records.Select(x => (x.Key, (x as NamedObject)?.GetCodeAndName() ?? (string.Join(" - ", new[] { "Reference", "Description" }.Select(y => x.GetType().GetField(y)?.GetValue(x) as string).Where(y => !string.IsNullOrEmpty(y))) is { Length: > 0 } text ? text : x.Key.ToString()))).OrderBy(x => x.Item2).ToArray();
         }
 
