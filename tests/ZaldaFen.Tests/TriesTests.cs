@@ -10,6 +10,9 @@ using ZaldaFen.HttpHandlers.Businesses.Business.ProductionOrders;
 using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerSummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.SalesInvoiceTotalsByItem;
+using ZaldaFen.HttpHandlers.Businesses.Business.Customers;
+using ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.InventoryLocations;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.NonInventoryItems;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings.PayslipItems.PayslipEarningsItems;
@@ -87,5 +90,20 @@ public class TriesTests(Server server)
         Assert.Contains("/customer-summary-list", Regex.Matches(await Get(new CustomerSummaryList { FileID = id }), "href=\"([^\"]*)\"").Select(x => WebUtility.UrlDecode(x.Groups[1].Value)).Single(x => x.StartsWith("/customer-summary-form") && x.Contains("Key=" + ApplicationData.Get(id).OfType<CustomerSummary>().Single().Key)));
         await server.Save(new SalesInvoiceTotalsByItemForm { FileID = id }, "{\"Description\":\"No periods\",\"Periods\":[]}");
         Assert.Contains("No periods", Text(await Get(new SalesInvoiceTotalsByItemList { FileID = id })));
+    }
+
+    /// <summary>The sales register of one item listed every line of the invoices that sold it, other items' lines too.</summary>
+    [Fact]
+    public async Task Mushak62ListsOnlyTheLinesOfItsItem()
+    {
+        var (id, item, _) = await NewBusiness();
+        await server.Save(new InventoryItemForm { FileID = id }, "{\"Name\":\"Gadget\",\"ItemCode\":\"G-1\"}");
+        await server.Save(new CustomerForm { FileID = id }, "{\"Name\":\"Carla\"}");
+        var database = ApplicationData.Get(id);
+        var (gadget, customer) = (database.OfType<InventoryItem>().Single(x => x.ItemCode == "G-1"), database.OfType<Customer>().Single());
+        await server.Save(new SalesInvoiceForm { FileID = id }, $"{{\"Customer\":\"{customer.Key}\",\"IssueDate\":\"2026-02-01\",\"Reference\":\"S1\",\"Lines\":[{{\"Item\":\"{item.Key}\",\"Qty\":1,\"SalesUnitPrice\":20}},{{\"Item\":\"{gadget.Key}\",\"Qty\":2,\"SalesUnitPrice\":50}}]}}");
+        await server.Save(new Mushak62Form { FileID = id }, $"{{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-12-31\",\"Item\":\"{item.Key}\"}}");
+        var page = Text(await Get(new Mushak62View { FileID = id, Key = ApplicationData.Get(id).OfType<Mushak62>().Single().Key }));
+        Assert.Single(Regex.Matches(page, "SalesInvoice"));
     }
 }

@@ -372,7 +372,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
                 {
                     // One report row is produced per transaction line. The ledger lines of that
                     // line (amount and tax components) are grouped together.
-                    foreach (var lineGroup in lineTransactions.GroupBy(x => x.TransactionLine))
+                    // Mended: the invoice's lines of other items were listed in this item's register too.
+                    foreach (var lineGroup in lineTransactions.GroupBy(x => x.TransactionLine).Where(x => x.Any(y => y.Item?.Key == o.Item)))
                     {
                         var inventoryItem = database.SingleOrDefault<Model.InventoryItem>(key: o.Item.Value);
                         var nonInventoryItem = database.SingleOrDefault<Model.NonInventoryItem>(key: o.Item.Value);
