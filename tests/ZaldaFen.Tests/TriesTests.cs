@@ -5,7 +5,9 @@ using TwoAccountsWebdotNet.Model;
 using ZaldaFen.HttpHandlers.Businesses.Business.Employees;
 using ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems;
 using ZaldaFen.HttpHandlers.Businesses.Business.InventoryTransfers;
+using ZaldaFen.HttpHandlers.Businesses.Business.Payments;
 using ZaldaFen.HttpHandlers.Businesses.Business.Payslips;
+using ZaldaFen.HttpHandlers.Businesses.Business.Receipts;
 using ZaldaFen.HttpHandlers.Businesses.Business.ProductionOrders;
 using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerSummary;
@@ -44,7 +46,7 @@ public class TriesTests(Server server)
         return (id, database.OfType<InventoryItem>().Single(), database.OfType<InventoryLocation>().Single());
     }
 
-    /// <summary>A key field with words before its record type, an Item, a payslip's employee and items, a bill of materials or an account named WhenSold offered every named record (customers, accounts, locations).</summary>
+    /// <summary>A key field with words before its record type, an Item, a payslip's employee and items, a bill of materials, a payment's bank account or an account named WhenSold offered every named record (customers, accounts, locations).</summary>
     [Fact]
     public async Task FormsOfferTheRecordsTheirFieldsName()
     {
@@ -57,6 +59,8 @@ public class TriesTests(Server server)
         Assert.Contains("Inventory Sales", Options(nonInventory, "model.WhenSold"));
         Assert.DoesNotContain("Store", Options(nonInventory, "model.WhenPurchased"));
         Assert.Empty(Options(await Get(new InventoryItemForm { FileID = id }), "model.DefaultTaxCode"));
+        Assert.Empty(Options(await Get(new PaymentForm { FileID = id }), "model.PaidFrom"));
+        Assert.Empty(Options(await Get(new ReceiptForm { FileID = id }), "model.ReceivedIn"));
         await server.Save(new EmployeeForm { FileID = id }, "{\"Name\":\"Erin\"}");
         await server.Save(new PayslipEarningsItemForm { FileID = id }, "{\"Name\":\"Salary\"}");
         var payslip = await Get(new PayslipForm { FileID = id });

@@ -10,6 +10,9 @@ using TwoAccountsWebdotNet.Query;
 [ProtoContract]
 sealed class PaymentForm : NakedVueForm<Model.Payment>
 {
+  // Mended: the bank or cash account offered every named record.
+  protected override (Guid, string)[] GetReferences(string field) => base.GetReferences(field == nameof(Model.Payment.PaidFrom) ? nameof(Model.BankOrCashAccount) : field);
+
   /// <summary>Made from a supplier (Source), the payment to the tax office of the tax withheld from it: a line on withholding tax payable for that supplier.</summary>
   [ProtoMember(1)] public bool WithholdingTaxPayable;
   /// <summary>A new payment to employees (EmployeesAmountToPay): it starts with a line on the employee clearing account, whose employee the user names.</summary>

@@ -26,6 +26,9 @@ ReceiptForm
     [ProtoMember(2)] public bool? Pending;
     [ProtoMember(3)] public DateTime? Date;
 
+    // Mended: the bank or cash account offered every named record.
+    protected override (Guid, string)[] GetReferences(string field) => base.GetReferences(field == nameof(Receipt.ReceivedIn) ? nameof(BankOrCashAccount) : field);
+
     protected override bool
     CanHaveImage() => true;
 
