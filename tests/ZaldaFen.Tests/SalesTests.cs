@@ -75,6 +75,18 @@ public class SalesTests(Server server)
         Assert.Contains("INV-1", owed);
     }
 
+    /// <summary>A new invoice opened for a customer starts with that customer and its billing address.</summary>
+    [Fact]
+    public async Task ANewInvoiceForACustomerStartsWithItsBillingAddress()
+    {
+        var business = await NewBusiness();
+        var customer = await NewCustomer(business, "Acme Ltd");
+        ApplicationData.Process(business, [new Customer { Key = customer.Key, Name = "Acme Ltd", BillingAddress = "12 Quay Street" }]);
+        var form = await server.Client.GetStringAsync(new SalesInvoiceForm { FileID = business, Customer = customer.Key }.ToUrl());
+        Assert.Contains("12 Quay Street", form);
+        Assert.Contains(customer.Key.ToString(), form[form.IndexOf("JSON.parse")..]);
+    }
+
     /// <summary>A custom field placed on customers is a text box of the customer form, bound to its value by the field's key.</summary>
     [Fact]
     public async Task TheCustomerFormEditsTheCustomFieldsPlacedOnCustomers()

@@ -63,8 +63,8 @@ namespace ZaldaFen.HttpHandlers
             if (Key == null)
             {
                 record.Key = default;
-                if (Source != null)
-                    OnSource(record, database.SingleOrDefault(Source));
+                // A new record takes its defaults, and what it copies from its source where it has one.
+                OnSource(record, Source != null ? database.SingleOrDefault(Source) : null);
             }
             return record;
         }
