@@ -18,6 +18,8 @@ public class ReportsTests(Server server)
             // A report that is built links its list.
             Assert.Matches($"<li>(<a [^>]*>)?{System.Text.RegularExpressions.Regex.Escape(TwoAccountsWebdotNet.Globalization.Strings.GetPropertyValue(name))}(</a>)?</li>", page);
         Assert.Equal(Reports.Names.Length, System.Text.RegularExpressions.Regex.Matches(page[page.IndexOf("</h1>")..], "<li>").Count);
+        // Report optimizations open the list of optimizations, each of which lists its reports.
+        Assert.Contains("href=\"/report-optimizations?", page);
     }
 
     /// <summary>A report's form shows its options as set: an enum by name, so its list shows the value, and a list of keys as a list box of those records.</summary>

@@ -29,9 +29,10 @@ internal sealed class Reports : BusinessTemplate
 
     /// <summary>
     /// The list page of a report: the Table (or NakedObjects list) of its folder's namespace, the one
-    /// named …List before its drill-down tables, or null when none is built.
+    /// named …List before its drill-down tables, or null when none is built. The reports of report
+    /// optimizations are listed under their optimization, whose list is in Settings.
     /// </summary>
-    internal static System.Type GetList(string name) => typeof(Reports).Assembly.GetTypes().OrderBy(x => !x.Name.EndsWith("List"))
+    internal static System.Type GetList(string name) => name == "ReportOptimizationReports" ? typeof(Settings.ReportOptimizations.ReportOptimizations) : typeof(Reports).Assembly.GetTypes().OrderBy(x => !x.Name.EndsWith("List"))
         .FirstOrDefault(x => x.Namespace == typeof(Reports).Namespace + "." + name && (typeof(Table).IsAssignableFrom(x) || typeof(NakedObjects).IsAssignableFrom(x)) && !x.IsAbstract);
 
     protected override void InnerGet2()
