@@ -6,6 +6,7 @@ using TwoAccountsWebdotNet.Model.Master;
 using ZaldaFen.HttpHandlers.Businesses.Business;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSheet;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.DivisionExceptionReport;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.StatementOfChangesInEquity;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxAudit;
@@ -196,5 +197,24 @@ public class TaxEquityReportsTests(Server server)
         Assert.Empty(Row(page, "Accounts receivable"));
         Assert.Equal(["-", "5.00"], Texts(page, "Tax Payable"));
         Assert.Equal(["1,000.00", "155.00"], Texts(page, "Net increase (decrease) in cash held"));
+    }
+
+    // The Shop division's balance sheet on two dates, balanced by what the other divisions owe it; on cash basis only the half received counts.
+    [Fact]
+    public async Task TheConsolidatedBalanceSheetBalancesEachDivision()
+    {
+        var business = await NewBusiness();
+        var shop = Assert.Single(ApplicationData.Get(business).OfType<Division>()).Key;
+        var periods = $"\"Periods\":[{{\"Date\":\"2026-02-28\",\"Division\":\"{shop}\"}},{{\"Date\":\"2026-01-31\",\"Division\":\"{shop}\"}}]";
+        var (view, page) = await Create(business, new ConsolidateBalanceSheetList { FileID = business }, new ConsolidateBalanceSheetForm { FileID = business }, "{" + periods + "}");
+        Assert.Equal(["440.00", "440.00", "220.00", "220.00"], Texts(page, "Interdivisional loan"));
+        Assert.Equal(["40.00", "-", "20.00", "20.00"], Texts(page, "Tax Payable"));
+        Assert.Equal(["400.00", "-", "200.00", "200.00"], Texts(page, "Retained Earnings"));
+        Assert.Contains("INV-1", await server.Client.GetStringAsync(Row(page, "Tax Payable")[2].Url));
+
+        var report = Assert.Single(ApplicationData.Get(business).OfType<TwoAccountsWebdotNet.Model.ConsolidateBalanceSheet>());
+        page = await Edit(view, new ConsolidateBalanceSheetForm { FileID = business, Key = report.Key }, "{" + periods + ",\"AccountingMethod\":\"CashBasis\"}");
+        Assert.Equal(["110.00", "110.00", "110.00", "-"], Texts(page, "Interdivisional loan"));
+        Assert.Equal(["10.00", "-", "10.00", "-"], Texts(page, "Tax Payable"));
     }
 }

@@ -31,5 +31,7 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string CashAtTheBeginningOfThePeriod => "Cash at the beginning of the period";
         public static string CashAtTheEndOfThePeriod => "Cash at the end of the period";
         public static string ForeignExchangeGain => "Foreign exchange gain (loss) on cash";
+        public static string ConsolidateBalanceSheet => "Consolidated Balance Sheet";
+        public static string ConsolidatedBalanceSheet => "Consolidated Balance Sheet";
     }
 }

@@ -2,11 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Attributes;
-using TwoAccountsWebdotNet.Extensions;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Model.Enums;
-using Table = ZaldaFen.HttpHandlers.Businesses.Business.InventoryAccess.Table;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSheet
 {

@@ -1,5 +1,4 @@
 using TwoAccountsWebdotNet;
-using TwoAccountsWebdotNet.Exceptions;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
 

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TwoAccountsWebdotNet;
-using TwoAccountsWebdotNet.Extensions;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Model.Enums;
+using TwoAccountsWebdotNet.Model.Master;
 using TwoAccountsWebdotNet.Query.GeneralLedger;
 using ZaldaFen.Extensions;
-using UbiquityDotNetRemotingInterfaces;
+using Handler = HttpFramework.HttpHandler;
 
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSheet
 {
