@@ -217,4 +217,17 @@ public class TaxEquityReportsTests(Server server)
         Assert.Equal(["110.00", "110.00", "110.00", "-"], Texts(page, "Interdivisional loan"));
         Assert.Equal(["10.00", "-", "10.00", "-"], Texts(page, "Tax Payable"));
     }
+
+    // Shares issued for rent in March move no cash: the indirect method adds the rent back and shows no financing.
+    [Fact]
+    public async Task ANonCashEntryAcrossSectionsLeavesTheCashFlowAtNothing()
+    {
+        var business = await NewBusiness();
+        ApplicationData.Process(business, new JournalEntry { Key = Guid.NewGuid(), Date = new(2026, 3, 10), Lines = [new() { Account = rent.Key, Debit = 70 }, new() { Account = capital.Key, Credit = 70 }] });
+        var (_, page) = await Create(business, new CashFlowStatementList { FileID = business }, new CashFlowStatementForm { FileID = business }, "{\"Periods\":[{\"FromDate\":\"2026-03-01\",\"ToDate\":\"2026-03-31\"}]}");
+        Assert.Equal(["(70.00)"], Texts(page, "Net profit (loss)"));
+        Assert.Equal(["70.00"], Texts(page, "Rent"));
+        Assert.Equal(["-"], Texts(page, "Share capital"));
+        Assert.Equal(["1,155.00"], Texts(page, "Cash at the end of the period"));
+    }
 }

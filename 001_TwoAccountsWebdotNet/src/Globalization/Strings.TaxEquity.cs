@@ -27,5 +27,7 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string CashFlowsFromUsedInFinancingActivities => "Net cash from (used in) financing activities";
         public static string AdjustmentsToReconcileNetProfitLossToNetCashFromOperatingActivities => "Adjustments to reconcile net profit (loss) to net cash from operating activities";
         public static string ChangesInWorkingCapital => "Changes in working capital";
+        public static string ConsolidateBalanceSheet => "Consolidated Balance Sheet";
+        public static string ConsolidatedBalanceSheet => "Consolidated Balance Sheet";
     }
 }
