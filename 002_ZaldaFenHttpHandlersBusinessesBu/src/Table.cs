@@ -119,7 +119,7 @@ internal abstract class Table : BusinessTemplate
         using (Div(@class: "mb-4 print:hidden"))
             foreach (var button in GetPrimaryButtons())
             {
-                // Mended: a form opened from a list (New Report, Edit) went back to the summary page when saved, not to the list.
+                // A form opened from a list (New Report, Edit) comes back to the list when saved.
                 if (button.HttpHandler is BusinessTemplate { Referrer: null } template)
                     template.Referrer = ToUrl();
                 using (A(button.HttpHandler.ToUrl(), @class: "btn btn-success"))

@@ -10,7 +10,7 @@ using TwoAccountsWebdotNet.Query;
 [ProtoContract]
 sealed class PaymentForm : NakedVueForm<Model.Payment>
 {
-  // Mended: the bank or cash account offered every named record.
+  // The account paid from is a bank or cash account.
   protected override (Guid, string)[] GetReferences(string field) => base.GetReferences(field == nameof(Model.Payment.PaidFrom) ? nameof(Model.BankOrCashAccount) : field);
 
   /// <summary>Made from a supplier (Source), the payment to the tax office of the tax withheld from it: a line on withholding tax payable for that supplier.</summary>

@@ -15,7 +15,7 @@ sealed class PayslipForm : NakedVueForm<Model.Payslip>
     Copy(source, form);
   }
 
-  // Mended: a line's item offered the inventory and non-inventory items, not the payslip items.
+  // A line's item is a payslip item.
   protected override (Guid, string)[] GetReferences(string field) => field == nameof(Model.Payslip.Earned.Item)
     ? [.. base.GetReferences(nameof(Model.PayslipEarningsItem)), .. base.GetReferences(nameof(Model.PayslipDeductionItem)), .. base.GetReferences(nameof(Model.PayslipContributionItem))]
     : base.GetReferences(field);

@@ -34,6 +34,6 @@ internal sealed class ProductionOrders : NakedObjectsWithAutomaticRows<Productio
 [ProtoContract]
 internal sealed class ProductionOrderForm : NakedVueForm<ProductionOrder>
 {
-    // Mended: a component of the bill of materials offered every named record, not the inventory items.
+    // A component of the bill of materials is an inventory item.
     protected override (Guid, string)[] GetReferences(string field) => base.GetReferences(field == nameof(ProductionOrder.Line.BillOfMaterials) ? nameof(InventoryItem) : field);
 }

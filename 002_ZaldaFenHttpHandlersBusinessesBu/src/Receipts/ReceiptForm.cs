@@ -26,7 +26,7 @@ ReceiptForm
     [ProtoMember(2)] public bool? Pending;
     [ProtoMember(3)] public DateTime? Date;
 
-    // Mended: the bank or cash account offered every named record.
+    // The account received in is a bank or cash account.
     protected override (Guid, string)[] GetReferences(string field) => base.GetReferences(field == nameof(Receipt.ReceivedIn) ? nameof(BankOrCashAccount) : field);
 
     protected override bool

@@ -49,7 +49,7 @@ public partial class GeneralLedger
                 var fromQty = arriving.Where(x => from.Length == 0 || x.TransactionLine == line.TransactionLine).Sum(x => x.Qty.Value);
                 var amount = -baseCurrency.Round((from.Length == 0 ? costed.ToArray() : from).Sum(x => x.BaseAmount) * line.Qty.Value / fromQty);
                 replaced[line] = WithBaseAmount(line, amount);
-                // Mended: the goods arriving on a transfer carry the quantity costed for them, so the item's transactions net the transfer to nothing instead of an insufficient quantity.
+                // The goods arriving on a transfer carry the quantity costed for them, so the item's transactions net the transfer to nothing.
                 if (from.Length > 0)
                     replaced[line].CostOfGoodsSoldQty = -from.Sum(x => x.CostOfGoodsSoldQty) * line.Qty.Value / fromQty;
             }

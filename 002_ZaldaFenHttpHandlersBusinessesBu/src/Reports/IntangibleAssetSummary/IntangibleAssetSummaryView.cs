@@ -83,9 +83,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.IntangibleAssetSumma
                     // example, +200 and -300 give additions 200 and disposals -300, and a zero
                     // amount counts toward neither.
                     var additions = transactions.Where(x => x.Date >= report.FromDate && x.AccountAmount > 0 && x.Transaction != null).Sum(x => x.AccountAmount);
-                    // Mended: the disposal's own lines (no document) were counted with the sale and
-                    // the amortization entries, and again in profit/loss, so closing balances took
-                    // the period's movements twice; now each line counts in one column.
+                    // Each line counts in one column: the disposal's own lines (no document) apart from
+                    // the sale and the amortization entries, so closing balances take each movement once.
                     var disposalAcquisition = transactions.Where(x => x.Date >= report.FromDate && x.AccountAmount < 0 && x.Transaction != null).Sum(x => x.AccountAmount);
                     var amortization = generalLedgerAccumulatedAmortizationIntangibleAssetTransactions.Where(x => x.IntangibleAsset.Key == intangibleAsset.Key && x.Date >= report.FromDate && x.Transaction != null).Sum(x => x.AccountAmount);
                     var disposalAccumulatedAmortization = generalLedgerAccumulatedAmortizationIntangibleAssetTransactions.Where(x => x.IntangibleAsset.Key == intangibleAsset.Key && x.Date >= report.FromDate && x.Transaction == null).Sum(x => x.AccountAmount);

@@ -57,7 +57,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.SalesInvoiceTotalsBy
 
                 // The From and To cells show the earliest start and the latest end across all
                 // periods. A report with no periods would make Min or Max throw.
-                // Mended: a report saved with no periods made the list throw, so it could not be opened to add one.
+                // A report saved with no periods still lists, so it can be opened to add one.
                 rows[i].Cells = new Table.Cell[] { new Table.Cell() { Value = reports.Periods?.Min(p => (DateTime?)p.FromDate) }, new Table.Cell() { Value = reports.Periods?.Max(p => (DateTime?)p.ToDate) }, new Table.Cell() { Value = reports.Description } };
             }
 

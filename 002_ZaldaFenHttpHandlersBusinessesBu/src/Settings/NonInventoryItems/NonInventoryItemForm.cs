@@ -13,7 +13,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.NonInventoryItems
     {
         protected override bool CanHaveImage() => true;
 
-        // Mended: the accounts the item posts to when sold or purchased offered every named record, not the accounts.
+        // When sold and when purchased name the accounts the item posts to.
         protected override (Guid, string)[] GetReferences(string field) => field is nameof(NonInventoryItem.WhenSold) or nameof(NonInventoryItem.WhenPurchased) ? base.GetReferences("Account") : base.GetReferences(field);
     }
 }

@@ -186,7 +186,7 @@ namespace ZaldaFen.HttpHandlers
             var type = typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetType(typeof(TwoAccountsWebdotNet.Model.Object).Namespace + "." + field, false, true);
             if (field.EndsWith("Account") && type == null)
                 return GeneralLedgerAccounts.GetAccounts(FileID).Select(x => (x.Key, x.GetCodeAndName())).ToArray();
-            // Mended: a field with words before its type (ToInventoryLocation, DefaultTaxCode, PurchaseInvoiceCustomTheme), one in lower case (employee) or an Item (IItem) offered every named record.
+            // A field may have words before its type (ToInventoryLocation, DefaultTaxCode, PurchaseInvoiceCustomTheme), be in lower case (employee) or name an interface (Item: IItem).
             for (var i = 1; type == null && i < field.Length; i++)
                 if (char.IsUpper(field[i]))
                     type = typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetType(typeof(TwoAccountsWebdotNet.Model.Object).Namespace + "." + field[i..]);

@@ -324,7 +324,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
                     bool sales_invoice_isTaxIncluded = false;
                     if (transactionType == "SalesInvoice")
                     {
-                        // Mended: the invoice a line was posted by is SalesInvoiceAsTransaction (SalesInvoice is the invoice a receivable is allocated to, null here).
+                        // The invoice a line was posted by is SalesInvoiceAsTransaction (SalesInvoice is the invoice a receivable is allocated to, null here).
                         sales_invoice_isTaxIncluded = group.Where(x => !x.IsTaxTransaction).Select(x => x.SalesInvoiceAsTransaction.AmountsIncludeTax).FirstOrDefault();
                     }
                     if(transactionType == "Receipt")

@@ -372,7 +372,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
                 {
                     // One report row is produced per transaction line. The ledger lines of that
                     // line (amount and tax components) are grouped together.
-                    // Mended: the invoice's lines of other items were listed in this item's register too.
+                    // Only the invoice's lines of this item go in its register.
                     foreach (var lineGroup in lineTransactions.GroupBy(x => x.TransactionLine).Where(x => x.Any(y => y.Item?.Key == o.Item)))
                     {
                         var inventoryItem = database.SingleOrDefault<Model.InventoryItem>(key: o.Item.Value);

@@ -30,7 +30,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
                 // The "Json" form field must hold a JSON object, and it is read dynamically.
                 // SalesInvoice.Key is compared by its string form with the SalesInvoice of each
                 // saved Mushak63.
-                // Mended: this form posts the sales invoice as its key (a string), not as an object with a Key, which the check below read and failed on.
+                // This form posts the sales invoice as its key (a string); an object with a Key is read below.
                 if (dynamicObj.SalesInvoice is Newtonsoft.Json.Linq.JObject)
                 {
                     if (dynamicObj.SalesInvoice.ContainsKey("Key"))
