@@ -75,6 +75,20 @@ public class InventoryItemsTests(Server server)
         Assert.Contains("Sales Invoice -5 12 180 Edit View 02/02/2026 Purchase Invoice 10 14 240 Edit View 02/01/2026 Purchase Invoice 10 10 100", await Follow(tab, "/inventory-item-transactions"));
     }
 
+    /// <summary>The profit and loss statement takes the cost of the goods sold, on its built-in account, off the sales.</summary>
+    [Fact]
+    public async Task TheProfitAndLossStatementShowsTheCostOfGoodsSold()
+    {
+        var b = await NewBusiness();
+        await Buy(b, "2026-02-01", 10, 10);
+        await Sell(b, "2026-02-03", 5);
+        var report = new ProfitAndLossStatement { Key = Guid.NewGuid(), Periods = [new() { FromDate = new(2026, 2, 1), ToDate = new(2026, 2, 28) }] };
+        ApplicationData.Process(b.Id, [report]);
+        var view = Text(await Get(new ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStatement.ProfitAndLossStatementView { FileID = b.Id, Key = report.Key }));
+        Assert.Contains("Inventory - cost (50.00)", view);
+        Assert.Contains("Net profit (loss) 200.00", view);
+    }
+
     async Task<string> Get(HttpFramework.HttpHandler page)
     {
         var response = await server.Client.GetAsync(page.ToUrl());

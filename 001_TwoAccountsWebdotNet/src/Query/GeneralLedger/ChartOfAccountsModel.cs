@@ -38,8 +38,10 @@ public class ChartOfAccountsModel
     public ChartOfAccountsModel(string fileId)
     {
         var database = ApplicationData.Get(fileId);
-        // The accounts the revaluation of foreign currency balances posts to are used too.
-        var used = new GeneralLedger(database).RevaluateForeignExchangeAccounts().SelectMany(x => new[] { x.GeneralLedgerAccount.Key, x.BalanceSheetAccount.Key }).ToHashSet();
+        // The accounts the statements' ledger steps post to (cost of goods sold, disposals, realized
+        // gains, the revaluation of foreign currency balances) are used too.
+        var used = new GeneralLedger(database).CalculateInventoryCostOfGoodsSold().DisposeFixedAssets().DisposeIntangibleAssets().CalculateRealizedInvestmentGains()
+            .RevaluateForeignExchangeAccounts().SelectMany(x => new[] { x.GeneralLedgerAccount.Key, x.BalanceSheetAccount.Key }).ToHashSet();
         var stored = database.OfType<IGeneralLedgerAccount>().Select(x => x.Key).ToHashSet();
         // A business with divisions has the interdivisional loan, which the statements of a division work out.
         var divisions = database.OfType<Division>().Any();
