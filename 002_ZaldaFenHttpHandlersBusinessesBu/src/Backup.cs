@@ -12,6 +12,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business;
 /// it: BackupDownload here, GDriveBackupUpload from GDriveBackup (the Google Drive button).
 /// </summary>
 [ProtoContract]
+[Attributes.SettingsItemScreenshot("fa-database", nameof(Backup))]
 sealed class Backup : BusinessTemplate
 {
     internal override string GetTitle() => Strings.Backup;

@@ -9,7 +9,6 @@ using TwoAccountsWebdotNet.Model;
 using ZaldaFen.HttpHandlers.Businesses;
 using ZaldaFen.HttpHandlers.Businesses.Business;
 using ZaldaFen.HttpHandlers.Businesses.Business.Attachments;
-using ZaldaFen.HttpHandlers.Businesses.Business.Emails;
 using ZaldaFen.HttpHandlers.Businesses.Business.InterAccountTransfers;
 using ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.Settings;
@@ -54,6 +53,9 @@ public class DocumentsOutTests(Server server)
     static string Path(string url) => url.Split('?')[0];
 
     static string[] Links(string page) => Regex.Matches(page, "href=\"([^\"]*)\"").Select(x => WebUtility.HtmlDecode(x.Groups[1].Value)).ToArray();
+
+    /// <summary>The address of the business's Settings item at path, as the Settings page links it.</summary>
+    async Task<string> SettingsItem(string business, string path) => Links(await server.Client.GetStringAsync(new Settings { FileID = business }.ToUrl())).Single(x => Path(x) == path);
 
     /// <summary>What the page's PDF and E-mail buttons send: the printed part of the page.</summary>
     static string Printable(string page) => new HtmlParser().ParseDocument(page).GetElementById("printable-content")!.InnerHtml;
@@ -208,8 +210,8 @@ public class DocumentsOutTests(Server server)
             Assert.Contains("INV-42", PdfText(pdf.ToArray()));
         }
 
-        // The Emails tab: the mail, whose page links its PDF and the attachment sent with it.
-        var emails = await server.Client.GetStringAsync(new Emails { FileID = business }.ToUrl());
+        // Settings' Emails item: the mail, whose page links its PDF and the attachment sent with it.
+        var emails = await server.Client.GetStringAsync(await SettingsItem(business, "/emails"));
         Assert.Contains("Sales Invoice INV-42", emails);
         var email = await server.Client.GetStringAsync(Links(emails).Single(x => Path(x) == "/email-view"));
         Assert.Contains("ap@acme.test", email);
@@ -321,7 +323,7 @@ public class DocumentsOutTests(Server server)
     {
         var business = await NewBusiness();
         Transfer(business);
-        var page = await server.Client.GetStringAsync(new Backup { FileID = business }.ToUrl());
+        var page = await server.Client.GetStringAsync(await SettingsItem(business, "/backup"));
         var backup = Regex.Match(WebUtility.HtmlDecode(page), "backup\\('(/backup\\?[^']*)'").Groups[1].Value;
         var download = await MakeBackup(backup, all: true);
         Assert.Equal("/backup-download", Path(download));

@@ -7,6 +7,7 @@ using static TwoAccountsWebdotNet.ApplicationData;
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Emails
 {
     [ProtoBuf.ProtoContract]
+    [Attributes.SettingsItemScreenshot("fa-paper-plane", nameof(Emails))]
     internal sealed class Emails : NakedTable27<Email>
     {
         [ProtoBuf.ProtoMember(1)]
