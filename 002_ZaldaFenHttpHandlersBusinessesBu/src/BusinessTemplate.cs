@@ -49,7 +49,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 InnerGet2();
                 return Task.CompletedTask;
             }
-            Write($"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{System.Net.WebUtility.HtmlEncode(GetTitle())}</title><style>.hidden {{ display: none }}</style></head><body>");
+            Write($"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{System.Net.WebUtility.HtmlEncode(GetTitle())}</title><style>.hidden {{ display: none }} .btn-group:focus-within > .dropdown-menu {{ display: block; top: 100% }}</style>");
+            // Font Awesome and Bootstrap, as SiteMap links them; a dropdown of Bootstrap opens while its button has the focus.
+            Link("stylesheet", "text/css", $"/resources/fontawesome6/fontawesome.css?{typeof(Template).Assembly.GetName().Version}");
+            Link("stylesheet", "text/css", $"/resources/bootstrap5/css/bootstrap.css?{typeof(Template).Assembly.GetName().Version}");
+            Write("</head><body>");
             using (Div(@class: "p-4 print:hidden"))
             {
                 using (A(new Businesses().ToUrl()))
