@@ -69,6 +69,13 @@ namespace TwoAccountsWebdotNet
             return connection;
         }
 
+        /// <summary>Whether a business file was written at a later upgrade step than this program's last, so that only a newer program opens it.</summary>
+        public static bool NewVersionRequired(string business)
+        {
+            using var connection = new SQLite.SQLiteConnection(GetPath(business));
+            return connection.ExecuteScalar<int>("PRAGMA user_version") > Upgrade.Last;
+        }
+
         /// <summary>The records of a business, upgraded when its file is older than the program; empty when there is no file.</summary>
         public static Database Get(string fileId)
         {

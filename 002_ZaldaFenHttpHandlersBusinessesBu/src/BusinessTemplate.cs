@@ -44,6 +44,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 Response.Redirect(new Businesses().ToUrl());
                 return Task.CompletedTask;
             }
+            if (ApplicationData.NewVersionRequired(FileID))
+            {
+                Response.Redirect(new NewVersionRequired { FileID = FileID }.ToUrl());
+                return Task.CompletedTask;
+            }
             if (ContentOnly == true)
             {
                 InnerGet2();

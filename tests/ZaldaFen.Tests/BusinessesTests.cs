@@ -33,6 +33,17 @@ public class BusinessesTests(Server server)
     }
 
     [Fact]
+    public async Task ABusinessFileOfALaterUpgradeStepAsksForANewerProgram()
+    {
+        var business = await CreateBusiness("From the future");
+        using (var connection = ApplicationData.SQLiteConnection(business))
+            connection.Execute($"PRAGMA user_version = {Upgrade.Last + 1}");
+        var response = await server.Client.GetAsync(new ZaldaFen.HttpHandlers.Businesses.Business.TwoAccountsInit { FileID = business }.ToUrl());
+        Assert.StartsWith("/new-version-required", response.Headers.Location?.ToString());
+        Assert.Contains(TwoAccountsWebdotNet.Globalization.Strings.Upgrade_necessary, await server.Client.GetStringAsync(response.Headers.Location.ToString()));
+    }
+
+    [Fact]
     public async Task ReindexAndLicenseInformationAnswer()
     {
         var business = await CreateBusiness("Reindexed");
