@@ -38,6 +38,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 {
                     ViewsByType.TryAdd(type.BaseType.GenericTypeArguments[0], type);
                 }
+                // The record pages: each class that derives, directly or through another base, from NakedView<T>.
+                for (var b = type.BaseType; !type.IsAbstract && b != null; b = b.BaseType)
+                    if (b.IsGenericType && b.GetGenericTypeDefinition() == typeof(NakedView<>))
+                        ViewsByType.TryAdd(b.GenericTypeArguments[0], type);
             }
         }      
 

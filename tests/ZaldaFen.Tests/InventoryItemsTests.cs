@@ -199,6 +199,19 @@ public class InventoryItemsTests(Server server)
         Assert.Equal((fees.Key, -160m, 2m), (line.GeneralLedgerAccount.Key, line.BaseAmount, -line.Qty.Value));
     }
 
+    /// <summary>The View cell of each list of records opens the record's own page.</summary>
+    [Fact]
+    public async Task EachListsViewCellOpensItsRecordPage()
+    {
+        var b = await NewBusiness();
+        await Save(new NonInventoryItemForm { FileID = b.Id }, "{\"Name\":\"Consulting\"}");
+        await Save(new ZaldaFen.HttpHandlers.Businesses.Business.Employees.EmployeeForm { FileID = b.Id }, "{\"Name\":\"Ann Lee\"}");
+        foreach (var (list, view, name) in new (HttpFramework.HttpHandler, string, string)[] { (new InventoryItems { FileID = b.Id }, "/inventory-item-view", "Widget"),
+            (new NonInventoryItems { FileID = b.Id }, "/non-inventory-item-view", "Consulting"), (new Suppliers { FileID = b.Id }, "/supplier-view", "Sam"),
+            (new ZaldaFen.HttpHandlers.Businesses.Business.Employees.Employees { FileID = b.Id }, "/employee-view", "Ann Lee") })
+            Assert.Contains($"{name} — View", await Follow(await Get(list), view));
+    }
+
     [Fact]
     public async Task ProductionOrderMakesTheFinishedItemOfItsComponentsCostAndRaisesItsStage()
     {
