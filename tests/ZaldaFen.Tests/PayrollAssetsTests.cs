@@ -90,6 +90,8 @@ public class PayrollAssetsTests(Server server)
         var employee = new Employee { Key = Guid.NewGuid(), Name = "Ann Lee" };
         ApplicationData.Process(business, [wages, salary, employee, new Payslip { Key = Guid.NewGuid(), Date = new DateTime(2026, 1, 31), employee = employee.Key, Earnings = [new() { Item = salary.Key, UnitPrice = 1000 }] }]);
         var toPay = new EmployeesAmountToPay { FileID = business };
+        // The Employees tab links it while someone is owed.
+        Assert.Contains("/employees-amount-to-pay?", await server.Client.GetStringAsync(new Employees { FileID = business }.ToUrl()));
         Assert.Contains(">1,000<", await Row(toPay, "Ann Lee"));
         // Its New payment starts with a line on the employee clearing account, on which the user names the employee.
         var page = await server.Client.GetStringAsync(toPay.ToUrl());

@@ -12,9 +12,12 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Payments;
 namespace ZaldaFen.HttpHandlers.Businesses.Business.Employees
 {
     [ProtoContract]
-    internal sealed class EmployeesAmountToPay : Table
+    internal sealed class EmployeesAmountToPay : ContextTable
     {
         internal override string GetTitle() => $"{Strings.Employees} — {Strings.AmountToPay}";
+
+        /// <summary>The employees owed something, which the Employees tab shows as its link to this page.</summary>
+        internal override int GetContextCount() => GetRows().Count();
 
         /// <summary>
         /// The new payment opens already set up to settle employee clearing accounts.
