@@ -19,7 +19,14 @@ internal abstract partial class View
     /// The table of a delivery note's lines: what is delivered and how many, with no amounts (a
     /// delivery note has none, whatever the other flags ask).
     /// </summary>
-    internal static ViewData.Table GetTable(string FileID, DeliveryNote o, bool showTaxAmountColumn, bool showAmounts, bool showImage, bool showLineNumber, bool showItemToUseInstead, bool showDiscount)
+    internal static ViewData.Table GetTable(string FileID, DeliveryNote o, bool showTaxAmountColumn, bool showAmounts, bool showImage, bool showLineNumber, bool showItemToUseInstead, bool showDiscount) =>
+        GetQtyTable(FileID, (o.Lines ?? []).Where(x => x != null).Select(x => (x.Item, x.LineDescription, x.Qty)), showLineNumber);
+
+    /// <summary>The table of a goods receipt's lines, as a delivery note's: what is received and how many.</summary>
+    internal static ViewData.Table GetTable(string FileID, GoodsReceipt o, bool showTaxAmountColumn, bool showAmounts, bool showImage, bool showLineNumber, bool showItemToUseInstead, bool showDiscount) =>
+        GetQtyTable(FileID, (o.Lines ?? []).Where(x => x != null).Select(x => (x.Item, x.LineDescription, x.Qty)), showLineNumber);
+
+    static ViewData.Table GetQtyTable(string FileID, IEnumerable<(Guid? Item, string LineDescription, decimal? Qty)> lines, bool showLineNumber)
     {
         var database = ApplicationData.Get(FileID);
         var table = new ViewData.Table();
@@ -27,7 +34,7 @@ internal abstract partial class View
         table.columns.Add(new ViewData.Column { label = Strings.Description });
         table.columns.Add(new ViewData.Column { label = Strings.Qty, align = "center", nowrap = true, total = true });
         var number = 0;
-        foreach (var line in (o.Lines ?? []).Where(x => x != null))
+        foreach (var line in lines)
         {
             var row = new ViewData.Row();
             var item = database.SingleOrDefault<NamedObject>(line.Item)?.GetCodeAndName();

@@ -147,7 +147,9 @@ public class PurchasesTests(Server server)
         var receipts = await server.Client.GetStringAsync(new GoodsReceipts { FileID = business }.ToUrl());
         var printed = await server.Client.GetStringAsync(Links(receipts).Single(x => Path(x) == "/goods-receipt-view"));
         Assert.Contains("PO-1", printed);
-        Assert.Contains("Widget", printed);
+        // One row of the receipt's own line: the item and the quantity received.
+        Assert.Single(Regex.Matches(printed, @">Widget<"));
+        Assert.Matches(@">Widget</td><td[^>]*>4</td>", printed);
     }
 
     [Fact]
