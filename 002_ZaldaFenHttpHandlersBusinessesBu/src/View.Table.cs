@@ -28,6 +28,18 @@ internal abstract partial class View
     internal static ViewData.Table GetTable(string FileID, ExpenseClaim o, bool showTaxAmountColumn, bool showQtyAmounts, bool showAmounts, bool showOutstanding, bool showBarcode, bool showUnits) =>
         GetLinesTable(FileID, o, showTaxAmountColumn, showQtyAmounts, false, true);
 
+    /// <summary>The table of an amortization entry's lines: each intangible asset and what is amortized of it, and their total.</summary>
+    internal static ViewData.Table GetTable(string FileID, AmortizationEntry o)
+    {
+        var (database, lines) = (ApplicationData.Get(FileID), (o.Lines ?? []).Where(x => x != null).ToArray());
+        var currency = TwoAccountsWebdotNet.Query.Currencies.GetCurrencyProvider(FileID).Get();
+        var table = new ViewData.Table { columns = { new() { label = Strings.Description }, new() { label = Strings.Amount, align = "right", nowrap = true, total = true, currency = currency } } };
+        foreach (var line in lines)
+            table.rows.Add(new() { cells = { new() { text = database.SingleOrDefault<IntangibleAsset>(line.IntangibleAsset)?.GetCodeAndName() }, new() { text = line.Amount.ToCurrencyString(currency), value = line.Amount } } });
+        table.totals.Add(new() { label = Strings.Total, number = lines.Sum(x => x.Amount), text = lines.Sum(x => x.Amount).ToCurrencyString(currency), inherit_string = true });
+        return table;
+    }
+
     static ViewData.Table GetLinesTable(string fileId, Transaction o, bool tax, bool amounts, bool lineNumbers, bool lineDescriptions)
     {
         var database = ApplicationData.Get(fileId);

@@ -132,6 +132,9 @@ public class PayrollAssetsTests(Server server)
 
         var entry = await Row(new AmortizationEntries { FileID = business }, "Patent 2026");
         Assert.Matches(">120\\.00<", entry);
+        var view = await server.Client.GetStringAsync(System.Net.WebUtility.HtmlDecode(Regex.Match(entry, @"href=""(/amortization-entry-view[^""]*)""").Groups[1].Value));
+        Assert.Matches(">Patent</td><td[^>]*>120\\.00<", view);
+        Assert.Matches(">Total</td><td[^>]*>120\\.00<", view);
         Assert.Matches(">480\\.00<", await Row(new IntangibleAssets { FileID = business }, "Patent"));
     }
 
