@@ -1,4 +1,5 @@
 using System.Net;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
@@ -150,6 +151,21 @@ public class PurchasesTests(Server server)
         // One row of the receipt's own line: the item and the quantity received.
         Assert.Single(Regex.Matches(printed, @">Widget<"));
         Assert.Matches(@">Widget</td><td[^>]*>4</td>", printed);
+    }
+
+    [Fact]
+    public async Task NewPaymentOnAnInvoicePaysItsSupplierWhatIsStillOwedOnIt()
+    {
+        var business = await NewBusiness();
+        var supplier = await NewSupplier(business, "Paper Co");
+        var invoice = await NewInvoice(business, supplier, "INV-1");
+        await NewDebitNote(business, supplier, invoice);
+        var view = await server.Client.GetStringAsync(Links(await server.Client.GetStringAsync(new PurchaseInvoices { FileID = business }.ToUrl())).Single(x => Path(x) == "/purchase-invoice-view"));
+        var payment = JsonDocument.Parse(await FormJson(Links(view).Single(x => Path(x) == "/payment-form"))).RootElement;
+        Assert.Equal(("Supplier", supplier.Key.ToString()), (payment.GetProperty("Payee").GetString(), payment.GetProperty("Supplier").GetString()));
+        var line = Assert.Single(payment.GetProperty("Lines").EnumerateArray());
+        Assert.Equal((TwoAccountsWebdotNet.Model.Master.AccountKeys.AccountsPayable.ToString(), invoice.Key.ToString(), 118m),
+            (line.GetProperty("Account").GetString(), line.GetProperty("AccountsPayablePurchaseInvoice").GetString(), line.GetProperty("Amount").GetDecimal()));
     }
 
     [Fact]

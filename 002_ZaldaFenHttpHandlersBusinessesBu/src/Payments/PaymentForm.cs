@@ -38,6 +38,15 @@ sealed class PaymentForm : NakedVueForm<Model.Payment>
       form.Lines = [new() { Account = Model.Object.GetGuidByType(typeof(Model.BalanceSheetWithholdingTaxPayableAccount)) }];
       return;
     }
+    if (source is Model.PurchaseInvoice invoice)
+    {
+      // Paid against a purchase invoice: one payable line of what is still owed on it (its payable lines are credits).
+      var due = -new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger(FileID).AutomaticallyMatchPurchaseInvoices(invoice.Supplier is Guid s ? [s] : [])
+        .Where(x => x.GeneralLedgerAccount.IsAccountsPayable && x.Supplier?.Key == invoice.Supplier && x.PurchaseInvoice?.Key == invoice.Key).Sum(x => x.AccountAmount);
+      (form.Payee, form.Supplier, form.QuantityColumn, form.UnitPriceColumn) = (Model.Enums.PayerPayeeType.Supplier, invoice.Supplier, false, false);
+      form.Lines = [new() { Account = Model.Master.AccountKeys.AccountsPayable, AccountsPayableSupplier = invoice.Supplier, AccountsPayablePurchaseInvoice = invoice.Key, Amount = due }];
+      return;
+    }
     Copy(source, form);
     form.CustomFields = FileID.CopyCustomFields<Model.Payment>(source.GetType().GetField(nameof(form.CustomFields))?.GetValue(source) as Model.CustomFields);
   }
