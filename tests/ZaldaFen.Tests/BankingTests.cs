@@ -224,6 +224,10 @@ public class BankingTests(Server server)
             new Receipt { Key = Guid.NewGuid(), Date = new DateTime(2024, 3, 1), ReceivedIn = bank.Key, Lines = [new() { Amount = 500 }] },
             new Payment { Key = Guid.NewGuid(), Date = new DateTime(2024, 3, 2), PaidFrom = bank.Key, Cleared = BankAccountClearStatus.Pending, Lines = [new() { Amount = 80 }] }]);
 
+        // Its form offers the bank and cash accounts, not the chart's.
+        var form = await server.Client.GetStringAsync(new BankReconciliationForm { FileID = business }.ToUrl());
+        Assert.Contains(">Current account<", form);
+        Assert.DoesNotContain(">Accounts payable<", form);
         await Save(new BankReconciliationForm { FileID = business }, $"{{\"Date\":\"2024-03-31\",\"BankAccount\":\"{bank.Key}\",\"StatementBalance\":490}}");
 
         var page = await server.Client.GetStringAsync(new BankReconciliations { FileID = business }.ToUrl());

@@ -54,4 +54,6 @@ sealed class BankReconciliations : NakedObjectsWithAutomaticRows<BankReconciliat
 [ProtoContract]
 sealed class BankReconciliationForm : NakedVueForm<BankReconciliation>
 {
+    // The bank account is a bank or cash account.
+    protected override (Guid, string)[] GetReferences(string field) => base.GetReferences(field == nameof(BankReconciliation.BankAccount) ? nameof(BankOrCashAccount) : field);
 }
