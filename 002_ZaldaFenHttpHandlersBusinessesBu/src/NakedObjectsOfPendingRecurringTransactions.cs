@@ -29,6 +29,8 @@ internal abstract class NakedObjectsOfPendingRecurringTransactions<T> : NakedObj
                 // The form starts as the recurring transaction made into the transaction it stands for.
                 var transaction = Activator.CreateInstance(type);
                 Copy(x, transaction);
+                // It is dated the recurring transaction's next issue date.
+                (type.GetField("IssueDate") ?? type.GetField("Date"))?.SetValue(transaction, NextIssueDate(x));
                 using var stream = new System.IO.MemoryStream();
                 ProtoBuf.Serializer.NonGeneric.Serialize(stream, transaction);
                 (form.Key, form.Source, form.Data) = (null, x.Key, stream.ToArray());

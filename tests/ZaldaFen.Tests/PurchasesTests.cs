@@ -220,7 +220,7 @@ public class PurchasesTests(Server server)
         var form = Links(pending).Single(x => Path(x) == "/purchase-invoice-form");
         await server.Client.PostAsync(form, new FormUrlEncodedContent(new Dictionary<string, string> { ["Json"] = await FormJson(form) }));
         var invoice = ApplicationData.Get(business).OfType<PurchaseInvoice>().Single();
-        Assert.Equal((supplier.Key, "Monthly rent", "Rent"), (invoice.Supplier!.Value, invoice.Description, invoice.Lines.Single().LineDescription));
+        Assert.Equal((supplier.Key, "Monthly rent", "Rent", DateTime.Today.AddDays(-1)), (invoice.Supplier!.Value, invoice.Description, invoice.Lines.Single().LineDescription, invoice.IssueDate));
     }
 
     [Fact]
