@@ -57,6 +57,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 Write(" &rsaquo; ");
                 using (A(new TwoAccountsInit { FileID = FileID }.ToUrl()))
                     Write(ApplicationData.Get(FileID).OfType<BusinessDetails>().FirstOrDefault()?.Name);
+                Template.WriteMenu(this);
             }
             // The tabs; one whose page has nothing in it yet is set apart.
             var tabs = this.GetTabs(false).Where(x => x.Type != null).ToArray();

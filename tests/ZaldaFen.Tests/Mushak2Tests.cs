@@ -80,7 +80,7 @@ public class Mushak2Tests(Server server)
     async Task<string> CreateAndView(string list, string json, params string[] options)
     {
         var page = await server.Client.GetStringAsync(list);
-        var form = Links(page).First(x => Path(x).EndsWith("-form"));
+        var form = Links(page).First(x => Path(x).EndsWith("-form") && Path(x) != "/change-password-form");
         var html = await server.Client.GetStringAsync(form);
         foreach (var option in options)
             Assert.Contains(option, html);

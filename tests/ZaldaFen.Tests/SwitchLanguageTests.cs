@@ -1,3 +1,5 @@
+using System.Net;
+using System.Text.RegularExpressions;
 using TwoAccountsWebdotNet.Globalization;
 using ZaldaFen.HttpHandlers;
 
@@ -24,6 +26,24 @@ public class SwitchLanguageTests(Server server)
             await Switch("English", "/");
         }
         Assert.Equal("en", Languages.GetLanguage());
+    }
+
+    [Fact]
+    public async Task TheFramesLanguageChoicePostsThePageItIsOn()
+    {
+        var page = await server.Client.GetStringAsync("/users");
+        var form = Regex.Match(page, "<form method=\"POST\" action=\"([^\"]+)\"[^>]*><input type=\"hidden\" name=\"Location\" value=\"([^\"]+)\"");
+        Assert.Equal(new SwitchLanguage().ToUrl(), WebUtility.HtmlDecode(form.Groups[1].Value));
+        Assert.Contains("<option value=\"English\" selected>", page);
+        try
+        {
+            Assert.Equal("/users", await Switch("বাংলা", WebUtility.HtmlDecode(form.Groups[2].Value)));
+            Assert.Contains("<option value=\"বাংলা\" selected>", await server.Client.GetStringAsync("/users"));
+        }
+        finally
+        {
+            await Switch("English", "/");
+        }
     }
 
     [Theory]

@@ -154,6 +154,23 @@ public class UsersTests(Server server)
     }
 
     [Fact]
+    public async Task TheFrameLinksTheUsersPageAndTheForgottenPasswordForTheAdministratorOnly()
+    {
+        var (users, forgotten) = ("href=\"/users?", "href=\"/forget-password?");
+        var page = await (await Send(HttpMethod.Get, "/")).Content.ReadAsStringAsync();
+        Assert.Contains(users, page);
+        Assert.Matches("href=\"/change-password-form[^\"]*\">Administrator</a>", page);
+        Assert.Contains(forgotten, await (await Send(HttpMethod.Get, new ChangePasswordForm().ToUrl())).Content.ReadAsStringAsync());
+
+        var session = Guid.NewGuid();
+        var uma = Store("Uma", UserType.Restricted, session).Key.ToShortString() + session.ToShortString();
+        page = await (await Send(HttpMethod.Get, "/", session: uma)).Content.ReadAsStringAsync();
+        Assert.DoesNotContain(users, page);
+        Assert.Matches("href=\"/change-password-form[^\"]*\">Uma</a>", page);
+        Assert.DoesNotContain(forgotten, await (await Send(HttpMethod.Get, new ChangePasswordForm().ToUrl(), session: uma)).Content.ReadAsStringAsync());
+    }
+
+    [Fact]
     public async Task ImpersonatingAUserGivesANewSessionOfThatUser()
     {
         var user = Store("Ivy");

@@ -84,6 +84,10 @@ namespace ZaldaFen.HttpHandlers.Profile
                   Write(Strings.Password);
 
                 InputPassword("Password", " ************");
+                // Only the administrator's password is mailed anew.
+                if (user2.Key == Users.Users.Administrator)
+                  using (A(new ForgetPassword().ToUrl()))
+                    Write(Strings.ForgetPassword);
               }
 
               ////////////////// SMTP DATA
