@@ -8,6 +8,7 @@ using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
 using ZaldaFen.Extensions;
 using ZaldaFen.HttpHandlers;
+using ZaldaFen.HttpHandlers.Businesses.Business.Folders;
 using ZaldaFen.HttpHandlers.Profile;
 using ZaldaFen.HttpHandlers.Users;
 
@@ -154,6 +155,30 @@ public class UsersTests(Server server)
     }
 
     [Fact]
+    public async Task TheAdministratorCreatesAUserOnTheUsersPage()
+    {
+        var json = """{"Name":"Nia","Username":"nia","Type":"Reader","Businesses":[{"FileID":"b1","FullAccess":true}]}""";
+        var response = await Send(HttpMethod.Post, new Users().ToUrl(), new() { ["Json"] = json });
+        Assert.Equal("/users", response.Headers.Location?.ToString().Split('?')[0]);
+        var nia = ApplicationData.Get(ApplicationData.Users).OfType<User>().Single(x => x.Username == "nia");
+        Assert.Equal(("Nia", UserType.Reader), (nia.Name, nia.Type));
+        Assert.True(new UserPermissions(nia, "b1").FullAccess);
+        Assert.False(new UserPermissions(nia, "b2").FullAccess);
+
+        // The list shows the administrator too, and what acts on Nia.
+        var page = await (await Send(HttpMethod.Get, new Users().ToUrl())).Content.ReadAsStringAsync();
+        Assert.Contains("<td>administrator</td>", page);
+        Assert.Contains(WebUtility.HtmlEncode(new Impersonate { User = nia.Key }.ToUrl()), page);
+        Assert.DoesNotContain(WebUtility.HtmlEncode(new DeleteUser { Key = HttpHandler.Administrator }.ToUrl()), page);
+
+        // A user who is not the administrator creates no user.
+        var session = Guid.NewGuid();
+        var reader = Store("Reader", UserType.Reader, session);
+        await Send(HttpMethod.Post, new Users().ToUrl(), new() { ["Json"] = json.Replace("nia", "nib") }, reader.Key.ToShortString() + session.ToShortString());
+        Assert.DoesNotContain(ApplicationData.Get(ApplicationData.Users).OfType<User>(), x => x.Username == "nib");
+    }
+
+    [Fact]
     public async Task TheFrameLinksTheUsersPageAndTheForgottenPasswordForTheAdministratorOnly()
     {
         var (users, forgotten) = ("href=\"/users?", "href=\"/forget-password?");
@@ -183,6 +208,11 @@ public class UsersTests(Server server)
         // With that cookie the requests are Ivy's, who may not impersonate anyone.
         var ivy = user.Key.ToShortString() + session.ToShortString();
         Assert.Contains("Ivy", await (await Send(HttpMethod.Get, new ChangePasswordForm().ToUrl(), session: ivy)).Content.ReadAsStringAsync());
+        // What Ivy saves in a business is hers in its history.
+        var business = await server.NewBusiness();
+        await Send(HttpMethod.Post, new FolderForm { FileID = business }.ToUrl(), new() { ["Json"] = """{"Description":"Ivy's"}""" }, ivy);
+        using (var db = ApplicationData.SQLiteConnection(business))
+            Assert.Equal("ivy", db.Table<ApplicationData.Change>().ToArray().Single(x => ApplicationData.Get(business).SingleOrDefault<Folder>(x.Object) != null).User);
         var other = Store("Other");
         response = await Send(HttpMethod.Get, new Impersonate { User = other.Key }.ToUrl(), session: ivy);
         Assert.Equal("/users", response.Headers.Location?.ToString().Split('?')[0]);

@@ -25,6 +25,7 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string Upgrade_necessary => "Upgrade necessary";
         public static string User => "User";
         public static string Users => "Users";
+        public static string NewUser => "New user";
         public static string Are_you_sure => "Are you sure?";
         public static string Delete => "Delete";
         public static string Cancel => "Cancel";

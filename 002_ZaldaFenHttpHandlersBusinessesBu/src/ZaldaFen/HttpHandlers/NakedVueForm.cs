@@ -212,12 +212,12 @@ namespace ZaldaFen.HttpHandlers
                 return;
             }
             if (Key != null && form["Delete"] == "true")
-                ApplicationData.Process(FileID, Key.Value);
+                ApplicationData.Process(FileID, Key.Value, GetUserName());
             else
             {
                 var record = JsonConvert.DeserializeObject<T>(form["Json"], json);
                 record.Key = Key ?? Guid.NewGuid();
-                ApplicationData.Process(FileID, record);
+                ApplicationData.Process(FileID, record, GetUserName());
             }
             Response.Redirect(Referrer ?? new TwoAccountsInit { FileID = FileID }.ToUrl());
         }
