@@ -1,3 +1,5 @@
+using System.Reflection;
+
 namespace TwoAccountsWebdotNet.Model;
 
 /// <summary>A custom field of the first kind, whose values records keep as text by its key (Dictionary&lt;Guid, string&gt; CustomFields).</summary>
@@ -13,5 +15,6 @@ public class CustomField : NamedObject
     /// <summary>The Guids of the record types the field is placed on.</summary>
     [ProtoMember(6)] public Guid[] Placement;
 
-    public bool Contains(Type type) => Obsolete_FormType == GetGuidByType(type);
+    /// <summary>Whether the field is placed on records of the type (or was made for it, Obsolete_FormType); a type with no Guid, such as a line, holds none.</summary>
+    public bool Contains(Type type) => type.GetCustomAttribute<GuidAttribute>() is { } guid && (Obsolete_FormType == new Guid(guid.Value) || Placement?.Contains(new Guid(guid.Value)) == true);
 }

@@ -42,7 +42,8 @@ sealed class SalesInvoiceTotalsByCustomFieldView : Report2<Model.SalesInvoiceTot
             : field.Contains(typeof(InventoryItem)) ? (x => x.InventoryItem?.CustomFields?.GetValueOrDefault(key), -1)
             : field.Contains(typeof(NonInventoryItem)) ? (x => x.NonInventoryItem?.CustomFields?.GetValueOrDefault(key), -1)
             : (x => null, 1);
-        var lines = new GeneralLedger(FileID).Where(x => x.Transaction is SalesInvoice || x.Transaction is CreditNote).Select(x => (Line: x, Value: by.Value(x))).Where(x => x.Value != null);
+        // A box left empty on the form holds no value.
+        var lines = new GeneralLedger(FileID).Where(x => x.Transaction is SalesInvoice || x.Transaction is CreditNote).Select(x => (Line: x, Value: by.Value(x))).Where(x => !string.IsNullOrEmpty(x.Value));
         foreach (var value in lines.GroupBy(x => x.Value).OrderBy(x => x.Key))
         {
             var row = new SimpleRow { Name = value.Key, ExcludeIfZero = true };

@@ -75,13 +75,14 @@ namespace ZaldaFen.HttpHandlers
             // Lines start as empty lists, so the browser can add to them.
             foreach (var field in typeof(T).GetFields().Where(x => x.FieldType.IsArray && x.GetValue(record) == null))
                 field.SetValue(record, Array.CreateInstance(field.FieldType.GetElementType(), 0));
-            // Custom fields start with a value each, so the browser sees every one it edits.
-            foreach (var field in typeof(T).GetFields().Where(x => x.FieldType == typeof(Dictionary<Guid, string>)))
+            // Custom fields start with a value each, so the browser sees every one it edits (a document keeps them as the Strings of its CustomFields).
+            foreach (var field in typeof(T).GetFields().Where(IsCustomFields))
             {
-                var values = (Dictionary<Guid, string>)field.GetValue(record) ?? [];
+                var value = field.GetValue(record) ?? Activator.CreateInstance(field.FieldType);
+                var values = value as Dictionary<Guid, string> ?? (((TwoAccountsWebdotNet.Model.CustomFields)value).Strings ??= []);
                 foreach (var customField in GetCustomFields())
                     values.TryAdd(customField.Key, "");
-                field.SetValue(record, values);
+                field.SetValue(record, value);
             }
             Script("resources/vue/vue.js");
             using (Div(id: "app"))
@@ -116,6 +117,9 @@ namespace ZaldaFen.HttpHandlers
             using (Script())
                 Write($"var app = new Vue({{ el: '#app', data: {{ model: JSON.parse({model}) }} }});");
         }
+
+        /// <summary>Whether a field holds a record's custom field values: as a dictionary, or as the CustomFields of a document.</summary>
+        protected static bool IsCustomFields(FieldInfo field) => field.FieldType == typeof(Dictionary<Guid, string>) || field.FieldType == typeof(TwoAccountsWebdotNet.Model.CustomFields) && field.Name == nameof(TwoAccountsWebdotNet.Model.SalesInvoice.CustomFields);
 
         static FieldInfo[] GetFields(Type type) => type.GetFields().Where(x => !x.Name.StartsWith("Obsolete_") && x.Name != nameof(Key) && x.Name != "Timestamp").ToArray();
 
@@ -159,12 +163,12 @@ namespace ZaldaFen.HttpHandlers
                 Tag("input", ("type", "checkbox"), ("v-model", model));
             else if (type == typeof(DateTime))
                 Tag("input", ("type", "date"), ("v-model", model));
-            else if (type == typeof(Dictionary<Guid, string>))
+            else if (IsCustomFields(field))
                 foreach (var customField in model.StartsWith("model.") ? GetCustomFields() : [])
                     using (Div())
                     {
                         Write(HttpUtility.HtmlEncode(customField.Name) + " ");
-                        Tag("input", ("type", "text"), ("v-model", $"{model}['{customField.Key}']"));
+                        Tag("input", ("type", "text"), ("v-model", $"{model}{(type == typeof(Dictionary<Guid, string>) ? "" : ".Strings")}['{customField.Key}']"));
                     }
             else if (type.IsEnum)
                 using (Element("select", ("v-model", model)))
@@ -186,10 +190,10 @@ namespace ZaldaFen.HttpHandlers
             var type = typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetType(typeof(TwoAccountsWebdotNet.Model.Object).Namespace + "." + field, false, true);
             if (field.EndsWith("Account") && type == null)
                 return GeneralLedgerAccounts.GetAccounts(FileID).Select(x => (x.Key, x.GetCodeAndName())).ToArray();
-            // A field may have words before its type (ToInventoryLocation, DefaultTaxCode, PurchaseInvoiceCustomTheme), be in lower case (employee) or name an interface (Item: IItem).
+            // A field may have words before its type (ToInventoryLocation, DefaultTaxCode, PurchaseInvoiceCustomTheme, CapitalSubaccount: SubAccount), be in lower case (employee) or name an interface (Item: IItem).
             for (var i = 1; type == null && i < field.Length; i++)
                 if (char.IsUpper(field[i]))
-                    type = typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetType(typeof(TwoAccountsWebdotNet.Model.Object).Namespace + "." + field[i..]);
+                    type = typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetType(typeof(TwoAccountsWebdotNet.Model.Object).Namespace + "." + field[i..], false, true);
             type ??= typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetType(typeof(TwoAccountsWebdotNet.Model.Object).Namespace + ".I" + field);
             var records = ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.Object>().Where(x => type != null && (type.IsInterface || type.IsSubclassOf(typeof(TwoAccountsWebdotNet.Model.Object))) ? type.IsInstanceOfType(x) : x is NamedObject);
             return records.Select(x => (x.Key, (x as NamedObject)?.GetCodeAndName() ?? (string.Join(" - ", new[] { "Reference", "Description" }.Select(y => x.GetType().GetField(y)?.GetValue(x) as string).Where(y => !string.IsNullOrEmpty(y))) is { Length: > 0 } text ? text : x.Key.ToString()))).OrderBy(x => x.Item2).ToArray();
@@ -197,7 +201,7 @@ namespace ZaldaFen.HttpHandlers
 
         /// <summary>The custom fields placed on this kind of record.</summary>
         TwoAccountsWebdotNet.Model.CustomField[] GetCustomFields() => ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.CustomField>()
-            .Where(x => x.Contains(typeof(T)) || x.Placement?.Contains(TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(T))) == true).OrderBy(x => x.Position).ToArray();
+            .Where(x => x.Contains(typeof(T))).OrderBy(x => x.Position).ToArray();
 
         void Tag(string name, params (string, object)[] attributes) => Write(HttpFramework.Html.Element.StartTag(name, attributes));
 
