@@ -30,6 +30,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryQuantitySummary
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryValueSummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.InvestmentMarketPrices;
 
 /// <summary>The asset, investment and inventory reports as a user makes them from the Reports tab, in one business each.</summary>
 [Collection(nameof(Server))]
@@ -202,7 +203,7 @@ public class AssetReportsTests(Server server)
         var shares = Single<Investment>(business);
         await Pay(business, bank, "2026-01-05", AccountKeys.Investments, 1000, $",\"Investment\":\"{shares.Key}\",\"Qty\":10");
         await Receive(business, bank, "2026-03-05", AccountKeys.Investments, 700, $",\"Investment\":\"{shares.Key}\",\"Qty\":4");
-        ApplicationData.Process(business, new InvestmentMarketPrice { Key = Guid.NewGuid(), Investment = shares.Key, Date = new DateTime(2026, 12, 31), MarketPrice = 150 });
+        await Save(new InvestmentMarketPriceForm { FileID = business }, $"{{\"Date\":\"2026-12-31\",\"Investment\":\"{shares.Key}\",\"MarketPrice\":150}}");
         return (business, shares);
     }
 

@@ -54,9 +54,13 @@ public class CustomReportsTests(Server server)
     public async Task AReportOptimizationDefinedInSettingsShowsTheTaxOfItsReportsPeriod()
     {
         var business = await NewBusiness();
-        var net = new TaxCodeReportingCategory { Key = Guid.NewGuid(), Name = "Taxable sales", TaxCodes = [vat.Key] };
-        var tax = new TaxAmountReportingCategory { Key = Guid.NewGuid(), Name = "Tax", TaxCodes = [vat.Key] };
-        ApplicationData.Process(business, [net, tax]);
+        // The figures are reporting categories made from Settings, each kind on its page under Reporting Categories.
+        var categories = await server.Client.GetStringAsync(Link(await server.Client.GetStringAsync(new Settings { FileID = business }.ToUrl()), "/reporting-categories"));
+        foreach (var (kind, name) in new[] { ("tax-code", "Taxable sales"), ("tax-amount", "Tax") })
+            Assert.True((int)(await server.Client.PostAsync(Link(await server.Client.GetStringAsync(Link(categories, $"/{kind}-reporting-categories")), $"/{kind}-reporting-category-form"),
+                new FormUrlEncodedContent(new Dictionary<string, string> { ["Json"] = $"{{\"Name\":\"{name}\",\"TaxCodes\":[\"{vat.Key}\"]}}" }))).StatusCode < 400);
+        var net = ApplicationData.Get(business).OfType<TaxCodeReportingCategory>().Single();
+        var tax = ApplicationData.Get(business).OfType<TaxAmountReportingCategory>().Single();
         Guid Marker<T>() => TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(T));
 
         var list = Link(await server.Client.GetStringAsync(new Settings { FileID = business }.ToUrl()), "/report-optimizations");

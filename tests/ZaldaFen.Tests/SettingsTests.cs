@@ -38,6 +38,9 @@ public class SettingsTests(Server server)
         Assert.Contains("/chart-of-accounts", links);
         Assert.Contains("/tax-codes", links);
         Assert.Contains("/footers", links);
+        // The records that documents and reports name: custom fields, divisions, market prices, capital subaccounts and reporting categories of each kind.
+        Assert.Subset(links.ToHashSet(), new[] { "/custom-fields", "/divisions", "/investment-market-prices", "/sub-accounts", "/reporting-categories" }.ToHashSet());
+        Assert.Contains("/tax-code-reporting-categories", Links(await server.Client.GetStringAsync(Links(page).Single(x => Path(x) == "/reporting-categories"))).Select(Path));
         Assert.Contains(">PDF settings, themes and extensions</a>", page);
         Assert.Contains(">Chart of accounts</a>", page);
         // Each link opens its page.

@@ -4,7 +4,11 @@ using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
 using TwoAccountsWebdotNet.Model.Master;
+using ZaldaFen.HttpHandlers.Businesses.Business.Receipts;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports;
+using ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.CustomFields;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.SubAccounts;
 
 /// <summary>
 /// The summary, statement and payslip reports as a user makes them from the Reports tab, in a
@@ -43,15 +47,18 @@ public class SummaryReportsTests(Server server)
         var tax = new PayslipDeductionItem { Key = Guid.NewGuid(), Name = "Income tax", Account = withheld.Key };
         var pension = new PayslipContributionItem { Key = Guid.NewGuid(), Name = "Pension", ExpenseAccount = wages.Key, LiabilityAccount = withheld.Key };
         var design = new NonInventoryItem { Key = Guid.NewGuid(), Name = "Design" };
-        var region = new CustomField { Key = Guid.NewGuid(), Name = "Region", Obsolete_FormType = TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(SalesInvoice)) };
-        var contributions = new SubAccount { Key = Guid.NewGuid(), Name = "Contributions" };
-        var drawings = new SubAccount { Key = Guid.NewGuid(), Name = "Drawings" };
+        // The custom field, placed on sales invoices, and the capital subaccounts are made on their Settings pages.
+        await server.Save(new CustomFieldForm { FileID = business }, $"{{\"Name\":\"Region\",\"Placement\":[\"{TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(SalesInvoice))}\"]}}");
+        await server.Save(new SubAccountForm { FileID = business }, "{\"Name\":\"Contributions\"}");
+        await server.Save(new SubAccountForm { FileID = business }, "{\"Name\":\"Drawings\"}");
+        var region = ApplicationData.Get(business).OfType<CustomField>().Single();
+        var (contributions, drawings) = (ApplicationData.Get(business).OfType<SubAccount>().Single(x => x.Name == "Contributions"), ApplicationData.Get(business).OfType<SubAccount>().Single(x => x.Name == "Drawings"));
         SalesInvoice Invoice(string reference, DateTime date, decimal amount, string inRegion, Guid? item = null) =>
             new() { Key = Guid.NewGuid(), Customer = acme.Key, IssueDate = date, Reference = reference, Lines = [new() { Account = sales.Key, Item = item, SalesUnitPrice = amount }],
                 CustomFields = new() { Strings = new() { [region.Key] = inRegion } } };
         var inv1 = Invoice("INV-1", new(2026, 1, 10), 100, "North");
         var inv2 = Invoice("INV-2", new(2026, 2, 10), 250, "South", design.Key);
-        ApplicationData.Process(business, [sales, stock, travel, wages, withheld, acme, mill, bank, owner, ann, bob, salary, tax, pension, design, region, contributions, drawings, inv1, inv2,
+        ApplicationData.Process(business, [sales, stock, travel, wages, withheld, acme, mill, bank, owner, ann, bob, salary, tax, pension, design, inv1, inv2,
             new Receipt { Key = Guid.NewGuid(), Date = new(2026, 1, 2), ReceivedIn = bank.Key, Lines = [new() { Account = AccountKeys.CapitalAccounts, CapitalAccount = owner.Key, CapitalSubaccount = contributions.Key, Amount = 5000 }] },
             new Payment { Key = Guid.NewGuid(), Date = new(2026, 3, 5), PaidFrom = bank.Key, Lines = [new() { Account = AccountKeys.CapitalAccounts, CapitalAccount = owner.Key, CapitalSubaccount = drawings.Key, Amount = 400 }] },
             new Receipt { Key = Guid.NewGuid(), Date = new(2026, 2, 15), ReceivedIn = bank.Key, Lines = [new() { Account = AccountKeys.AccountsReceivable, AccountsReceivableCustomer = acme.Key, Amount = 80 }] },
@@ -246,6 +253,9 @@ public class SummaryReportsTests(Server server)
         // Opening nothing, 5,000 contributed, 400 drawn: 4,600 at the end.
         Assert.Equal(["-", "5000.00", "(400.00)", "4600.00"], Row(page, "Owner"));
         Assert.Contains(">Drawings<", page);
+        // A receipt line's subaccount offers the capital subaccounts and no other records.
+        var receipt = WebUtility.HtmlDecode(await server.Client.GetStringAsync(new ReceiptForm { FileID = books.Business }.ToUrl()));
+        Assert.Equal(["", "Contributions", "Drawings"], Regex.Matches(Regex.Match(receipt, "<select v-model=\"line.CapitalSubaccount\">(.*?)</select>").Groups[1].Value, ">([^<]*)</option>").Select(x => x.Groups[1].Value));
     }
 
     [Fact]
@@ -262,10 +272,15 @@ public class SummaryReportsTests(Server server)
     {
         var books = await NewBooks();
         var field = ApplicationData.Get(books.Business).OfType<CustomField>().Single();
+        // The field is a box of the invoice form; an invoice saved with the box left empty counts in no row.
+        var form = new SalesInvoiceForm { FileID = books.Business };
+        Assert.Contains($"v-model=\"model.CustomFields.Strings['{field.Key}']\"", WebUtility.HtmlDecode(await server.Client.GetStringAsync(form.ToUrl())));
+        await server.Save(form, $"{{\"Customer\":\"{books.Acme.Key}\",\"IssueDate\":\"2026-01-20\",\"Lines\":[{{\"SalesUnitPrice\":40}}],\"CustomFields\":{{\"Strings\":{{\"{field.Key}\":\"\"}}}}}}");
         var page = await Report(books.Business, "SalesInvoiceTotalsByCustomField", Strings.NewReport,
             $"{{\"Name\":\"Regions\",\"CustomField\":\"{field.Key}\",\"Periods\":[{{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\",\"ColumnName\":\"Jan\"}},{{\"FromDate\":\"2026-02-01\",\"ToDate\":\"2026-02-28\",\"ColumnName\":\"Feb\"}}]}}");
         Assert.Equal(["100.00", "-"], Row(page, "North"));
         Assert.Equal(["-", "250.00"], Row(page, "South"));
+        Assert.DoesNotContain(Rows(page), x => x.Contains("40.00") || x.Contains("140.00"));
         // A cell opens the invoices it adds up.
         var south = Regex.Match(page, "<tr>(?:(?!</tr>).)*>South<(?:(?!</tr>).)*</tr>", RegexOptions.Singleline).Value;
         Assert.Contains("INV-2", await server.Client.GetStringAsync(Link(south, "250.00")));

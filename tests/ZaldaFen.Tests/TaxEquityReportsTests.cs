@@ -12,6 +12,7 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Reports.StatementOfChangesInEqui
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxAudit;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxReconciliation;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxTransactions;
+using ZaldaFen.HttpHandlers.Businesses.Business.Settings.Divisions;
 
 /// <summary>
 /// The tax, division, equity and cash flow reports as a user makes them from the Reports tab, in a
@@ -31,7 +32,8 @@ public class TaxEquityReportsTests(Server server)
     async Task<string> NewBusiness()
     {
         var business = await server.NewBusiness();
-        var shop = new Division { Key = Guid.NewGuid(), Name = "Shop" };
+        await server.Save(new DivisionForm { FileID = business }, "{\"Name\":\"Shop\"}");
+        var shop = ApplicationData.Get(business).OfType<Division>().Single();
         var customer = new Customer { Key = Guid.NewGuid(), Name = "Acme" };
         var supplier = new Supplier { Key = Guid.NewGuid(), Name = "Landlord" };
         var invoice = new SalesInvoice
@@ -39,7 +41,7 @@ public class TaxEquityReportsTests(Server server)
             Key = Guid.NewGuid(), IssueDate = new(2026, 1, 10), Customer = customer.Key, Reference = "INV-1",
             Lines = [new() { Account = sales.Key, SalesUnitPrice = 200, TaxCode = vat.Key, Division = shop.Key }, new() { Account = sales.Key, SalesUnitPrice = 100, TaxCode = vat.Key }],
         };
-        ApplicationData.Process(business, [sales, rent, vat, bank, capital, shop, customer, supplier, invoice,
+        ApplicationData.Process(business, [sales, rent, vat, bank, capital, customer, supplier, invoice,
             new Receipt { Key = Guid.NewGuid(), Date = new(2026, 1, 2), ReceivedIn = bank.Key, Lines = [new() { Account = capital.Key, Amount = 1000, LineDescription = "Shares issued" }] },
             new Receipt { Key = Guid.NewGuid(), Date = new(2026, 2, 5), ReceivedIn = bank.Key, Customer = customer.Key, Lines = [new() { Account = AccountKeys.AccountsReceivable, Amount = 165, AccountsReceivableCustomer = customer.Key, AccountsReceivableSalesInvoice = invoice.Key }] },
             new PurchaseInvoice { Key = Guid.NewGuid(), IssueDate = new(2026, 2, 3), Supplier = supplier.Key, Reference = "PI-1", Lines = [new() { Account = rent.Key, PurchaseUnitPrice = 50, TaxCode = vat.Key }] },

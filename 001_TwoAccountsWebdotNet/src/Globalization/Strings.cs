@@ -427,6 +427,9 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string BankAccountSummary => "Bank Account Summary";
         public static string BillableTimeSummary => "Billable Time Summary";
         public static string CapitalAccountsSummary => "Capital Accounts Summary";
+        public static string SubAccounts => "Capital Subaccounts";
+        public static string SubAccount => "Capital Subaccount";
+        public static string NewSubAccount => "New Capital Subaccount";
         public static string CashAtTheBeginningOfThePeriod => "Cash at the beginning of the period";
         public static string CashAtTheEndOfThePeriod => "Cash at the end of the period";
         public static string CreditNotes => "Credit Notes";
