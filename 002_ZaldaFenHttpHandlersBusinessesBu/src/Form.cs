@@ -16,9 +16,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             var types = typeof(Form).Assembly.GetTypes ();
 
             foreach (var t in types) {
-                if (t.BaseType != null && t.BaseType.IsGenericType &&
-                    t.BaseType.GetGenericTypeDefinition () == typeof(NakedVueForm<>)) {
-                    FormsByType.Add (t.BaseType.GenericTypeArguments [0], t);
+                // A form may derive from NakedVueForm<> through another class, as the footer forms do.
+                for (var b = t.BaseType; b != null; b = b.BaseType) {
+                    if (b.IsGenericType && b.GetGenericTypeDefinition () == typeof(NakedVueForm<>)) {
+                        FormsByType.Add (b.GenericTypeArguments [0], t);
+                    }
                 }
             }
         }

@@ -260,8 +260,13 @@ public class DocumentsOutTests(Server server)
     {
         var business = await NewBusiness();
         var footers = await server.Client.GetStringAsync(new Footers { FileID = business }.ToUrl());
+        // Each footer list offers New, which opens its form.
+        foreach (var footerList in Links(footers).Where(x => Path(x).EndsWith("-footers")))
+            Assert.Contains(Path(footerList)[..^1] + "-form", Links(await server.Client.GetStringAsync(footerList)).Select(Path));
         var list = Links(footers).Single(x => Path(x) == "/sales-invoice-footers");
-        await PostJson(server.Client, new SalesInvoiceFooterForm { FileID = business }.ToUrl(), "{\"Name\":\"Thanks\",\"Content\":\"Paid **in full**, with thanks.\"}");
+        var newFooter = Links(await server.Client.GetStringAsync(list)).Single(x => Path(x) == "/sales-invoice-footer-form");
+        await server.Client.GetStringAsync(newFooter);
+        await PostJson(server.Client, newFooter, "{\"Name\":\"Thanks\",\"Content\":\"Paid **in full**, with thanks.\"}");
         var footer = ApplicationData.Get(business).OfType<SalesInvoiceFooter>().Single();
         Assert.Contains("Thanks", await server.Client.GetStringAsync(list));
         var invoice = Invoice(business);
