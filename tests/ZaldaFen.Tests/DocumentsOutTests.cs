@@ -55,6 +55,9 @@ public class DocumentsOutTests(Server server)
 
     static string[] Links(string page) => Regex.Matches(page, "href=\"([^\"]*)\"").Select(x => WebUtility.HtmlDecode(x.Groups[1].Value)).ToArray();
 
+    /// <summary>The record a form's page starts its Vue model from, as JSON.</summary>
+    static string Model(string page) => Newtonsoft.Json.JsonConvert.DeserializeObject<string>(Regex.Match(page, @"JSON\.parse\((""(?:[^""\\]|\\.)*"")\)").Groups[1].Value);
+
     /// <summary>What the page's PDF and E-mail buttons send: the printed part of the page.</summary>
     static string Printable(string page) => new HtmlParser().ParseDocument(page).GetElementById("printable-content")!.InnerHtml;
 
@@ -101,6 +104,26 @@ public class DocumentsOutTests(Server server)
         var themed = Printable(await server.Client.GetStringAsync(view));
         Assert.Equal("<ol id=\"rows\"><li>Consulting</li></ol><h1>INV-42</h1>", themed.Trim());
         Assert.DoesNotContain("BusinessName", themed);
+    }
+
+    [Fact]
+    public async Task NewThemeOpensWithTheDefaultTemplateAndAThemeSavedFromItPrintsAnInvoice()
+    {
+        var business = await NewBusiness();
+        var invoice = Invoice(business);
+        var newTheme = Links(await server.Client.GetStringAsync(new Themes { FileID = business }.ToUrl())).First(x => Path(x) == "/theme-form");
+        var model = Newtonsoft.Json.Linq.JObject.Parse(Model(await server.Client.GetStringAsync(newTheme)));
+        Assert.False(string.IsNullOrWhiteSpace((string)model["Template"]));
+        model["Name"] = "Default copy";
+        await PostJson(server.Client, newTheme, model.ToString());
+        var theme = ApplicationData.Get(business).OfType<Theme>().Single();
+        Assert.True(theme.Template == (string)model["Template"]);
+        invoice.HasSalesInvoiceCustomTheme = true;
+        invoice.SalesInvoiceCustomTheme = theme.Key;
+        ApplicationData.Process(business, invoice);
+        // The invoice prints as the theme lays it out, in place of the default theme.
+        var page = await server.Client.GetStringAsync(new SalesInvoiceView { FileID = business, Key = invoice.Key }.ToUrl());
+        Assert.True(page.Contains(theme.Template) && !Printable(page).Contains("id=\"BusinessName\""));
     }
 
     [Fact]

@@ -30,7 +30,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions
 			if (string.IsNullOrWhiteSpace(form.Template))
 			{
 				form.Template = Encoding.UTF8.GetString(Convert.FromBase64String("CjwhRE9DVFlQRSBodG1sPgo8IS0tIG1qbWwgMy4zLjQg" +
-					"LSB1bW1lciA5IEFwciAyMDAzMjUxODInMSc=CiAgPGJyPgogIDxtamwgeG1sbnM6bWp3PSdodHRwOi8vcHJvdG90eXBlb" +
+					"LSB1bW1lciA5IEFwciAyMDAzMjUxODInMSc=").Concat(Convert.FromBase64String("CiAgPGJyPgogIDxtamwgeG1sbnM6bWp3PSdodHRwOi8vcHJvdG90eXBlb" +
 					"y5vZmZpY2UubmV0L214bWwnPgogICAgPG1qLWJvZHk+CiAgICAgIDxtai1zZWN0aW9uIHBhZGRpbmctYm90dG9tPScwc" +
 					"HgnIHBhZGRpbmc9JzZweCAxMnB4IDJweCcgYmFja2dyb3VuZC1jb2xvcj0nI2Y0NDMzNicgc3R5bGU9J2JhY2tncmV" +
 					"vdW5kLWltYWdlOiBsaW5lYXItZ3JhZGllbnQoMjM5ZGVnLCAjZjQzMzM2LCAjZmYyOTFmKTsnPgogICAgICAgIDxtai1" +
@@ -61,7 +61,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions
 					"6ZWQnIGxpbmUtaGVpZ2h0PScxLjInIGNvbG9yPSclYCHYr9mAINmK2YThmSDYotit2YXYryE8YnI+0KLRgNC40YHRgtCwI" +
 					"GDQtNCy0LDRhtC10YLQviTQtNGG0LXRhtC10YIhPGJyPmB0SW52b2ljZU51bWJlcmB0tNC10YHQtdGC0ZHRgtC10YHQtdGC" +
 					"IGB0QWNjZXNzQ29kZWB0INC00LLQsNGG0LXRgtC+ITwvbWotdGV4dD4KICAgICAgICA8L21qLWNvbHVtbj4KICAgICAgPC9" +
-					"tai1zZWN0aW9uPgogIDwvbWo+CiAgPGJyPg=="));
+					"tai1zZWN0aW9uPgogIDwvbWo+CiAgPGJyPg==")).ToArray());
 			}
 		}
 	}
