@@ -179,15 +179,13 @@ public class DocumentsOutTests(Server server)
         public void Dispose() => process.Kill();
     }
 
-    static void MailSettings(string business, int port, bool pdf)
+    static void MailSettings(string business, int port)
     {
         var settings = Singleton<EmailSettings>();
         settings.EmailAddress = "accounts@business.test";
         settings.SmtpServer = "localhost";
         settings.Port = port;
-        var pdfSettings = Singleton<PDFsettings>();
-        pdfSettings.Enabled = pdf;
-        ApplicationData.Process(business, [settings, pdfSettings]);
+        ApplicationData.Process(business, settings);
     }
 
     /// <summary>The page's e-mail form as the browser posts it, with the printed part and what <paramref name="change"/> sets.</summary>
@@ -210,7 +208,12 @@ public class DocumentsOutTests(Server server)
         var invoice = Invoice(business);
         using var smtp = new Smtp();
         await Listening(smtp.Port);
-        MailSettings(business, smtp.Port, pdf: true);
+        MailSettings(business, smtp.Port);
+        // PDF settings, under Settings' item of the printed documents: ticked and saved, the form opens ticked.
+        var documents = Regex.Match(await server.Client.GetStringAsync(new Settings { FileID = business }.ToUrl()), "href=\"([^\"]*)\">PDF settings, themes and extensions<").Groups[1].Value;
+        var pdfForm = Links(await server.Client.GetStringAsync(WebUtility.HtmlDecode(documents))).Single(x => Path(x) == "/pdfsettings-form");
+        await PostJson(server.Client, pdfForm, "{\"Enabled\":true}");
+        Assert.Contains("\\\"Enabled\\\":true", await server.Client.GetStringAsync(pdfForm));
         var upload = new ByteArrayContent("signed order"u8.ToArray());
         upload.Headers.Add("X-File-Name", "order.txt");
         upload.Headers.Add("X-File-Type", "text/plain");

@@ -261,6 +261,7 @@ namespace TwoAccountsWebdotNet.Globalization
         public static string NewBalanceSheetGroup => "New balance sheet group";
         public static string NewProfitAndLossStatementGroup => "New profit and loss group";
         public static string PDFThemesExtensions => "PDF settings, themes and extensions";
+        public static string PDFsettings => "PDF settings";
         public static string NewPayslipItem => "New payslip item";
         public static string Depreciation => "Depreciation";
         public static string Income => "Income";

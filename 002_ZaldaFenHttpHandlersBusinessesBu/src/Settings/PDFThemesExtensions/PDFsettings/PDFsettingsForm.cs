@@ -17,6 +17,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions
 	[SettingsItemScreenshot("fa-scroll-old", "PDFThemesExtensions")]
 	internal sealed class PDFsettingsForm : NakedVueForm<Model.PDFsettings>
 	{
+		public PDFsettingsForm() => Key = Model.Object.GetGuidByType(typeof(Model.PDFsettings));
+
 		internal override bool IsEmpty(Item[] tabs)
 		{
 			return !ApplicationData.Get(FileID).Single<Model.PDFsettings>().Enabled;
