@@ -57,6 +57,9 @@ public class DocumentsOutTests(Server server)
     /// <summary>The address of the business's Settings item at path, as the Settings page links it.</summary>
     async Task<string> SettingsItem(string business, string path) => Links(await server.Client.GetStringAsync(new Settings { FileID = business }.ToUrl())).Single(x => Path(x) == path);
 
+    /// <summary>The record a form's page starts its Vue model from, as JSON.</summary>
+    static string Model(string page) => Newtonsoft.Json.JsonConvert.DeserializeObject<string>(Regex.Match(page, @"JSON\.parse\((""(?:[^""\\]|\\.)*"")\)").Groups[1].Value);
+
     /// <summary>What the page's PDF and E-mail buttons send: the printed part of the page.</summary>
     static string Printable(string page) => new HtmlParser().ParseDocument(page).GetElementById("printable-content")!.InnerHtml;
 
@@ -103,6 +106,26 @@ public class DocumentsOutTests(Server server)
         var themed = Printable(await server.Client.GetStringAsync(view));
         Assert.Equal("<ol id=\"rows\"><li>Consulting</li></ol><h1>INV-42</h1>", themed.Trim());
         Assert.DoesNotContain("BusinessName", themed);
+    }
+
+    [Fact]
+    public async Task NewThemeOpensWithTheDefaultTemplateAndAThemeSavedFromItPrintsAnInvoice()
+    {
+        var business = await NewBusiness();
+        var invoice = Invoice(business);
+        var newTheme = Links(await server.Client.GetStringAsync(new Themes { FileID = business }.ToUrl())).First(x => Path(x) == "/theme-form");
+        var model = Newtonsoft.Json.Linq.JObject.Parse(Model(await server.Client.GetStringAsync(newTheme)));
+        Assert.False(string.IsNullOrWhiteSpace((string)model["Template"]));
+        model["Name"] = "Default copy";
+        await PostJson(server.Client, newTheme, model.ToString());
+        var theme = ApplicationData.Get(business).OfType<Theme>().Single();
+        Assert.True(theme.Template == (string)model["Template"]);
+        invoice.HasSalesInvoiceCustomTheme = true;
+        invoice.SalesInvoiceCustomTheme = theme.Key;
+        ApplicationData.Process(business, invoice);
+        // The invoice prints as the theme lays it out, in place of the default theme.
+        var page = await server.Client.GetStringAsync(new SalesInvoiceView { FileID = business, Key = invoice.Key }.ToUrl());
+        Assert.True(page.Contains(theme.Template) && !Printable(page).Contains("id=\"BusinessName\""));
     }
 
     [Fact]
@@ -158,15 +181,13 @@ public class DocumentsOutTests(Server server)
         public void Dispose() => process.Kill();
     }
 
-    static void MailSettings(string business, int port, bool pdf)
+    static void MailSettings(string business, int port)
     {
         var settings = Singleton<EmailSettings>();
         settings.EmailAddress = "accounts@business.test";
         settings.SmtpServer = "localhost";
         settings.Port = port;
-        var pdfSettings = Singleton<PDFsettings>();
-        pdfSettings.Enabled = pdf;
-        ApplicationData.Process(business, [settings, pdfSettings]);
+        ApplicationData.Process(business, settings);
     }
 
     /// <summary>The page's e-mail form as the browser posts it, with the printed part and what <paramref name="change"/> sets.</summary>
@@ -189,7 +210,12 @@ public class DocumentsOutTests(Server server)
         var invoice = Invoice(business);
         using var smtp = new Smtp();
         await Listening(smtp.Port);
-        MailSettings(business, smtp.Port, pdf: true);
+        MailSettings(business, smtp.Port);
+        // PDF settings, under Settings' item of the printed documents: ticked and saved, the form opens ticked.
+        var documents = Regex.Match(await server.Client.GetStringAsync(new Settings { FileID = business }.ToUrl()), "href=\"([^\"]*)\">PDF settings, themes and extensions<").Groups[1].Value;
+        var pdfForm = Links(await server.Client.GetStringAsync(WebUtility.HtmlDecode(documents))).Single(x => Path(x) == "/pdfsettings-form");
+        await PostJson(server.Client, pdfForm, "{\"Enabled\":true}");
+        Assert.Contains("\\\"Enabled\\\":true", await server.Client.GetStringAsync(pdfForm));
         var upload = new ByteArrayContent("signed order"u8.ToArray());
         upload.Headers.Add("X-File-Name", "order.txt");
         upload.Headers.Add("X-File-Type", "text/plain");
@@ -262,8 +288,13 @@ public class DocumentsOutTests(Server server)
     {
         var business = await NewBusiness();
         var footers = await server.Client.GetStringAsync(new Footers { FileID = business }.ToUrl());
+        // Each footer list offers New, which opens its form.
+        foreach (var footerList in Links(footers).Where(x => Path(x).EndsWith("-footers")))
+            Assert.Contains(Path(footerList)[..^1] + "-form", Links(await server.Client.GetStringAsync(footerList)).Select(Path));
         var list = Links(footers).Single(x => Path(x) == "/sales-invoice-footers");
-        await PostJson(server.Client, new SalesInvoiceFooterForm { FileID = business }.ToUrl(), "{\"Name\":\"Thanks\",\"Content\":\"Paid **in full**, with thanks.\"}");
+        var newFooter = Links(await server.Client.GetStringAsync(list)).Single(x => Path(x) == "/sales-invoice-footer-form");
+        await server.Client.GetStringAsync(newFooter);
+        await PostJson(server.Client, newFooter, "{\"Name\":\"Thanks\",\"Content\":\"Paid **in full**, with thanks.\"}");
         var footer = ApplicationData.Get(business).OfType<SalesInvoiceFooter>().Single();
         Assert.Contains("Thanks", await server.Client.GetStringAsync(list));
         var invoice = Invoice(business);
