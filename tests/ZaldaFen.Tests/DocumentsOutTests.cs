@@ -255,7 +255,7 @@ public class DocumentsOutTests(Server server)
         using var smtp = new Smtp();
         await Listening(smtp.Port);
         // The e-mail settings as the user fills them in on their form, which the Settings page lists.
-        var form = Links(await server.Client.GetStringAsync(new Settings { FileID = business }.ToUrl())).Single(x => Path(x) == "/email-settings-form");
+        var form = await SettingsItem(business, "/email-settings-form");
         Assert.Contains("Smtp Server", await server.Client.GetStringAsync(form));
         await PostJson(server.Client, form, $"{{\"EmailAddress\":\"accounts@business.test\",\"SmtpServer\":\"localhost\",\"Port\":{smtp.Port},\"SendCopy\":true,\"SendCopyEmail\":\"archive@business.test\",\"ReceiveRepliesAtADifferentAddressThanYouSendFrom\":true,\"ReplyTo\":\"sales@business.test,help@business.test\"}}");
         var page = await server.Client.GetStringAsync(new InterAccountTransferView { FileID = business, Key = transfer.Key }.ToUrl());
