@@ -19,7 +19,11 @@ internal abstract partial class Report2
             InputSubmit(null, "btn btn-default btn-sm", "font-weight: bold; margin-right: 5px", null, null, TwoAccountsWebdotNet.Globalization.Strings.Export);
     }
 
-    /// <summary>The report's rows in a worksheet as the page shows them: titles, the column names, each group's header and its rows indented, the values as numbers.</summary>
+    /// <summary>
+    /// The report's rows in a worksheet as the page shows them: titles, the column names, each group's
+    /// header, its rows indented and its total, and the total rows (of the rows above them), the
+    /// values as numbers, those under a group of what is less turned round as the page shows them.
+    /// </summary>
     protected override async Task InnerPost()
     {
         var vm = GetViewModel();
@@ -34,20 +38,38 @@ internal abstract partial class Report2
         r++;
         for (var i = 0; i < columns.Length; i++)
             sheet.Cell(r, i + 2).Value = columns[i].Name;
-        void write(BaseRow row, int level)
+        var totals = new decimal?[columns.Length];
+        void line(string name, int level) => sheet.Cell(++r, 1).Value = new string(' ', level * 4) + name;
+        // A total leaves empty the columns that hide their totals.
+        void cells(IEnumerable<Cell> values, bool less, bool total)
         {
-            r++;
-            sheet.Cell(r, 1).Value = new string(' ', level * 4) + (row is GroupRow g ? g.GetHeader() : row.Name);
-            if (row is GroupRow group) { foreach (var child in group.Rows) write(child, level + 1); return; }
-            if (row is not SimpleRow simple) return;
-            for (var i = 0; i < columns.Length && i < simple.Cells.Count(); i++)
-            {
-                var cell = simple.Cells.ElementAt(i);
+            foreach (var (cell, i) in values.Take(columns.Length).Select((x, i) => (x, i)))
                 if (!string.IsNullOrEmpty(cell.TextValue)) sheet.Cell(r, i + 2).Value = cell.TextValue;
-                else if (cell.Value != null) sheet.Cell(r, i + 2).Value = cell.Value.Value;
+                else if (cell.Value != null && !(total && columns[i].HideTotals)) sheet.Cell(r, i + 2).Value = less ? -cell.Value.Value : cell.Value.Value;
+        }
+        void write(BaseRow row, int level, bool less)
+        {
+            if (row is SimpleRow simple) { line(row.Name, level); cells(simple.Cells, less, false); return; }
+            if (row is TotalRow) { line(row.Name, level); cells(totals.Select(x => new Cell { Value = x }), false, true); return; }
+            var group = (GroupRow)row;
+            if (group.Collapse) { line(group.GetHeader(), level); cells(group.GetCells(), less, true); return; }
+            if (!string.IsNullOrWhiteSpace(group.Name)) line(group.GetHeader(), level++);
+            less |= group.IsLess;
+            foreach (var child in group.Rows) write(child, level, less);
+            if (!columns.All(x => x.HideTotals) && !group.HideGroupTotals && (group.Rows.Count > 1 || group.MakeTotalStandOut))
+            {
+                line(group.CustomTotalText.IfEmptyReplaceWith(TwoAccountsWebdotNet.Globalization.Strings.Total + " — " + group.Name), level);
+                cells(group.GetCells(), less, true);
             }
         }
-        foreach (var row in vm.Rows) write(row, 0);
+        foreach (var row in vm.Rows)
+        {
+            write(row, 0, row is GroupRow { IsLess: true });
+            if (row is TotalRow) continue;
+            var values = row.GetCells();
+            for (var i = 0; i < values.Length && i < totals.Length; i++)
+                if (values[i].Value != null) totals[i] = (totals[i] ?? 0) + values[i].Value;
+        }
         using var stream = new MemoryStream();
         workbook.SaveAs(stream);
         Response.ContentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet";
