@@ -29,7 +29,8 @@ sealed class InventoryValueSummaryView : Report2<TwoAccountsWebdotNet.Model.Inve
         foreach (var item in lines.GroupBy(x => x.InventoryItem).OrderBy(x => x.Key.NameWithCode))
         {
             var before = item.Where(x => x.Date < report.FromDate).ToArray();
-            var period = item.Where(x => x.Date >= report.FromDate).ToArray();
+            // A transfer's two legs move stock between locations, not in or out of the business.
+            var period = item.Where(x => x.Date >= report.FromDate && x.InventoryTransfer == null).ToArray();
             var row = new SimpleRow { Name = item.Key.NameWithCode, ExcludeIfZero = true };
             foreach (var value in new decimal[]
             {
