@@ -103,7 +103,14 @@ public class SummaryReportsTests(Server server)
     public async Task CustomerSummaryShowsOpeningBalanceMovementsAndClosingBalance()
     {
         var books = await NewBooks();
+        // The program drops its cached records every second (Program.cs's timer), so the report's two
+        // reads of the ledger may see two copies of Acme and of the currency: they are one row.
+        using var refreshing = new CancellationTokenSource();
+        var refresh = Task.Run(() => { while (!refreshing.IsCancellationRequested) ApplicationData.Refresh(); });
         var page = await Report(books.Business, "CustomerSummary", Strings.NewReport, "{\"FromDate\":\"2026-02-01\",\"ToDate\":\"2026-02-28\"}");
+        refreshing.Cancel();
+        await refresh;
+        Assert.Single(Rows(page), x => x.FirstOrDefault() == "Acme");
         // Opening 100 (INV-1), invoiced 250, received 80: 270 owed at the end.
         Assert.Equal(["100.00", "250.00", "-80.00", "270.00"], Row(page, "Acme").Select(x => x.Replace("(", "-").Replace(")", "")));
     }

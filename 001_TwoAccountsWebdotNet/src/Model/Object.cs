@@ -20,6 +20,14 @@ public abstract class Object
 
     public static Guid GetGuidByType(Type type) => new(type.GetCustomAttribute<GuidAttribute>()!.Value);
 
+    /// <summary>
+    /// A record is its key: two copies of it (the records are read again whenever the cache is
+    /// dropped) are one record, one currency or one customer, wherever they are compared or grouped.
+    /// </summary>
+    public override bool Equals(object obj) => obj is Object other && other.GetType() == GetType() && other.Key == Key;
+
+    public override int GetHashCode() => Key.GetHashCode();
+
     /// <summary>A copy of the record that shares nothing with it.</summary>
     public Object DeepClone() => (Object)Serializer.NonGeneric.DeepClone(this);
 
