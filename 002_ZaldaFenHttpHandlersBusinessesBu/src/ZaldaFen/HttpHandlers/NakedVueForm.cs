@@ -65,6 +65,16 @@ namespace ZaldaFen.HttpHandlers
                 record.Key = default;
                 // A new record takes its defaults, and what it copies from its source where it has one.
                 OnSource(record, Source != null ? database.SingleOrDefault(Source) : null);
+                // A new report starts with the one period its view reads: this year to date.
+                if (typeof(T).GetField("Periods") is { } periods && periods.GetValue(record) is null or Array { Length: 0 })
+                {
+                    var period = Activator.CreateInstance(periods.FieldType.GetElementType());
+                    foreach (var date in period.GetType().GetFields().Where(x => x.FieldType == typeof(DateTime)))
+                        date.SetValue(period, date.Name == "FromDate" ? new DateTime(DateTime.Today.Year, 1, 1) : DateTime.Today);
+                    var array = Array.CreateInstance(period.GetType(), 1);
+                    array.SetValue(period, 0);
+                    periods.SetValue(record, array);
+                }
             }
             return record;
         }
