@@ -60,7 +60,7 @@ namespace ZaldaFen.HttpHandlers.Businesses
             typeof(EmailTemplateForCreditNote), typeof(EmailTemplateForCustomerStatement), typeof(EmailTemplateForDeliveryNote),
             typeof(EmailTemplateForPayment), typeof(EmailTemplateForReceipt), typeof(EmailTemplateForSalesOrder), typeof(EmailTemplateForSalesQuote),
             typeof(EmailTemplateForPurchaseQuote), typeof(EmailTemplateForPurchaseOrder), typeof(EmailTemplateForPurchaseInvoice),
-            typeof(ProfitAndLossStatementUnrealizedInvestmentGainsLosses), typeof(Equity),
+            typeof(Equity),
             // The templates new delivery notes and goods receipts start from (SalesOrderQtyToDeliver, PurchaseOrderQtyToReceive).
             typeof(DeliveryNote), typeof(GoodsReceipt)];
 
