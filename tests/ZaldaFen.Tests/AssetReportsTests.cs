@@ -13,6 +13,8 @@ using ZaldaFen.HttpHandlers.Businesses.Business.Payments;
 using ZaldaFen.HttpHandlers.Businesses.Business.Receipts;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.AmortizationCalculationWorksheet;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.BalanceSheet;
+using ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStatement;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.DepreciationCalculationWorksheet;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.FixedAssetSummary;
 using ZaldaFen.HttpHandlers.Businesses.Business.Reports.IntangibleAssetSummary;
@@ -241,6 +243,21 @@ public class AssetReportsTests(Server server)
         Assert.Equal(["6", "150.00", "900.00", "100.00", "600.00", "120.00", "180.00", "300.00"], Row(page, "Shares"));
     }
 
+    // Revaluations of +120 and -20 are 100 of unrealized gains, which with the 300 realized make the
+    // year's net profit, what the retained earnings grew by.
+    [Fact]
+    public async Task TheProfitAndLossShowsTheRevaluationsTheRetainedEarningsHold()
+    {
+        var (business, shares) = await Shares();
+        foreach (var (date, gains) in new[] { ("2026-06-30", 120), ("2026-12-31", -20) })
+            await Save(new InvestmentRevaluationForm { FileID = business }, $"{{\"Date\":\"{date}\",\"Lines\":[{{\"Investment\":\"{shares.Key}\",\"UnrealizedGains\":{gains}}}]}}");
+        var profitAndLoss = await Report<ProfitAndLossStatement>(business, "ProfitAndLossStatement", new ProfitAndLossStatementForm(), "{\"Periods\":[{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-12-31\"}]}", key => new ProfitAndLossStatementView { Key = key });
+        var balanceSheet = await Report<BalanceSheet>(business, "BalanceSheet", new BalanceSheetForm(), "{\"Periods\":[{\"Date\":\"2026-12-31\"}]}", key => new BalanceSheetView { Key = key });
+        Assert.Equal(["100.00"], Row(profitAndLoss, "Unrealized Investment Gains (Losses)"));
+        Assert.Equal(["400.00"], Row(profitAndLoss, "Net profit (loss)"));
+        Assert.Equal(["400.00"], Row(balanceSheet, "Retained Earnings"));
+    }
+
     /// <summary>Widgets: 10 bought for 100 on 1 March (3 more for 36 in February), 4 sold for 200 on 5 March.</summary>
     async Task<string> Widgets()
     {
@@ -279,10 +296,14 @@ public class AssetReportsTests(Server server)
         Assert.DoesNotContain(">10<", lines);
     }
 
+    // A transfer of 5 to the shop moves nothing in or out of the business.
     [Fact]
     public async Task InventoryValueSummaryShowsQuantitiesAndValuesAtAverageCost()
     {
         var business = await Widgets();
+        var shop = new InventoryLocation { Key = Guid.NewGuid(), Name = "Shop" };
+        ApplicationData.Process(business, shop);
+        await Save(new InventoryTransferForm { FileID = business }, $"{{\"Date\":\"2026-03-10\",\"ToInventoryLocation\":\"{shop.Key}\",\"Lines\":[{{\"Item\":\"{Single<InventoryItem>(business).Key}\",\"Qty\":5}}]}}");
         var page = await Report<InventoryValueSummary>(business, "InventoryValueSummary", new InventoryValueSummaryForm(), March, key => new InventoryValueSummaryView { Key = key });
         Assert.Equal(["3", "36.00", "10", "100.00", "4", "41.85", "9", "94.15"], Row(page, "Widget"));
     }

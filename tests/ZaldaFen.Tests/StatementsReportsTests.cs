@@ -1,4 +1,6 @@
 using System.Net;
+using System.Text.Json;
+using ClosedXML.Excel;
 using System.Text.RegularExpressions;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
@@ -54,7 +56,8 @@ public class StatementsReportsTests(Server server)
         var list = WebUtility.HtmlDecode(Regex.Match(tab, $"<li><a href=\"([^\"]*)\">{Regex.Escape(TwoAccountsWebdotNet.Globalization.Strings.GetPropertyValue(typeof(TRecord).Name))}</a></li>").Groups[1].Value);
         var path = list.Split('?')[0][..^"list".Length];
         var form = Links(await server.Client.GetStringAsync(list)).First(x => x.StartsWith(path + "form?"));
-        await Post(form, json);
+        // No json: the record as the form opens with it, posted back untouched.
+        await Post(form, json ?? JsonSerializer.Deserialize<string>(Regex.Match(await Get(form), @"JSON\.parse\((""(?:[^""\\]|\\.)*"")\)").Groups[1].Value));
         var key = ApplicationData.Get(business).OfType<TRecord>().Single().Key;
         return (key, Links(await server.Client.GetStringAsync(list)).Single(x => x.StartsWith(path + "view?")));
     }
@@ -72,6 +75,13 @@ public class StatementsReportsTests(Server server)
 
     Task<string> Get(string url) => server.Client.GetStringAsync(url);
 
+    /// <summary>The rows of the report's export, which its Export button posts back to the view for: the name and four figures each.</summary>
+    async Task<string[][]> Export(string view)
+    {
+        using var workbook = new XLWorkbook(new MemoryStream(await (await server.Client.PostAsync(view, new FormUrlEncodedContent([]))).Content.ReadAsByteArrayAsync()));
+        return workbook.Worksheet(1).RowsUsed().Select(x => Enumerable.Range(1, 5).Select(i => x.Cell(i).GetString().Trim()).ToArray()).ToArray();
+    }
+
     [Fact]
     public async Task TrialBalanceComparesTwoPeriodsAndEachFigureOpensItsLedgerLines()
     {
@@ -87,6 +97,30 @@ public class StatementsReportsTests(Server server)
         var february = await Get(lines[1]);
         Assert.Contains("JE-1", february);
         Assert.DoesNotContain("01/15/2026", february);
+    }
+
+    // The export holds the total rows and the groups' totals with the figures the page shows.
+    [Fact]
+    public async Task TheExportHoldsTheNetProfitAndTheTotals()
+    {
+        var business = await NewBusiness();
+        var trialBalance = await Export((await Create<TrialBalance>(business, $"{{\"Periods\":{Periods}}}")).View);
+        var balanceSheet = await Export((await Create<BalanceSheet>(business, "{\"Periods\":[{\"Date\":\"2026-01-31\"},{\"Date\":\"2026-02-28\"}]}")).View);
+
+        Assert.Contains(["Net profit (loss)", "700", "", "", "100"], trialBalance);
+        Assert.Equal(["", "2000", "2000", "700", "700"], trialBalance[^1]);
+        Assert.Contains(["Net assets", "700", "600", "", ""], balanceSheet);
+        Assert.Contains(["Total equity", "700", "600", "", ""], balanceSheet);
+    }
+
+    // A report made from its form as it opens, untouched, reads the period the form starts with: this year to date.
+    [Fact]
+    public async Task AReportMadeFromItsUntouchedFormOpensWithThisYearToDate()
+    {
+        var business = await NewBusiness();
+        var today = DateTime.Today.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+        Assert.Contains(today, await Get((await Create<TrialBalance>(business, null)).View));
+        Assert.Contains(today, await Get((await Create<ForecastProfitAndLossStatement>(business, null)).View));
     }
 
     [Fact]
