@@ -40,12 +40,12 @@ internal abstract partial class Report2
             sheet.Cell(r, i + 2).Value = columns[i].Name;
         var totals = new decimal?[columns.Length];
         void line(string name, int level) => sheet.Cell(++r, 1).Value = new string(' ', level * 4) + name;
-        // A total leaves empty the columns that hide their totals.
+        // A total leaves empty the columns that hide their totals; a zero is 0 (a negative decimal zero would be -0).
         void cells(IEnumerable<Cell> values, bool less, bool total)
         {
             foreach (var (cell, i) in values.Take(columns.Length).Select((x, i) => (x, i)))
                 if (!string.IsNullOrEmpty(cell.TextValue)) sheet.Cell(r, i + 2).Value = cell.TextValue;
-                else if (cell.Value != null && !(total && columns[i].HideTotals)) sheet.Cell(r, i + 2).Value = less ? -cell.Value.Value : cell.Value.Value;
+                else if (cell.Value != null && !(total && columns[i].HideTotals)) sheet.Cell(r, i + 2).Value = cell.Value.Value == 0 ? 0 : less ? -cell.Value.Value : cell.Value.Value;
         }
         void write(BaseRow row, int level, bool less)
         {
