@@ -163,6 +163,16 @@ public class SalesTests(Server server)
         AssertPrintsTotals(await server.Client.GetStringAsync(Links(invoices).Single(x => Path(x) == "/sales-invoice-view")));
     }
 
+    /// <summary>A new document starts dated today, so one saved untouched is not dated 0001-01-01.</summary>
+    [Fact]
+    public async Task ANewDocumentStartsDatedToday()
+    {
+        var business = await NewBusiness();
+        var today = DateTime.Today.ToString("yyyy-MM-dd");
+        Assert.Contains($"\"IssueDate\":\"{today}\"", await FormJson(new SalesQuoteForm { FileID = business }));
+        Assert.Contains($"\"DeliveryDate\":\"{today}\"", await FormJson(new DeliveryNoteForm { FileID = business }));
+    }
+
     /// <summary>A credit note for 20 and its 10% tax on that invoice, or for an untaxed amount.</summary>
     async Task NewCreditNote(string business, Customer customer, SalesInvoice invoice, decimal amount = 20, bool taxed = true) =>
         await Save(new CreditNoteForm { FileID = business }, $"{{\"Customer\":\"{customer.Key}\",\"SalesInvoice\":\"{invoice.Key}\",\"IssueDate\":\"2026-01-20\",\"Reference\":\"CN-1\",\"Lines\":["

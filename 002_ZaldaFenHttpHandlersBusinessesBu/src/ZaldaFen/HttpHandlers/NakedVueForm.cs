@@ -70,14 +70,20 @@ namespace ZaldaFen.HttpHandlers
                 {
                     var period = Activator.CreateInstance(periods.FieldType.GetElementType());
                     foreach (var date in period.GetType().GetFields().Where(x => x.FieldType == typeof(DateTime)))
-                        date.SetValue(period, date.Name == "FromDate" ? new DateTime(DateTime.Today.Year, 1, 1) : DateTime.Today);
+                        date.SetValue(period, NewDate(date));
                     var array = Array.CreateInstance(period.GetType(), 1);
                     array.SetValue(period, 0);
                     periods.SetValue(record, array);
                 }
+                // Its dates that neither its source nor the page gave start as a report's period does.
+                foreach (var field in GetFields(typeof(T)).Where(x => x.FieldType == typeof(DateTime) && (DateTime)x.GetValue(record) == default))
+                    field.SetValue(record, NewDate(field));
             }
             return record;
         }
+
+        /// <summary>What a new record's date starts at: today, or the start of this year for the start of a range.</summary>
+        static DateTime NewDate(FieldInfo field) => field.Name == "FromDate" ? new DateTime(DateTime.Today.Year, 1, 1) : DateTime.Today;
 
         protected override void InnerGet2()
         {
