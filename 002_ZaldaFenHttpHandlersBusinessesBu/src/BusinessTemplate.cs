@@ -92,8 +92,16 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 using (A(new Settings.Settings { FileID = FileID }.ToUrl()))
                     Write(TwoAccountsWebdotNet.Globalization.Strings.GetPropertyValue("Settings"));
             }
-            using (H1())
-                Write(GetTitle());
+            // The title leads a row with its end after it, which a view's in-line edit script finds in
+            // the form it opens (the first 'flex justify-between'): it adds to the title and hides the end.
+            using (Div(@class: "flex justify-between"))
+            {
+                using (H1())
+                    Write(GetTitle());
+                using (Div())
+                {
+                }
+            }
             InnerGet2();
             Write("</body></html>");
             return Task.CompletedTask;

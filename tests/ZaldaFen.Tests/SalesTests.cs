@@ -173,6 +173,19 @@ public class SalesTests(Server server)
         Assert.Contains($"\"DeliveryDate\":\"{today}\"", await FormJson(new DeliveryNoteForm { FileID = business }));
     }
 
+    /// <summary>The form a view's In-line edit opens leads with what the view's script looks for: a 'flex justify-between' row of the title, then an element it hides.</summary>
+    [Fact]
+    public async Task TheFormThatInLineEditOpensLeadsWithItsTitleRow()
+    {
+        var business = await NewBusiness();
+        var invoice = await NewInvoice(business, await NewCustomer(business, "Acme Ltd"), "INV-1");
+        var view = await server.Client.GetStringAsync(new SalesInvoiceView { FileID = business, Key = invoice.Key }.ToUrl());
+        var edit = WebUtility.HtmlDecode(Regex.Match(view, "<a href=\"([^\"]*)\"[^>]*target=\"modal_Edit\"").Groups[1].Value);
+        var row = new AngleSharp.Html.Parser.HtmlParser().ParseDocument(await server.Client.GetStringAsync(edit)).QuerySelector(".flex.justify-between")!;
+        Assert.Equal("Sales Invoice", Assert.IsAssignableFrom<AngleSharp.Dom.IElement>(row.ChildNodes[0]).TextContent);
+        Assert.IsAssignableFrom<AngleSharp.Dom.IElement>(row.ChildNodes[1]);
+    }
+
     /// <summary>A credit note for 20 and its 10% tax on that invoice, or for an untaxed amount.</summary>
     async Task NewCreditNote(string business, Customer customer, SalesInvoice invoice, decimal amount = 20, bool taxed = true) =>
         await Save(new CreditNoteForm { FileID = business }, $"{{\"Customer\":\"{customer.Key}\",\"SalesInvoice\":\"{invoice.Key}\",\"IssueDate\":\"2026-01-20\",\"Reference\":\"CN-1\",\"Lines\":["
