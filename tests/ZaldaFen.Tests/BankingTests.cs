@@ -113,6 +113,28 @@ public class BankingTests(Server server)
         Assert.Contains("T1", await server.Client.GetStringAsync(new InterAccountTransfers { FileID = business }.ToUrl()));
     }
 
+    /// <summary>The texts of the options of the form's select bound to that field.</summary>
+    static string[] Options(string form, string field) =>
+        Regex.Matches(Regex.Match(form, $"v-model=\"model.{field}\">(.*?)</select>").Groups[1].Value, ">([^<]*)</option>").Select(x => x.Groups[1].Value).ToArray();
+
+    /// <summary>A select offers only what its field can hold: a bank or cash account, who paid a claim, the chart's groups.</summary>
+    [Fact]
+    public async Task EachSelectOffersTheRecordsItsFieldCanHold()
+    {
+        var business = await NewBusiness();
+        Bank(business);
+        ApplicationData.Process(business, [new Customer { Key = Guid.NewGuid(), Name = "Acme Ltd" }, new Employee { Key = Guid.NewGuid(), Name = "Jane Doe" },
+            new BalanceSheetGroup { Key = Guid.NewGuid(), Name = "Current assets", Group = ChartOfAccountGroups.Assets }]);
+        var transfer = await server.Client.GetStringAsync(new InterAccountTransferForm { FileID = business }.ToUrl());
+        Assert.Equal(["", "Current account"], Options(transfer, "PaidFrom"));
+        Assert.Equal(["", "Current account"], Options(transfer, "ReceivedIn"));
+        Assert.Equal(["", "Current account"], Options(await server.Client.GetStringAsync(new ReceiptRuleForm { FileID = business }.ToUrl()), "IfBankAccountIs"));
+        Assert.Equal(["", "Jane Doe"], Options(await server.Client.GetStringAsync(new ExpenseClaimForm { FileID = business }.ToUrl()), "PaidBy"));
+        var summary = await server.Client.GetStringAsync(new ZaldaFen.HttpHandlers.Businesses.Business.Summary.BusinessSummaryView { FileID = business }.ToUrl());
+        var groups = Options(await server.Client.GetStringAsync(Regex.Match(summary, "href=\"(/business-summary-form[^\"]*)\"").Groups[1].Value.Replace("&amp;", "&")), "GroupsToCollapse");
+        Assert.Equal(["Assets", "Current assets", "Liabilities", "Equity"], groups);
+    }
+
     [Fact]
     public async Task UncategorizedAndPendingPaymentsAreListedAndGetAnAccountAndTaxCodeInOneStep()
     {

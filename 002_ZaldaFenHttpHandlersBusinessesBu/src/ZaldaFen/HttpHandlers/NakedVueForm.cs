@@ -202,6 +202,18 @@ namespace ZaldaFen.HttpHandlers
         /// </summary>
         protected virtual (Guid, string)[] GetReferences(string field)
         {
+            // Fields named for what they hold: the bank or cash account money leaves, reaches or comes
+            // through; who paid an expense claim (a payer, an employee or a capital account); the chart's
+            // groups, the built-in Assets, Liabilities and Equity among them.
+            if (field is "PaidFrom" or "ReceivedIn" or "IfBankAccountIs")
+                field = nameof(BankOrCashAccount);
+            if (field == "PaidBy")
+                return [.. GetReferences(nameof(ExpenseClaimsPayer)), .. GetReferences(nameof(Employee)), .. GetReferences(nameof(CapitalAccount))];
+            if (field == "GroupsToCollapse")
+            {
+                var chart = new TwoAccountsWebdotNet.Query.GeneralLedger.ChartOfAccountsModel(FileID);
+                return Groups(chart.BalanceSheet.Concat(chart.ProfitAndLossStatement)).Select(x => (x.Key, x.Name)).ToArray();
+            }
             // A field named after a record type that ends in Account (CapitalAccount) names those records.
             var type = typeof(TwoAccountsWebdotNet.Model.Object).Assembly.GetType(typeof(TwoAccountsWebdotNet.Model.Object).Namespace + "." + field, false, true);
             if (field.EndsWith("Account") && type == null)
@@ -214,6 +226,9 @@ namespace ZaldaFen.HttpHandlers
             var records = ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.Object>().Where(x => type != null && (type.IsInterface || type.IsSubclassOf(typeof(TwoAccountsWebdotNet.Model.Object))) ? type.IsInstanceOfType(x) : x is NamedObject);
             return records.Select(x => (x.Key, (x as NamedObject)?.GetCodeAndName() ?? (string.Join(" - ", new[] { "Reference", "Description" }.Select(y => x.GetType().GetField(y)?.GetValue(x) as string).Where(y => !string.IsNullOrEmpty(y))) is { Length: > 0 } text ? text : x.Key.ToString()))).OrderBy(x => x.Item2).ToArray();
         }
+
+        static IEnumerable<TwoAccountsWebdotNet.Query.GeneralLedger.ChartOfAccountsModel.Group> Groups(IEnumerable<TwoAccountsWebdotNet.Query.GeneralLedger.ChartOfAccountsModel.Item> items) =>
+            items.OfType<TwoAccountsWebdotNet.Query.GeneralLedger.ChartOfAccountsModel.Group>().SelectMany(x => Groups(x.Items).Prepend(x));
 
         /// <summary>The custom fields placed on this kind of record.</summary>
         TwoAccountsWebdotNet.Model.CustomField[] GetCustomFields() => ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.CustomField>()
