@@ -219,6 +219,18 @@ public class Mushak1Tests(Server server)
         Assert.Equal(["PO-1 — ", "4", "80.00", "ProductionOrder"], [row[4][..7], row[16], row[17], row[20]]);
     }
 
+    /// <summary>An invoice of wood and chairs: only its wood line goes in the wood's register.</summary>
+    [Fact]
+    public async Task Mushak61RegistersOnlyTheLinesOfTheItem()
+    {
+        var business = await NewBusiness();
+        await server.Save(new PurchaseInvoiceForm { FileID = business }, $"{{\"IssueDate\":\"2026-01-10\",\"Reference\":\"PI-2\",\"Lines\":[{{\"Item\":\"{wood.Key}\",\"Qty\":10,\"PurchaseUnitPrice\":20}},{{\"Item\":\"{chair.Key}\",\"Qty\":5,\"PurchaseUnitPrice\":100}}]}}");
+        var (list, _) = await CreateFromList(business, "/mushak61s", $"{{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\",\"Item\":\"{wood.Key}\"}}");
+        var rows = Rows(await View(list, "/mushak61-view"));
+        Assert.Equal(["10", "200"], rows.Single(x => x[0] == "1")[10..12]);
+        Assert.DoesNotContain(rows, x => x[0] == "2");
+    }
+
     [Fact]
     public async Task Mushak62RegistersWhatWasMadeAndSoldOfTheItem()
     {

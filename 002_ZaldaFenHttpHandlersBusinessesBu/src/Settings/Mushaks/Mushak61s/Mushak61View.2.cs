@@ -439,7 +439,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
 
                 if (transactionType2.Transaction is Payment || transactionType2.Transaction is PurchaseInvoice || transactionType2.Transaction is ExpenseClaim)
                 {
-                    foreach (var generalLedgerTransaction in accountNodeTransactions.GroupBy(x => x.TransactionLine))
+                    // Only the transaction's lines of this item go in its register.
+                    foreach (var generalLedgerTransaction in accountNodeTransactions.GroupBy(x => x.TransactionLine).Where(x => x.Any(y => y.Item?.Key == o.Item)))
                     {
                         InventoryItem inventoryItemInt = database.SingleOrDefault<InventoryItem>(o.Item.Value);
                         NonInventoryItem nonInventoryItemInt = database.SingleOrDefault<NonInventoryItem>(o.Item.Value);
