@@ -247,6 +247,25 @@ public class DocumentsOutTests(Server server)
         Assert.Equal("signed order", await file.Content.ReadAsStringAsync());
     }
 
+    /// <summary>A Mushak form is mailed as the mail's body.</summary>
+    [Fact]
+    public async Task SendEmailMailsAMushakFormAsItsBody()
+    {
+        var business = await NewBusiness();
+        var invoice = Invoice(business);
+        var mushak = new Mushak63 { Key = Guid.NewGuid(), Reference = "M63-9", Customer = invoice.Customer, SalesInvoice = invoice.Key };
+        ApplicationData.Process(business, mushak);
+        using var smtp = new Smtp();
+        await Listening(smtp.Port);
+        MailSettings(business, smtp.Port);
+        var page = await server.Client.GetStringAsync(new ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s.Mushak63View { FileID = business, Key = mushak.Key }.ToUrl());
+        var sent = await SendForm(server.Client, page, x => x["To"] = ["ap@acme.test"]);
+        Assert.True(sent.StatusCode == HttpStatusCode.OK, await sent.Content.ReadAsStringAsync());
+        var mail = await smtp.Message();
+        Assert.Contains("Tax Invoice", mail.HtmlBody);
+        Assert.Contains("INV-42", mail.HtmlBody);
+    }
+
     [Fact]
     public async Task SendEmailAddressesEachRecipientTheCopyAndTheRepliesAndRefusesAMailWithoutRecipient()
     {

@@ -579,8 +579,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
                 bodyContent_inTemplate = rgx.Replace(bodyContent_inTemplate, "");
             }
 
-            // The container id lets page scripts find the rendered form.
-            using (var div = Div(id: "mushakPrint", style: "padding: 30px;width: 0px;"))
+            // The container's class lets SendEmail find the rendered form.
+            using (var div = Div(@class: "mushakPrint", style: "padding: 30px;width: 0px;"))
             {
                 Write(bodyContent_inTemplate);
                 // Every table button whose text is "Print" or "মুদ্রণ" is replaced with one that
