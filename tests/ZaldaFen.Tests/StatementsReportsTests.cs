@@ -200,6 +200,11 @@ public class StatementsReportsTests(Server server)
     public async Task GeneralLedgerTransactionsListsTheLinesOfItsAccountInItsPeriod()
     {
         var business = await NewBusiness();
+        // Rent sits in a group within a group: the list still names each account once.
+        var (costs, premises) = (new ProfitAndLossStatementGroup { Key = Guid.NewGuid(), Name = "Costs" }, new ProfitAndLossStatementGroup { Key = Guid.NewGuid(), Name = "Premises" });
+        premises.Group = costs.Key;
+        rent.Group = premises.Key;
+        ApplicationData.Process(business, [costs, premises, rent]);
         var page = await Get((await Create<GeneralLedgerTransactions>(business, $"{{\"FromDate\":\"2026-02-01\",\"ToDate\":\"2026-02-28\",\"Account\":\"{AccountKeys.CashAtBank}\"}}")).View);
 
         Assert.Contains("JE-1", page);

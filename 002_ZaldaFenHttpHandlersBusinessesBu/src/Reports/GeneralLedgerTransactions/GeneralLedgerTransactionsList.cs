@@ -39,8 +39,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerTransac
         protected override IEnumerable<Row> GetRows()
         {
             // Every account in every chart group is indexed by Key, so each row's account can be
-            // looked up directly. A Key that repeats across groups would make ToDictionary throw.
-            var generalLedgerAccounts = new ChartOfAccountsModel(FileID).GetAllGroups().SelectMany(x => x.GetAllAccounts()).ToDictionary(x => x.Key);
+            // looked up directly; an account in a subgroup is also among its parent group's accounts.
+            var generalLedgerAccounts = new ChartOfAccountsModel(FileID).GetAllGroups().SelectMany(x => x.GetAllAccounts()).DistinctBy(x => x.Key).ToDictionary(x => x.Key);
             // Saved reports are listed oldest first by FromDate. Each row links to the form for
             // editing and to the view for display.
             return ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.GeneralLedgerTransactions>()
