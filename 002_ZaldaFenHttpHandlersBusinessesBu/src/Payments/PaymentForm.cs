@@ -10,9 +10,6 @@ using TwoAccountsWebdotNet.Query;
 [ProtoContract]
 sealed class PaymentForm : NakedVueForm<Model.Payment>
 {
-  // The account paid from is a bank or cash account.
-  protected override (Guid, string)[] GetReferences(string field) => base.GetReferences(field == nameof(Model.Payment.PaidFrom) ? nameof(Model.BankOrCashAccount) : field);
-
   /// <summary>Made from a supplier (Source), the payment to the tax office of the tax withheld from it: a line on withholding tax payable for that supplier.</summary>
   [ProtoMember(1)] public bool WithholdingTaxPayable;
   /// <summary>A new payment to employees (EmployeesAmountToPay): it starts with a line on the employee clearing account, whose employee the user names.</summary>

@@ -26,9 +26,6 @@ ReceiptForm
     [ProtoMember(2)] public bool? Pending;
     [ProtoMember(3)] public DateTime? Date;
 
-    // The account received in is a bank or cash account.
-    protected override (Guid, string)[] GetReferences(string field) => base.GetReferences(field == nameof(Receipt.ReceivedIn) ? nameof(BankOrCashAccount) : field);
-
     protected override bool
     CanHaveImage() => true;
 
