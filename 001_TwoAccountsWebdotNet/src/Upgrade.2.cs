@@ -217,7 +217,7 @@ public static partial class Upgrade
     static IEnumerable<Model.Object> Upgrade148(ReadOnlyDatabase objects, string fileId)
     {
         var objectsChanged = new List<Model.Object>();
-        foreach (var journalEntry in objects.OfType<JournalEntry>().Where(x => x.Lines != null).ToArray())
+        foreach (var journalEntry in objects.OfType<JournalEntry>().Where(x => x.Obsolete_Lines != null).ToArray())
         {
             bool modified = false;
             foreach (var line in journalEntry.Obsolete_Lines)
