@@ -19,7 +19,7 @@ namespace TwoAccountsWebdotNet
 
             // Journal Entries
             foreach (var item in objects.OfType<JournalEntry>()
-                .Where(x => x.Lines != null).ToArray())
+                .Where(x => x.Obsolete_Lines != null).ToArray())
             {
                 var updated = false;
                 foreach (var line in item.Obsolete_Lines)
