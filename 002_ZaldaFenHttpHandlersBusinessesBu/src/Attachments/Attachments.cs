@@ -31,7 +31,7 @@ internal sealed class Attachments : Table
             new Column("bytes")
                 { Name = "Bytes" },
             new Column("size")
-                { Name = "Unit", Type = typeof(decimal) },
+                { Name = "Unit" },
         };
     }
 
