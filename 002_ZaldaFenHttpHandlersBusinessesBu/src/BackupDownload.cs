@@ -40,19 +40,30 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 				return;
 		    }
 
-            using (var fs = System.IO.File.OpenRead(taskResult.Result.BackupPath))
+            try
             {
-                Response.ContentType = "application/octet-stream";
-                Response.Headers["Content-Disposition"] = "attachment; filename*=UTF-8''" + System.Uri.EscapeDataString(taskResult.Result.ContentDisposition);
-                Response.ContentLength = fs.Length;
+                using (var fs = System.IO.File.OpenRead(taskResult.Result.BackupPath))
+                {
+                    Response.ContentType = "application/octet-stream";
+                    Response.Headers["Content-Disposition"] = "attachment; filename*=UTF-8''" + System.Uri.EscapeDataString(taskResult.Result.ContentDisposition);
+                    Response.ContentLength = fs.Length;
 
-                var stopwatch = Features.Get<Stopwatch>();
-                stopwatch.Stop();
-                await fs.CopyToAsync(Response.Body);
-                stopwatch.Start();
+                    var stopwatch = Features.Get<Stopwatch>();
+                    stopwatch.Stop();
+                    try
+                    {
+                        await fs.CopyToAsync(Response.Body);
+                    }
+                    finally
+                    {
+                        stopwatch.Start();
+                    }
+                }
             }
-
-            System.IO.File.Delete(taskResult.Result.BackupPath);
+            finally
+            {
+                System.IO.File.Delete(taskResult.Result.BackupPath);
+            }
         }
 	}
 }
