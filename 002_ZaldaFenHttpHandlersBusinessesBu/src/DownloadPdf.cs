@@ -52,8 +52,14 @@ public sealed class DownloadPdf : HttpHandler
             if (!Edition.IsDesktop)
                 File.Delete(path);
         }
-        catch
+        catch (Exception ex)
         {
+            SentrySdk.CaptureException(ex);
+
+            if (!Response.HasStarted)
+                Response.StatusCode = StatusCodes.Status500InternalServerError;
+            else
+                Response.HttpContext.Abort();
         }
     }
 }
