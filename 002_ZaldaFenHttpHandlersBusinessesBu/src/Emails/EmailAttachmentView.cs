@@ -22,7 +22,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Emails
             ApplicationData.Email email;
             using (var db = ApplicationData.SQLiteConnection(FileID))
             {
-                email = db.Get<ApplicationData.Email>(Key);
+                email = db.Find<ApplicationData.Email>(Key);
             }
 
             // A missing email or an empty attachment returns to the email page instead of serving
