@@ -39,7 +39,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Employees
                 .Where(x => x.GeneralLedgerAccount.IsEmployeeClearingAccount)
                 .GroupBy(x => x.Employee)
                 .Select(x => new { Employee = (Employee)x.Key, AmountToPay = x.Sum(y => y.AccountAmount) * -1M })
-                .Where(x => x.AmountToPay > 0)
+                .Where(x => x.Employee != null && x.AmountToPay > 0)
                 .ToArray();
             var currencyProvider = Currencies.GetCurrencyProvider(FileID);
             var rows = new Row[employeeAccounts.Length];
