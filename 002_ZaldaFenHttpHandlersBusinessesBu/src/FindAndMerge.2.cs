@@ -56,7 +56,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                             {
                                 using (Div(null, null, null, null, null, null, null, "font-weight: bold; font-size: 18px; border-bottom: 1px solid #000; padding: 5px; margin-bottom: 10px; padding-bottom: 10px"))
                                 {
-                                    Write(item.GetCode());
+                                    Write(WebUtility.HtmlEncode(item.GetCode()));
                                 }
                                 PrintTable(null, item);
                             }
