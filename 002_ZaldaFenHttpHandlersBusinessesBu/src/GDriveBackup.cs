@@ -41,10 +41,14 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             Console.WriteLine(originalFileName);
 
             var businessFileId = FileID;
-            if (!GDriveBackupUpload.BackupTasks.ContainsKey(rawData.Key))
-                GDriveBackupUpload.BackupTasks.Add(rawData.Key, BackupAsync(businessFileId, rawData));
+            Task<GDriveBackupUpload.BackupResult> task;
+            lock (GDriveBackupUpload.BackupTasks)
+            {
+                if (!GDriveBackupUpload.BackupTasks.ContainsKey(rawData.Key))
+                    GDriveBackupUpload.BackupTasks.Add(rawData.Key, BackupAsync(businessFileId, rawData));
 
-            var task = GDriveBackupUpload.BackupTasks[rawData.Key];
+                task = GDriveBackupUpload.BackupTasks[rawData.Key];
+            }
             if (task.IsCompletedSuccessfully)
                 Write(new GDriveBackupUpload { FileID = FileID, Task = rawData.Key }.ToUrl());
             else if (task.IsCompleted)
@@ -129,7 +133,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             if (!GetCurrentUserPermissions(FileID).FullAccess)
                 return;
 
-            if (!BackupTasks.TryGetValue(Task, out var task))
+            System.Threading.Tasks.Task<BackupResult> task;
+            bool found;
+            lock (BackupTasks)
+                found = BackupTasks.TryGetValue(Task, out task);
+            if (!found)
             {
                 Response.Redirect(new Backup { FileID = FileID }.ToUrl());
                 return;
@@ -238,6 +246,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                     "</div>";
                 Write(errorMessage);
                 File.Delete(task.Result.BackupPath);
+            }
+            finally
+            {
+                certificate?.Dispose();
             }
         }
     }
