@@ -32,7 +32,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems
             // a quantity and no customer. Grouping by note sums several such lines into one row,
             // so each note appears once in the dictionary.
             var x = (
-                from y in database.OfType<DeliveryNote>().Where(x => x.SalesOrder.HasValue)
+                from y in database.OfType<DeliveryNote>().Where(x => x.SalesOrder.HasValue && x.SalesOrder.Value == SalesOrder)
                 from z in y.GetGeneralLedgerTransactions(database)
                 where z.InventoryItem?.Key == InventoryItem && z.Qty.HasValue
                 where z.Customer is null
