@@ -101,7 +101,7 @@ where T : Object, new()
           // The key is resolved in business data first, then in the country's localizations.
           var db2=ApplicationData.Get(FileID).SingleOrDefault(key0) as NamedObject ??
             locals.SingleOrDefault(x=>x.Key==key0) as NamedObject ??
-            ApplicationData.Get(FileID).Single(key0) as NamedObject;
+            ApplicationData.Get(FileID).SingleOrDefault(key0) as NamedObject;
           if (db2!=null)
             cells.Add(new() {Value=db2.GetCodeAndName()});
           else
