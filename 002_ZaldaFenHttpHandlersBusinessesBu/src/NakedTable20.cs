@@ -113,7 +113,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 }
                 // Same as above, for sibling types that derive from NakedTable19. A NakedTable20
                 // subclass also matches, and that can include this page's own type.
-                foreach (var useCase in GetType().Assembly.GetTypes().Where(x => GetType().Namespace == x.Namespace && x.IsSubclassOf(typeof(NakedTable19))))
+                foreach (var useCase in GetType().Assembly.GetTypes().Where(x => GetType().Namespace == x.Namespace && x.IsSubclassOf(typeof(NakedTable19)) && !x.IsAbstract && !x.ContainsGenericParameters))
                 {
                     var instance = (NakedTable19)Activator.CreateInstance(useCase);
                     instance.FileID = FileID;
@@ -368,9 +368,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 function copyToClipboard() {{
     writeToClipboard(document.getElementById('export-textarea').value);
     document.getElementById('export-button').disabled = true;
-    document.getElementById('export-button').value = {Strings.Copied.EncodeJsString()};
+    document.getElementById('export-button').textContent = {Strings.Copied.EncodeJsString()};
     setTimeout(function() {{
-        document.getElementById('export-button').value = {Strings.Copy_to_clipboard.EncodeJsString()};
+        document.getElementById('export-button').textContent = {Strings.Copy_to_clipboard.EncodeJsString()};
         document.getElementById('export-button').disabled = false;
     }}, 3000);
 }}");
