@@ -419,6 +419,9 @@ abstract class NakedTable30<T>: NakedTable29<T>
 
         public bool IsMatch(object value)
         {
+            if (value is null && StringFilter != StringOperator.None)
+                value = string.Empty;
+
             if (value is string stringField)
             {
                 if (StringFilter == StringOperator.Contains && stringField.Contains(GetText(), StringComparison.OrdinalIgnoreCase))
