@@ -626,11 +626,12 @@ internal abstract class NakedView<T> : BaseView where T : TwoAccountsWebdotNet.M
 
 			// Script loaded from an embedded resource named after View's full type name plus
 			// ".js". If that resource is absent, the script tag stays empty.
-			var stream = type.Assembly.GetManifestResourceStream(type.FullName + ".js");
+			using var stream = type.Assembly.GetManifestResourceStream(type.FullName + ".js");
 
 			if (stream != null)
 			{
-				Write(new StreamReader(stream).ReadToEnd());
+				using var reader = new StreamReader(stream);
+				Write(reader.ReadToEnd());
 			}
 		}
 
