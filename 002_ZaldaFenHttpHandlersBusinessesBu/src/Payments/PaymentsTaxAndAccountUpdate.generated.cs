@@ -52,7 +52,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Payments
             var payments = global::TwoAccountsWebdotNet.ApplicationData.Get(FileID).OfType<global::TwoAccountsWebdotNet.Model.Payment>();
             foreach (var payment in payments)
             {
-                if (payment.PaidFrom.HasValue && bankOrCashAccounts.ContainsKey(payment.PaidFrom.Value) && payment.Lines != null)
+                if (payment.PaidFrom.HasValue && bankOrCashAccounts.ContainsKey(payment.PaidFrom.Value) && (BankAccount == null || payment.PaidFrom.Value == BankAccount.Value) && payment.Lines != null)
                 {
                     for (int index = 0; index < payment.Lines.Length; index++)
                     {
@@ -501,6 +501,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Payments
             var data = HttpFramework.Serialization.Parse<FormData>(form);
             var payments = global::TwoAccountsWebdotNet.ApplicationData.Get(FileID).OfType<global::TwoAccountsWebdotNet.Model.Payment>().ToDictionary(x => x.Key);
             var payments2 = new global::System.Collections.Generic.List<global::TwoAccountsWebdotNet.Model.Payment>();
+            var userPermissions = GetCurrentUserPermissions(FileID).GetBankCashAccounts();
 
             var items = data.Items;
             foreach (var item in items)
@@ -508,6 +509,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Payments
                 if (item.Key != null && payments.ContainsKey(item.Key.Value))
                 {
                     var payment = payments[item.Key.Value];
+                    if (userPermissions.Length != 0 && !(payment.PaidFrom.HasValue && userPermissions.Contains(payment.PaidFrom.Value)))
+                    {
+                        continue;
+                    }
                     if (data.Account.HasValue)
                     {
                         payment.Lines[item.Index].Item = null;
