@@ -79,7 +79,7 @@ sealed class Pdf : BusinessHandler
             if (BatchPdf.ToString() == "true")
             {
                 htmlText = System.Text.RegularExpressions.Regex.Replace(htmlText, @"( |\t|\r?\n)\1+", "$1");
-                htmlText = System.Text.RegularExpressions.Regex.Replace(htmlText, @"<script[^>]*>[\s\S]*?</script>", "$1");
+                htmlText = System.Text.RegularExpressions.Regex.Replace(htmlText, @"<script[^>]*>[\s\S]*?</script>", string.Empty);
             }
         }
         var htmlDoc = new HtmlDocument();
@@ -202,18 +202,18 @@ sealed class Pdf : BusinessHandler
             var tmpFolderDir = new System.IO.DirectoryInfo(tmpPdfFolder);
             var tmpHtmlFileInfo = tmpFolderDir.GetFiles().Where(f => f.Extension == ".html").OrderBy(p => p.FullName);
             var tmpHtmlFileInfoStr = tmpHtmlFileInfo.Select(f => f.FullName).ToList();
-            var tmpHtmlFilesOrdered = tmpHtmlFileInfoStr.OrderBy(x => int.Parse(x.Substring(x.IndexOf('_') + 1, x.IndexOf('.') - x.IndexOf('_') - 1))).ToList();
+            var tmpHtmlFilesOrdered = tmpHtmlFileInfoStr.OrderBy(x => { var n = System.IO.Path.GetFileName(x); return int.Parse(n.Substring(n.IndexOf('_') + 1, n.IndexOf('.') - n.IndexOf('_') - 1)); }).ToList();
             var tmpHtmlFilesBatches = GetBatches(tmpHtmlFilesOrdered, 150);
             var filenamecounter = 1;
             foreach (var tmpHtmlFilesInBatches in tmpHtmlFilesBatches)
             {
-                var inputTmpHtmlFilesInBatches = string.Join(" ", tmpHtmlFilesInBatches);
+                var inputTmpHtmlFilesInBatches = string.Join(" ", tmpHtmlFilesInBatches.Select(f => "\"" + f + "\""));
                 var tmpInnerPdf = System.IO.Path.Combine(System.IO.Path.GetTempPath(), randomStrNew, Guid.NewGuid().ToString() + "_" + filenamecounter + ".pdf");
                 tmpPdf = tmpInnerPdf;
                 var tmpProcessStartInfo = new ProcessStartInfo
                 {
                     FileName = wkhtmltopdfExtension,
-                    Arguments = "--print-media-type --disable-local-file-access --allow " + tmpPdfFolder + " --orientation " + PaperOrientation + " --page-size " + PaperSize + " --page-width 100 --dpi 400 --encoding UTF-8 --custom-header Accept-Encoding gzip " + inputTmpHtmlFilesInBatches + " " + tmpInnerPdf + "",
+                    Arguments = "--print-media-type --disable-local-file-access --allow \"" + tmpPdfFolder + "\" --orientation " + PaperOrientation + " --page-size " + PaperSize + " --page-width 100 --dpi 400 --encoding UTF-8 --custom-header Accept-Encoding gzip " + inputTmpHtmlFilesInBatches + " \"" + tmpInnerPdf + "\"",
                     UseShellExecute = false,
                     RedirectStandardOutput = false,
                     CreateNoWindow = true,
@@ -229,6 +229,8 @@ sealed class Pdf : BusinessHandler
             var tmpPdfFiles = tmpFolderDir.GetFiles().Where(f => f.Extension == ".pdf").OrderBy(x => int.Parse(x.Name.Substring(x.Name.IndexOf('_') + 1, x.Name.IndexOf('.') - x.Name.IndexOf('_') - 1))).ToArray();
             var outputPdfPath = tmpPdf;
             MergePdfFiles(tmpPdfFiles, outputPdfPath);
+            if (System.IO.File.Exists(htmlTxtPath))
+                System.IO.File.Delete(htmlTxtPath);
             Write(new DownloadPdf() { Key = filename, Name = Name, BatchPdfPath = tmpPdf, BatchPdfTmpPath = tmpPdfFolder }.ToUrl());
         }
         else
@@ -236,7 +238,7 @@ sealed class Pdf : BusinessHandler
             var processStartInfo = new ProcessStartInfo
             {
                 FileName = wkhtmltopdfExtension,
-                Arguments = "--print-media-type --disable-local-file-access --allow " + Temppath + " --orientation " + PaperOrientation + " --page-size " + PaperSize + " --page-width 100 --dpi 400 --encoding UTF-8 --custom-header Accept-Encoding gzip " + htmlTxtPath + " " + newPdfPath + "",
+                Arguments = "--print-media-type --disable-local-file-access --allow \"" + Temppath + "\" --orientation " + PaperOrientation + " --page-size " + PaperSize + " --page-width 100 --dpi 400 --encoding UTF-8 --custom-header Accept-Encoding gzip \"" + htmlTxtPath + "\" \"" + newPdfPath + "\"",
                 UseShellExecute = false,
                 RedirectStandardOutput = false,
                 CreateNoWindow = true,
