@@ -244,7 +244,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices
 				{
 					string temp = string.Empty;
 					var tempCp = TwoAccountsWebdotNet.Query.Currencies.GetCurrencyProvider(FileID);
-					TwoAccountsWebdotNet.Model.Currency currency = tempCp.Get(null);
+					TwoAccountsWebdotNet.Model.Currency currency = tempCp.Get(supplierCurrencyKey);
 					// Bengali spelling is chosen by taka symbol or code, or by the UI language
 					// being Bengali.
 					if (currency.GetPrefix() == "৳" || currency.GetCode() == "BDT" || TwoAccountsWebdotNet.Globalization.Languages.GetLanguage() == "bn")
