@@ -122,7 +122,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.PurchaseQuotes
 
                     CurrencyProvider currencyProvider = Currencies.GetCurrencyProvider(FileID);
 #pragma warning disable CS8604 // Possible null reference argument for parameter 'currency'.
-                    Currency currency = currencyProvider.Get();
+                    Currency currency = currencyProvider.Get(supplier.Currency);
 #pragma warning restore CS8604 // Possible null reference argument for parameter 'currency'.
 
                     // This is checked first, so a Bengali interface language gives Bengali wording
