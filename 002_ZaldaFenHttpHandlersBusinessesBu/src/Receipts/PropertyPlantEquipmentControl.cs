@@ -112,7 +112,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Receipts
                 {
                     string text = string.Empty;
                     var provider = Currencies.GetCurrencyProvider(FileID);
-                    var currency = provider.Get(null);
+                    var currency = provider.Get(currencyCode);
 
                     // Bengali spelling is used when the currency is taka, whether by symbol or by
                     // code, or when the interface language is Bengali, even for another currency.
