@@ -25,7 +25,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ConsolidateBalanceSh
 			return new Column[] {
 				new Column( "title" ) { Name = Strings.Title, Type = typeof(string) },
 				new Column( "date" ) { Name = Strings.Date, Type = typeof(System.DateTime) },
-				new Column( "accountingMethod" ) { Name = Strings.AccountingMethod, Type = typeof(int), IsOptional = true},
+				new Column( "accountingMethod" ) { Name = Strings.AccountingMethod, Type = typeof(string), IsOptional = true},
 				new Column( "description" ) { Name = Strings.Description, Type = typeof(string) }
 			};
 		}
