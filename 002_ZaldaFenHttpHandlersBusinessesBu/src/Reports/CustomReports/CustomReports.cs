@@ -21,10 +21,10 @@ internal sealed class CustomReports : Table
   {
     var result = new Column[4];
 
-    result[0] = new Column("name") { Name = Strings.FromDate, Type = typeof(System.DateTime) };
-    result[1] = new Column("name") { Name = Strings.Until, Type = typeof(System.DateTime) };
+    result[0] = new Column("fromDate") { Name = Strings.FromDate, Type = typeof(System.DateTime) };
+    result[1] = new Column("toDate") { Name = Strings.Until, Type = typeof(System.DateTime) };
     result[2] = new Column("name") { Name = Strings.Name, Type = typeof(string) };
-    result[3] = new Column("name") { Name = Strings.Description, Type = typeof(string), IsOptional = true };
+    result[3] = new Column("description") { Name = Strings.Description, Type = typeof(string), IsOptional = true };
 
     return result;
   }
