@@ -58,7 +58,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsTr
 			// has at least one entry on or after the start date; the balance still sums all
 			// earlier entries.
 			return ( from x in ( new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger( FileID ) )
-					.Where( x => x.Date <= to && x.GeneralLedgerAccount.IsAccountsReceivable )
+					.Where( x => x.Date <= to && x.GeneralLedgerAccount.IsAccountsReceivable && x.Customer != null )
 					.GroupBy( x => x.Customer )
 					.Where( x => x.Any( y => y.Date >= @from ) )
 					.OrderBy( x => x.Key.NameWithCode )
