@@ -100,7 +100,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.DepreciationCalculat
           continue;
 
         // Calculate recalculated depreciation for the period using custom 360-day calculation
-        var recalculatedDepreciation = CalculateDepreciationForPeriod(asset, acquisitionInfo, report.FromDate, report.ToDate, baseCurrency);
+        var recalculatedDepreciation = CalculateDepreciationForPeriod(asset, acquisitionInfo, report.FromDate,
+          asset.DisposedFixedAsset && asset.DisposalDate.HasValue && asset.DisposalDate.Value < report.ToDate ? asset.DisposalDate.Value : report.ToDate,
+          baseCurrency);
         // NameWithCode is also the sort key above, so rows appear in the same order as the asset
         // list.
         var row = new Report2.SimpleRow { Name = asset.NameWithCode, ExcludeIfZero = true };
@@ -444,9 +446,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.DepreciationCalculat
       var yearsRemaining = acquisitionInfo.UsefulLifeYears - yearNumber + 1;
       if (yearsRemaining > 0)
       {
-        // Annual, not prorated by days, so in a short partial year it can outweigh the declining
-        // charge and take a full year's worth.
-        var straightLineRate = (bookValueAtStart - acquisitionInfo.SalvageValue) / yearsRemaining;
+        // Prorated by days like the declining charge, so a short partial year takes only its
+        // share.
+        var straightLineRate = (bookValueAtStart - acquisitionInfo.SalvageValue) / yearsRemaining * daysInPeriod / DAYS_PER_YEAR;
         if (straightLineRate > periodDepreciation)
         {
           periodDepreciation = straightLineRate;
