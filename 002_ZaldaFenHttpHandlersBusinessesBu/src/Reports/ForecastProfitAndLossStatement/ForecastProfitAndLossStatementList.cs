@@ -40,7 +40,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ForecastProfitAndLos
             // places such statements first. The date cells are then empty.
             return list
                 .OfType<TwoAccountsWebdotNet.Model.ForecastProfitAndLossStatement>()
-                .OrderBy(x => x.Periods?[0].FromDate)
+                .OrderBy(x => x.Periods?.Min(p => p.FromDate))
                 .Select(x => new Row
                 {
                     Edit = new ForecastProfitAndLossStatementForm { FileID = FileID, Key = x.Key },
