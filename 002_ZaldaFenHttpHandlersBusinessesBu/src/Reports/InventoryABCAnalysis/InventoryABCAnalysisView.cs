@@ -34,7 +34,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.InventoryABCAnalysis
 
 			viewModel.Columns.Add(new Column { Name = Strings.ABC_Class, HideTotals = true });
 			viewModel.Columns.Add(new Column { Name = Strings.QtyOwned });
-			viewModel.Columns.Add(new Column { Name = Strings.AverageCost });
+			viewModel.Columns.Add(new Column { Name = Strings.AverageCost, HideTotals = true });
 			viewModel.Columns.Add(new Column { Name = Strings.TotalCost });
 			viewModel.Columns.Add(new Column { Name = Strings.PercentageOfTotal, HideTotals = true });
 			viewModel.Columns.Add(new Column { Name = Strings.CumulativePercentage, NumberStyle = NumberStyle.Percentage, HideTotals = true });
