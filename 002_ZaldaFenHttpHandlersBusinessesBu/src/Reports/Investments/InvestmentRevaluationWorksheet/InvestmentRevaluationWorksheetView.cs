@@ -92,15 +92,14 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.Investme
 
 			.GroupBy(x => x.Investment);
 
-			// Keeps the first price per investment on or before the report date; which price
-			// counts as first depends on the order the data returns.
+			// Keeps the latest price per investment on or before the report date.
 			var dictionary = ApplicationData.Get(FileID).OfType<InvestmentMarketPrice>()
 
 			.Where(x => x.Investment.HasValue)
 			.Where(x => x.Date <= report.Date)
 
 			.GroupBy(x => x.Investment)
-			.ToDictionary(x => x.Key.Value, x => x.First());
+			.ToDictionary(x => x.Key.Value, x => x.OrderByDescending(y => y.Date).First());
 
 			var lines = new List<InvestmentRevaluation.Line>();
 			foreach (var group in groups.OrderBy(x => x.Key.GetCodeAndName()))
