@@ -32,10 +32,10 @@ internal sealed class InvestmentSummaryView : Report2<TwoAccountsWebdotNet.Model
         };
 
         // Only prices on or before the report date count, keyed by investment id; when one
-        // investment has several, the first in stored order is used, not necessarily the latest.
+        // investment has several, the latest by date is used.
         var marketPrices = ApplicationData.Get(FileID).OfType<InvestmentMarketPrice>()
             .Where(x => x.Investment is not null).Where(x => x.Date <= report.Date)
-            .GroupBy(x => x.Investment).ToDictionary(x => x.Key!.Value, x => x.First());
+            .GroupBy(x => x.Investment).ToDictionary(x => x.Key!.Value, x => x.OrderByDescending(p => p.Date).First());
 
         // Price, value and unrealized columns appear only when at least one price exists, and
         // every row then adds exactly three matching cells.
