@@ -32,15 +32,15 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
         public override BusinessTemplate EditHandler => new PayslipTotalsPerItemAndEmployeeForm { FileID = FileID, Key = Key };
 
         /// <summary>
-        /// report.Periods must hold at least one period, because the subtitle reads index 0
-        /// directly and an empty array throws.
+        /// report.Periods must hold at least one period, because the subtitle reads the period
+        /// dates and an empty array throws.
         /// </summary>
         public override Report2.ViewModel GetViewModel(Report report)
         {
             var result = new Report2.ViewModel();
 
-            // Only the first period feeds the subtitle, even when several period columns follow.
-            result.Subtitle = string.Format(Strings.For_the_period_from_XXX_to_XXX, report.Periods[0].FromDate.ToLocalShortDisplayString(), report.Periods[0].ToDate.ToLocalShortDisplayString());
+            // The subtitle spans from the earliest period start to the latest period end.
+            result.Subtitle = string.Format(Strings.For_the_period_from_XXX_to_XXX, report.Periods.Min(x => x.FromDate).ToLocalShortDisplayString(), report.Periods.Max(x => x.ToDate).ToLocalShortDisplayString());
 
             var amountDecimalPlaces = (ApplicationData.Get(FileID).Single<BaseCurrency>() as Currency).GetDecimalPlaces();
 
