@@ -29,10 +29,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ReceiptsAndPaymentsS
             }
 
             // Min and Max throw on an empty Periods array, so a report needs at least one period.
-            var fromDate = report.Periods.Min(p => p.FromDate);
-            var toDate = report.Periods.Max(p => p.ToDate);
-            result.Subtitle = string.Format(Strings.For_the_period_from_XXX_to_XXX, fromDate.ToLocalShortDisplayString(), toDate.ToLocalShortDisplayString());
-            for (var i = 0; i < report.Periods.Length; i++)
+            if (report.Periods != null)
+            {
+                var fromDate = report.Periods.Min(p => p.FromDate);
+                var toDate = report.Periods.Max(p => p.ToDate);
+                result.Subtitle = string.Format(Strings.For_the_period_from_XXX_to_XXX, fromDate.ToLocalShortDisplayString(), toDate.ToLocalShortDisplayString());
+            }
+            for (var i = 0; i < report.Periods?.Length; i++)
             {
                 // A period's column is headed by its end date unless it has its own column name.
                 var name = report.Periods[i].ToDate.ToLocalShortDisplayString();
@@ -74,7 +77,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ReceiptsAndPaymentsS
                             excludeIfZero = balanceSheetAccount.Inactive;
                         }
                         var row = new SimpleRow() { Name = report.AccountCodes ? details.Key.GetCodeAndName() : details.Key.GetName(), ExcludeIfZero = excludeIfZero };
-                        for (var i = 0; i < report.Periods.Length; i++)
+                        for (var i = 0; i < report.Periods?.Length; i++)
                         {
                             // Each line counts once per period whose inclusive date range holds
                             // its date.
@@ -109,7 +112,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ReceiptsAndPaymentsS
             var atTheBeginning = new SimpleRow() { Name = Strings.CashAtTheBeginningOfThePeriod };
             var foreignExchangeGain = new SimpleRow() { Name = Strings.ForeignExchangeGain };
             var adjustments = new SimpleRow() { Name = Strings.Adjustments };
-            for (var i = 0; i < report.Periods.Length; i++)
+            for (var i = 0; i < report.Periods?.Length; i++)
             {
                 // Revaluation lines are limited to cash-at-bank accounts so the rows below only
                 // describe cash held.
