@@ -614,9 +614,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                                 // Get the URL pattern
                                 var urlParts = Referrer.Split('?');
                                 var to = urlParts[0].Substring(1);
-                                var add = Referrer.Split("&Array=")[1].Split("&")[0];
+                                var add = Referrer.Contains("&Array=") ? Referrer.Split("&Array=")[1].Split("&")[0] : null;
 
-                                if (Assembly.ContainsHttpHandler(to))
+                                if (add != null && Assembly.ContainsHttpHandler(to))
                                 {
                                     // Get the report handler type
                                     var t = Assembly.GetHttpHandlerType(to);
