@@ -128,7 +128,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.StatementOfChangesIn
                         // profit and loss accounts, revalued as at the day before the period
                         // starts. Subtracting the debit-positive sum adds it to the
                         // credit-positive balance.
-                        var revaluations = general_ledger.RevaluateForeignExchangeAccounts(null, report.Periods[i].FromDate.AddDays(-1.0)).Where(x => x.GeneralLedgerAccount.IsProfitAndLossAccount).Where(x => x.Date < report.Periods[i].FromDate).Sum(x => x.BaseAmount);
+                        var revaluations = report.Periods[i].FromDate > DateTime.MinValue ? general_ledger.RevaluateForeignExchangeAccounts(null, report.Periods[i].FromDate.AddDays(-1.0)).Where(x => x.GeneralLedgerAccount.IsProfitAndLossAccount).Where(x => x.Date < report.Periods[i].FromDate).Sum(x => x.BaseAmount) : 0m;
                         sum_of_transactions_before_period -= revaluations;
                     }
 
