@@ -158,7 +158,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.SupplierStatementsTr
 				// Only shown when a nonzero opening balance exists.
 				if (openingBalance != 0)
 				{
-                    viewData.table.totals.Add(new() { label = Strings.Opening_balance, number = totalDR, text = openingBalance.ToCurrencyStringAsDrCr(currencyProvider.Get(currency), CurrencySymbol.Short) });
+                    viewData.table.totals.Add(new() { label = Strings.Opening_balance, number = openingBalance, text = openingBalance.ToCurrencyStringAsDrCr(currencyProvider.Get(currency), CurrencySymbol.Short) });
                 }
                 viewData.table.totals.Add(new() { label = Strings.Total_debits, number = totalDR, text = totalDR.ToCurrencyStringAsDrCr(currencyProvider.Get(currency), CurrencySymbol.Short) });
                 viewData.table.totals.Add(new() { label = Strings.Total_credits, number = totalCR, text = totalCR.ToCurrencyStringAsDrCr(currencyProvider.Get(currency), CurrencySymbol.Short) });
