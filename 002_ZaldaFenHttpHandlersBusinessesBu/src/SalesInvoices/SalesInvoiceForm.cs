@@ -126,6 +126,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.SalesInvoices
                 source is Web.Model.PurchaseOrder ||
                 source is Web.Model.PurchaseInvoice ||
                 source is Web.Model.DebitNote ||
+                source is Web.Model.GoodsReceipt ||
                 source is Web.Model.InventoryTransfer)
             {
                 if (form.Lines is not null)
