@@ -133,7 +133,7 @@ sealed class SalesQuoteView : View<SalesQuote>
 
                 var currencyProvider = Currencies.GetCurrencyProvider(FileID);
 
-                var custom_currency = currencyProvider.Get(null);
+                var custom_currency = currencyProvider.Get(currency);
 
                 // This test comes first, so a "bn" language gets Bengali wording even with a rupee
                 // currency.
