@@ -290,7 +290,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                     foreach (HtmlNode node in doc.DocumentNode.SelectNodes("//*[@href]"))
                     {
                         //fontawesome css
-                        if (node.Name == "link" && node.GetAttributeValue("id", "") == "pdfLink")
+                        if (node.Name == "link" && node.GetAttributeValue("id", "") == "pdfLinkHtml")
                         {
                             node.SetAttributeValue("href", $"{schemeHeader}://{hostHeader}" + "/resources/fontawesome6/css/font.css");
                         }
@@ -337,6 +337,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                     buff = reader.ReadBytes((int)numBytes);
                     pdf = buff.ToArray();
                 };
+                System.IO.File.Delete(tempFilePDF);
             }
             else
             {
@@ -378,7 +379,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                     {
                         using (mjml.Column())
                         {
-                            if (!html.StartsWith("<div class=\"mushakPrint\" style=\"padding: 30px;width: 0px;\""))
+                            if (!html.StartsWith("<div class=\"mushakPrint\" style=\"padding: 30px;width: 0px;\"") && html.EndsWith("</table>"))
                             {
                                 var pp = "<mj-" + html.Substring(1);
                                 // remove the ending tag </table>
@@ -523,12 +524,12 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             {
                 if (sslPolicyErrors == SslPolicyErrors.None)
                     return true;
-                if (sender == smtpClient && settings.DoNotVerifyTLSCertificate)
+                if (settings.DoNotVerifyTLSCertificate)
                     return true;
                 return false;
             }
 
-            System.Net.ServicePointManager.ServerCertificateValidationCallback = myCertificateValidationCallback;
+            smtpClient.ServerCertificateValidationCallback = myCertificateValidationCallback;
 
             from1.From.Add(mailFrom);
 
