@@ -94,7 +94,7 @@ internal sealed class Mushak43View : NakedView<Mushak43>
             currencyFormat = Regex.Replace(j1.ToString("N", numberFormatInfo), "[1-9]", "#");
         }
         var itemList = new System.Collections.Generic.List<string>();
-        var workbook = new XLWorkbook();
+        using var workbook = new XLWorkbook();
         var worksheet =
             workbook.Worksheets.Add("TwoAccountsWeb"
             );
@@ -151,7 +151,7 @@ internal sealed class Mushak43View : NakedView<Mushak43>
         }
         // Direct expenses continue below the last bill-of-materials row in columns 1 to 5, so both
         // lists share column C and are summed together in the total.
-        int directExpenseRowCount = worksheet.LastRowUsed().RowNumber() + 1;
+        int directExpenseRowCount = (worksheet.LastRowUsed()?.RowNumber() ?? 0) + 1;
         foreach (var item in mushak43.DirectExpenseItems)
         {
             string directExpenseItem = "";
@@ -197,7 +197,7 @@ internal sealed class Mushak43View : NakedView<Mushak43>
 
         // Profit goes one row below the deepest used row of either half, so it can sit beneath a
         // blank gap in column F when the left side is longer.
-        int ProfItemCount = worksheet.LastRowUsed().RowNumber() + 1;
+        int ProfItemCount = (worksheet.LastRowUsed()?.RowNumber() ?? 0) + 1;
 
         worksheet.Cell(ProfItemCount, 6).Value = "Profit";
         worksheet.Cell(ProfItemCount, 7).Value = mushak43.ExpectedProfit;
@@ -238,7 +238,7 @@ internal sealed class Mushak43View : NakedView<Mushak43>
         // The sheet is saved and reloaded from disk so the formulas come back with values that
         // GetFormattedString can render; the GUID file name keeps concurrent requests apart.
         workbook.SaveAs(sFilePath);
-        var workbook1 = new XLWorkbook(sFilePath);
+        using var workbook1 = new XLWorkbook(sFilePath);
         var worksheets = workbook1.Worksheet(1);
         int lastRows = worksheets.LastRowUsed().RowNumber();
         int lastRowss = worksheets.LastColumnUsed().ColumnNumber();
@@ -272,7 +272,7 @@ internal sealed class Mushak43View : NakedView<Mushak43>
             column = 1;
         }
         workbook1.SaveAs(sFilePath);
-        var workbook2 = new XLWorkbook(sFilePath);
+        using var workbook2 = new XLWorkbook(sFilePath);
         var worksheets1 = workbook2.Worksheet(1);
         // The row count leaves out the totals row, since totals are rendered separately in the
         // footer row built below.
