@@ -487,6 +487,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
 
                 row++;
             }
+            // With no register row for the item the view renders nothing, as for an empty ledger.
+            if (row == 1)
+            {
+                return;
+            }
             //Total
             int tolalRow = worksheet.LastRowUsed().RowNumber() + 1;
             worksheet.Cell(tolalRow, 15).FormulaA1 = "=" + "SUM" + "(" + "O1" + ":" + "O" + (tolalRow - 1) + ")";
@@ -604,8 +609,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
                         $" <td class=\"tg-0pky\" style=\"text-align: end;\">{WebUtility.HtmlEncode(HtmlFormation.Cell(currentRow, 4).GetFormattedString())}</td> " +
                         $" <td class=\"tg-0pky\" style=\"text-align: end;\">{WebUtility.HtmlEncode(HtmlFormation.Cell(currentRow, 5).GetFormattedString())}</td> " +
                         $" <td class=\"tg-0pky\" style=\"text-align: end;\">{WebUtility.HtmlEncode(HtmlFormation.Cell(currentRow, 6).GetFormattedString())}</td>" +
-                        $" <td class=\"tg-0pky\" tyle=\"text-align: end;\">{WebUtility.HtmlEncode(HtmlFormation.Cell(currentRow, 7).GetFormattedString())}</td> " +
-                        $" <td class=\"tg-0pky\" tyle=\"text-align: end;\">{WebUtility.HtmlEncode(HtmlFormation.Cell(currentRow, 8).GetFormattedString())}</td> " +
+                        $" <td class=\"tg-0pky\" style=\"text-align: end;\">{WebUtility.HtmlEncode(HtmlFormation.Cell(currentRow, 7).GetFormattedString())}</td> " +
+                        $" <td class=\"tg-0pky\" style=\"text-align: end;\">{WebUtility.HtmlEncode(HtmlFormation.Cell(currentRow, 8).GetFormattedString())}</td> " +
                         $" <td class=\"tg-0pky\" style=\"text-align: left;\">{WebUtility.HtmlEncode(HtmlFormation.Cell(currentRow, 9).GetFormattedString())}</td> " +
                         $" <td class=\"tg-0pky\" style=\"text-align: left;\">{WebUtility.HtmlEncode(HtmlFormation.Cell(currentRow, 10).GetFormattedString())}</td> " +
                         $" <td class=\"tg-0pky\" style=\"text-align: left;\">{WebUtility.HtmlEncode(HtmlFormation.Cell(currentRow, 11).GetFormattedString())}</td> " +
