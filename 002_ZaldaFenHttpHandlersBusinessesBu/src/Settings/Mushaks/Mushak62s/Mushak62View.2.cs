@@ -264,7 +264,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
                     {
                         var journalEntry = ApplicationData.Get(FileID).SingleOrDefault<Model.JournalEntry>(key: entry.Transaction.Key);
                         var journalTransactions = entry.Transaction.GetGeneralLedgerTransactions(database);
-                        var creditLines = journalTransactions.Where(x => x.TransactionLine != null && x.Credit.HasValue).ToArray();
+                        var creditLines = journalTransactions.Where(x => x.TransactionLine != null && x.Credit.HasValue && journalTransactions.Any(y => y.TransactionLine == x.TransactionLine && y.Item != null && y.Item.Key.ToString() == o.Item.Value.ToString())).ToArray();
                         string journalTaxRate = journalTransactions.Where(x => x.IsTaxTransaction).Select(x => x.TaxCode?.Rate).FirstOrDefault().ToString();
 
                         // A journal becomes a sale row only when it is marked as a sale for tax
@@ -352,7 +352,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
                     OpeningValue = 0;
                     // Production rows carry quantity and value into columns E and F and leave all
                     // sale columns at zero, so the running balance only increases on these rows.
-                    ProductionQty = productionOrder.Qty;
+                    ProductionQty = productionOrder.FinishedInventoryItem.HasValue && productionOrder.FinishedInventoryItem.Value.ToString() == o.Item.Value.ToString() ? productionOrder.Qty : 0;
                     ProductionValue = BaseCurrencies.Round(productionTransactions.Where(x => x.InventoryItem != null && !x.IsCostOfGoodsSold && x.GeneralLedgerAccount.IsInventoryOnHand).Sum(x => x.BaseAmount)).ToString();
                     ClientName = "";
                     ClientAddress = "";
@@ -497,6 +497,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
             // The totals row goes one row below the last data row. Cell reads further down find
             // the last used row to recognise this row as the total, so nothing may be written
             // below it.
+            if (!list.Any())
+                return;
             int lastRowUsed = Convert.ToInt32(thisSheet.LastRowUsed().RowNumber()) + 1;
             thisSheet.Cell(lastRowUsed, 3).FormulaA1 = "=SUM(C1:C" + (lastRowUsed - 1) + ")";
             thisSheet.Cell(lastRowUsed, 4).FormulaA1 = "=SUM(D1:D" + (lastRowUsed - 1) + ")";
