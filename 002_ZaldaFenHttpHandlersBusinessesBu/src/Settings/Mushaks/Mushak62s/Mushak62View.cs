@@ -166,7 +166,7 @@ internal sealed class Mushak62View : NakedView<Mushak62>
         // the template.
         var bn = new List<string>();
 
-        var workbook = new XLWorkbook();
+        using var workbook = new XLWorkbook();
         var worksheet = workbook.Worksheets.Add("LanlaToWeb");
 
         // Tuple field letters do not match sheet column letters. B to F go to columns 2 to 6, G to
@@ -980,13 +980,15 @@ internal sealed class Mushak62View : NakedView<Mushak62>
         if (!Directory.Exists(baseDir))
             Directory.CreateDirectory(baseDir);
         string filePath = Path.Combine(Path.GetTempPath(), "LanlaToWebdotNet", $"{guid}" + ".xlsx");
+        try
+        {
         workbook.SaveAs(filePath);
 
         // Reopens the saved file and rewrites leading-dot numeric cells as zero-prefixed text with
         // the same mask.
         if (x1_5 is not null && x1_5.Any())
         {
-            var workbook1 = new XLWorkbook(filePath);
+            using var workbook1 = new XLWorkbook(filePath);
 
             var worksheet1 = workbook1.Worksheet(1);
             var rowUsed = worksheet1.LastRowUsed().RowNumber();
@@ -1026,7 +1028,7 @@ internal sealed class Mushak62View : NakedView<Mushak62>
             workbook1.SaveAs(filePath);
         }
 
-        XLWorkbook workbook2 = new XLWorkbook(filePath);
+        using XLWorkbook workbook2 = new XLWorkbook(filePath);
 
         var worksheet2 = workbook2.Worksheet(1);
         // All rows from 1 to the totals row hold content with no gaps, so the count equals the
@@ -1098,10 +1100,14 @@ internal sealed class Mushak62View : NakedView<Mushak62>
             }
         }
 
-        // The temporary workbook is removed once its contents are in the HTML rows.
-        if (File.Exists(filePath))
+        }
+        finally
         {
-            File.Delete(filePath);
+            // The temporary workbook is removed once its contents are in the HTML rows.
+            if (File.Exists(filePath))
+            {
+                File.Delete(filePath);
+            }
         }
 
         string app1 = "";
