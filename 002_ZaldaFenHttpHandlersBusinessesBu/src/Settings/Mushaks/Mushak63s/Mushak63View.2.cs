@@ -129,6 +129,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
 
             var applicationData = ApplicationData.Get(FileID);
             var salesInvoice = ApplicationData.Get(FileID).SingleOrDefault<SalesInvoice>(o.SalesInvoice);
+            if (salesInvoice == null) { return; }
             var gleger = salesInvoice.GetGeneralLedgerTransactions(applicationData);
             // Only ledger transactions tied to an invoice line are kept. Each line becomes one row
             // of the form.
@@ -435,6 +436,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
             if (!Directory.Exists(path)) { Directory.CreateDirectory(path); }
 
             var file = Path.Combine(Path.GetTempPath(), "LanlaToWebdotNet", guidId.ToString() + ".xlsx");
+            try
+            {
             package2.SaveAs(file);
 
 
@@ -480,6 +483,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
                     }
                 }
                 package_Financial.SaveAs(file);
+                package_Financial.Dispose();
             }
 
             //Read excel row by row and add tr to body
@@ -532,6 +536,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
                     mushak63List.Add(tr);
                 }
             }
+            package.Dispose();
+            }
+            finally
+            {
+            package2.Dispose();
 
             //Deleting file after row by row read
             if (File.Exists(file))
@@ -539,6 +548,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
                 // The temp file is removed before the template is filled, so nothing is left
                 // behind on success.
                 File.Delete(file);
+            }
             }
 
 
