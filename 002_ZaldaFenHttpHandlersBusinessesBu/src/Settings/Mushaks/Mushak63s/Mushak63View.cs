@@ -150,6 +150,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
             // them can share one line, such as the item entry and its tax entry, and they are
             // grouped per line below.
             SalesInvoice salesInvoice1 = ApplicationData.Get(FileID).SingleOrDefault<SalesInvoice>((Guid?)o.SalesInvoice);
+            if (salesInvoice1 == null)
+                return;
             GeneralLedgerTransaction[] generalLedgerTransactions = ((Transaction)salesInvoice1).GetGeneralLedgerTransactions(applicationData1);
             GeneralLedgerTransaction[] queryableGeneralLedgerTransactions = generalLedgerTransactions.Where(x => x.TransactionLine != null).ToArray();
             // An invoice with no line-backed transactions renders nothing.
@@ -410,6 +412,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
             string filePath6 = Path.Combine(Path.GetTempPath(), "TwoAccountsWebdotNet", fileNameExcel6.ToString() + ".xlsx");
             // Save the workbook
             workbookNew.SaveAs(filePath6);
+            workbookNew.Dispose();
 
 
             if (queryableGeneralLedgerTransactions != null && queryableGeneralLedgerTransactions.Any())
@@ -445,6 +448,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
                 }
                 // Saved again so the reopened workbook below reads the corrected cell values.
                 workbookExisting.SaveAs(filePath6);
+                workbookExisting.Dispose();
             }
             // Get row count
             var workbook = new XLWorkbook(filePath6);
@@ -465,6 +469,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
                     rows6.Add(totalRow);
                 }
             }
+            workbook.Dispose();
             // Delete the file
             if (File.Exists(filePath6))
             {
