@@ -138,7 +138,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
             XLWorkbook workbook = new XLWorkbook();
             IXLWorksheet worksheet = workbook.Worksheets.Add("LanlaToWeb");
             var sl = 1;
-            foreach (var bom in productionOrder.BillOfMaterials)
+            foreach (var bom in productionOrder.BillOfMaterials ?? [])
             {
                 var bomItem = db.SingleOrDefault<global::TwoAccountsWebdotNet.Model.InventoryItem>(bom.BillOfMaterials);
                 // The finished item is the same for every row, yet it is looked up again on each
@@ -156,9 +156,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
             }
 
             // The total goes one row below the last material row, so rows 1 to footerRow-1 are
-            // summed. With no materials LastRowUsed is null and this line throws.
-            var footerRow = worksheet.LastRowUsed().RowNumber() + 1;
-            worksheet.Cell(footerRow, 4).FormulaA1 = $"=SUM(D1:D{footerRow - 1})";
+            // summed. With no materials LastRowUsed is null, so the total goes in row 1 as zero.
+            var footerRow = (worksheet.LastRowUsed()?.RowNumber() ?? 0) + 1;
+            worksheet.Cell(footerRow, 4).FormulaA1 = footerRow > 1 ? $"=SUM(D1:D{footerRow - 1})" : "=0";
 
             // A formatted value can start with a bare decimal point, as in ".50" or "-.50". A
             // leading "0" is added before only the first '.', giving "0.50" or "-0.50".
