@@ -155,12 +155,12 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
 
 			List<string> stringsTbody = [];
 
-			var workbook = new XLWorkbook();
+			using var workbook = new XLWorkbook();
 			var worksheet = workbook.Worksheets.Add("TwoAccountsWeb");
 			// countGrid serves both as the sheet row and as the serial number shown in column 1.
 			int countGrid = 1;
 
-			foreach (var itemPo in dataToDtInvoice.BillOfMaterials)
+			foreach (var itemPo in dataToDtInvoice.BillOfMaterials ?? [])
 			{
 				var itemPoBom = db.SingleOrDefault<InventoryItem>(itemPo.BillOfMaterials);
 				// The finished item is the same for every line; it is looked up again on each
@@ -178,9 +178,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
 
 			// The total goes one row below the last material line, e.g. 3 lines fill rows 1-3, so
 			// row 4 gets =SUM(D1:D3).
-			var totalCur = worksheet.LastRowUsed().RowNumber() + 1;
+			var totalCur = (worksheet.LastRowUsed()?.RowNumber() ?? 0) + 1;
 
-			worksheet.Cell(totalCur, 4).FormulaA1 = $"=SUM(D1:D{totalCur - 1})";
+			worksheet.Cell(totalCur, 4).FormulaA1 = totalCur > 1 ? $"=SUM(D1:D{totalCur - 1})" : "=0";
 			string gridCellCurFi = worksheet.Cell(totalCur, 4).GetFormattedString();
 
 			// Only the first dot is replaced, so ".5" becomes "0.5" and "-.5" becomes "-0.5".
@@ -203,11 +203,14 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
 			// A random file name keeps concurrent requests from sharing a temp workbook; the file
 			// is deleted after its rows are read back.
 			string filePath = Path.Combine(Path.GetTempPath(), "TwoAccountsWebdotNet", randomGuid.ToString() + ".xlsx");
+			var htmlEncoder = HtmlEncoder.Create(UnicodeRanges.All);
+			try
+			{
 			workbook.SaveAs(filePath);
 
 			if (dataToDtInvoice.BillOfMaterials?.Any() == true) // check if ProductionOrder has data
 			{
-				var workbook2 = new XLWorkbook(filePath);
+				using var workbook2 = new XLWorkbook(filePath);
 				var worksheet2 = workbook2.Worksheet(1);
 				var lastRow = worksheet2.LastRowUsed().RowNumber();
 				var lastColumn = worksheet2.LastColumnUsed().ColumnNumber();
@@ -235,11 +238,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
 			}
 
 
-			var workbook3 = new XLWorkbook(filePath);
+			using var workbook3 = new XLWorkbook(filePath);
 			var worksheet3 = workbook3.Worksheet(1);
 			var rows = worksheet3.RowsUsed().Count();
 			var columns = worksheet3.LastColumnUsed().ColumnNumber();
-			var htmlEncoder = HtmlEncoder.Create(UnicodeRanges.All);
 
 			// The last used row is the SUM row, so it is rendered as a bold "Total :" row using
 			// gridCellCurFi rather than the cell's own text.
@@ -260,9 +262,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
 				}
 			}
 
-			if (File.Exists(filePath))
+			}
+			finally
 			{
-				File.Delete(filePath);
+				if (File.Exists(filePath))
+				{
+					File.Delete(filePath);
+				}
 			}
 
 
