@@ -152,7 +152,7 @@ internal sealed class Mushak66View : NakedView<Mushak66>
 					}
 				}
 
-				var workbook = new XLWorkbook();
+				using var workbook = new XLWorkbook();
 				var sheet = workbook.Worksheets.Add("TwoAccountsWeb");
 				// rowIndex is both the sheet row and the serial number in column 1. There is no
 				// header row, so item rows start at row 1.
@@ -213,7 +213,7 @@ internal sealed class Mushak66View : NakedView<Mushak66>
 
 					String vatRate = "";
 					// The rate comes from the last entry in the group that carries a tax code. If
-					// no entry has one, vatRate stays empty.
+					// no entry has one, vatRate is set to 0.
 					foreach (var tAWTransaction in transactionsGroup)
 					{
 						if (tAWTransaction.TaxCode != null)
@@ -222,11 +222,15 @@ internal sealed class Mushak66View : NakedView<Mushak66>
 							vatRate = taxCode.Rate.ToString();
 						}
 					}
+					if (string.IsNullOrWhiteSpace(vatRate))
+					{
+						vatRate = "0";
+					}
 
 					// Column F holds supply plus that percentage of it, written with literal
 					// numbers. For supply 1000 and a percentage of 10, the formula is
 					// =1000+(1000*10%), which gives 1100.
-					sheet.Cell(rowIndex, 6).FormulaA1 = $"={supplyValue}+({supplyValue}*{supplierNationalBoardRevenueSDFinal}%)";
+					sheet.Cell(rowIndex, 6).FormulaA1 = $"={supplyValue?.ToString(CultureInfo.InvariantCulture)}+({supplyValue?.ToString(CultureInfo.InvariantCulture)}*{supplierNationalBoardRevenueSDFinal}%)";
 					sheet.Cell(rowIndex, 6).Style.NumberFormat.Format = numberFormat;
 
 					// Column G applies the tax rate to column F of the same row. With F1 at 1100
@@ -266,7 +270,9 @@ internal sealed class Mushak66View : NakedView<Mushak66>
 				var xlsFile = Path.Combine(Path.GetTempPath(), "TwoAccountsWebdotNet", $"{id}.xlsx");
 				workbook.SaveAs(xlsFile);
 
-				var wb = new XLWorkbook(xlsFile);
+				try
+				{
+				using var wb = new XLWorkbook(xlsFile);
 				var worksheet = wb.Worksheet(1);
 				var rowCount = worksheet.RowsUsed().Count();
 				var columnCount = worksheet.LastColumnUsed().ColumnNumber();
@@ -320,11 +326,14 @@ internal sealed class Mushak66View : NakedView<Mushak66>
 
 				string row2 = $@"<tr> <td class=""tg-0pky"" colspan=""5"" style=""font-weight:700;font-style:normal;text-align: end;"">Total :</td> <td class=""tg-0pky"" style=""font-weight:700;text-align: end;"">{System.Net.WebUtility.HtmlEncode(supplyValueTotal)}</td> <td class=""tg-0pky"" style=""font-weight:700;text-align: end;"">{System.Net.WebUtility.HtmlEncode(vatValueTotal)}</td> <td class=""tg-0pky"" style=""font-weight:700;text-align: end;"">{System.Net.WebUtility.HtmlEncode(totalValueTotal)}</td></td> </tr>";
 				rowList.Add(row2);
-
+				}
+				finally
+				{
 				// delete xlsx file
 				if (File.Exists(xlsFile))
 				{
 					File.Delete(xlsFile);
+				}
 				}
 
 				String xlsxToHtmlTemplete = "";
