@@ -136,7 +136,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
 					}
 				}
 
-				XLWorkbook workbook = new XLWorkbook();
+				using XLWorkbook workbook = new XLWorkbook();
 				IXLWorksheet worksheet = workbook.Worksheets.Add("LanlaToWeb");
 
 				if (creditNote.SalesInvoice.HasValue == true)
@@ -184,7 +184,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
 						}
 
 						finalCustomField = mushakCustomField;
-						string taxRate = "";
+						string taxRate = "0";
 						// If the lines of one group carry different tax codes, only the last one
 						// found sets the rate.
 						foreach (var salesTransaction in salesGroup)
@@ -200,8 +200,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
 						// Duty is value times rate percent, and VAT is charged on value plus duty.
 						// With a value of 1000, duty 10 and VAT 15, duty is 100 and VAT is 165.
 						worksheet.Cell(salesRowCounter, 3).FormulaA1 = string.Format("=(A{0}*{1}%)", salesRowCounter, finalCustomField);
-						// With no tax code on the line, the rate stays "" and the formula ends in
-						// "*%".
+						// With no tax code on the line, the rate stays "0" and no VAT is charged.
 						worksheet.Cell(salesRowCounter, 4).FormulaA1 = string.Format("=(A{0}+C{1})*{2}%", salesRowCounter, salesRowCounter, taxRate);
 						salesRowCounter++;
 					}
@@ -241,7 +240,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
 					}
 
 					finalCustomField = mushakCustomField;
-					string taxRate = "";
+					string taxRate = "0";
 					foreach (var creditTransaction in creditGroup)
 					{
 						if (creditTransaction.TaxCode != null)
@@ -287,9 +286,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
 				var path = Path.Combine(Path.GetTempPath(), "LanlaToWebdotNet", guid.ToString() + ".xlsx");
 				// The sheet is saved and reopened so the SUM and percentage formulas are held as
 				// results when the formatted strings are read back.
+				try
+				{
 				workbook.SaveAs(path);
 
-				var workbook2 = new XLWorkbook(path);
+				using var workbook2 = new XLWorkbook(path);
 				var worksheet2 = workbook2.Worksheet(1);
 
 				var lastRow2 = worksheet2.LastRowUsed().RowNumber();
@@ -335,7 +336,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
 				// file is deleted after the content row is built.
 				workbook2.SaveAs(path);
 
-				var XLbook = new XLWorkbook(path);
+				using var XLbook = new XLWorkbook(path);
 				var worksheet3 = XLbook.Worksheet(1);
 				var LastRow = worksheet3.LastRowUsed().RowNumber();
 
@@ -357,10 +358,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
 				);
 
 				allContent.Add(content);
-
+				}
+				finally
+				{
 				if (File.Exists(path))
 				{
 					File.Delete(path);
+				}
 				}
 
 
