@@ -262,9 +262,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
                         hscode = "0";
                     }
                     displayHscode = hscode;
-                    string taxrate = "";
+                    string taxrate = "0";
                     // The rate comes from the last transaction in the group that carries a tax
-                    // code. If none carries one, taxrate stays an empty string.
+                    // code. If none carries one, taxrate stays "0".
                     foreach (var item in group)
                     {
                         if (item.TaxCode != null)
@@ -319,7 +319,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
                     }
                     display_hscode = hscode;
 
-                    string taxrate = "";
+                    string taxrate = "0";
                     foreach (var item in group)
                     {
                         if (item.TaxCode != null)
@@ -374,10 +374,14 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
             var targetDir = Path.Combine(Path.GetTempPath(), "TwoAccountsWebdotNet");
             if (!Directory.Exists(targetDir)) Directory.CreateDirectory(targetDir);
             var filePathcreditnote = Path.Combine(Path.GetTempPath(), "TwoAccountsWebdotNet", guidcreditnote + ".xlsx");
+            XLWorkbook workbookcreditnote2 = null;
+            XLWorkbook workbookCte2 = null;
+            try
+            {
             workbookcreditnote.SaveAs(filePathcreditnote);
             // The saved file is reopened, and every used cell is read back through
             // GetFormattedString in the loops below.
-            var workbookcreditnote2 = new XLWorkbook(filePathcreditnote);
+            workbookcreditnote2 = new XLWorkbook(filePathcreditnote);
 
             var worksheetcreditnote2 = workbookcreditnote2.Worksheet("TwoAccountsWeb");
             var lastRowcreditnote2 = worksheetcreditnote2.LastRowUsed().RowNumber();
@@ -422,7 +426,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
             // The repaired workbook is saved over the same temp file and loaded again. Only its
             // last used row, the totals row, is read.
             workbookcreditnote2.SaveAs(filePathcreditnote);
-            var workbookCte2 = new XLWorkbook(filePathcreditnote);
+            workbookCte2 = new XLWorkbook(filePathcreditnote);
             var worksheetTe2 = workbookCte2.Worksheet(1);
 
             var lastrowTe2 = worksheetTe2.LastRowUsed().RowNumber();
@@ -431,10 +435,16 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
             // and description are HTML-encoded; the numbers are written as formatted.
             string obss = $"<tr> <td class=\"tg-0pky\" style=\"text-align: center;\">{"1"}</td> <td class=\"tg-0pky\" style=\"text-align: left;\">{System.Net.WebUtility.HtmlEncode(salesReference)}</td> <td class=\"tg-0pky\" style=\"text-align: left;\">{System.Net.WebUtility.HtmlEncode(description)}</td> <td class=\"tg-0pky\">{worksheetTe2.Cell(lastrowTe2, 1).GetFormattedString()}</td> <td class=\"tg-0pky\">{worksheetTe2.Cell(lastrowTe2, 2).GetFormattedString()}</td> <td class=\"tg-0pky\">{worksheetTe2.Cell(lastrowTe2, 4).GetFormattedString()}</td> <td class=\"tg-0pky\">{worksheetTe2.Cell(lastrowTe2, 3).GetFormattedString()}</td> <td class=\"tg-0pky\">{worksheetTe2.Cell(lastrowTe2, 5).GetFormattedString()}</td> <td class=\"tg-0pky\">{worksheetTe2.Cell(lastrowTe2, 6).GetFormattedString()}</td> <td class=\"tg-0pky\">{worksheetTe2.Cell(lastrowTe2, 8).GetFormattedString()}</td> <td class=\"tg-0pky\">{worksheetTe2.Cell(lastrowTe2, 7).GetFormattedString()}</td> </tr>";
             tableRowHtmlProducts.Add(obss);
-
-            // The temp file is deleted once the totals have been read. Nothing here removes the
-            // folder.
+            }
+            finally
+            {
+            workbookCte2?.Dispose();
+            workbookcreditnote2?.Dispose();
+            workbookcreditnote.Dispose();
+            // The temp file is deleted once the totals have been read or reading has failed.
+            // Nothing here removes the folder.
             if (File.Exists(filePathcreditnote)) { File.Delete(filePathcreditnote); }
+            }
 
             string result = "";
 
