@@ -380,7 +380,7 @@ abstract partial class BaseReportOptimizationView : BaseView
                             {
                                 using (TBody(id: supplierRow.Item1.Key.ToString("N"), @class: "supplier"))
                                 {
-                                    using (Tr()) using (Td(colspan: 99, style: "background-color: #7aa6cf;color: #fff;padding: 6px;font-weight: bold")) Write(supplierRow.Item1.GetCodeAndName());
+                                    using (Tr()) using (Td(colspan: 99, style: "background-color: #7aa6cf;color: #fff;padding: 6px;font-weight: bold")) Write(System.Net.WebUtility.HtmlEncode(supplierRow.Item1.GetCodeAndName()));
 
                                     foreach (var row in supplierRow.Item2)
                                     {
@@ -393,7 +393,7 @@ abstract partial class BaseReportOptimizationView : BaseView
                             {
                                 using (TBody(id: employeeRow.Item1.Key.ToString("N"), @class: "employee"))
                                 {
-                                    using (Tr()) using (Td(colspan: 99, style: "background-color: #7aa6cf;color: #fff;padding: 6px;font-weight: bold")) Write(employeeRow.Item1.GetCodeAndName());
+                                    using (Tr()) using (Td(colspan: 99, style: "background-color: #7aa6cf;color: #fff;padding: 6px;font-weight: bold")) Write(System.Net.WebUtility.HtmlEncode(employeeRow.Item1.GetCodeAndName()));
 
                                     foreach (var row in employeeRow.Item2)
                                     {
@@ -475,7 +475,7 @@ abstract partial class BaseReportOptimizationView : BaseView
 
                 var parameters = new List<Tuple<string, string>>();
 
-                parameters.Add(new Tuple<string, string>("value", decimalValue.ToString()));
+                parameters.Add(new Tuple<string, string>("value", decimalValue.ToString(System.Globalization.CultureInfo.InvariantCulture)));
 
                 if (cell.HttpHandler != null)
                 {
