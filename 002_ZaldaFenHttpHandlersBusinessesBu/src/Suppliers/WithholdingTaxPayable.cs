@@ -51,9 +51,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Suppliers
             // withholding tax payable balance sheet account.
             var withholdingTaxPayableKey = TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(TwoAccountsWebdotNet.Model.BalanceSheetWithholdingTaxPayableAccount));
 
-			// Unlike the payables list, this dereferences Supplier without a null check, so an
-			// entry in this account with no supplier would throw.
-			return from x in new GeneralLedger(FileID) where x.GeneralLedgerAccount.Key.Equals(withholdingTaxPayableKey) && x.Supplier.Key.Equals(Supplier) select x;
+			// Entries in this account with no supplier are skipped.
+			return from x in new GeneralLedger(FileID) where x.GeneralLedgerAccount.Key.Equals(withholdingTaxPayableKey) && x.Supplier != null && x.Supplier.Key.Equals(Supplier) select x;
         }
     }
 }
