@@ -1774,7 +1774,7 @@ table.report tr.underline td, table.report tr.underline th, table.report td.unde
                     }
                 }
 
-                Markdig.MarkdownPipeline pipeline = new MarkdownPipelineBuilder().UseSoftlineBreakAsHardlineBreak().Build();
+                Markdig.MarkdownPipeline pipeline = new MarkdownPipelineBuilder().UseSoftlineBreakAsHardlineBreak().DisableHtml().Build();
                 if (viewData.footers != null)
                 {
                     foreach (string footer in viewData.footers)
