@@ -6,6 +6,7 @@ using System.Net.Mail;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Threading;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Globalization;
 using TwoAccountsWebdotNet.Model;
@@ -21,6 +22,7 @@ namespace ZaldaFen.HttpHandlers
     [ProtoContract]
     sealed class ForgetPassword(): HttpHandler
     {
+        private static readonly SemaphoreSlim CounterLock = new SemaphoreSlim(1, 1);
         public override async Task Get()
         {
             string forgetPasswordForm = $@"
@@ -217,14 +219,23 @@ namespace ZaldaFen.HttpHandlers
                     ? Request.Host.ToString()
                     : Request.Headers["X-Forwarded-Host"].ToString();
                 var counterId = $"{clientIp}_{rules.Endpoint}_{rules.Period}";
-                var counter = await rateLimitStore.GetAsync(counterId);
-                var newCounter = new AspNetCoreRateLimit.RateLimitCounter
+                AspNetCoreRateLimit.RateLimitCounter newCounter;
+                await CounterLock.WaitAsync();
+                try
                 {
-                    Timestamp = DateTime.UtcNow,
-                    Count = counter?.Count + 1 ?? 1
-                };
-                await rateLimitStore.SetAsync(counterId, newCounter,
-                    TimeSpan.FromDays(int.Parse(rules.Period.TrimEnd('d'))));
+                    var counter = await rateLimitStore.GetAsync(counterId);
+                    newCounter = new AspNetCoreRateLimit.RateLimitCounter
+                    {
+                        Timestamp = DateTime.UtcNow,
+                        Count = counter?.Count + 1 ?? 1
+                    };
+                    await rateLimitStore.SetAsync(counterId, newCounter,
+                        TimeSpan.FromDays(int.Parse(rules.Period.TrimEnd('d'))));
+                }
+                finally
+                {
+                    CounterLock.Release();
+                }
                 var remaining = (int)rules.Limit - (int)newCounter.Count;
                 remainingInt = remaining;
                 if ((int)newCounter.Count > (int)rules.Limit)
@@ -277,8 +288,8 @@ namespace ZaldaFen.HttpHandlers
                 var caseVariedStr = password.Select(x =>
                     RandomNumberGenerator.GetInt32(2) == 0 ? char.IsUpper(x) ? x.ToString().ToLower().First() : x.ToString().ToUpper().First() : x);
                 password = new string(caseVariedStr.ToArray());
-                MailMessage message = new MailMessage();
-                SmtpClient smtp = new SmtpClient();
+                using MailMessage message = new MailMessage();
+                using SmtpClient smtp = new SmtpClient();
                 message.From = new MailAddress(administrator.SmtpEmail);
                 message.To.Add(new MailAddress(administrator.Email));
                 message.Subject = "Forget password - Two Accounts web | Cloud Accounting Software";
