@@ -72,8 +72,8 @@ namespace ZaldaFen.HttpHandlers
 
                         try
                         {
-                            var smtpMessage = new MailMessage();
-                            var smtpClient = new SmtpClient();
+                            using var smtpMessage = new MailMessage();
+                            using var smtpClient = new SmtpClient();
                             smtpMessage.From = new MailAddress(administrator.SmtpEmail);
                             smtpMessage.To.Add(new MailAddress(administrator.Email));
                             smtpMessage.Subject = "Forget password - Two Accounts web | Cloud Accounting Software";
