@@ -231,7 +231,7 @@ namespace ZaldaFen.HttpHandlers.Profile
                     {
 
                       using (Td(@class: "userAgent", style: "padding: 10px"))
-                        Write(session.UserAgent);
+                        Write(System.Net.WebUtility.HtmlEncode(session.UserAgent));
                       using (Td(style: "padding: 10px"))
                       {
                         var datetime = TimeZoneInfo.ConvertTime(session.Timestamp, TimeZoneInfo.Local);
@@ -299,22 +299,22 @@ namespace ZaldaFen.HttpHandlers.Profile
         Response.Redirect(ToUrl());
         return;
       }
-      if (user.Key == Users.Users.Administrator)
+      if (user != null && user.Key == Users.Users.Administrator)
       {
-        var result = Regex.IsMatch(formData.Email, @"^([\w-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$");
+        var result = string.IsNullOrWhiteSpace(formData.Email) || Regex.IsMatch(formData.Email, @"^([\w-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$");
         if (!result)
         {
           user.Email = "";
-          Response.WriteAsync("<script> alert('Invalid Email Address!'); window.location.href = '/change-password-form'; </script>");
-          Response.CompleteAsync();
+          await Response.WriteAsync("<script> alert('Invalid Email Address!'); window.location.href = '/change-password-form'; </script>");
+          await Response.CompleteAsync();
           return;
         }
-        var result2 = Regex.IsMatch(formData.SmtpEmail, @"^([\w-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$");
+        var result2 = string.IsNullOrWhiteSpace(formData.SmtpEmail) || Regex.IsMatch(formData.SmtpEmail, @"^([\w-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$");
         if (!result2)
         {
           user.SmtpEmail = "";
-          Response.WriteAsync("<script> alert('Invalid Smtp Email Address!'); window.location.href = '/change-password-form'; </script>");
-          Response.CompleteAsync();
+          await Response.WriteAsync("<script> alert('Invalid Smtp Email Address!'); window.location.href = '/change-password-form'; </script>");
+          await Response.CompleteAsync();
           return;
         }
         if (result && !string.IsNullOrWhiteSpace(formData.Email))
