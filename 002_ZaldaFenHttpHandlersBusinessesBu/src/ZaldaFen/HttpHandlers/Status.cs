@@ -91,7 +91,7 @@ internal sealed class Status : HttpHandler
             float maxClockSpeed = 0;
             var coreSpeeds = new List<float>();
 
-            var process = new Process
+            using var process = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {
@@ -179,7 +179,7 @@ internal sealed class Status : HttpHandler
         {
             var memoryInfo = new Dictionary<string, object>();
 
-            var process = new Process
+            using var process = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {
@@ -233,7 +233,7 @@ internal sealed class Status : HttpHandler
         {
             var cpuInfo = new Dictionary<string, object>();
 
-            var process = new Process
+            using var process = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {
@@ -271,7 +271,7 @@ internal sealed class Status : HttpHandler
         {
             var memoryInfo = new Dictionary<string, object>();
 
-            var process = new Process
+            using var process = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {
@@ -312,7 +312,7 @@ internal sealed class Status : HttpHandler
         {
             var cpuInfo = new Dictionary<string, object>();
 
-            var process = new Process
+            using var process = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {
@@ -363,7 +363,7 @@ internal sealed class Status : HttpHandler
         {
             var memoryInfo = new Dictionary<string, object>();
 
-            var process = new Process
+            using var process = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {
@@ -436,7 +436,7 @@ internal sealed class Status : HttpHandler
         Response.ContentType = "text/html";
         var sb = new StringBuilder();
 
-        var process = Process.GetCurrentProcess();
+        using var process = Process.GetCurrentProcess();
         // Refresh drops cached values so the memory figures below are read fresh for this request.
         process.Refresh();
 
@@ -468,16 +468,16 @@ internal sealed class Status : HttpHandler
         sb.AppendLine($"StartTime                  : {(DateTime.UtcNow - process.StartTime.ToUniversalTime()).TotalHours} hours ago");
         sb.AppendLine($"IdleTime                   : {(DateTime.UtcNow - Program.LastEvent).TotalSeconds} seconds");
 
-        // The RAM and CPU lookups index the inner dictionary directly, so they rely on every key
-        // having been filled by the platform reader; a key left unset throws KeyNotFoundException.
-        sb.AppendLine($"<hr><strong>RAM Information </strong><br><hr>Total Memory               : {(systemInfo.TryGetValue("RAM", out var ram1) && ram1 is Dictionary<string, object> ram1Dict ? ram1Dict["Total"] : null)}");
-        sb.AppendLine($"Available Memory           : {(systemInfo.TryGetValue("RAM", out var ram2) && ram2 is Dictionary<string, object> ram2Dict ? ram2Dict["Available"] : null)}");
-        sb.AppendLine($"Used Memory                : {(systemInfo.TryGetValue("RAM", out var ram3) && ram3 is Dictionary<string, object> ram3Dict ? ram3Dict["Used"] : null)}");
+        // The RAM and CPU lookups read the inner dictionary by key; a key left unset by the
+        // platform reader renders as blank.
+        sb.AppendLine($"<hr><strong>RAM Information </strong><br><hr>Total Memory               : {(systemInfo.TryGetValue("RAM", out var ram1) && ram1 is Dictionary<string, object> ram1Dict ? ram1Dict.GetValueOrDefault("Total") : null)}");
+        sb.AppendLine($"Available Memory           : {(systemInfo.TryGetValue("RAM", out var ram2) && ram2 is Dictionary<string, object> ram2Dict ? ram2Dict.GetValueOrDefault("Available") : null)}");
+        sb.AppendLine($"Used Memory                : {(systemInfo.TryGetValue("RAM", out var ram3) && ram3 is Dictionary<string, object> ram3Dict ? ram3Dict.GetValueOrDefault("Used") : null)}");
 
-        sb.AppendLine($"<hr><strong>CPU Information </strong><br><hr>CPU Manufacturer           : {(systemInfo.TryGetValue("CPU", out var cpu1) && cpu1 is Dictionary<string, object> cpu1Dict ? cpu1Dict["Manufacturer"] : null)}");
-        sb.AppendLine($"CPU Name                   : {(systemInfo.TryGetValue("CPU", out var cpu2) && cpu2 is Dictionary<string, object> cpu2Dict ? cpu2Dict["Name"] : null)}");
-        sb.AppendLine($"CPU Cores                  : {(systemInfo.TryGetValue("CPU", out var cpu3) && cpu3 is Dictionary<string, object> cpu3Dict ? cpu3Dict["Cores"] : null)}");
-        sb.AppendLine($"CPU Clock Speed            : {(systemInfo.TryGetValue("CPU", out var cpu4) && cpu4 is Dictionary<string, object> cpu4Dict ? cpu4Dict["ClockSpeed"] : null)}<hr>");
+        sb.AppendLine($"<hr><strong>CPU Information </strong><br><hr>CPU Manufacturer           : {(systemInfo.TryGetValue("CPU", out var cpu1) && cpu1 is Dictionary<string, object> cpu1Dict ? cpu1Dict.GetValueOrDefault("Manufacturer") : null)}");
+        sb.AppendLine($"CPU Name                   : {(systemInfo.TryGetValue("CPU", out var cpu2) && cpu2 is Dictionary<string, object> cpu2Dict ? cpu2Dict.GetValueOrDefault("Name") : null)}");
+        sb.AppendLine($"CPU Cores                  : {(systemInfo.TryGetValue("CPU", out var cpu3) && cpu3 is Dictionary<string, object> cpu3Dict ? cpu3Dict.GetValueOrDefault("Cores") : null)}");
+        sb.AppendLine($"CPU Clock Speed            : {(systemInfo.TryGetValue("CPU", out var cpu4) && cpu4 is Dictionary<string, object> cpu4Dict ? cpu4Dict.GetValueOrDefault("ClockSpeed") : null)}<hr>");
 
         Write("<title>Memory & CPU Stat | Two Accounts web</title>" +
             $"<h1 style=\" background: #f0f8ff; padding: 18px; font-weight: bolder; border-radius: 10px; \">Two Accounts Web {typeof(Program).Assembly.GetName().Version!}</h1>" +
