@@ -82,7 +82,7 @@ namespace ZaldaFen
 
                         if (exception != null)
                         {
-                            await context.Response.WriteAsync("<pre style=\" padding: 18px; overflow: auto; font-size: 85 %; line-height: 1.45; color: black; background-color: #dddddd; border-radius: 10px; \">" + exception.ToString() + "</pre>");
+                            await context.Response.WriteAsync("<pre style=\" padding: 18px; overflow: auto; font-size: 85 %; line-height: 1.45; color: black; background-color: #dddddd; border-radius: 10px; \">" + System.Net.WebUtility.HtmlEncode(exception.Message) + "</pre>");
                             await context.Response.WriteAsync("<hr />");
 
                             if (!WorkingSet64.SetIfLow()) 
@@ -113,6 +113,7 @@ namespace ZaldaFen
                     context.Response.ContentType = "text/html";
                     await context.Response.Body.WriteAsync(responseBytes, 0, responseBytes.Length);
                     await context.Response.CompleteAsync();
+                    return;
                 }
 
                 if (path.Equals("pathindex".ToLowerInvariant()))
@@ -122,31 +123,37 @@ namespace ZaldaFen
                     context.Response.ContentType = "text/html";
                     await context.Response.Body.WriteAsync(responseBytes, 0, responseBytes.Length);
                     await context.Response.CompleteAsync();
+                    return;
                 }
                 if (path.Equals("api2".ToLowerInvariant()))
                 {
                     context.Response.StatusCode = StatusCodes.Status404NotFound;
                     await context.Response.CompleteAsync();
+                    return;
                 }
                 if (path.Equals("meta".ToLowerInvariant()))
                 {
                     context.Response.StatusCode = StatusCodes.Status404NotFound;
                     await context.Response.CompleteAsync();
+                    return;
                 }
                 if (path.Equals("purge".ToLowerInvariant()))
                 {
                     context.Response.StatusCode = StatusCodes.Status404NotFound;
                     await context.Response.CompleteAsync();
+                    return;
                 }
                 if (path.Equals("purge-success".ToLowerInvariant()))
                 {
                     context.Response.StatusCode = StatusCodes.Status404NotFound;
                     await context.Response.CompleteAsync();
+                    return;
                 }
                 if (path.Equals("purge-download".ToLowerInvariant()))
                 {
                     context.Response.StatusCode = StatusCodes.Status404NotFound;
                     await context.Response.CompleteAsync();
+                    return;
                 }
                 if (path.Equals("Status".ToLowerInvariant()))
                 {
@@ -189,7 +196,7 @@ namespace ZaldaFen
                         }
                         else
                         {
-                            handler = string.IsNullOrWhiteSpace(context.Request.QueryString.Value) || context.Request.QueryString.Value.Split("&Array=")[1].Split('&')[0].Contains('=') ? (HttpFramework.HttpHandler)Activator.CreateInstance(handlerType) : (HttpFramework.HttpHandler)HttpFramework.Serialization.Deserialize2(handlerType, context.Request.QueryString.Value.Split("&Array=")[1].Split('&')[0]);
+                            handler = string.IsNullOrWhiteSpace(context.Request.QueryString.Value) || !context.Request.QueryString.Value.Contains("&Array=") || context.Request.QueryString.Value.Split("&Array=")[1].Split('&')[0].Contains('=') ? (HttpFramework.HttpHandler)Activator.CreateInstance(handlerType) : (HttpFramework.HttpHandler)HttpFramework.Serialization.Deserialize2(handlerType, context.Request.QueryString.Value.Split("&Array=")[1].Split('&')[0]);
                         }
                         handler.Request = context.Request;
                         handler.Response = context.Response;
