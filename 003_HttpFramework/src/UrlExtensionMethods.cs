@@ -27,7 +27,9 @@ namespace HttpFramework
                                             {
                                                 var count = 0;
                                                 return string.Join("&", jp.Value.ToList()
-                                                                        .Select(p => GetQueryString(JsonConvert.DeserializeObject(p.ToString()), jp.Name + HttpUtility.UrlEncode("[") + count++ + HttpUtility.UrlEncode("]"))));
+                                                                        .Select(p => p.Type == Newtonsoft.Json.Linq.JTokenType.Object
+                                                                            ? GetQueryString(JsonConvert.DeserializeObject(p.ToString()), jp.Name + HttpUtility.UrlEncode("[") + count++ + HttpUtility.UrlEncode("]"))
+                                                                            : jp.Name + HttpUtility.UrlEncode("[") + count++ + HttpUtility.UrlEncode("]") + "=" + HttpUtility.UrlEncode(p.ToString())));
                                             }
 
                                             return $"{(prefix.Length > 0 ? prefix + HttpUtility.UrlEncode("[") + jp.Name + HttpUtility.UrlEncode("]") : jp.Name)}={HttpUtility.UrlEncode(jp.Value.ToString())}";
