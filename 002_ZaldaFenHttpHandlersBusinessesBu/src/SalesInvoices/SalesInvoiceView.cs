@@ -52,7 +52,7 @@ internal sealed class SalesInvoiceView : View<SalesInvoice>
             viewData.custom_fields.AddRange(GetCustomFields2(typeof(Customer), customer.CustomFields2));
         }
         if (o.TotalAmountInWords && viewData.table.totals.LastOrDefault(x => x.label == Strings.Total)?.number is decimal total)
-            viewData.custom_fields.Add(new ViewData.CustomField { label = Strings.TotalAmountInWords, text = InWords(total) });
+            viewData.custom_fields.Add(new ViewData.CustomField { label = Strings.TotalAmountInWords, text = InWords(total, database.SingleOrDefault<Customer>(o.Customer)?.Currency) });
         return viewData;
     }
 
@@ -61,9 +61,9 @@ internal sealed class SalesInvoiceView : View<SalesInvoice>
     /// language, in the Indian way with paise for rupees, else the whole part in words of the
     /// language and the rest as a fraction ("… and 50/100 only").
     /// </summary>
-    string InWords(decimal total)
+    string InWords(decimal total, Guid? currencyKey)
     {
-        var currency = Currencies.GetCurrencyProvider(FileID).Get(null);
+        var currency = Currencies.GetCurrencyProvider(FileID).Get(currencyKey);
         if (currency.GetPrefix() == "৳" || currency.GetCode() == "BDT" || Languages.GetLanguage() == "bn")
             return total.spell_out_bengali(currency.GetDecimalPlaces(), true);
         if (currency.GetPrefix() == "₹" || currency.GetCode() == "INR")
