@@ -92,7 +92,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.SalesOrders
                         var s = string.Empty;
 
                         var p = Query.Currencies.GetCurrencyProvider(FileID);
-                        var currency = p.Get(null);
+                        var currency = p.Get(c.Currency);
 
                         // A Bengali UI language also selects the Bengali speller, even when the
                         // currency is not taka.
