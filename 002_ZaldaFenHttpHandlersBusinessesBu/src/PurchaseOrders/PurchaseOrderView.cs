@@ -80,7 +80,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.PurchaseOrders
                 {
                     string amount = string.Empty;
                     CurrencyProvider currencyProvider = Currencies.GetCurrencyProvider(FileID);
-                    Currency currency = currencyProvider.Get(null);
+                    Currency currency = currencyProvider.Get(supplier.Currency);
                     // Bengali wording applies when the currency prefix or code is taka or the UI
                     // language is bn.
                     if (currency.GetPrefix() == "৳" || currency.GetCode() == "BDT" || Languages.GetLanguage() == "bn")
