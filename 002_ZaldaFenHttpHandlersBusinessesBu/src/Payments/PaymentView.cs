@@ -129,7 +129,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Payments
 				{
 					var total = "";
 					CurrencyProvider currencyProvider = Currencies.GetCurrencyProvider(FileID);
-					Currency currencyRow = currencyProvider.Get();
+					Currency currencyRow = currencyProvider.Get(ApplicationData.Get(FileID).SingleOrDefault<BankOrCashAccount>(o.PaidFrom)?.Currency);
 
 					// The taka symbol, the BDT code or the bn language all select the Bengali
 					// form, and this is checked before rupees.
