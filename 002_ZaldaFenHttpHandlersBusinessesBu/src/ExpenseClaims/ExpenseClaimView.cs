@@ -64,7 +64,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.ExpenseClaims
                 {
                     string totalAmountInWords = string.Empty;
                     var currencyProvider = Currencies.GetCurrencyProvider(FileID);
-                    var currency = currencyProvider.Get(default);
+                    var currency = currencyProvider.Get(o.Currency);
                     // This test runs before the rupee test, so BDT, the taka sign or Bengali as
                     // the UI language always uses Bengali wording.
                     if (currency.GetPrefix() == "৳" || currency.GetCode() == "BDT" || Languages.GetLanguage() == "bn")
