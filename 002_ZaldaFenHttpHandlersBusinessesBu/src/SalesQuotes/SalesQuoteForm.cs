@@ -110,7 +110,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.SalesQuotes
             // Prices on purchase-side, debit note and transfer documents are not sales prices.
             // Such lines get the item's default sales price and lose any discount.
             if (source is PurchaseQuote || source is PurchaseOrder || source is PurchaseInvoice ||
-                source is DebitNote || source is InventoryTransfer)
+                source is DebitNote || source is GoodsReceipt || source is InventoryTransfer)
                 if (form.Lines != null)
                 {
                     // Only items with a non-zero default sales price are entered. Without a
