@@ -7,6 +7,7 @@ using ZaldaFen.HttpHandlers.Businesses;
 using ZaldaFen.HttpHandlers.Businesses.Business;
 using ZaldaFen.HttpHandlers.Businesses.Business.DebitNotes;
 using ZaldaFen.HttpHandlers.Businesses.Business.GoodsReceipts;
+using ZaldaFen.HttpHandlers.Businesses.Business.JournalEntries;
 using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices;
 using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseOrders;
 using ZaldaFen.HttpHandlers.Businesses.Business.PurchaseQuotes;
@@ -174,6 +175,8 @@ public class PurchasesTests(Server server)
         var business = await NewBusiness();
         var supplier = await NewSupplier(business, "Paper Co");
         await NewInvoice(business, supplier, "INV-1", ",\"WithholdingTax\":true,\"WithholdingTaxType\":\"Percentage\",\"WithholdingTaxPercentage\":5");
+        // A journal entry on the account that names no supplier is none of the supplier's.
+        await Save(new JournalEntryForm { FileID = business }, $"{{\"Date\":\"2026-01-15\",\"Lines\":[{{\"Account\":\"{TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(BalanceSheetWithholdingTaxPayableAccount))}\",\"Credit\":3}},{{\"Account\":\"{expenses.Key}\",\"Debit\":3}}]}}");
         var suppliers = await server.Client.GetStringAsync(new Suppliers { FileID = business }.ToUrl());
         Assert.Contains(">133<", suppliers);
         var withheld = await server.Client.GetStringAsync(Links(suppliers).Single(x => Path(x) == "/withholding-tax-payable"));
