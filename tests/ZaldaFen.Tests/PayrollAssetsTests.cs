@@ -98,6 +98,8 @@ public class PayrollAssetsTests(Server server)
         var form = System.Net.WebUtility.HtmlDecode(Regex.Match(page, "href=\"(/payment-form[^\"]*)\"").Groups[1].Value);
         Assert.Contains(AccountKeys.EmployeeClearingAccount.ToString(), await server.Client.GetStringAsync(form));
         await Pay(business, bank, "2026-02-05", AccountKeys.EmployeeClearingAccount, 400, $",\"Employee\":\"{employee.Key}\"");
+        // A receipt on the clearing account that names no employee is owed to no one.
+        await Receive(business, bank, "2026-02-06", AccountKeys.EmployeeClearingAccount, 50);
         Assert.Contains(">600<", await Row(toPay, "Ann Lee"));
     }
 
