@@ -162,6 +162,11 @@ public class InventoryItemsTests(Server server)
         var toDeliver = await Get(new InventoryItemQtyToDeliver { FileID = b.Id, InventoryItem = b.Item.Key });
         Assert.Contains("Sales Order W-1 - Widget Carla 5 2 3", Text(toDeliver));
         Assert.Contains("DN-1", await Follow(toDeliver, "/inventory-item-qty-to-deliver-transactions"));
+        // Another order's delivery note is not one of this order's.
+        await Save(new SalesOrderForm { FileID = b.Id }, $"{{\"Customer\":\"{b.Customer.Key}\",\"Date\":\"2026-02-04\",\"Reference\":\"SO-2\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":1,\"SalesUnitPrice\":50}}]}}");
+        var so2 = ApplicationData.Get(b.Id).OfType<SalesOrder>().Single(x => x.Reference == "SO-2");
+        await Save(new DeliveryNoteForm { FileID = b.Id }, $"{{\"Customer\":\"{b.Customer.Key}\",\"SalesOrder\":\"{so2.Key}\",\"DeliveryDate\":\"2026-02-05\",\"Reference\":\"DN-2\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":1}}]}}");
+        Assert.DoesNotContain("DN-2", await Get(new InventoryItemQtyToDeliverTransactions { FileID = b.Id, InventoryItem = b.Item.Key, SalesOrder = so.Key }));
     }
 
     [Fact]
