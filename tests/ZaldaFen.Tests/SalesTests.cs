@@ -163,6 +163,21 @@ public class SalesTests(Server server)
         AssertPrintsTotals(await server.Client.GetStringAsync(Links(invoices).Single(x => Path(x) == "/sales-invoice-view")));
     }
 
+    [Fact]
+    public async Task TheTotalOfAQuoteAndAnInvoiceForACustomerInAForeignCurrencyIsSpelledInThatCurrency()
+    {
+        var business = await NewBusiness();
+        var rupee = new ForeignCurrency { Key = Guid.NewGuid(), Code = "INR", Name = "Rupee" };
+        ApplicationData.Process(business, rupee);
+        await Save(new CustomerForm { FileID = business }, $"{{\"Name\":\"Delhi Ltd\",\"Currency\":\"{rupee.Key}\"}}");
+        var customer = ApplicationData.Get(business).OfType<Customer>().Single();
+        await Save(new SalesQuoteForm { FileID = business }, $"{{\"Customer\":\"{customer.Key}\",\"IssueDate\":\"2026-01-05\",\"TotalAmountInWords\":true,\"Lines\":[{{\"Account\":\"{sales.Key}\",\"SalesUnitPrice\":140}}]}}");
+        var quote = ApplicationData.Get(business).OfType<SalesQuote>().Single();
+        Assert.Contains("One Hundred Forty Rupees Only", await server.Client.GetStringAsync(new SalesQuoteView { FileID = business, Key = quote.Key }.ToUrl()));
+        var invoice = await NewInvoice(business, customer, "INV-1");
+        Assert.Contains("One Hundred Forty Rupees Only", await server.Client.GetStringAsync(new SalesInvoiceView { FileID = business, Key = invoice.Key }.ToUrl()));
+    }
+
     /// <summary>A new document starts dated today, so one saved untouched is not dated 0001-01-01.</summary>
     [Fact]
     public async Task ANewDocumentStartsDatedToday()
