@@ -102,7 +102,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.SupplierStatementsTr
 			// Entries are taken up to the end date only, so the balance is the closing balance at
 			// "to", including earlier entries.
 			return new GeneralLedger(FileID)
-				.Where(x => x.Date <= to && x.GeneralLedgerAccount.IsAccountsPayable)
+				.Where(x => x.Date <= to && x.GeneralLedgerAccount.IsAccountsPayable && x.Supplier != null)
 				.GroupBy(x => x.Supplier)
 				.Where(x => x.Any(y => y.Date >= from))
 				.OrderBy(x => x.Key.NameWithCode)
