@@ -27,10 +27,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStateme
         {
             bool accountingMethod = ApplicationData.Get(FileID).OfType<SalesInvoice>().Any() || ApplicationData.Get(FileID).OfType<PurchaseInvoice>().Any();
 
-            // The list is sorted by the first period's FromDate, while the From and To columns
-            // show the earliest and latest dates across all periods. Reports with null Periods
-            // sort as null and show empty dates.
-            return ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.ProfitAndLossStatement>().OrderBy(x => x.Periods?[0].FromDate).Select(x => new Row()
+            // The list is sorted by the earliest FromDate, which the From column shows, as the To
+            // column the latest ToDate. Reports with null Periods sort as null and show empty dates.
+            return ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.ProfitAndLossStatement>().OrderBy(x => x.Periods?.Min(p => p.FromDate)).Select(x => new Row()
             {
                 Edit = new ProfitAndLossStatementForm() { FileID = FileID, Key = x.Key },
                 View = new ProfitAndLossStatementView() { FileID = FileID, Key = x.Key },
