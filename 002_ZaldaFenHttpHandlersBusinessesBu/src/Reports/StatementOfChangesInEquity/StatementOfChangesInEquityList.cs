@@ -23,10 +23,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.StatementOfChangesIn
 
 		protected override System.Collections.Generic.IEnumerable<Row> GetRows()
 		{
-			// Sorting uses the first period's start, while the From column shows the earliest
-			// start across all periods; these differ when periods are not stored in order. An
+			// Sorting uses the earliest start across all periods, which the From column shows. An
 			// empty Periods list throws here.
-			return TwoAccountsWebdotNet.ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.StatementOfChangesInEquity>().OrderBy(x => x.Periods[0].FromDate).Select(x =>
+			return TwoAccountsWebdotNet.ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.StatementOfChangesInEquity>().OrderBy(x => x.Periods.Min(p => p.FromDate)).Select(x =>
 			{
 				var row = new Row();
 				row.Edit = new StatementOfChangesInEquityForm { FileID = FileID, Key = x.Key };
