@@ -51,9 +51,9 @@ internal sealed class CashFlowStatementList : Table
 
 	protected override IEnumerable<Row> GetRows()
 	{
-		// Orders by the first period's start, which may differ from the earliest start shown in
-		// the From column; statements with no periods sort as null.
-		return ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.CashFlowStatement>().OrderBy(x => x.Periods?[0].FromDate).Select(x => new Row
+		// Orders by the earliest start, which the From column shows; statements with no periods
+		// sort as null.
+		return ApplicationData.Get(FileID).OfType<TwoAccountsWebdotNet.Model.CashFlowStatement>().OrderBy(x => x.Periods?.Min(p => p.FromDate)).Select(x => new Row
 		{
 			Edit = new CashFlowStatementForm
 			{
