@@ -49,13 +49,13 @@ sealed class ReceiptsAndPaymentsSummaryList : Table
     };
 
     /// <summary>
-    /// Sorted by the first period's start date. Summaries with null Periods sort first, because
+    /// Sorted by the earliest period start date. Summaries with null Periods sort first, because
     /// null orders before any date.
     /// </summary>
     protected override IEnumerable<Row> GetRows()
     => ApplicationData.Get(FileID)
         .OfType<TwoAccountsWebdotNet.Model.ReceiptsAndPaymentsSummary>()
-        .OrderBy(x => x.Periods is { } p ? p[0].FromDate : (DateTime?)null)
+        .OrderBy(x => x.Periods is { } p ? p.Min(y => y.FromDate) : (DateTime?)null)
         .Select(x => new Row
         {
             Edit = new ReceiptsAndPaymentsSummaryForm
