@@ -36,7 +36,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.ProfitAndLossStateme
             {
                     new Column("from") { Name = Strings.FromDate, Type = typeof(DateTime) },
                     new Column("to") { Name = Strings.ToDate, Type = typeof(DateTime) },
-                    new Column("accountingMethod") { Name = Strings.AccountingMethod, Type = typeof(int), IsOptional = true },
+                    new Column("accountingMethod") { Name = Strings.AccountingMethod, Type = typeof(string), IsOptional = true },
                     new Column("division") { Name = Strings.Division, IsOptional = true },
                     new Column("title") { Name = Strings.Title },
                 };
