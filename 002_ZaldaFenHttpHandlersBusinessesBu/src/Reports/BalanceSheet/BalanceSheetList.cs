@@ -21,7 +21,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.BalanceSheet
 			var result = new Table.Column[]
 			{
 				new Column("date") { Name = Strings.Date, Type = typeof(DateTime) },
-				new Column("accountingMethod") { Name = Strings.AccountingMethod, Type = typeof(int), IsOptional = true },
+				new Column("accountingMethod") { Name = Strings.AccountingMethod, Type = typeof(string), IsOptional = true },
 				new Column("description") { Name = Strings.Description, Type = typeof(string) },
 			};
 
