@@ -17,7 +17,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TaxAudit
         {
             new Column("from") { Name = Strings.FromDate, Type = typeof(DateTime) },
             new Column("to") { Name = Strings.ToDate, Type = typeof(DateTime) },
-            new Column("accountingMethod") { Name = Strings.AccountingMethod, Type = typeof(int), IsOptional = true },
+            new Column("accountingMethod") { Name = Strings.AccountingMethod, Type = typeof(string), IsOptional = true },
 			new Column("description") { Name = Strings.Description, Type = typeof(string) }
         };
 
