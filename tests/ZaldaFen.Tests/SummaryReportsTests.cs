@@ -230,6 +230,17 @@ public class SummaryReportsTests(Server server)
             Assert.Contains(amount, page.Replace(",", ""));
     }
 
+    // A journal entry of 40 from accounts payable to accounts receivable names no customer or
+    // supplier: both lists still show Acme and Mill.
+    [Fact]
+    public async Task StatementsOfTransactionsListWithALineOfNoCustomerOrSupplier()
+    {
+        var books = await NewBooks();
+        ApplicationData.Process(books.Business, new JournalEntry { Key = Guid.NewGuid(), Date = new(2026, 2, 12), Lines = [new() { Account = AccountKeys.AccountsReceivable, Debit = 40 }, new() { Account = AccountKeys.AccountsPayable, Credit = 40 }] });
+        Assert.Contains("Acme", await Report(books.Business, "CustomerStatementsTransactions", Strings.SetPeriod, "{\"FromDate\":\"2026-02-01\",\"ToDate\":\"2026-02-28\"}"));
+        Assert.Contains("Mill", await Report(books.Business, "SupplierStatementsTransactions", Strings.SetPeriod, "{\"FromDate\":\"2026-02-01\",\"ToDate\":\"2026-02-28\"}"));
+    }
+
     [Fact]
     public async Task CustomerStatementOfUnpaidInvoicesAgesWhatIsLeftOfEachInvoice()
     {
