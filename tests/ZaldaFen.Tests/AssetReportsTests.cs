@@ -137,6 +137,26 @@ public class AssetReportsTests(Server server)
         Assert.Contains($"\\\"FixedAsset\\\":\\\"{machine.Key}\\\",\\\"Amount\\\":300.0", form);
     }
 
+    // Over the first half of 2026 the lathe, bought in 2022, is in the last of its 5 years: the
+    // straight line on its 1,080 left is 540 for the half year (more than 216 declining). The
+    // machine, disposed of on 31 March, depreciates 9,000 / 5 years for a quarter: 450.
+    [Fact]
+    public async Task DepreciationCalculationWorksheetProratesAPartYearAndStopsAtTheDisposal()
+    {
+        var (business, bank) = await NewBusiness();
+        await Save(new FixedAssetForm { FileID = business }, "{\"Name\":\"Lathe\",\"DepreciationMethod\":\"DoubleDeclining\",\"UsefulLifeYears\":5}");
+        await Pay(business, bank, "2022-01-01", AccountKeys.FixedAssets, 10000, $",\"FixedAsset\":\"{Single<FixedAsset>(business).Key}\"");
+        var machine = "{\"Name\":\"Machine\",\"DepreciationMethod\":\"StraightLine\",\"UsefulLifeYears\":5,\"SalvageValue\":1000";
+        await Save(new FixedAssetForm { FileID = business }, machine + "}");
+        var key = ApplicationData.Get(business).OfType<FixedAsset>().Single(x => x.Name == "Machine").Key;
+        await Pay(business, bank, "2026-01-01", AccountKeys.FixedAssets, 10000, $",\"FixedAsset\":\"{key}\"");
+        await Save(new FixedAssetForm { FileID = business, Key = key }, machine + ",\"DisposedFixedAsset\":true,\"DisposalDate\":\"2026-03-31\"}");
+
+        var page = await Report<DepreciationCalculationWorksheet>(business, "DepreciationCalculationWorksheet", new DepreciationCalculationWorksheetForm(), "{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-06-30\"}", key => new DepreciationCalculationWorksheetView { Key = key });
+        Assert.Equal(["DoubleDeclining", "540.00", "-", "540.00"], Row(page, "Lathe"));
+        Assert.Equal(["StraightLine", "450.00", "-", "450.00"], Row(page, "Machine"));
+    }
+
     // Sold for 500 in 2026 and disposed of: the sale and the disposal's own lines take cost and
     // amortization to nothing, each counted once.
     [Fact]
@@ -224,6 +244,22 @@ public class AssetReportsTests(Server server)
         var (business, _) = await Shares();
         var page = await Report<InvestmentSummary>(business, "Investments.InvestmentSummary", new InvestmentSummaryForm(), "{\"Date\":\"2026-12-31\"}", key => new InvestmentSummaryView { Key = key });
         Assert.Equal(["6", "100.00", "600.00", "150.00", "900.00", "300.00"], Row(page, "Shares"));
+    }
+
+    // June's price of 120 is entered before December's 150: both reports value the 10 shares at the latest.
+    [Fact]
+    public async Task InvestmentReportsTakeTheLatestPrice()
+    {
+        var (business, bank) = await NewBusiness();
+        await Save(new InvestmentForm { FileID = business }, "{\"Name\":\"Shares\"}");
+        var shares = Single<Investment>(business);
+        await Pay(business, bank, "2026-01-05", AccountKeys.Investments, 1000, $",\"Investment\":\"{shares.Key}\",\"Qty\":10");
+        foreach (var (date, price) in new[] { ("2026-06-30", 120), ("2026-12-31", 150) })
+            await Save(new InvestmentMarketPriceForm { FileID = business }, $"{{\"Date\":\"{date}\",\"Investment\":\"{shares.Key}\",\"MarketPrice\":{price}}}");
+        var summary = await Report<InvestmentSummary>(business, "Investments.InvestmentSummary", new InvestmentSummaryForm(), "{\"Date\":\"2026-12-31\"}", key => new InvestmentSummaryView { Key = key });
+        var worksheet = await Report<InvestmentRevaluationWorksheet>(business, "Investments.InvestmentRevaluationWorksheet", new InvestmentRevaluationWorksheetForm(), "{\"Date\":\"2026-12-31\"}", key => new InvestmentRevaluationWorksheetView { Key = key });
+        Assert.Equal(["10", "100.00", "1,000.00", "150.00", "1,500.00", "500.00"], Row(summary, "Shares"));
+        Assert.Equal(["1,000.00", "10", "150.00", "1,500.00", "500.00"], Row(worksheet, "Shares"));
     }
 
     [Fact]
