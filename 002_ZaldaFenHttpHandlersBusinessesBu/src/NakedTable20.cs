@@ -132,7 +132,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                     }
                 }
                 // Same as above, for sibling types that derive from NakedObjectsWithBanners.
-                foreach (var useCase in GetType().Assembly.GetTypes().Where(x => GetType().Namespace == x.Namespace && x.IsSubclassOf(typeof(NakedObjectsWithBanners))))
+                foreach (var useCase in GetType().Assembly.GetTypes().Where(x => GetType().Namespace == x.Namespace && x.IsSubclassOf(typeof(NakedObjectsWithBanners)) && !x.IsAbstract && !x.ContainsGenericParameters))
                 {
                     var instance = (NakedObjectsWithBanners)Activator.CreateInstance(useCase);
                     instance.FileID = FileID;
