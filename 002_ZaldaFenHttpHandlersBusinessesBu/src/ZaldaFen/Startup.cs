@@ -161,7 +161,7 @@ namespace ZaldaFen
 
                     System.Text.StringBuilder builder_ = new System.Text.StringBuilder();
 
-                        var process = Process.GetCurrentProcess();
+                        using var process = Process.GetCurrentProcess();
                         process.Refresh();
 
                         builder_.AppendLine($"WorkingSet64*              : {WorkingSet64.Get().ToString("#,#")}");
