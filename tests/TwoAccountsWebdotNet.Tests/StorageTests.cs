@@ -94,6 +94,19 @@ public class StorageTests
     }
 
     [Fact]
+    public void AJournalEntryFromBeforeStep144KeepsTheInventoryItemOfItsOldLines()
+    {
+        var key = Guid.NewGuid();
+        var item = Guid.NewGuid();
+        ApplicationData.Process(Business, new JournalEntry { Key = key, Obsolete_Lines = [new() { Obsolete_InventoryItem = item }] });
+        SetVersion(Business, 143);
+        ApplicationData.Refresh();
+
+        // Upgrade144 copies the item to Item, which Upgrade148 moves on to Obsolete_Item.
+        Assert.Equal(item, ApplicationData.Get(Business).Single<JournalEntry>(key).Obsolete_Lines.Single().Obsolete_Item);
+    }
+
+    [Fact]
     public void UndoRestoresWhatACommitChanged()
     {
         var key = Guid.NewGuid();
