@@ -25,6 +25,10 @@ public class StartTests(Server server)
     }
 
     [Fact]
+    public async Task AHandlerAnswersAQueryWithoutItsPayload() =>
+        Assert.Equal(System.Net.HttpStatusCode.OK, (await server.Client.GetAsync("/headers?x=1")).StatusCode);
+
+    [Fact]
     public void AHandlersFieldsSurviveItsUrl()
     {
         var url = new ForgetPassword { Name = "a&b=c", Count = 7 }.ToUrl();
