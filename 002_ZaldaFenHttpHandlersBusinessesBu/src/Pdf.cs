@@ -161,7 +161,7 @@ sealed class Pdf : BusinessHandler
         if (htmlDoc.DocumentNode.SelectSingleNode("//*[@href]") != null)
             foreach (var node in htmlDoc.DocumentNode.SelectNodes("//*[@href]"))
             {
-                if (node.Name == "link" && node.GetAttributeValue("id", "") == "pdfLink")
+                if (node.Name == "link" && node.GetAttributeValue("id", "") == "pdfLinkHtml")
                     node.SetAttributeValue("href", Scheme + "://" + Host + "/resources/fontawesome6/css/font.css");
             }
         htmlDoc.Save(htmlTxtPath);
