@@ -28,6 +28,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 			}
 
 		    Task<BackupResult> taskResult;
+		    lock (BackupTasks)
 		    if(!BackupTasks.TryGetValue(Task, out taskResult))
 		    {
 				Response.Redirect(new Backup { FileID = FileID }.ToUrl());
