@@ -80,6 +80,16 @@ public class UsersTests(Server server)
     }
 
     [Fact]
+    public async Task TheAdministratorChangesThePasswordWithTheEmailFieldsLeftEmpty()
+    {
+        var form = AdministratorForm("no-Email1", email: "");
+        form["SmtpEmail"] = "";
+        var response = await Send(HttpMethod.Post, new ChangePasswordForm().ToUrl(), form);
+        Assert.Equal("/businesses", response.Headers.Location?.ToString().Split('?')[0]);
+        Assert.True(BCrypt.Net.BCrypt.Verify("no-Email1", File.ReadAllText(passwordFile)));
+    }
+
+    [Fact]
     public async Task ForgottenPasswordIsMailedThroughTheAdministratorsSmtpServer()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
