@@ -168,7 +168,8 @@ public class DocumentsOutTests(Server server)
         readonly string maildir = System.IO.Path.Combine(Directory.CreateTempSubdirectory().FullName, "mail");
         readonly Process process;
 
-        public Smtp() => process = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m aiosmtpd -n -l localhost:{Port} -c aiosmtpd.handlers.Mailbox {maildir}"))!;
+        /// <param name="tls">aiosmtpd's options for STARTTLS, if any.</param>
+        public Smtp(string tls = "") => process = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m aiosmtpd -n -l localhost:{Port} {tls} -c aiosmtpd.handlers.Mailbox {maildir}"))!;
 
         public async Task<MimeKit.MimeMessage> Message()
         {
@@ -181,12 +182,13 @@ public class DocumentsOutTests(Server server)
         public void Dispose() => process.Kill();
     }
 
-    static void MailSettings(string business, int port)
+    static void MailSettings(string business, int port, bool doNotVerifyTLSCertificate = false)
     {
         var settings = Singleton<EmailSettings>();
         settings.EmailAddress = "accounts@business.test";
         settings.SmtpServer = "localhost";
         settings.Port = port;
+        settings.DoNotVerifyTLSCertificate = doNotVerifyTLSCertificate;
         ApplicationData.Process(business, settings);
     }
 
@@ -300,6 +302,28 @@ public class DocumentsOutTests(Server server)
         Assert.Equal("a@client.test;b@client.test;c@client.test", email.Recipient);
         Assert.Null(email.Attachment);
         Assert.Contains("IAT-7", email.Content);
+    }
+
+    [Fact]
+    public async Task SendEmailSendsThroughAServerWithASelfSignedCertificateThatTheSettingsDoNotVerify()
+    {
+        var business = await NewBusiness();
+        var transfer = Transfer(business);
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        using (var rsa = System.Security.Cryptography.RSA.Create(2048))
+        {
+            var request = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=localhost", rsa, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+            using var certificate = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+            File.WriteAllText(System.IO.Path.Combine(folder, "cert.pem"), certificate.ExportCertificatePem());
+            File.WriteAllText(System.IO.Path.Combine(folder, "key.pem"), rsa.ExportPkcs8PrivateKeyPem());
+        }
+        using var smtp = new Smtp($"--tlscert {folder}/cert.pem --tlskey {folder}/key.pem");
+        await Listening(smtp.Port);
+        MailSettings(business, smtp.Port, doNotVerifyTLSCertificate: true);
+        var page = await server.Client.GetStringAsync(new InterAccountTransferView { FileID = business, Key = transfer.Key }.ToUrl());
+        var sent = await SendForm(server.Client, page, x => x["To"] = ["a@client.test"]);
+        Assert.True(sent.StatusCode == HttpStatusCode.OK, await sent.Content.ReadAsStringAsync());
+        Assert.Contains("IAT-7", (await smtp.Message()).HtmlBody);
     }
 
     [Fact]
