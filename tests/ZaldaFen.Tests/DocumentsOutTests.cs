@@ -149,6 +149,28 @@ public class DocumentsOutTests(Server server)
         Assert.Matches("Total\\s+1,234.50", text);
     }
 
+    [Fact]
+    public async Task PdfIsMadeWhenThePathOfTheTemporaryFolderHoldsASpace()
+    {
+        var business = await NewBusiness();
+        var invoice = Invoice(business);
+        var page = await server.Client.GetStringAsync(new SalesInvoiceView { FileID = business, Key = invoice.Key }.ToUrl());
+        var pdf = Regex.Match(page, "fetch\\('(/pdf\\?[^']*)'").Groups[1].Value;
+        var temp = Environment.GetEnvironmentVariable("TMPDIR");
+        Environment.SetEnvironmentVariable("TMPDIR", Directory.CreateTempSubdirectory("with space").FullName);
+        byte[] bytes;
+        try
+        {
+            var download = await (await server.Client.PostAsync(pdf, new FormUrlEncodedContent(new Dictionary<string, string> { ["Html"] = Printable(page) }))).Content.ReadAsStringAsync();
+            bytes = await server.Client.GetByteArrayAsync(download);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TMPDIR", temp);
+        }
+        Assert.Contains("INV-42", PdfText(bytes));
+    }
+
     /// <summary>The text of a PDF, by poppler's pdftotext.</summary>
     static string PdfText(byte[] pdf)
     {
