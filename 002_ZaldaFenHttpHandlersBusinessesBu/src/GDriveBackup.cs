@@ -183,6 +183,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                     $"<strong>Error :</strong> {ex} <hr> Please ensure all information is correct and contact. " +
                     "</div>";
                 Write(errorMessage);
+                File.Delete(task.Result.BackupPath);
                 return;
             }
 
