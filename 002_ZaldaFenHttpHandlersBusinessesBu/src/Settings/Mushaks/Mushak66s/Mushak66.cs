@@ -264,12 +264,12 @@ protected override void InnerGet3(Mushak66 o, string name)
 			aITCRAte = "0";
 		}
 		aITCRateToUse = aITCRAte;
-		string mushakRate = "";
+		string mushakRate = "0";
 		foreach (var gg in g) {
 			if (gg.TaxCode != null) {
 				var taxCode = ApplicationData.Get(FileID).SingleOrDefault<TaxCode>(gg.TaxCode.Key);
 				// If several entries on the line carry a tax code, the last one sets the rate. If
-				// none do, mushakRate stays empty and the formula becomes "=F1*%".
+				// none do, mushakRate stays "0" and the line bears no VAT.
 				mushakRate = taxCode.GetTaxRateMushak().ToString();
 			}
 		}
