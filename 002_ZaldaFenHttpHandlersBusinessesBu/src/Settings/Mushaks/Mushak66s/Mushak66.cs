@@ -275,7 +275,7 @@ protected override void InnerGet3(Mushak66 o, string name)
 		}
 		// Column F holds the base plus the rate percentage. For example, 1000 at rate 5 gives
 		// 1000+(1000*5%) = 1050. Columns G and H both hold F times the tax rate.
-		worksheet.Cell(count4, 6).FormulaA1 = $"={subtotalAmountSum}+({subtotalAmountSum}*{aITCRateToUse}%)";
+		worksheet.Cell(count4, 6).FormulaA1 = $"={subtotalAmountSum?.ToString(CultureInfo.InvariantCulture)}+({subtotalAmountSum?.ToString(CultureInfo.InvariantCulture)}*{aITCRateToUse}%)";
 			worksheet.Cell(count4, 6).Style.NumberFormat.Format = numberFormat;
 		worksheet.Cell(count4, 7).FormulaA1 = $"=F{count4}*{mushakRate}%";
 			worksheet.Cell(count4, 7).Style.NumberFormat.Format = numberFormat;
