@@ -223,7 +223,7 @@ protected override void InnerGet3(Mushak66 o, string name)
 			numberFormat = Regex.Replace(123456789.ToString("N", numberFormatInfo), "[1-9]", "#");
 		}
 	}
-	var workbook = new XLWorkbook();
+	using var workbook = new XLWorkbook();
 	var worksheet = workbook.Worksheets.Add("TwoAccountsWeb");
 	int count4 = 1;
 	decimal? subtotalAmountSum = null;
@@ -301,7 +301,8 @@ protected override void InnerGet3(Mushak66 o, string name)
 	// The workbook is saved to a uniquely named temp file and reopened only to find the last used
 	// row. Amounts are still read from the in-memory sheet.
 	workbook.SaveAs(strFilePath);
-	var workbook2 = new XLWorkbook(strFilePath);
+	try {
+	using var workbook2 = new XLWorkbook(strFilePath);
 	var worksheet2 = workbook2.Worksheet(1);
 	var rowCount = worksheet2.RowsUsed().Count();
 	var columnCount = worksheet2.LastColumnUsed().ColumnNumber();
@@ -338,9 +339,11 @@ protected override void InnerGet3(Mushak66 o, string name)
 			aList.Add(m2);
 	m2 = String.Format(@"<tr> <td class=""tg-0pky"" colspan=""5"" style=""font-weight:700;font-style:normal;text-align: end;"">Total :</td> <td class=""tg-0pky"" style=""font-weight:700;text-align: end;"">{0}</td> <td class=""tg-0pky"" style=""font-weight:700;text-align: end;"">{1}</td> <td class=""tg-0pky"" style=""font-weight:700;text-align: end;"">{2}</td></td> </tr>", System.Net.WebUtility.HtmlEncode(aITCAmount2), System.Net.WebUtility.HtmlEncode(mushakRateAmount2), System.Net.WebUtility.HtmlEncode(lastRowAmount2));
 			aList.Add(m2);
-	// The temp file is deleted once the values have been read, but only if this point is reached.
+	} finally {
+	// The temp file is deleted once the values have been read, or reading them has failed.
 	if (System.IO.File.Exists(strFilePath)) {
 		System.IO.File.Delete(strFilePath);
+	}
 	}
 	var html = "";
     var sPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "En", "Mushak_6.6_en.html");
