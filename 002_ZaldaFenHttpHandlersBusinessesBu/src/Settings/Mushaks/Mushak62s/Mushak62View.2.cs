@@ -155,7 +155,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
             }
             var pathexcel = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "LanlaToWebdotNet", guid.ToString() + ".xlsx");
 
-            var thisBook = new XLWorkbook();
+            using var thisBook = new XLWorkbook();
             var thisSheet = thisBook.Worksheets.Add("LanlaToWeb");
             var xSerialNo = 1;
 
@@ -537,11 +537,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
 
             // The workbook is saved and reopened so formula cells are read back with their
             // formatted results for the loops below.
+            try
+            {
             thisBook.SaveAs(pathexcel);
 
             if (inventorytransactions != null && inventorytransactions.Any())
 			{
-                var thisBook22 = new XLWorkbook(pathexcel);
+                using var thisBook22 = new XLWorkbook(pathexcel);
                 var thisSheet22 = thisBook22.Worksheet(1);
 
                 var lastRowUsed22 = thisSheet22.LastRowUsed().RowNumber();
@@ -586,7 +588,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
                 thisBook22.SaveAs(pathexcel);
             }
 
-            var wbook = new XLWorkbook(pathexcel);
+            using var wbook = new XLWorkbook(pathexcel);
             var sheet1 = wbook.Worksheet(1);
 
             var rowCount = sheet1.RowsUsed().Count();
@@ -656,11 +658,15 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
                 }
             }
 
+            }
+            finally
+            {
             // The temporary workbook is named by a fresh GUID under the temp folder. It is removed
             // once the HTML rows are built, so each request leaves no file behind.
             if (System.IO.File.Exists(pathexcel))
             {
                 System.IO.File.Delete(pathexcel);
+            }
             }
               
             var ReportContent = "";
