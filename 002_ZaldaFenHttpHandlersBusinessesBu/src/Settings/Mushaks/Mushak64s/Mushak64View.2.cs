@@ -135,7 +135,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
             // The materials are laid out in a worksheet so that ClosedXML formats the quantities
             // and sums them. Row numbers start at 1 and match the serial number written in column
             // A.
-            XLWorkbook workbook = new XLWorkbook();
+            using XLWorkbook workbook = new XLWorkbook();
             IXLWorksheet worksheet = workbook.Worksheets.Add("LanlaToWeb");
             var sl = 1;
             foreach (var bom in productionOrder.BillOfMaterials ?? [])
@@ -182,11 +182,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
 
             // The workbook is saved and reopened so the SUM formula is written out and can be read
             // back with its formatted result.
+            try
+            {
             workbook.SaveAs(tempFilePath);
 
             if (productionOrder.BillOfMaterials?.Any() == true)
             {
-                XLWorkbook workbook1 = new XLWorkbook(tempFilePath);
+                using XLWorkbook workbook1 = new XLWorkbook(tempFilePath);
                 var worksheet1 = workbook1.Worksheet(1);
                 var lastRow = worksheet1.LastRowUsed().RowNumber();
                 var lastCol = worksheet1.LastColumnUsed().ColumnNumber();
@@ -210,7 +212,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
                 workbook1.SaveAs(tempFilePath);
             }
 
-            XLWorkbook workbook2 = new XLWorkbook(tempFilePath);
+            using XLWorkbook workbook2 = new XLWorkbook(tempFilePath);
             var worksheet2 = workbook2.Worksheet(1);
             var noOfTableRow = worksheet2.RowsUsed().Count();
             var noOfCol = worksheet2.LastColumnUsed().ColumnNumber();
@@ -234,9 +236,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
                     tableRow.Add(row);
                 }
             }
+            }
+            finally
+            {
             // The temp workbook is removed once its rows have been turned into HTML.
             if (System.IO.File.Exists(tempFilePath))
                 System.IO.File.Delete(tempFilePath);
+            }
 
             var production_order_html = "";
             var htmlTemplatePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "En", "Mushak_6.4_en.html");
