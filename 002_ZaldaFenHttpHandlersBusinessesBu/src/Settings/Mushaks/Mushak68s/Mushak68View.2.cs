@@ -208,7 +208,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s {
 
 					customFieldUnitPriceFormat = customFieldUnitPrice;
 
-					var taxRate = "";
+					var taxRate = "0";
 
 					foreach (var taxItem in g) {
 
@@ -229,8 +229,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s {
 					// percentage. With A=1000 and a field of 5, C=50.
 					wSheet.Cell(sequenceP, 3).FormulaA1 = $"=(A{sequenceP}*{customFieldUnitPriceFormat}%)"; // unit price in taka
 					// VAT is charged on value plus supplementary duty. With A=1000, C=50 and a
-					// rate of 15, D=157.5. If no posting has a tax code, taxRate stays empty and
-					// the formula has nothing before the percent sign.
+					// rate of 15, D=157.5. If no posting has a tax code, taxRate stays "0".
 					wSheet.Cell(sequenceP, 4).FormulaA1 = $"=(A{sequenceP}+C{sequenceP})*{taxRate}%"; // vat amount
 
 
@@ -280,7 +279,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s {
 
 				customFieldUnitPriceFormat = customFieldUnitPrice;
 
-				var taxRate = "";
+				var taxRate = "0";
 
 				foreach (var taxItem in g) {
 
