@@ -125,7 +125,7 @@ internal sealed class Mushak43View : NakedView<Mushak43>
             var purchasePrice = "0.0";
             if (billOfMaterialItem != null && billOfMaterialItem.HasDefaultPurchaseUnitPrice)
             {
-                purchasePrice = billOfMaterialItem.DefaultPurchaseUnitPrice.ToString();
+                purchasePrice = billOfMaterialItem.DefaultPurchaseUnitPrice.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
             // The unit purchase price is written straight into the formula text, so its ToString
             // output must be a literal Excel can parse; with no default price the cell evaluates
