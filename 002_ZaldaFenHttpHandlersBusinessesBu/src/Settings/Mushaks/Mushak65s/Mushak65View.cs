@@ -131,7 +131,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak65s
                 string taxRate = "";
                 if (item.HasDefaultSalesUnitPrice)
                 {
-                    salesUnitPrice = item.DefaultSalesUnitPrice.ToString();
+                    salesUnitPrice = item.DefaultSalesUnitPrice.ToString(CultureInfo.InvariantCulture);
                 }
                 if(item.HasDefaultTaxCode)
                 {
