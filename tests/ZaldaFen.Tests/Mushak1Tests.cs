@@ -191,6 +191,18 @@ public class Mushak1Tests(Server server)
         Assert.DoesNotContain("htmlTemplateMushak_6_2_1\"", await View(list, "/mushak621-view"));
     }
 
+    /// <summary>Nor does the register of an item that did not move in a period in which other items did.</summary>
+    [Fact]
+    public async Task ARegisterOfAPeriodInWhichOnlyOtherItemsMovedPrintsNothing()
+    {
+        var business = await NewBusiness();
+        await SellChairs(business, await NewCustomer(business));
+        var (list, _) = await CreateFromList(business, "/mushak621s", $"{{\"FromDate\":\"2026-01-01\",\"ToDate\":\"2026-01-31\",\"Item\":\"{wood.Key}\"}}");
+        var response = await server.Client.GetAsync(Links(list).Single(x => Path(x) == "/mushak621-view"));
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.DoesNotContain("htmlTemplateMushak_6_2_1\"", await response.Content.ReadAsStringAsync());
+    }
+
     /// <summary>10 kg of wood bought at 20 with VAT 15%; 4 kg made into 2 chairs.</summary>
     async Task<Supplier> BuyWoodAndMakeChairs(string business)
     {
