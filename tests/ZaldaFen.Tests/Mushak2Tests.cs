@@ -311,6 +311,35 @@ public class Mushak2Tests(Server server)
         Assert.Matches(@"Total :</td> <td[^>]*>3.00</td> <td[^>]*>0.45</td> <td[^>]*>0.45</td>", view);
     }
 
+    /// <summary>
+    /// A line without a tax code bears no VAT, and the forms print its figures: the 6.6 of an untaxed purchase of 4 bags
+    /// at 250 (1,000 + 10% duty = 1,100), the 6.8 of a bag of it returned (250, duty 25) and the 6.7 of 2 of 10 untaxed bags
+    /// sold at 100 credited (200, duty 20).
+    /// </summary>
+    [Fact]
+    public async Task AnUntaxedLineBearsNoVat()
+    {
+        var business = await NewBusiness();
+        var supplier = await NewSupplier(business);
+        var customer = await NewCustomer(business);
+        await server.Save(new PurchaseInvoiceForm { FileID = business }, $"{{\"Supplier\":\"{supplier.Key}\",\"IssueDate\":\"2026-02-10\",\"Reference\":\"PI-3\",\"Lines\":[{Line(cement, purchases.Key, 4, 250, "PurchaseUnitPrice", false)}]}}");
+        var invoice = ApplicationData.Get(business).OfType<PurchaseInvoice>().Single();
+        var view = await CreateAndView(new Mushak66s { FileID = business }.ToUrl(), $"{{\"Date\":\"2026-02-15\",\"Reference\":\"C-69\",\"Supplier\":\"{supplier.Key}\",\"PurchaseInvoice\":\"{invoice.Key}\"}}");
+        Assert.Matches(@"Total :</td> <td[^>]*>1,100.00</td> <td[^>]*>0.00</td> <td[^>]*>0.00</td>", view);
+
+        await server.Save(new DebitNoteForm { FileID = business }, $"{{\"Supplier\":\"{supplier.Key}\",\"PurchaseInvoice\":\"{invoice.Key}\",\"IssueDate\":\"2026-02-25\",\"Reference\":\"DN-5\",\"Description\":\"Torn bag\",\"Lines\":[{Line(cement, purchases.Key, 1, 250, "PurchaseUnitPrice", false)}]}}");
+        var debitNote = ApplicationData.Get(business).OfType<DebitNote>().Single();
+        view = await CreateAndView(new Mushak68s { FileID = business }.ToUrl(), $"{{\"Reference\":\"M68-2\",\"Supplier\":\"{supplier.Key}\",\"DebitNote\":\"{debitNote.Key}\"}}");
+        Assert.Matches(@">Torn bag</td> <td[^>]*>1,000.00</td> <td[^>]*>4</td> <td[^>]*>0.00</td> <td[^>]*>100.00</td> <td[^>]*>250.00</td> <td[^>]*>1</td> <td[^>]*>0.00</td> <td[^>]*>25.00</td>", view);
+
+        await server.Save(new SalesInvoiceForm { FileID = business }, $"{{\"Customer\":\"{customer.Key}\",\"IssueDate\":\"2026-03-01\",\"Reference\":\"SI-8\",\"Lines\":[{Line(cement, sales.Key, 10, 100, "SalesUnitPrice", false)}]}}");
+        var sale = ApplicationData.Get(business).OfType<SalesInvoice>().Single();
+        await server.Save(new CreditNoteForm { FileID = business }, $"{{\"Customer\":\"{customer.Key}\",\"SalesInvoice\":\"{sale.Key}\",\"IssueDate\":\"2026-03-20\",\"Reference\":\"CN-6\",\"Description\":\"Damaged bags\",\"Lines\":[{Line(cement, sales.Key, 2, 100, "SalesUnitPrice", false)}]}}");
+        var creditNote = ApplicationData.Get(business).OfType<CreditNote>().Single();
+        view = await CreateAndView(new Mushak67s { FileID = business }.ToUrl(), $"{{\"Reference\":\"M67-3\",\"Customer\":\"{customer.Key}\",\"CreditNote\":\"{creditNote.Key}\"}}");
+        Assert.Matches(@">Damaged bags</td> <td[^>]*>1,000.00</td> <td[^>]*>10</td> <td[^>]*>0.00</td> <td[^>]*>100.00</td> <td[^>]*>200.00</td> <td[^>]*>2</td> <td[^>]*>0.00</td> <td[^>]*>20.00</td>", view);
+    }
+
     /// <summary>The business's Settings page and its Mushaks page link to the list of each of these forms.</summary>
     [Fact]
     public async Task TheSettingsAndMushaksPagesLinkEachForm()
