@@ -7,7 +7,7 @@ public static class BengaliLanguage
 {
   public static Language Get()
   {
-    Language bp = new(
+    Language language = new(
       false,
       "-",
        " এবং ",
@@ -199,7 +199,7 @@ public static class BengaliLanguage
       }
     );
 
-    bp.UnitExceptions = new Dictionary<double, string>
+    language.UnitExceptions = new Dictionary<double, string>
     {
       [-1] = "ঋণাত্মক এক",
       [-0.5] = "ঋণাত্মক অর্ধেক",
@@ -210,10 +210,10 @@ public static class BengaliLanguage
       [0.01] = "এক শতাংশ",
     };
 
-    bp.GeneralSeparator = " ";
-    bp.WordSeparator = " ";
-    bp.AllSeparator = " ";
+    language.GeneralSeparator = " ";
+    language.WordSeparator = " ";
+    language.AllSeparator = " ";
 
-    return bp;
+    return language;
   }
 }
