@@ -29,41 +29,41 @@ public static partial class Upgrade
     {
         // Collects the new records; it stays empty when no line qualifies, so the result is then
         // an empty sequence.
-        var x = new List<Model.Object>();
+        var list = new List<Model.Object>();
         // A line qualifies only if it is posted to the billable expenses asset account, names a
         // billable expense, and has a disbursement status other than Unknown; for example, an
         // asset-account line with status Unknown is skipped. Documents with null line lists are
         // filtered out first. The new record takes its key from the line's billable expense value,
         // so it keeps the identity the line pointed to.
         foreach (var line in objects.OfType<TArchivedPayment>().Where(x => x.Lines is not null).SelectMany(x => x.Lines!).Where(x => x.Account == Model.Master.AccountKeys.BillableExpensesAssetAccount && x.Obsolete_BillableExpense is not null && x.Obsolete_DisbursementStatus != BillableExpenseDisbursementStatus.Unknown).ToArray())
-            x.Add(new TBillableExpense { Key = line.Obsolete_BillableExpense!.Value, Status = line.Obsolete_DisbursementStatus, SalesInvoice = line.Obsolete_DisbursementSalesInvoice, WriteOffDate = line.Obsolete_DisbursementWriteOffDate });
+            list.Add(new TBillableExpense { Key = line.Obsolete_BillableExpense!.Value, Status = line.Obsolete_DisbursementStatus, SalesInvoice = line.Obsolete_DisbursementSalesInvoice, WriteOffDate = line.Obsolete_DisbursementWriteOffDate });
         // The same rule applies to uncleared payments.
         foreach (var line in objects.OfType<TPayment>().Where(x => x.Lines is not null).SelectMany(x => x.Lines!).Where(x => x.Account == Model.Master.AccountKeys.BillableExpensesAssetAccount && x.Obsolete_BillableExpense is not null && x.Obsolete_DisbursementStatus != BillableExpenseDisbursementStatus.Unknown).ToArray())
-            x.Add(new TBillableExpense { Key = line.Obsolete_BillableExpense!.Value, Status = line.Obsolete_DisbursementStatus, SalesInvoice = line.Obsolete_DisbursementSalesInvoice, WriteOffDate = line.Obsolete_DisbursementWriteOffDate });
+            list.Add(new TBillableExpense { Key = line.Obsolete_BillableExpense!.Value, Status = line.Obsolete_DisbursementStatus, SalesInvoice = line.Obsolete_DisbursementSalesInvoice, WriteOffDate = line.Obsolete_DisbursementWriteOffDate });
         // The same rule applies to archived receipts.
         foreach (var line in objects.OfType<TArchivedReceipt>().Where(x => x.Lines is not null).SelectMany(x => x.Lines!).Where(x => x.Account == Model.Master.AccountKeys.BillableExpensesAssetAccount && x.Obsolete_BillableExpense is not null && x.Obsolete_DisbursementStatus != BillableExpenseDisbursementStatus.Unknown).ToArray())
-            x.Add(new TBillableExpense { Key = line.Obsolete_BillableExpense!.Value, Status = line.Obsolete_DisbursementStatus, SalesInvoice = line.Obsolete_DisbursementSalesInvoice, WriteOffDate = line.Obsolete_DisbursementWriteOffDate });
+            list.Add(new TBillableExpense { Key = line.Obsolete_BillableExpense!.Value, Status = line.Obsolete_DisbursementStatus, SalesInvoice = line.Obsolete_DisbursementSalesInvoice, WriteOffDate = line.Obsolete_DisbursementWriteOffDate });
         foreach (var line in objects.OfType<TReceipt>().Where(x => x.Lines is not null).SelectMany(x => x.Lines!).Where(x => x.Account == Model.Master.AccountKeys.BillableExpensesAssetAccount && x.Obsolete_BillableExpense is not null && x.Obsolete_DisbursementStatus != BillableExpenseDisbursementStatus.Unknown).ToArray())
-            x.Add(new TBillableExpense { Key = line.Obsolete_BillableExpense!.Value, Status = line.Obsolete_DisbursementStatus, SalesInvoice = line.Obsolete_DisbursementSalesInvoice, WriteOffDate = line.Obsolete_DisbursementWriteOffDate });
+            list.Add(new TBillableExpense { Key = line.Obsolete_BillableExpense!.Value, Status = line.Obsolete_DisbursementStatus, SalesInvoice = line.Obsolete_DisbursementSalesInvoice, WriteOffDate = line.Obsolete_DisbursementWriteOffDate });
         // Journal entries keep these details on Obsolete_Lines, so that list is flattened instead
         // of Lines.
         foreach (var line in objects.OfType<JournalEntry>().Where(x => x.Obsolete_Lines is not null).SelectMany(x => x.Obsolete_Lines!).Where(x => x.Account == Model.Master.AccountKeys.BillableExpensesAssetAccount && x.Obsolete_BillableExpense is not null && x.Obsolete_DisbursementStatus != BillableExpenseDisbursementStatus.Unknown).ToArray())
-            x.Add(new TBillableExpense { Key = line.Obsolete_BillableExpense!.Value, Status = line.Obsolete_DisbursementStatus, SalesInvoice = line.Obsolete_DisbursementSalesInvoice, WriteOffDate = line.Obsolete_DisbursementWriteOffDate });
+            list.Add(new TBillableExpense { Key = line.Obsolete_BillableExpense!.Value, Status = line.Obsolete_DisbursementStatus, SalesInvoice = line.Obsolete_DisbursementSalesInvoice, WriteOffDate = line.Obsolete_DisbursementWriteOffDate });
         // Expense claim lines are read from Obsolete_Lines2.
         foreach (var line in objects.OfType<ExpenseClaim>().Where(x => x.Obsolete_Lines2 is not null).SelectMany(x => x.Obsolete_Lines2!).Where(x => x.Account == Model.Master.AccountKeys.BillableExpensesAssetAccount && x.Obsolete_BillableExpense is not null && x.Obsolete_DisbursementStatus != BillableExpenseDisbursementStatus.Unknown).ToArray())
-            x.Add(new TBillableExpense { Key = line.Obsolete_BillableExpense!.Value, Status = line.Obsolete_DisbursementStatus, SalesInvoice = line.Obsolete_DisbursementSalesInvoice, WriteOffDate = line.Obsolete_DisbursementWriteOffDate });
+            list.Add(new TBillableExpense { Key = line.Obsolete_BillableExpense!.Value, Status = line.Obsolete_DisbursementStatus, SalesInvoice = line.Obsolete_DisbursementSalesInvoice, WriteOffDate = line.Obsolete_DisbursementWriteOffDate });
         foreach (var line in objects.OfType<PurchaseInvoice>().Where(x => x.Obsolete_Lines is not null).SelectMany(x => x.Obsolete_Lines!).Where(x => x.Account == Model.Master.AccountKeys.BillableExpensesAssetAccount && x.Obsolete_BillableExpense is not null && x.Obsolete_DisbursementStatus != BillableExpenseDisbursementStatus.Unknown).ToArray())
-            x.Add(new TBillableExpense { Key = line.Obsolete_BillableExpense!.Value, Status = line.Obsolete_DisbursementStatus, SalesInvoice = line.Obsolete_DisbursementSalesInvoice, WriteOffDate = line.Obsolete_DisbursementWriteOffDate });
+            list.Add(new TBillableExpense { Key = line.Obsolete_BillableExpense!.Value, Status = line.Obsolete_DisbursementStatus, SalesInvoice = line.Obsolete_DisbursementSalesInvoice, WriteOffDate = line.Obsolete_DisbursementWriteOffDate });
         // Each qualifying line adds its own record, so lines in different documents that name the
         // same billable expense give several records with one key.
-        return x;
+        return list;
     }
 
     static IEnumerable<Model.Object> Upgrade121(
         ReadOnlyDatabase objects,
         string fileId)
     {
-        var x = new List<Model.Object>();
+        var list = new List<Model.Object>();
         // Invoices with null Lines are skipped, which makes the later non-null assertion on Lines
         // hold.
         foreach (var item in objects.OfType<SalesInvoice>().Where(x => x.Lines is not null).ToArray())
@@ -86,9 +86,9 @@ public static partial class Upgrade
             // Invoices that had no matching line are left out of the result.
             if (modified)
             {
-                x.Add(item);
+                list.Add(item);
             }
         }
-        return x;
+        return list;
     }
 }
