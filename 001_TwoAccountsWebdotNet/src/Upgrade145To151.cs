@@ -266,7 +266,7 @@ public static partial class Upgrade
     /// </summary>
     static IEnumerable<Model.Object> Upgrade150(ReadOnlyDatabase objects, string fileId)
     {
-        Func<TransactionLine[], bool> removeObsoleteItems
+        Func<TransactionLine[], bool> replaceControlAccounts
             = lines =>
         {
             var changed = false;
@@ -360,42 +360,42 @@ public static partial class Upgrade
         var objectsChanged = new List<Model.Object>();
         foreach (var payment in objects.OfType<Payment33>().ToArray())
         {
-            if (removeObsoleteItems(payment.Lines))
+            if (replaceControlAccounts(payment.Lines))
                 objectsChanged.Add(payment);
         }
         foreach (var receipt in objects.OfType<Receipt33>().ToArray())
         {
-            if (removeObsoleteItems(receipt.Lines))
+            if (replaceControlAccounts(receipt.Lines))
                 objectsChanged.Add(receipt);
         }
         foreach (var claim in objects.OfType<ExpenseClaim>().ToArray())
         {
-            if (removeObsoleteItems(claim.Obsolete_Lines2))
+            if (replaceControlAccounts(claim.Obsolete_Lines2))
                 objectsChanged.Add(claim);
         }
         foreach (var invoice in objects.OfType<SalesInvoice>().ToArray())
         {
-            if (removeObsoleteItems(invoice.Obsolete_Lines))
+            if (replaceControlAccounts(invoice.Obsolete_Lines))
                 objectsChanged.Add(invoice);
         }
         foreach (var invoice in objects.OfType<CreditNote>().ToArray())
         {
-            if (removeObsoleteItems(invoice.Obsolete_Lines))
+            if (replaceControlAccounts(invoice.Obsolete_Lines))
                 objectsChanged.Add(invoice);
         }
         foreach (var invoice in objects.OfType<PurchaseInvoice>().ToArray())
         {
-            if (removeObsoleteItems(invoice.Obsolete_Lines))
+            if (replaceControlAccounts(invoice.Obsolete_Lines))
                 objectsChanged.Add(invoice);
         }
         foreach (var invoice in objects.OfType<DebitNote>().ToArray())
         {
-            if (removeObsoleteItems(invoice.Obsolete_Lines))
+            if (replaceControlAccounts(invoice.Obsolete_Lines))
                 objectsChanged.Add(invoice);
         }
         foreach (var invoice in objects.OfType<JournalEntry>().ToArray())
         {
-            if (removeObsoleteItems(invoice.Obsolete_Lines))
+            if (replaceControlAccounts(invoice.Obsolete_Lines))
                 objectsChanged.Add(invoice);
         }
         return objectsChanged;
