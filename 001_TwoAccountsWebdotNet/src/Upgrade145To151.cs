@@ -88,40 +88,40 @@ public static partial class Upgrade
             if (removeObsoleteItems(invoice.Obsolete_Lines))
                 objectsChanged.Add(invoice);
         }
-        foreach (var invoice in objects.OfType<CreditNote>().ToArray())
+        foreach (var creditNote in objects.OfType<CreditNote>().ToArray())
         {
-            if (removeObsoleteItems(invoice.Obsolete_Lines))
-                objectsChanged.Add(invoice);
+            if (removeObsoleteItems(creditNote.Obsolete_Lines))
+                objectsChanged.Add(creditNote);
         }
-        foreach (var invoice in objects.OfType<SalesQuote>().ToArray())
+        foreach (var salesQuote in objects.OfType<SalesQuote>().ToArray())
         {
-            if (removeObsoleteItems(invoice.Obsolete_Lines))
-                objectsChanged.Add(invoice);
+            if (removeObsoleteItems(salesQuote.Obsolete_Lines))
+                objectsChanged.Add(salesQuote);
         }
-        foreach (var invoice in objects.OfType<SalesOrder>().ToArray())
+        foreach (var salesOrder in objects.OfType<SalesOrder>().ToArray())
         {
-            if (removeObsoleteItems(invoice.Obsolete_Lines))
-                objectsChanged.Add(invoice);
+            if (removeObsoleteItems(salesOrder.Obsolete_Lines))
+                objectsChanged.Add(salesOrder);
         }
-        foreach (var invoice in objects.OfType<DeliveryNote>().ToArray())
+        foreach (var deliveryNote in objects.OfType<DeliveryNote>().ToArray())
         {
-            if (removeObsoleteItems(invoice.Obsolete_Lines))
-                objectsChanged.Add(invoice);
+            if (removeObsoleteItems(deliveryNote.Obsolete_Lines))
+                objectsChanged.Add(deliveryNote);
         }
         foreach (var invoice in objects.OfType<PurchaseInvoice>().ToArray())
         {
             if (removeObsoleteItems(invoice.Obsolete_Lines))
                 objectsChanged.Add(invoice);
         }
-        foreach (var invoice in objects.OfType<DebitNote>().ToArray())
+        foreach (var debitNote in objects.OfType<DebitNote>().ToArray())
         {
-            if (removeObsoleteItems(invoice.Obsolete_Lines))
-                objectsChanged.Add(invoice);
+            if (removeObsoleteItems(debitNote.Obsolete_Lines))
+                objectsChanged.Add(debitNote);
         }
-        foreach (var invoice in objects.OfType<PurchaseOrder>().ToArray())
+        foreach (var purchaseOrder in objects.OfType<PurchaseOrder>().ToArray())
         {
-            if (removeObsoleteItems(invoice.Obsolete_Lines))
-                objectsChanged.Add(invoice);
+            if (removeObsoleteItems(purchaseOrder.Obsolete_Lines))
+                objectsChanged.Add(purchaseOrder);
         }
 
         return objectsChanged;
@@ -378,25 +378,25 @@ public static partial class Upgrade
             if (replaceControlAccounts(invoice.Obsolete_Lines))
                 objectsChanged.Add(invoice);
         }
-        foreach (var invoice in objects.OfType<CreditNote>().ToArray())
+        foreach (var creditNote in objects.OfType<CreditNote>().ToArray())
         {
-            if (replaceControlAccounts(invoice.Obsolete_Lines))
-                objectsChanged.Add(invoice);
+            if (replaceControlAccounts(creditNote.Obsolete_Lines))
+                objectsChanged.Add(creditNote);
         }
         foreach (var invoice in objects.OfType<PurchaseInvoice>().ToArray())
         {
             if (replaceControlAccounts(invoice.Obsolete_Lines))
                 objectsChanged.Add(invoice);
         }
-        foreach (var invoice in objects.OfType<DebitNote>().ToArray())
+        foreach (var debitNote in objects.OfType<DebitNote>().ToArray())
         {
-            if (replaceControlAccounts(invoice.Obsolete_Lines))
-                objectsChanged.Add(invoice);
+            if (replaceControlAccounts(debitNote.Obsolete_Lines))
+                objectsChanged.Add(debitNote);
         }
-        foreach (var invoice in objects.OfType<JournalEntry>().ToArray())
+        foreach (var journalEntry in objects.OfType<JournalEntry>().ToArray())
         {
-            if (replaceControlAccounts(invoice.Obsolete_Lines))
-                objectsChanged.Add(invoice);
+            if (replaceControlAccounts(journalEntry.Obsolete_Lines))
+                objectsChanged.Add(journalEntry);
         }
         return objectsChanged;
     }
@@ -467,10 +467,10 @@ public static partial class Upgrade
             if (convertLines(claim.Obsolete_Lines2))
                 objectsChanged.Add(claim);
         }
-        foreach (var invoice in objects.OfType<JournalEntry>().ToArray())
+        foreach (var journalEntry in objects.OfType<JournalEntry>().ToArray())
         {
-            if (convertLines(invoice.Obsolete_Lines))
-                objectsChanged.Add(invoice);
+            if (convertLines(journalEntry.Obsolete_Lines))
+                objectsChanged.Add(journalEntry);
         }
         // Bank rules using the old customer credits account now point at AccountsReceivable, and
         // those using the old supplier credits account point at AccountsPayable. Other rules are
