@@ -48,12 +48,12 @@ namespace TwoAccountsWebdotNet
                 {
                     // With no usable recorded rate, the employee's currency is looked up directly;
                     // if that currency is missing, the payslip stays unchanged.
-                    var obj2 = objects.SingleOrDefault<ForeignCurrency>(currency);
+                    var foreignCurrency = objects.SingleOrDefault<ForeignCurrency>(currency);
 
-                    if (obj2 != null)
+                    if (foreignCurrency != null)
                     {
                         // A starting rate that is zero or negative is replaced by 1.
-                        obj.ExchangeRate = obj2.Obsolete_StartingExchangeRate > 0 ? obj2.Obsolete_StartingExchangeRate : 1;
+                        obj.ExchangeRate = foreignCurrency.Obsolete_StartingExchangeRate > 0 ? foreignCurrency.Obsolete_StartingExchangeRate : 1;
                         obj.ExchangeRateIsInverse = true;
 
                         results.Add(obj);
