@@ -52,11 +52,11 @@ namespace TwoAccountsWebdotNet
                 {
                     // When no recorded rate applies, the supplier's currency must still exist as a
                     // foreign currency for a rate to be set.
-                    var obj2 = objects.SingleOrDefault<ForeignCurrency>(currency);
+                    var foreignCurrency = objects.SingleOrDefault<ForeignCurrency>(currency);
 
-                    if (obj2 != null)
+                    if (foreignCurrency != null)
                     {
-                        obj.ExchangeRate = obj2.Obsolete_StartingExchangeRate > 0 ? obj2.Obsolete_StartingExchangeRate : 1;
+                        obj.ExchangeRate = foreignCurrency.Obsolete_StartingExchangeRate > 0 ? foreignCurrency.Obsolete_StartingExchangeRate : 1;
                         obj.ExchangeRateIsInverse = true;
 
                         results.Add(obj);
@@ -88,12 +88,12 @@ namespace TwoAccountsWebdotNet
                 }
                 else
                 {
-                    var obj2 = objects.SingleOrDefault<ForeignCurrency>(currency);
+                    var foreignCurrency = objects.SingleOrDefault<ForeignCurrency>(currency);
 
-                    if (obj2 != null)
+                    if (foreignCurrency != null)
                     {
                         // As with invoices, a starting rate that is not positive becomes 1.
-                        obj.ExchangeRate = obj2.Obsolete_StartingExchangeRate > 0 ? obj2.Obsolete_StartingExchangeRate : 1;
+                        obj.ExchangeRate = foreignCurrency.Obsolete_StartingExchangeRate > 0 ? foreignCurrency.Obsolete_StartingExchangeRate : 1;
                         obj.ExchangeRateIsInverse = true;
 
                         results.Add(obj);
