@@ -104,7 +104,6 @@ namespace HttpFramework
             object _7 = null, object _8 = null, object _9 = null, object _10 = null, object _11 = null, string FormStyle = null) =>
             Element("form", ("action", action), ("method", method), ("class", @class ?? FormStyle));
 
-        /// <summary>A form that posts back to this page's own URL.</summary>
         /// <summary>A form that posts back to this page; unless told not to, it is sent once only.</summary>
         public Element PostForm(bool? disableOnSubmit = null) => Element("form", ("method", "POST"), ("action", Request.Path + Request.QueryString), ("onsubmit", disableOnSubmit ?? true ? "this.onsubmit = () => false" : null));
 
