@@ -65,7 +65,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
             CompanyAddress = companyInfo.Address;
             if (string.IsNullOrWhiteSpace(CompanyAddress)) CompanyAddress = "";
 
-            IEnumerable<bc<Transaction, string>> transactionTypes = new GeneralLedger(FileID).Where<GeneralLedgerTransaction>(x => (x.Transaction is JournalEntry || x.Transaction is ProductionOrder || x.Transaction is Payment || x.Transaction is PurchaseInvoice || x.Transaction is ExpenseClaim) && (x.InventoryItem != null || x.NonInventoryItem != null || x.InventoryKit != null)).Where(x => x.Item.Key.ToString() == o.Item.Value.ToString() && x.Date >= o.FromDate && x.Date <= o.ToDate && x.Transaction.IsGeneralLedgerTransaction()).OrderBy(x => x.Date).ThenByDescending(x => x.AccountAmount > 0).GroupBy(x => x.Transaction).Select(x => new bc<Transaction, string>(x.Key, x.Key.GetType().Name)).Select(x => x);
+            var transactionTypes = new GeneralLedger(FileID).Where<GeneralLedgerTransaction>(x => (x.Transaction is JournalEntry || x.Transaction is ProductionOrder || x.Transaction is Payment || x.Transaction is PurchaseInvoice || x.Transaction is ExpenseClaim) && (x.InventoryItem != null || x.NonInventoryItem != null || x.InventoryKit != null)).Where(x => x.Item.Key.ToString() == o.Item.Value.ToString() && x.Date >= o.FromDate && x.Date <= o.ToDate && x.Transaction.IsGeneralLedgerTransaction()).OrderBy(x => x.Date).ThenByDescending(x => x.AccountAmount > 0).GroupBy(x => x.Transaction).Select(x => new { Transaction = x.Key, TransactionType = x.Key.GetType().Name }).Select(x => x);
 
             if (transactionTypes == null || !transactionTypes.Any()) return;
 
@@ -125,7 +125,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
             IXLWorksheet worksheet = workbook.Worksheets.Add("LanlaToWeb");
             List<(string transactionDate, string openingQty, string openingValue, string challanNo, string challanDate, string customerName, string customerAddress, string customerBin, string transactionDescription, string itemQty, string itemValue, string itemOtherTaxAmount, string itemTotalTax, string itemUsedQty, string itemUsedValue, string transactionType)> tuplelist = new List<(string, string, string, string, string, string, string, string, string, string, string, string, string, string, string, string)>();
 
-            foreach (bc<Transaction, string> transactionType2 in transactionTypes)
+            foreach (var transactionType2 in transactionTypes)
             {
                 GeneralLedgerTransaction[] generalLedgerTransactions = transactionType2.Transaction.GetGeneralLedgerTransactions(database);
                 GeneralLedgerTransaction[] accountNodeTransactions = generalLedgerTransactions.Where(x => x.TransactionLine != null).ToArray();
