@@ -668,8 +668,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
             var outVAT = worksheet.Cell(sumrow, 4).GetFormattedString();
             var inTAXAMOUNT = worksheet.Cell(sumrow, 15).GetFormattedString();
             var outTAXAMOUNT = worksheet.Cell(sumrow, 16).GetFormattedString();
-            var inBALANCEUPDIXUDE625940751 = worksheet.Cell(sumrow, 19).GetFormattedString();
-            var outBALANCEUPDIXUDE625940751 = worksheet.Cell(sumrow, 20).GetFormattedString();
+            var totalClosingQty = worksheet.Cell(sumrow, 19).GetFormattedString();
+            var totalClosingValue = worksheet.Cell(sumrow, 20).GetFormattedString();
 
             if (calIN.StartsWith(".") || calIN.StartsWith("-."))
             {
@@ -699,18 +699,18 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                 outTAXAMOUNT = replaced;
             }
 
-            if (inBALANCEUPDIXUDE625940751.StartsWith(".") || inBALANCEUPDIXUDE625940751.StartsWith("-."))
+            if (totalClosingQty.StartsWith(".") || totalClosingQty.StartsWith("-."))
             {
                 var regex = new Regex(Regex.Escape("."));
-                var replaced = regex.Replace(inBALANCEUPDIXUDE625940751, "0.", 1);
-                inBALANCEUPDIXUDE625940751 = replaced;
+                var replaced = regex.Replace(totalClosingQty, "0.", 1);
+                totalClosingQty = replaced;
             }
 
-            if (outBALANCEUPDIXUDE625940751.StartsWith(".") || outBALANCEUPDIXUDE625940751.StartsWith("-."))
+            if (totalClosingValue.StartsWith(".") || totalClosingValue.StartsWith("-."))
             {
                 var regex = new Regex(Regex.Escape("."));
-                var replaced = regex.Replace(outBALANCEUPDIXUDE625940751, "0.", 1);
-                outBALANCEUPDIXUDE625940751 = replaced;
+                var replaced = regex.Replace(totalClosingValue, "0.", 1);
+                totalClosingValue = replaced;
             }
 
             Guid uuid = Guid.NewGuid();
@@ -770,7 +770,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                 }
                 if (worksheet2.LastRowUsed().RowNumber() == row4)
                 {
-                    string html = $"<tr> <td class=\"tg-6ic8\" colspan=\"2\">Total :</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{calIN}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{outVAT}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 5).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 6).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 7).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 8).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 9).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 10).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 11).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 12).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 13).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 14).GetFormattedString())}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{inTAXAMOUNT}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{outTAXAMOUNT}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 17).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 18).GetFormattedString())}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{inBALANCEUPDIXUDE625940751}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{outBALANCEUPDIXUDE625940751}</td> <td class=\"tg-fymr\"></td> </tr>";
+                    string html = $"<tr> <td class=\"tg-6ic8\" colspan=\"2\">Total :</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{calIN}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{outVAT}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 5).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 6).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 7).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 8).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 9).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 10).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 11).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 12).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 13).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 14).GetFormattedString())}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{inTAXAMOUNT}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{outTAXAMOUNT}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 17).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 18).GetFormattedString())}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{totalClosingQty}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{totalClosingValue}</td> <td class=\"tg-fymr\"></td> </tr>";
                     list.Add(html);
                 }
             }
