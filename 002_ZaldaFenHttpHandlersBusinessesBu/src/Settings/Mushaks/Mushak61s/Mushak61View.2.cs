@@ -664,39 +664,39 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
             worksheet.Cell(sumrow, 20).FormulaA1 = "=SUM(T1:T" + (sumrow - 1) + ")";
             worksheet.Cell(sumrow, 20).Style.NumberFormat.Format = mask;
 
-            var calIN = worksheet.Cell(sumrow, 3).GetFormattedString();
-            var outVAT = worksheet.Cell(sumrow, 4).GetFormattedString();
-            var inTAXAMOUNT = worksheet.Cell(sumrow, 15).GetFormattedString();
-            var outTAXAMOUNT = worksheet.Cell(sumrow, 16).GetFormattedString();
+            var totalOpeningQty = worksheet.Cell(sumrow, 3).GetFormattedString();
+            var totalOpeningValue = worksheet.Cell(sumrow, 4).GetFormattedString();
+            var totalQty = worksheet.Cell(sumrow, 15).GetFormattedString();
+            var totalValue = worksheet.Cell(sumrow, 16).GetFormattedString();
             var totalClosingQty = worksheet.Cell(sumrow, 19).GetFormattedString();
             var totalClosingValue = worksheet.Cell(sumrow, 20).GetFormattedString();
 
-            if (calIN.StartsWith(".") || calIN.StartsWith("-."))
+            if (totalOpeningQty.StartsWith(".") || totalOpeningQty.StartsWith("-."))
             {
                 var regex = new Regex(Regex.Escape("."));
-                var replaced = regex.Replace(calIN, "0.", 1);
-                calIN = replaced;
+                var replaced = regex.Replace(totalOpeningQty, "0.", 1);
+                totalOpeningQty = replaced;
             }
 
-            if (outVAT.StartsWith(".") || outVAT.StartsWith("-."))
+            if (totalOpeningValue.StartsWith(".") || totalOpeningValue.StartsWith("-."))
             {
                 var regex = new Regex(Regex.Escape("."));
-                var replaced = regex.Replace(outVAT, "0.", 1);
-                outVAT = replaced;
+                var replaced = regex.Replace(totalOpeningValue, "0.", 1);
+                totalOpeningValue = replaced;
             }
 
-            if (inTAXAMOUNT.StartsWith(".") || inTAXAMOUNT.StartsWith("-."))
+            if (totalQty.StartsWith(".") || totalQty.StartsWith("-."))
             {
                 var regex = new Regex(Regex.Escape("."));
-                var replaced = regex.Replace(inTAXAMOUNT, "0.", 1);
-                inTAXAMOUNT = replaced;
+                var replaced = regex.Replace(totalQty, "0.", 1);
+                totalQty = replaced;
             }
 
-            if (outTAXAMOUNT.StartsWith(".") || outTAXAMOUNT.StartsWith("-."))
+            if (totalValue.StartsWith(".") || totalValue.StartsWith("-."))
             {
                 var regex = new Regex(Regex.Escape("."));
-                var replaced = regex.Replace(outTAXAMOUNT, "0.", 1);
-                outTAXAMOUNT = replaced;
+                var replaced = regex.Replace(totalValue, "0.", 1);
+                totalValue = replaced;
             }
 
             if (totalClosingQty.StartsWith(".") || totalClosingQty.StartsWith("-."))
@@ -770,7 +770,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                 }
                 if (worksheet2.LastRowUsed().RowNumber() == row4)
                 {
-                    string html = $"<tr> <td class=\"tg-6ic8\" colspan=\"2\">Total :</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{calIN}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{outVAT}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 5).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 6).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 7).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 8).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 9).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 10).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 11).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 12).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 13).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 14).GetFormattedString())}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{inTAXAMOUNT}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{outTAXAMOUNT}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 17).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 18).GetFormattedString())}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{totalClosingQty}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{totalClosingValue}</td> <td class=\"tg-fymr\"></td> </tr>";
+                    string html = $"<tr> <td class=\"tg-6ic8\" colspan=\"2\">Total :</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{totalOpeningQty}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{totalOpeningValue}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 5).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 6).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 7).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 8).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 9).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 10).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 11).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 12).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 13).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 14).GetFormattedString())}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{totalQty}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{totalValue}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 17).GetFormattedString())}</td> <td class=\"tg-fymr\">{System.Net.WebUtility.HtmlEncode(worksheet2.Cell(row4, 18).GetFormattedString())}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{totalClosingQty}</td> <td class=\"tg-fymr\" style=\"text-align: end;\">{totalClosingValue}</td> <td class=\"tg-fymr\"></td> </tr>";
                     list.Add(html);
                 }
             }
