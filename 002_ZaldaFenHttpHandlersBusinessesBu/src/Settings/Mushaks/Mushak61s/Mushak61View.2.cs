@@ -602,9 +602,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
 
                 if (row > 1)
                 {
-                    int var = row - 1;
-                    worksheet.Cell(row, 3).FormulaA1 = "=S" + var;
-                    worksheet.Cell(row, 4).FormulaA1 = "=T" + var;
+                    int previousRow = row - 1;
+                    worksheet.Cell(row, 3).FormulaA1 = "=S" + previousRow;
+                    worksheet.Cell(row, 4).FormulaA1 = "=T" + previousRow;
                     worksheet.Cell(row, 4).Style.NumberFormat.Format = mask;
                 }
 
