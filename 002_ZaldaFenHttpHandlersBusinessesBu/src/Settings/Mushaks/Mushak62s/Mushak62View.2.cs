@@ -433,14 +433,14 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
 
                 if (xSerialNo > 1)
                 {
-                    var data3 = xSerialNo - 1;
+                    var previousRow = xSerialNo - 1;
 
                     // Opening quantity and value on every row after the first are the closing
                     // balance of the row above (columns S and T). This only gives a running
                     // balance because rows are written in the order the ledger query sorted them,
                     // by date and then debits before credits.
-                    thisSheet.Cell(xSerialNo, 3).FormulaA1 = "=S" + data3;
-                    thisSheet.Cell(xSerialNo, 4).FormulaA1 = "=T" + data3; 
+                    thisSheet.Cell(xSerialNo, 3).FormulaA1 = "=S" + previousRow;
+                    thisSheet.Cell(xSerialNo, 4).FormulaA1 = "=T" + previousRow; 
                     thisSheet.Cell(xSerialNo, 4).Style.NumberFormat.Format = numberFormat;
                 }
 
