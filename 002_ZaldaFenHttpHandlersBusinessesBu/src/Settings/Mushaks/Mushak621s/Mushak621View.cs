@@ -166,11 +166,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
                 // opens at 0.
                 if (row > 1)
                 {
-                    int val = row - 1;
+                    int previousRow = row - 1;
                     // Changing the column of the closing balance (24/25) requires changing these
                     // letters too.
-                    worksheet.Cell(row, 3).FormulaA1 = "=" + "X" + val.ToString();
-                    worksheet.Cell(row, 4).FormulaA1 = "=" + "Y" + val.ToString();
+                    worksheet.Cell(row, 3).FormulaA1 = "=" + "X" + previousRow.ToString();
+                    worksheet.Cell(row, 4).FormulaA1 = "=" + "Y" + previousRow.ToString();
                     worksheet.Cell(row, 4).Style.NumberFormat.Format = numberFormatString;
                 }
 
