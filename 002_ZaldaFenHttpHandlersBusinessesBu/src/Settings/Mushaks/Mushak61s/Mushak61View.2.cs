@@ -313,7 +313,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
 
                                     if (!string.IsNullOrWhiteSpace(tax))
                                     {
-                                        var baseBaseTaxAmount = decimal.Parse(tax);
+                                        var supplementaryDutyPercent = decimal.Parse(tax);
 
                                         foreach (var generalLedgerTransaction2 in generalLedgerTransaction)
                                         {
@@ -325,7 +325,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
 
                                             if (IsTaxInclusive == false)
                                             {
-                                                var multiply = itemValue * baseBaseTaxAmount;
+                                                var multiply = itemValue * supplementaryDutyPercent;
                                                 itemOtherTaxAmount = multiply / percent;
                                                 if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                                 {
@@ -334,7 +334,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                                             }
                                             if (IsTaxInclusive == true)
                                             {
-                                                var multiply = itemValue * baseBaseTaxAmount;
+                                                var multiply = itemValue * supplementaryDutyPercent;
                                                 itemOtherTaxAmount = multiply / percent;
                                                 if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                                 {
@@ -367,7 +367,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
 
                                     if (!string.IsNullOrWhiteSpace(tax))
                                     {
-                                        var baseBaseTaxAmount = decimal.Parse(tax);
+                                        var supplementaryDutyPercent = decimal.Parse(tax);
 
                                         foreach (var generalLedgerTransaction2 in generalLedgerTransaction)
                                         {
@@ -379,7 +379,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
 
                                             if (IsTaxInclusive == false)
                                             {
-                                                var multiply = itemValue * baseBaseTaxAmount;
+                                                var multiply = itemValue * supplementaryDutyPercent;
                                                 itemOtherTaxAmount = multiply / percent;
                                                 if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                                 {
@@ -388,7 +388,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                                             }
                                             if (IsTaxInclusive == true)
                                             {
-                                                var multiply = itemValue * baseBaseTaxAmount;
+                                                var multiply = itemValue * supplementaryDutyPercent;
                                                 itemOtherTaxAmount = multiply / percent;
                                                 if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                                 {
@@ -493,7 +493,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
 
                             if (!string.IsNullOrWhiteSpace(tax))
                             {
-                                var baseBaseTaxAmount = decimal.Parse(tax);
+                                var supplementaryDutyPercent = decimal.Parse(tax);
 
                                 foreach (var generalLedgerTransaction2 in generalLedgerTransaction)
                                 {
@@ -505,7 +505,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
 
                                     if (IsTaxInclusive == false)
                                     {
-                                        var multiply = itemValue * baseBaseTaxAmount;
+                                        var multiply = itemValue * supplementaryDutyPercent;
                                         itemOtherTaxAmount = multiply / percent;
                                         if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                         {
@@ -514,7 +514,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                                     }
                                     if (IsTaxInclusive == true)
                                     {
-                                        var multiply = itemValue * baseBaseTaxAmount;
+                                        var multiply = itemValue * supplementaryDutyPercent;
                                         itemOtherTaxAmount = multiply / percent;
                                         if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                         {
@@ -547,7 +547,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
 
                             if (!string.IsNullOrWhiteSpace(tax))
                             {
-                                var baseBaseTaxAmount = decimal.Parse(tax);
+                                var supplementaryDutyPercent = decimal.Parse(tax);
 
                                 foreach (var generalLedgerTransaction2 in generalLedgerTransaction)
                                 {
@@ -559,7 +559,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
 
                                     if (IsTaxInclusive == false)
                                     {
-                                        var multiply = itemValue * baseBaseTaxAmount;
+                                        var multiply = itemValue * supplementaryDutyPercent;
                                         itemOtherTaxAmount = multiply / percent;
                                         if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                         {
@@ -568,7 +568,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                                     }
                                     if (IsTaxInclusive == true)
                                     {
-                                        var multiply = itemValue * baseBaseTaxAmount;
+                                        var multiply = itemValue * supplementaryDutyPercent;
                                         itemOtherTaxAmount = multiply / percent;
                                         if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                         {
