@@ -779,15 +779,15 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
 
             string modifiedTemplate = "";
 
-            var Mushak_6_1_enPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "En", "Mushak_6.1_en.html");
+            var templatePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "En", "Mushak_6.1_en.html");
             if (Languages.GetLanguage() == "bn")
             {
-                Mushak_6_1_enPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Bn", "Mushak_6.1_bn.html");
+                templatePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Bn", "Mushak_6.1_bn.html");
             }
 
-            if (File.Exists(Mushak_6_1_enPath))
+            if (File.Exists(templatePath))
             {
-                var template = File.ReadAllText(Mushak_6_1_enPath);
+                var template = File.ReadAllText(templatePath);
 
                 // The names and cells are HTML-encoded, as Mushak61View.cs (the repeat left out) writes them.
                 modifiedTemplate = string.Format(template, System.Net.WebUtility.HtmlEncode(CompanyName), System.Net.WebUtility.HtmlEncode(CompanyAddress), System.Net.WebUtility.HtmlEncode(CompanyBin), System.Net.WebUtility.HtmlEncode(itemName), string.Join("", list));
