@@ -329,7 +329,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                                                 itemOtherTaxAmount = multiply / percent;
                                                 if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                                 {
-                                                    otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / 100);
+                                                    otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / percent);
                                                 }
                                             }
                                             if (IsTaxInclusive == true)
@@ -338,7 +338,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                                                 itemOtherTaxAmount = multiply / percent;
                                                 if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                                 {
-                                                    otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / 100);
+                                                    otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / percent);
                                                 }
                                             }
                                         }
@@ -383,7 +383,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                                                 itemOtherTaxAmount = multiply / percent;
                                                 if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                                 {
-                                                    otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / 100);
+                                                    otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / percent);
                                                 }
                                             }
                                             if (IsTaxInclusive == true)
@@ -392,7 +392,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                                                 itemOtherTaxAmount = multiply / percent;
                                                 if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                                 {
-                                                    otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / 100);
+                                                    otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / percent);
                                                 }
                                             }
                                         }
@@ -509,7 +509,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                                         itemOtherTaxAmount = multiply / percent;
                                         if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                         {
-                                            otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / 100);
+                                            otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / percent);
                                         }
                                     }
                                     if (IsTaxInclusive == true)
@@ -518,7 +518,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                                         itemOtherTaxAmount = multiply / percent;
                                         if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                         {
-                                            otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / 100);
+                                            otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / percent);
                                         }
                                     }
                                 }
@@ -563,7 +563,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                                         itemOtherTaxAmount = multiply / percent;
                                         if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                         {
-                                            otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / 100);
+                                            otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / percent);
                                         }
                                     }
                                     if (IsTaxInclusive == true)
@@ -572,7 +572,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak61s
                                         itemOtherTaxAmount = multiply / percent;
                                         if (taxRate.ToString() != ("0.0") && taxRate != 0)
                                         {
-                                            otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / 100);
+                                            otherTax = baseCurrency.Round((decimal.Parse(itemOtherTaxAmount.ToString()) * taxRate) / percent);
                                         }
                                     }
                                 }
