@@ -39,7 +39,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
 		}
 		protected override void InnerGet3(Model.Mushak62 o, string name)
 		{
-            int pageitems = 100;
+            int percent = 100;
             if (o?.Item == null)
 				return;
 
@@ -203,9 +203,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
                         taxRate = ApplicationData.Get(FileID).SingleOrDefault<Model.TaxCode>(key: transaction.TaxCode.Key).GetTaxRateMushak();
 
                     // The supplementary duty rate is a percent held in an item custom field, so
-                    // pageitems (100) acts as the divisor. For example, a taxable value of 1,000
+                    // percent (100) acts as the divisor. For example, a taxable value of 1,000
                     // at 20 gives 200.
-                    SupplementaryDuty = TaxableValue * supplementaryDutyPercent / pageitems;
+                    SupplementaryDuty = TaxableValue * supplementaryDutyPercent / percent;
                     decimal supplementaryDutyAmount = decimal.Parse(SupplementaryDuty.ToString());
                     // Tax on the supplementary duty is added only when the line's tax code has a
                     // non-zero rate. With 200 duty at 15, this adds 30, which is later folded into
