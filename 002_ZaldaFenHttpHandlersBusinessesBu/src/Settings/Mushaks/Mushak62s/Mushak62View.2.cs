@@ -211,7 +211,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
                     // non-zero rate. With 200 duty at 15, this adds 30, which is later folded into
                     // VAT.
                     if (taxRate.ToString() != "0.0" && taxRate != 0)
-                        supplementaryDutyVat = BaseCurrencies.Round(supplementaryDutyAmount * taxRate / 100);
+                        supplementaryDutyVat = BaseCurrencies.Round(supplementaryDutyAmount * taxRate / percent);
                 }
             }
 
