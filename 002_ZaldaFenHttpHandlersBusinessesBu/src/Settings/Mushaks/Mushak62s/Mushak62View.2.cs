@@ -47,16 +47,16 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
             string BusinessName = BusinessDetails.Name;
             if (string.IsNullOrWhiteSpace(BusinessName))
                 BusinessName = FileID;
-            string BusinessName3 = "";
+            string BusinessBin = "";
             if (BusinessDetails.CustomFields != null)
             {
                 foreach (var x in BusinessDetails.CustomFields)
                 {
-                    // The second business line on the form comes from a fixed business custom
+                    // The business BIN on the form comes from a fixed business custom
                     // field. It stays empty when that field is absent.
                     if (x.Key.ToString() == "8987235c-6236-4317-94c6-b1cefadfbb5d")
                     {
-                        BusinessName3 = x.Value.ToString();
+                        BusinessBin = x.Value.ToString();
                     }
                 }
             }
@@ -682,13 +682,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
             {
                 var text2 = System.IO.File.ReadAllText(defaultPath); //Defined in an external file
 
-                // The template has placeholders {0} to {4}: business name, address, second
-                // business line, item name and the table rows. Any literal braces in the template
+                // The template has placeholders {0} to {4}: business name, address,
+                // BIN, item name and the table rows. Any literal braces in the template
                 // must be doubled or string.Format throws.
                 var text = string.Format(text2, 
                     System.Net.WebUtility.HtmlEncode(BusinessName), 
                     System.Net.WebUtility.HtmlEncode(BusinessDetailsaddress), 
-                    System.Net.WebUtility.HtmlEncode(BusinessName3), 
+                    System.Net.WebUtility.HtmlEncode(BusinessBin), 
                     System.Net.WebUtility.HtmlEncode(ItemName), 
                     string.Join("", list22)
                 );
