@@ -557,17 +557,17 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
                 {
                     while (columnStartsFrom22 <= lastColumnUsed22)
                     {
-                        var rrrrr = thisSheet22.Cell(rowStartsFrom22, columnStartsFrom22).GetFormattedString();
+                        var cellValue = thisSheet22.Cell(rowStartsFrom22, columnStartsFrom22).GetFormattedString();
 
-                        double x5;
-                        bool x55 = double.TryParse(rrrrr, out x5);
+                        double parsedNumber;
+                        bool isNumeric = double.TryParse(cellValue, out parsedNumber);
 
-                        if (rrrrr.StartsWith(".") || rrrrr.StartsWith("-."))
+                        if (cellValue.StartsWith(".") || cellValue.StartsWith("-."))
                         {
-                            if ((x55))
+                            if ((isNumeric))
                             {
                                 Regex regex = new Regex(Regex.Escape("."));
-                                string newText = regex.Replace(rrrrr, "0.", 1);
+                                string newText = regex.Replace(cellValue, "0.", 1);
                                 // The total row and the quantity columns (C, E, G, O, S) are left
                                 // alone. Only value cells get the leading-zero rewrite, which
                                 // stores the text and reapplies the number format.
