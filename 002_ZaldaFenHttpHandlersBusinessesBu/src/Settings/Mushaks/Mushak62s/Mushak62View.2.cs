@@ -97,15 +97,15 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
             {
                 using (var ms = new System.IO.MemoryStream(Convert.FromBase64String(dateAndNumberFormat.NumberFormat)))
                 {
-                    var numberFormatParst = Serializer.Deserialize<Model.DateAndNumberFormat.NumberFormatParts>(ms);
+                    var numberFormatParts = Serializer.Deserialize<Model.DateAndNumberFormat.NumberFormatParts>(ms);
                     var decimalPlaces = Convert.ToInt32(BaseCurrencies.DecimalPlaces);
                     System.Globalization.NumberFormatInfo pCustomFormat = new System.Globalization.NumberFormatInfo();
                     pCustomFormat.NumberDecimalDigits = decimalPlaces;
                     // The decimal separator is fixed to "." here. The leading-zero fixes further
                     // down look for that character.
                     pCustomFormat.NumberDecimalSeparator = ".";
-                    pCustomFormat.NumberGroupSeparator = numberFormatParst.GroupSeparator;
-                    pCustomFormat.NumberGroupSizes = numberFormatParst.GroupSizes;
+                    pCustomFormat.NumberGroupSeparator = numberFormatParts.GroupSeparator;
+                    pCustomFormat.NumberGroupSizes = numberFormatParts.GroupSizes;
                     // The format string is built by formatting a sample number with the company's
                     // group separator and sizes, then replacing every digit 1-9 with "#". Decimal
                     // places come from the base currency, so two places turns "123,456,789.00"
