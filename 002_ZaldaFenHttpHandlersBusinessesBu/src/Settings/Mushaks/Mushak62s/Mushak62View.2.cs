@@ -145,7 +145,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
             decimal taxRate = 0;
             decimal supplementaryDutyVat = 0;
 
-            var list22 = new List<string>();
+            var htmlRows = new List<string>();
 
             Guid guid = Guid.NewGuid();
             string directory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "LanlaToWebdotNet");
@@ -623,7 +623,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
                         $" <td class=\"tg-0lax\">{System.Net.WebUtility.HtmlEncode(sheet1.Cell(j, 21).GetFormattedString())}</td>" +
                         $" </tr>";
 
-                    list22.Add(elem);
+                    htmlRows.Add(elem);
 
                 }
 
@@ -654,7 +654,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
                         $" <td class=\"tg-fymr\"></td>" +
                         $" </tr>";
 
-                    list22.Add(elem);
+                    htmlRows.Add(elem);
                 }
             }
 
@@ -690,7 +690,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
                     System.Net.WebUtility.HtmlEncode(BusinessDetailsaddress), 
                     System.Net.WebUtility.HtmlEncode(BusinessBin), 
                     System.Net.WebUtility.HtmlEncode(ItemName), 
-                    string.Join("", list22)
+                    string.Join("", htmlRows)
                 );
                 // Script blocks are stripped from the filled template. The only script on the page
                 // is the print handler written next.
