@@ -110,8 +110,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
                     // group separator and sizes, then replacing every digit 1-9 with "#". Decimal
                     // places come from the base currency, so two places turns "123,456,789.00"
                     // into "###,###,###.00".
-                    Double NumberFormata = 123456789D;
-                    numberFormat = Regex.Replace((NumberFormata).ToString("N", pCustomFormat), "[1-9]", "#");
+                    numberFormat = Regex.Replace(123456789D.ToString("N", pCustomFormat), "[1-9]", "#");
                 }
             }
 
