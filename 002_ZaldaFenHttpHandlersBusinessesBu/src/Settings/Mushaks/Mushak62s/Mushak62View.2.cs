@@ -498,7 +498,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak62s
             // below it.
             if (!list.Any())
                 return;
-            int lastRowUsed = Convert.ToInt32(thisSheet.LastRowUsed().RowNumber()) + 1;
+            int lastRowUsed = thisSheet.LastRowUsed().RowNumber() + 1;
             thisSheet.Cell(lastRowUsed, 3).FormulaA1 = "=SUM(C1:C" + (lastRowUsed - 1) + ")";
             thisSheet.Cell(lastRowUsed, 4).FormulaA1 = "=SUM(D1:D" + (lastRowUsed - 1) + ")";
             thisSheet.Cell(lastRowUsed, 4).Style.NumberFormat.Format = numberFormat;
