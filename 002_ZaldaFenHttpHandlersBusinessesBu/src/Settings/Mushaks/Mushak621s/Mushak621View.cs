@@ -493,20 +493,20 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
                 return;
             }
             //Total
-            int tolalRow = worksheet.LastRowUsed().RowNumber() + 1;
-            worksheet.Cell(tolalRow, 15).FormulaA1 = "=" + "SUM" + "(" + "O1" + ":" + "O" + (tolalRow - 1) + ")";
-            worksheet.Cell(tolalRow, 16).FormulaA1 = "=" + "SUM" + "(" + "P1" + ":" + "P" + (tolalRow - 1) + ")";
-            worksheet.Cell(tolalRow, 16).Style.NumberFormat.Format = numberFormatString;
-            worksheet.Cell(tolalRow, 17).FormulaA1 = "=" + "SUM" + "(" + "Q1" + ":" + "Q" + (tolalRow - 1) + ")";
-            worksheet.Cell(tolalRow, 17).Style.NumberFormat.Format = numberFormatString;
-            worksheet.Cell(tolalRow, 18).FormulaA1 = "=" + "SUM" + "(" + "R1" + ":" + "R" + (tolalRow - 1) + ")";
-            worksheet.Cell(tolalRow, 18).Style.NumberFormat.Format = numberFormatString;
+            int totalsRow = worksheet.LastRowUsed().RowNumber() + 1;
+            worksheet.Cell(totalsRow, 15).FormulaA1 = "=" + "SUM" + "(" + "O1" + ":" + "O" + (totalsRow - 1) + ")";
+            worksheet.Cell(totalsRow, 16).FormulaA1 = "=" + "SUM" + "(" + "P1" + ":" + "P" + (totalsRow - 1) + ")";
+            worksheet.Cell(totalsRow, 16).Style.NumberFormat.Format = numberFormatString;
+            worksheet.Cell(totalsRow, 17).FormulaA1 = "=" + "SUM" + "(" + "Q1" + ":" + "Q" + (totalsRow - 1) + ")";
+            worksheet.Cell(totalsRow, 17).Style.NumberFormat.Format = numberFormatString;
+            worksheet.Cell(totalsRow, 18).FormulaA1 = "=" + "SUM" + "(" + "R1" + ":" + "R" + (totalsRow - 1) + ")";
+            worksheet.Cell(totalsRow, 18).Style.NumberFormat.Format = numberFormatString;
 
             // Formula results are read as formatted text for the HTML total row.
-            string tO = worksheet.Cell(tolalRow, 15).GetFormattedString();
-            string tR = worksheet.Cell(tolalRow, 16).GetFormattedString();
-            string tT = worksheet.Cell(tolalRow, 17).GetFormattedString();
-            string tV = worksheet.Cell(tolalRow, 18).GetFormattedString();
+            string tO = worksheet.Cell(totalsRow, 15).GetFormattedString();
+            string tR = worksheet.Cell(totalsRow, 16).GetFormattedString();
+            string tT = worksheet.Cell(totalsRow, 17).GetFormattedString();
+            string tV = worksheet.Cell(totalsRow, 18).GetFormattedString();
 
             // Fix cultures where . is not used as decimal seperator (sometimes the result is like ".84" instead of "0.84")
             if (tO.StartsWith(".") || tO.StartsWith("-."))
