@@ -503,35 +503,35 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
             worksheet.Cell(totalsRow, 18).Style.NumberFormat.Format = numberFormatString;
 
             // Formula results are read as formatted text for the HTML total row.
-            string tO = worksheet.Cell(totalsRow, 15).GetFormattedString();
-            string tR = worksheet.Cell(totalsRow, 16).GetFormattedString();
-            string tT = worksheet.Cell(totalsRow, 17).GetFormattedString();
-            string tV = worksheet.Cell(totalsRow, 18).GetFormattedString();
+            string totalQtyOut = worksheet.Cell(totalsRow, 15).GetFormattedString();
+            string totalAmountOut = worksheet.Cell(totalsRow, 16).GetFormattedString();
+            string totalSupplementaryDuty = worksheet.Cell(totalsRow, 17).GetFormattedString();
+            string totalVat = worksheet.Cell(totalsRow, 18).GetFormattedString();
 
             // Fix cultures where . is not used as decimal seperator (sometimes the result is like ".84" instead of "0.84")
-            if (tO.StartsWith(".") || tO.StartsWith("-."))
+            if (totalQtyOut.StartsWith(".") || totalQtyOut.StartsWith("-."))
             {
                 Regex reg = new Regex(Regex.Escape("."));
-                var convert = reg.Replace(tO, "0.", 1);
-                tO = convert;
+                var convert = reg.Replace(totalQtyOut, "0.", 1);
+                totalQtyOut = convert;
             }
-            if (tR.StartsWith(".") || tR.StartsWith("-."))
+            if (totalAmountOut.StartsWith(".") || totalAmountOut.StartsWith("-."))
             {
                 Regex reg = new Regex(Regex.Escape("."));
-                var convert = reg.Replace(tR, "0.", 1);
-                tR = convert;
+                var convert = reg.Replace(totalAmountOut, "0.", 1);
+                totalAmountOut = convert;
             }
-            if (tT.StartsWith(".") || tT.StartsWith("-."))
+            if (totalSupplementaryDuty.StartsWith(".") || totalSupplementaryDuty.StartsWith("-."))
             {
                 Regex reg = new Regex(Regex.Escape("."));
-                var convert = reg.Replace(tT, "0.", 1);
-                tT = convert;
+                var convert = reg.Replace(totalSupplementaryDuty, "0.", 1);
+                totalSupplementaryDuty = convert;
             }
-            if (tV.StartsWith(".") || tV.StartsWith("-."))
+            if (totalVat.StartsWith(".") || totalVat.StartsWith("-."))
             {
                 Regex reg = new Regex(Regex.Escape("."));
-                var convert = reg.Replace(tV, "0.", 1);
-                tV = convert;
+                var convert = reg.Replace(totalVat, "0.", 1);
+                totalVat = convert;
             }
 
             Guid guid = Guid.NewGuid();
@@ -667,13 +667,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
                             //Field14
                             $" <td class=\"tg-fymr\">{WebUtility.HtmlEncode(HtmlFormation.Cell(currentRow, 14).GetFormattedString())}</td> " +
                             //Field15
-                            $" <td class=\"tg-fymr\" style=\"text-align: end;\">{WebUtility.HtmlEncode(tO)}</td> " +
+                            $" <td class=\"tg-fymr\" style=\"text-align: end;\">{WebUtility.HtmlEncode(totalQtyOut)}</td> " +
                             //Field16
-                            $" <td class=\"tg-fymr\" style=\"text-align: end;\">{WebUtility.HtmlEncode(tR)}</td> " +
+                            $" <td class=\"tg-fymr\" style=\"text-align: end;\">{WebUtility.HtmlEncode(totalAmountOut)}</td> " +
                             //Field17
-                            $" <td class=\"tg-fymr\" style=\"text-align: end;\">{WebUtility.HtmlEncode(tT)}</td> " +
+                            $" <td class=\"tg-fymr\" style=\"text-align: end;\">{WebUtility.HtmlEncode(totalSupplementaryDuty)}</td> " +
                             //Field18
-                            $" <td class=\"tg-fymr\" style=\"text-align: end;\">{WebUtility.HtmlEncode(tV)}</td> " +
+                            $" <td class=\"tg-fymr\" style=\"text-align: end;\">{WebUtility.HtmlEncode(totalVat)}</td> " +
                             //Field19
                             $" <td class=\"tg-fymr\">{WebUtility.HtmlEncode(HtmlFormation.Cell(currentRow, 19).GetFormattedString())}</td> " +
                             //Field20
