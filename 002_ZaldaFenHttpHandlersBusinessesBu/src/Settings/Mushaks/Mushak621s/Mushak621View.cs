@@ -552,9 +552,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
                 #region Formatting of Number
 
                 XLWorkbook xlWorkbook = new XLWorkbook(pathToSave);
-                IXLWorksheet Mushok4_3 = xlWorkbook.Worksheet(1);
-                int rowCount = Mushok4_3.LastRowUsed().RowNumber();
-                int columnCount = Mushok4_3.LastColumnUsed().ColumnNumber();
+                IXLWorksheet xlWorksheet = xlWorkbook.Worksheet(1);
+                int rowCount = xlWorksheet.LastRowUsed().RowNumber();
+                int columnCount = xlWorksheet.LastColumnUsed().ColumnNumber();
 
                 int currentColumnIncrement = 1;
                 int currentRowIncrement = 1;
@@ -563,7 +563,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
                     while (currentColumnIncrement <= columnCount)
                     {
                         //to remove the . at the start of the value
-                        string gettingValue = Mushok4_3.Cell(currentRowIncrement, currentColumnIncrement).GetFormattedString();
+                        string gettingValue = xlWorksheet.Cell(currentRowIncrement, currentColumnIncrement).GetFormattedString();
                         double doubleVal;
                         bool isDouble = double.TryParse(gettingValue, out doubleVal);
                         if ((gettingValue.StartsWith(".")) || (gettingValue.StartsWith("-.")))
@@ -575,10 +575,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
                                 // Skips the total row and the quantity columns 3, 5, 7, 15 and 24.
                                 // Only value cells get "0." prefixed. The fixed cell becomes a
                                 // text value carrying the number format.
-                                if (Mushok4_3.LastRowUsed().RowNumber() != currentRowIncrement && currentColumnIncrement != 3 && currentColumnIncrement != 5 && currentColumnIncrement != 7 && currentColumnIncrement != 15 && currentColumnIncrement != 24)
+                                if (xlWorksheet.LastRowUsed().RowNumber() != currentRowIncrement && currentColumnIncrement != 3 && currentColumnIncrement != 5 && currentColumnIncrement != 7 && currentColumnIncrement != 15 && currentColumnIncrement != 24)
                                 {
-                                    Mushok4_3.Cell(currentRowIncrement, currentColumnIncrement).Value = convert;
-                                    Mushok4_3.Cell(currentRowIncrement, currentColumnIncrement).Style.NumberFormat.Format = numberFormatString;
+                                    xlWorksheet.Cell(currentRowIncrement, currentColumnIncrement).Value = convert;
+                                    xlWorksheet.Cell(currentRowIncrement, currentColumnIncrement).Style.NumberFormat.Format = numberFormatString;
                                 }
                             }
                         }
