@@ -115,7 +115,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
             item = inventoryItem?.NameWithCode ?? nonInventoryItem?.NameWithCode ?? inventoryKit?.NameWithCode;
 
             //get general ledger transactions of the period
-            GeneralLedgerTransaction[] GeneralLedgerTransaction = new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger(FileID).Where(x =>
+            GeneralLedgerTransaction[] generalLedgerTransactions = new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger(FileID).Where(x =>
             x.TransactionLine != null
             && (x.Transaction is SalesInvoice
                 || x.Transaction is TwoAccountsWebdotNet.Model.Receipt
@@ -127,7 +127,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
             && x.Date >= o.FromDate && x.Date <= o.ToDate).OrderBy(x => x.Date).ToArray();
             // With no matching ledger lines the view renders nothing at all, not even an empty
             // form.
-            if (GeneralLedgerTransaction == null || !GeneralLedgerTransaction.Any())
+            if (generalLedgerTransactions == null || !generalLedgerTransactions.Any())
             {
                 return;
             }
@@ -139,7 +139,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
             int row = 1;
             // Grouping by transaction line merges a line's item posting and its tax postings into
             // one register row. One row is written per group, so row equals the serial number.
-            foreach (var group in GeneralLedgerTransaction.Where(x=> x.Item.Key.ToString() == o.Item.Value.ToString() && x.Date >= o.FromDate && x.Date <= o.ToDate).GroupBy(x=> x.TransactionLine)) {
+            foreach (var group in generalLedgerTransactions.Where(x=> x.Item.Key.ToString() == o.Item.Value.ToString() && x.Date >= o.FromDate && x.Date <= o.ToDate).GroupBy(x=> x.TransactionLine)) {
 
                 // Every later branch keys off this CLR type name. Renaming a model class would
                 // silently drop its rows into no branch.
@@ -547,7 +547,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
 
 
             // Always true at this point, because an empty result returned earlier.
-            if (GeneralLedgerTransaction != null && GeneralLedgerTransaction.Any())
+            if (generalLedgerTransactions != null && generalLedgerTransactions.Any())
             {
                 #region Formatting of Number
 
