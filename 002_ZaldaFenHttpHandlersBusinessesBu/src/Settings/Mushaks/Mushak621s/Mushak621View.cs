@@ -54,13 +54,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
             string bin = "";
             if (businessDetails.CustomFields != null)
             {
-                foreach(KeyValuePair<Guid, String> _d in businessDetails.CustomFields)
+                foreach(KeyValuePair<Guid, String> customField in businessDetails.CustomFields)
                 {
                     // The BIN comes from one business custom field. If the key appeared more than
                     // once, the last match would win.
-                    if (_d.Key.ToString() == "8987235c-6236-4317-94c6-b1cefadfbb5d")
+                    if (customField.Key.ToString() == "8987235c-6236-4317-94c6-b1cefadfbb5d")
                     {
-                         bin = _d.Value.ToString();
+                         bin = customField.Value.ToString();
                     }
                 }
             }
