@@ -301,16 +301,16 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
                     worksheet.Cell(row, 16).Style.NumberFormat.Format = numberFormatString;
 
                     //Field18
-                    var invItemgettaxCode = group.Where(x => x.InventoryItem?.CustomFields != null && x.InventoryItem.CustomFields.ContainsKey(new Guid("86bb8708-45e4-4ae0-bc8e-e9fd216d73ca"))).Select(x => x.InventoryItem.CustomFields[new Guid("86bb8708-45e4-4ae0-bc8e-e9fd216d73ca")]).FirstOrDefault();
+                    var supplementaryDutyPercent = group.Where(x => x.InventoryItem?.CustomFields != null && x.InventoryItem.CustomFields.ContainsKey(new Guid("86bb8708-45e4-4ae0-bc8e-e9fd216d73ca"))).Select(x => x.InventoryItem.CustomFields[new Guid("86bb8708-45e4-4ae0-bc8e-e9fd216d73ca")]).FirstOrDefault();
 
-                    // if the value inside invItemgettaxCode is not a number it will auto assaign with value "0"
+                    // if the value inside supplementaryDutyPercent is not a number it will auto assaign with value "0"
                     double parseToCheckDigit;
                     // A non-numeric or missing item field becomes "0". The value is pasted into a
                     // formula, so text would break the formula.
-                    bool isDigit = double.TryParse(invItemgettaxCode, out parseToCheckDigit);
+                    bool isDigit = double.TryParse(supplementaryDutyPercent, out parseToCheckDigit);
                     if (!isDigit)
                     {
-                        invItemgettaxCode = "0";
+                        supplementaryDutyPercent = "0";
                     }
 
                     //to GenarateTaxCode
@@ -344,7 +344,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
                     if (!sales_invoice_isTaxIncluded)
                     {
                         //Formula for exclusivetax
-                        worksheet.Cell(row, 17).FormulaA1 = "=" + "(P" + row + "*" + invItemgettaxCode + ")/100";
+                        worksheet.Cell(row, 17).FormulaA1 = "=" + "(P" + row + "*" + supplementaryDutyPercent + ")/100";
                         worksheet.Cell(row, 17).Style.NumberFormat.Format = numberFormatString;
 
                         // The rate string is pasted as formula text. A culture that wrote it with
@@ -355,7 +355,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
                     if (sales_invoice_isTaxIncluded)
                     {
                         //Formula for inclusivetax
-                        worksheet.Cell(row, 17).FormulaA1 = "=" + "(P" + row + "*" + invItemgettaxCode + ")/(100)";
+                        worksheet.Cell(row, 17).FormulaA1 = "=" + "(P" + row + "*" + supplementaryDutyPercent + ")/(100)";
                         worksheet.Cell(row, 17).Style.NumberFormat.Format = numberFormatString;
 
                         worksheet.Cell(row, 18).FormulaA1 = "=" + "((P" + row + "+" + "Q" + row + ")" + "*" + store2 + ")" + "/" + "(" + 100 + ")" + "";
@@ -389,18 +389,18 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
 
                                 // The same item field as for sales, with non-numeric values forced
                                 // to 0.
-                                var journalItemTaxCode = group.Where(x => x.InventoryItem?.CustomFields != null && x.InventoryItem.CustomFields.ContainsKey(new Guid("86bb8708-45e4-4ae0-bc8e-e9fd216d73ca"))).Select(x => x.InventoryItem.CustomFields[new Guid("86bb8708-45e4-4ae0-bc8e-e9fd216d73ca")]).FirstOrDefault();
+                                var journalSupplementaryDutyPercent = group.Where(x => x.InventoryItem?.CustomFields != null && x.InventoryItem.CustomFields.ContainsKey(new Guid("86bb8708-45e4-4ae0-bc8e-e9fd216d73ca"))).Select(x => x.InventoryItem.CustomFields[new Guid("86bb8708-45e4-4ae0-bc8e-e9fd216d73ca")]).FirstOrDefault();
                                 double parseJournalTaxCode;
-                                if (!double.TryParse(journalItemTaxCode, out parseJournalTaxCode))
+                                if (!double.TryParse(journalSupplementaryDutyPercent, out parseJournalTaxCode))
                                 {
-                                    journalItemTaxCode = "0";
+                                    journalSupplementaryDutyPercent = "0";
                                 }
 
                                 var journalTaxCode = group.Where(x => x.IsTaxTransaction).Select(x => x.TaxCode).FirstOrDefault();
                                 string journalTaxRate = journalTaxCode?.GetTaxRateMushak().ToString() ?? "0";
 
                                 //Formula for inclusivetax
-                                worksheet.Cell(row, 17).FormulaA1 = "=" + "(P" + row + "*" + journalItemTaxCode + ")/(100)";
+                                worksheet.Cell(row, 17).FormulaA1 = "=" + "(P" + row + "*" + journalSupplementaryDutyPercent + ")/(100)";
                                 worksheet.Cell(row, 17).Style.NumberFormat.Format = numberFormatString;
 
                                 worksheet.Cell(row, 18).FormulaA1 = "=" + "((P" + row + "+" + "Q" + row + ")" + "*" + journalTaxRate + ")" + "/" + "(" + 100 + ")";
