@@ -314,11 +314,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
                     }
 
                     //to GenarateTaxCode
-                    String store2 = group.Where(x => x.IsTaxTransaction).Select(x => x.TaxCode?.Rate).FirstOrDefault().ToString();
+                    String taxRate = group.Where(x => x.IsTaxTransaction).Select(x => x.TaxCode?.Rate).FirstOrDefault().ToString();
                     var taxcodeView= group.Where(x => x.IsTaxTransaction).Select(x => x.TaxCode).FirstOrDefault();
                     // The rate comes from the first tax line's tax code, or "0" when the line has
                     // no tax posting.
-                    store2 = taxcodeView?.GetTaxRateMushak().ToString() ?? "0";
+                    taxRate = taxcodeView?.GetTaxRateMushak().ToString() ?? "0";
 
                     //get sales invoice tax include/exclude value
                     bool sales_invoice_isTaxIncluded = false;
@@ -349,7 +349,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
 
                         // The rate string is pasted as formula text. A culture that wrote it with
                         // a comma decimal separator would produce a different formula.
-                        worksheet.Cell(row, 18).FormulaA1 = "=" + "(P" + row + "+" + "Q" + row + ")" + "*" + store2 + "/100";
+                        worksheet.Cell(row, 18).FormulaA1 = "=" + "(P" + row + "+" + "Q" + row + ")" + "*" + taxRate + "/100";
                         worksheet.Cell(row, 18).Style.NumberFormat.Format = numberFormatString;
                     }
                     if (sales_invoice_isTaxIncluded)
@@ -358,7 +358,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
                         worksheet.Cell(row, 17).FormulaA1 = "=" + "(P" + row + "*" + supplementaryDutyPercent + ")/(100)";
                         worksheet.Cell(row, 17).Style.NumberFormat.Format = numberFormatString;
 
-                        worksheet.Cell(row, 18).FormulaA1 = "=" + "((P" + row + "+" + "Q" + row + ")" + "*" + store2 + ")" + "/" + "(" + 100 + ")" + "";
+                        worksheet.Cell(row, 18).FormulaA1 = "=" + "((P" + row + "+" + "Q" + row + ")" + "*" + taxRate + ")" + "/" + "(" + 100 + ")" + "";
                         worksheet.Cell(row, 18).Style.NumberFormat.Format = numberFormatString;
                     }
                 }
