@@ -241,15 +241,15 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak621s 
                                 JournalEntry transactionJournalEntry = db.SingleOrDefault<JournalEntry>(transactionKey);
                                 if (transactionJournalEntry.ForTaxPurposesThisIs == TwoAccountsWebdotNet.Model.Enums.TaxTransactionType.Input)
                                 {
-                                    //Feild9
+                                    //Field9
                                     worksheet.Cell(row, 9).Value = transactionJournalEntry.Lines?.Where(line => line.AccountsPayableSupplier.HasValue).Select(line => db.SingleOrDefault<Supplier>(line.AccountsPayableSupplier.Value)).Where(x => x != null).FirstOrDefault()?.GetCodeAndName() ??
                                                                    group.Select(x => x.Supplier?.GetCodeAndName() ?? x.Contact).FirstOrDefault();
 
-                                    //Feild10
+                                    //Field10
                                     worksheet.Cell(row, 10).Value = transactionJournalEntry.Lines?.Where(line => line.AccountsPayableSupplier.HasValue).Select(line => db.SingleOrDefault<Supplier>(line.AccountsPayableSupplier.Value)).Where(x => x != null).FirstOrDefault()?.Address ??
                                                                    group.Select(x => x.Supplier?.Address).FirstOrDefault();
 
-                                    //Feild11
+                                    //Field11
                                     worksheet.Cell(row, 11).Value = transactionJournalEntry.Lines?.Where(line => line.AccountsPayableSupplier.HasValue).Select(line => db.SingleOrDefault<Supplier>(line.AccountsPayableSupplier.Value)).Where(x => x != null).FirstOrDefault()?.CustomFields?.GetValueOrDefault(new Guid("8a8d00c5-30a9-43d8-bbce-87c1ac31aa40")) ??
                                                                    group.Select(x => x.Supplier?.CustomFields?.GetValueOrDefault(new Guid("8a8d00c5-30a9-43d8-bbce-87c1ac31aa40"))).FirstOrDefault() ?? "";
                                 }
