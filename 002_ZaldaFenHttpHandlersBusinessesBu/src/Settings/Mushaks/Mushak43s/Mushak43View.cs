@@ -241,12 +241,12 @@ internal sealed class Mushak43View : NakedView<Mushak43>
         using var workbook1 = new XLWorkbook(sFilePath);
         var worksheets = workbook1.Worksheet(1);
         int lastRows = worksheets.LastRowUsed().RowNumber();
-        int lastRowss = worksheets.LastColumnUsed().ColumnNumber();
+        int lastColumn = worksheets.LastColumnUsed().ColumnNumber();
         int column = 1;
         int row = 1;
         while (row <= lastRows)
         {
-            while (column <= lastRowss)
+            while (column <= lastColumn)
             {
                 var tottalAmount = worksheets.Cell(row, column).GetFormattedString();
                 if (tottalAmount.StartsWith(".") || tottalAmount.StartsWith("-."))
