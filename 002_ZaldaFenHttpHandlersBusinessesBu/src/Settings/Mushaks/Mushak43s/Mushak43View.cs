@@ -248,15 +248,15 @@ internal sealed class Mushak43View : NakedView<Mushak43>
         {
             while (column <= lastColumn)
             {
-                var tottalAmount = worksheets.Cell(row, column).GetFormattedString();
-                if (tottalAmount.StartsWith(".") || tottalAmount.StartsWith("-."))
+                var cellValue = worksheets.Cell(row, column).GetFormattedString();
+                if (cellValue.StartsWith(".") || cellValue.StartsWith("-."))
                 {
                     bool amount = double.TryParse(worksheets.Cell(row, column).GetFormattedString(), out double amount1);
 
                     if (amount)
                     {
                         Regex r = new(Regex.Escape("."));
-                        string rez = r.Replace(tottalAmount, "0.", 1);
+                        string rez = r.Replace(cellValue, "0.", 1);
                         // Leading-zero fixes skip the last row, which holds the totals already
                         // captured, and the quantity columns 2 and 4, which are shown as entered.
                         if ((worksheets.LastRowUsed().RowNumber() != row) && (column != 2) && (column != 4))
