@@ -330,7 +330,7 @@ internal sealed class Mushak43View : NakedView<Mushak43>
             }
             itemList.Add(items);
         }
-        var tottalCost = $"<tr> <td class=\"tg-dvpl\" colspan=\"5\"><span style=\"font-weight:700;font-style:normal\">Total :</span></td> <td class=\"tg-0pky\"></td> <td class=\"tg-0pky\"></td> <td class=\"tg-0pky\" style=\"text-align: end;font-weight: bold;\">{System.Net.WebUtility.HtmlEncode(total1)}</td> <td class=\"tg-0pky\"></td> <td class=\"tg-0pky\"></td> <td class=\"tg-0pky\"></td> <td class=\"tg-0pky\" style=\"text-align: end;font-weight: bold;\">{System.Net.WebUtility.HtmlEncode(total2)}</td> <td class=\"tg-0pky\"></td> </tr>";
+        var totalRow = $"<tr> <td class=\"tg-dvpl\" colspan=\"5\"><span style=\"font-weight:700;font-style:normal\">Total :</span></td> <td class=\"tg-0pky\"></td> <td class=\"tg-0pky\"></td> <td class=\"tg-0pky\" style=\"text-align: end;font-weight: bold;\">{System.Net.WebUtility.HtmlEncode(total1)}</td> <td class=\"tg-0pky\"></td> <td class=\"tg-0pky\"></td> <td class=\"tg-0pky\"></td> <td class=\"tg-0pky\" style=\"text-align: end;font-weight: bold;\">{System.Net.WebUtility.HtmlEncode(total2)}</td> <td class=\"tg-0pky\"></td> </tr>";
         // The temporary workbook is removed once its values are copied into HTML strings, so
         // nothing after this reads the file.
         if (System.IO.File.Exists(sFilePath))
@@ -352,7 +352,7 @@ internal sealed class Mushak43View : NakedView<Mushak43>
             // registration number, issue date, first delivery date, detail rows, total row.
             // Literal braces in the template must be doubled for string.Format.
             mushakHtml = string.Format(readHTML, System.Net.WebUtility.HtmlEncode(companyName), System.Net.WebUtility.HtmlEncode(companyAddress), System.Net.WebUtility.HtmlEncode(vatRegistrationNo),
-                System.Net.WebUtility.HtmlEncode(issueDate), System.Net.WebUtility.HtmlEncode(purchaseDate), string.Join("", itemList), tottalCost);
+                System.Net.WebUtility.HtmlEncode(issueDate), System.Net.WebUtility.HtmlEncode(purchaseDate), string.Join("", itemList), totalRow);
             // Script blocks in the filled template are stripped so only the script written below
             // runs on the page.
             Regex excludeScriptPattern = new("<script[^>]*>[\\s\\S]*?</script>");
