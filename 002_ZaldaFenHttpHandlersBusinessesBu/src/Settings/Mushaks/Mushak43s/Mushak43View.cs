@@ -85,13 +85,12 @@ internal sealed class Mushak43View : NakedView<Mushak43>
             numberFormatInfo.NumberDecimalSeparator = ".";
             numberFormatInfo.NumberGroupSeparator = parts.GroupSeparator;
             numberFormatInfo.NumberGroupSizes = parts.GroupSizes;
-            var j1 = 123456789;
 
             // The sample number 123456789 is formatted with the user's group separator and sizes,
             // then every non-zero digit becomes '#', yielding an Excel number format that keeps
             // the grouping pattern and the base currency's decimal places (its zero decimals stay
             // as '0').
-            currencyFormat = Regex.Replace(j1.ToString("N", numberFormatInfo), "[1-9]", "#");
+            currencyFormat = Regex.Replace(123456789.ToString("N", numberFormatInfo), "[1-9]", "#");
         }
         var itemList = new System.Collections.Generic.List<string>();
         using var workbook = new XLWorkbook();
