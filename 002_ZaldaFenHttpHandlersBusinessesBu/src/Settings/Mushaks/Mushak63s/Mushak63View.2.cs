@@ -130,10 +130,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
             var applicationData = ApplicationData.Get(FileID);
             var salesInvoice = ApplicationData.Get(FileID).SingleOrDefault<SalesInvoice>(o.SalesInvoice);
             if (salesInvoice == null) { return; }
-            var gleger = salesInvoice.GetGeneralLedgerTransactions(applicationData);
+            var generalLedger = salesInvoice.GetGeneralLedgerTransactions(applicationData);
             // Only ledger transactions tied to an invoice line are kept. Each line becomes one row
             // of the form.
-            var generalLedgerTransactions = gleger.Where(x => x.TransactionLine != null).ToArray();
+            var generalLedgerTransactions = generalLedger.Where(x => x.TransactionLine != null).ToArray();
             // With no lines there is nothing to total, so no form is rendered.
             if (generalLedgerTransactions == null || !generalLedgerTransactions.Any()) { return; }
 
