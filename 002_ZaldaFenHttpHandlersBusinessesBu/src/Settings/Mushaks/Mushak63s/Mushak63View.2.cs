@@ -59,9 +59,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
 
             var bd = ApplicationData.Get(FileID).Single<Model.BusinessDetails>();
 
-            var bankName = bd.Name ?? "";
+            var businessName = bd.Name ?? "";
 
-            var bankbin = "";
+            var businessBin = "";
 
             if (bd.CustomFields != null)
             {
@@ -71,7 +71,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
                     // the last one wins.
                     if (cf.Key.ToString() == "8987235c-6236-4317-94c6-b1cefadfbb5d")
                     {
-                        bankbin = cf.Value.ToString();
+                        businessBin = cf.Value.ToString();
                     }
                 }
             }
@@ -570,8 +570,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
                 // argument order, and literal braces in it, such as CSS, must be doubled. The last
                 // two arguments are prebuilt HTML and are not encoded.
                 bodyContent_inTemplate = string.Format(readText_HTML,
-                    HttpUtility.HtmlEncode(bankName),
-                    HttpUtility.HtmlEncode(bankbin),
+                    HttpUtility.HtmlEncode(businessName),
+                    HttpUtility.HtmlEncode(businessBin),
                     HttpUtility.HtmlEncode(address),
                     HttpUtility.HtmlEncode(customerName),
                     HttpUtility.HtmlEncode(invoiceNumber),
