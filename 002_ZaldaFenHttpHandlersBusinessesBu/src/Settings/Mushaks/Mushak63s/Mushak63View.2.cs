@@ -555,16 +555,16 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
             var bodyContent_inTemplate = "";
 
             // English is the default. Only the "bn" language switches to the Bengali template.
-            var file62Path_En = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "En", "Mushak_6.3_en.html");
+            var templatePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "En", "Mushak_6.3_en.html");
             if (Languages.GetLanguage() == "bn")
             {
-                file62Path_En = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Bn", "Mushak_6.3_bn.html");
+                templatePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Bn", "Mushak_6.3_bn.html");
             }
             // When the template file is missing, an empty body is written and only the print
             // script remains.
-            if (File.Exists(file62Path_En))
+            if (File.Exists(templatePath))
             {
-                string readText_HTML = System.IO.File.ReadAllText(file62Path_En);
+                string readText_HTML = System.IO.File.ReadAllText(templatePath);
 
                 // The template is a composite format string. Placeholders {0}–{10} follow this
                 // argument order, and literal braces in it, such as CSS, must be doubled. The last
