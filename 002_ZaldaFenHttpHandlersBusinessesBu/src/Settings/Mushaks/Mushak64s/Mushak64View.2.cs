@@ -37,14 +37,14 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
 
             var businessDetails = ApplicationData.Get(FileID).Single<global::TwoAccountsWebdotNet.Model.BusinessDetails>();
 
-            var nameOfOrginazation = businessDetails.Name ?? "";
-            var binOfOriginazation = "";
-            var addressOfOriginazation = businessDetails.Address ?? "";
+            var nameOfOrganization = businessDetails.Name ?? "";
+            var binOfOrganization = "";
+            var addressOfOrganization = businessDetails.Address ?? "";
 
             if (businessDetails.CustomFields != null)
                 foreach (var customField in businessDetails.CustomFields)
                     if (customField.Key.ToString() == "8987235c-6236-4317-94c6-b1cefadfbb5d")
-                        binOfOriginazation = customField.Value.ToString();
+                        binOfOrganization = customField.Value.ToString();
 
             var baseCurrency = ApplicationData.Get(FileID).Single<global::TwoAccountsWebdotNet.Model.BaseCurrency>();
             var noOfDecimal = baseCurrency.DecimalPlaces.ToString();
@@ -259,8 +259,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
                 // name, BIN, address, contractor name, BIN, address, reference and date,
                 // production date, print time, then the table rows. Any literal braces in the
                 // template must be doubled, or Format throws.
-                production_order_html = string.Format(html, System.Net.WebUtility.HtmlEncode(nameOfOrginazation), System.Net.WebUtility.HtmlEncode(binOfOriginazation),
-                                      System.Net.WebUtility.HtmlEncode(addressOfOriginazation), System.Net.WebUtility.HtmlEncode(conTractorName), System.Net.WebUtility.HtmlEncode(conTractorBIN),
+                production_order_html = string.Format(html, System.Net.WebUtility.HtmlEncode(nameOfOrganization), System.Net.WebUtility.HtmlEncode(binOfOrganization),
+                                      System.Net.WebUtility.HtmlEncode(addressOfOrganization), System.Net.WebUtility.HtmlEncode(conTractorName), System.Net.WebUtility.HtmlEncode(conTractorBIN),
                                       System.Net.WebUtility.HtmlEncode(conTractorAddress), System.Net.WebUtility.HtmlEncode(referenceAndDate), System.Net.WebUtility.HtmlEncode(productionDate),
                                       System.Net.WebUtility.HtmlEncode(printedDateTime), string.Join("", tableRow));
 
