@@ -51,23 +51,23 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
             if (string.IsNullOrWhiteSpace(noOfDecimal))
                 noOfDecimal = "2";
 
-            var conTractorName = "";
-            var conTractorBIN = "";
-            var conTractorAddress = "";
+            var contractorName = "";
+            var contractorBIN = "";
+            var contractorAddress = "";
 
             if (o.Contractor.ToString() == "Customer")
                 if (o.Customer.HasValue && o.Customer.HasValue)
                 {
                     var c = ApplicationData.Get(FileID).SingleOrDefault<global::TwoAccountsWebdotNet.Model.Customer>(o.Customer.Value);
 
-                    conTractorName = c.Name ?? "";
+                    contractorName = c.Name ?? "";
 
                     if (c.CustomFields != null)
                         foreach (var customField in c.CustomFields)
                             if (customField.Key.ToString() == "5730592d-e968-45c8-91d8-ff2b31738fc2")
-                                conTractorBIN = customField.Value.ToString();
+                                contractorBIN = customField.Value.ToString();
 
-                    conTractorAddress = c.BillingAddress ?? "";
+                    contractorAddress = c.BillingAddress ?? "";
                 }
 
             if (o.Contractor.ToString() == "Supplier")
@@ -75,22 +75,22 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
                 {
                     var c = ApplicationData.Get(FileID).SingleOrDefault<global::TwoAccountsWebdotNet.Model.Supplier>(o.Supplier.Value);
 
-                    conTractorName = c.Name ?? "";
+                    contractorName = c.Name ?? "";
 
                     if (c.CustomFields != null)
                         foreach (var customField in c.CustomFields)
                             if (customField.Key.ToString() == "8a8d00c5-30a9-43d8-bbce-87c1ac31aa40")
-                                conTractorBIN = customField.Value.ToString();
+                                contractorBIN = customField.Value.ToString();
 
-                    conTractorAddress = c.Address ?? "";
+                    contractorAddress = c.Address ?? "";
                 }
 
             if (o.Contractor.ToString() == "Other")
                 if (o.Contact != null)
                 {
-                    conTractorName = o.Contact ?? "";
-                    conTractorBIN = o.OtherContactBin ?? "";
-                    conTractorAddress = o.OtherContactAddress ?? "";
+                    contractorName = o.Contact ?? "";
+                    contractorBIN = o.OtherContactBin ?? "";
+                    contractorAddress = o.OtherContactAddress ?? "";
                 }
 
             var db = ApplicationData.Get(FileID);
@@ -260,8 +260,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
                 // production date, print time, then the table rows. Any literal braces in the
                 // template must be doubled, or Format throws.
                 production_order_html = string.Format(html, System.Net.WebUtility.HtmlEncode(nameOfOrganization), System.Net.WebUtility.HtmlEncode(binOfOrganization),
-                                      System.Net.WebUtility.HtmlEncode(addressOfOrganization), System.Net.WebUtility.HtmlEncode(conTractorName), System.Net.WebUtility.HtmlEncode(conTractorBIN),
-                                      System.Net.WebUtility.HtmlEncode(conTractorAddress), System.Net.WebUtility.HtmlEncode(referenceAndDate), System.Net.WebUtility.HtmlEncode(productionDate),
+                                      System.Net.WebUtility.HtmlEncode(addressOfOrganization), System.Net.WebUtility.HtmlEncode(contractorName), System.Net.WebUtility.HtmlEncode(contractorBIN),
+                                      System.Net.WebUtility.HtmlEncode(contractorAddress), System.Net.WebUtility.HtmlEncode(referenceAndDate), System.Net.WebUtility.HtmlEncode(productionDate),
                                       System.Net.WebUtility.HtmlEncode(printedDateTime), string.Join("", tableRow));
 
                 // Any script blocks in the template are stripped, so the print script written
