@@ -106,7 +106,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
 
             var _DateAndNumberFormat = db.Single<global::TwoAccountsWebdotNet.Model.DateAndNumberFormat>();
 
-            var noSeparator = "";
+            var numberFormat = "";
             if (!string.IsNullOrWhiteSpace(_DateAndNumberFormat.NumberFormat))
             {
                 using (var memoryStream = new MemoryStream(Convert.FromBase64String(_DateAndNumberFormat.NumberFormat)))
@@ -126,7 +126,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
                     // sizes, then turns every digit 1 to 9 into '#'. The result is an Excel format
                     // mask that keeps the grouping pattern and the decimal places of the base
                     // currency.
-                    noSeparator = Regex.Replace(number.ToString("N", numberFormatInfo), "[1-9]", "#");
+                    numberFormat = Regex.Replace(number.ToString("N", numberFormatInfo), "[1-9]", "#");
                 }
             }
 
@@ -206,7 +206,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak64s
                                 Regex regex = new Regex(Regex.Escape("."));
                                 string newText = regex.Replace(cellValue, "0.", 1);
                                 worksheet1.Cell(i, j).Value = newText;
-                                worksheet1.Cell(i, j).Style.NumberFormat.Format = noSeparator;
+                                worksheet1.Cell(i, j).Style.NumberFormat.Format = numberFormat;
                             }
                     }
                 workbook1.SaveAs(tempFilePath);
