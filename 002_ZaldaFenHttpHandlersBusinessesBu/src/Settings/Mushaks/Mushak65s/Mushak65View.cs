@@ -112,7 +112,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak65s
 
             InventoryTransfer transfer = ApplicationData.Get(FileID).SingleOrDefault<InventoryTransfer>(o.InventoryTransfer.Value);
             // Produces "REF — date", or just the date when the transfer has no reference.
-            string inventoryTransferRef = $"{(!string.IsNullOrWhiteSpace((string)transfer.Reference) ? transfer.Reference + " — " : null)}{transfer.Date.ToShortDateString()}";
+            string inventoryTransferRef = $"{(!string.IsNullOrWhiteSpace(transfer.Reference) ? transfer.Reference + " — " : null)}{transfer.Date.ToShortDateString()}";
             string inventoryTransferDate = transfer.Date.ToLocalShortDisplayString();
             string inventoryTransferCurrentDateTime = DateTime.Now.ToString("ddd dd MMM yyy hh:mm:ss tt");
             
@@ -157,7 +157,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak65s
 
             // With no lines the sheet is empty, so LastRowUsed() returns null and this line
             // throws.
-            int totalRow = ((int)(worksheet.LastRowUsed().RowNumber() + 1));
+            int totalRow = worksheet.LastRowUsed().RowNumber() + 1;
             // The totals row must be the last used row: the reading loop below treats the last row
             // as the footer and every earlier row as a line.
             worksheet.Cell(totalRow , 3).FormulaA1 = $"=SUM(C1:C{totalRow - 1})";
