@@ -120,13 +120,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak65s
             string toInventoryLocation = ApplicationData.Get(FileID).SingleOrDefault<InventoryLocation>(transfer.ToInventoryLocation)?.Name;
 
             int row = 1;
-            foreach (var let in transfer.Lines)
+            foreach (var transferLine in transfer.Lines)
             {
-                var item = ApplicationData.Get(FileID).SingleOrDefault<InventoryItem>(let.Item);
+                var item = ApplicationData.Get(FileID).SingleOrDefault<InventoryItem>(transferLine.Item);
                 // The row number doubles as the line's serial number in the first column.
                 worksheet.Cell(row, 1).Value = (XLCellValue)row.ToString();
                 worksheet.Cell(row, 2).Value = (XLCellValue)(item?.NameWithCode + " (" + item?.UnitName + ")");
-                worksheet.Cell(row, 3).Value = (XLCellValue)let.Qty;
+                worksheet.Cell(row, 3).Value = (XLCellValue)transferLine.Qty;
                 string salesUnitPrice = "";
                 string taxRate = "";
                 if (item.HasDefaultSalesUnitPrice)
@@ -148,9 +148,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak65s
                 worksheet.Cell(row, 4).Style.NumberFormat.Format = numberFormat;
                 worksheet.Cell(row, 5).FormulaA1 = $"=(D{row}*{taxRate})/100";
                 worksheet.Cell(row, 5).Style.NumberFormat.Format = numberFormat;                
-                if (!string.IsNullOrWhiteSpace(let.LineDescription))
+                if (!string.IsNullOrWhiteSpace(transferLine.LineDescription))
                 {
-                    worksheet.Cell(row, 6).Value = (XLCellValue)let.LineDescription.ToString();
+                    worksheet.Cell(row, 6).Value = (XLCellValue)transferLine.LineDescription.ToString();
                 }              
                 row++;
             }
