@@ -160,10 +160,10 @@ protected override void InnerGet3(Mushak66 o, string name)
 	string _businessBIN = "";
 	string _businessAddress = (business.Address ?? "");
 	if (business.CustomFields != null) {
-		foreach (var _1 in business.CustomFields) {
+		foreach (var businessField in business.CustomFields) {
 			// The business BIN is read from the custom field with this fixed key; if several
 			// entries match, the last one wins, and if none match the BIN stays empty.
-			if (_1.Key.ToString() == "8987235c-6236-4317-94c6-b1cefadfbb5d") _businessBIN = _1.Value.ToString();
+			if (businessField.Key.ToString() == "8987235c-6236-4317-94c6-b1cefadfbb5d") _businessBIN = businessField.Value.ToString();
 		}
 	}
 	BaseCurrency _baseCurrency = ApplicationData.Get(FileID).Single<BaseCurrency>();
@@ -178,10 +178,10 @@ protected override void InnerGet3(Mushak66 o, string name)
 		Supplier inventoryItemSupplier = ApplicationData.Get(FileID).SingleOrDefault<Supplier>(o.Supplier.Value);
 		_inventoryItemSupplierName = (inventoryItemSupplier.Name ?? "");
 		if (inventoryItemSupplier.CustomFields != null) {
-			foreach (var _2 in inventoryItemSupplier.CustomFields) {
+			foreach (var supplierField in inventoryItemSupplier.CustomFields) {
 				// The supplier BIN comes from a different custom field key than the business BIN.
 				// A supplier without it prints an empty BIN.
-				if (_2.Key.ToString() == "8a8d00c5-30a9-43d8-bbce-87c1ac31aa40") _inventoryItemSupplierBIN = _2.Value.ToString();
+				if (supplierField.Key.ToString() == "8a8d00c5-30a9-43d8-bbce-87c1ac31aa40") _inventoryItemSupplierBIN = supplierField.Value.ToString();
 			}
 		}
 		_inventoryItemSupplierAddress = (inventoryItemSupplier.Address ?? "");
@@ -363,7 +363,7 @@ protected override void InnerGet3(Mushak66 o, string name)
 		html = regex1.Replace(html, "");
     }
 
-	using (var _6 = this.Div(null, null, null, null, null, null, "mushakPrint", "padding: 30px;width: 0px;")) {
+	using (var div = this.Div(null, null, null, null, null, null, "mushakPrint", "padding: 30px;width: 0px;")) {
         Write(html);
 	// The script replaces any Print button, matched by its English or Bangla label, with one that
 	// prints every .htmlTemplateMushak_6_6 element, each on its own page.
