@@ -225,20 +225,20 @@ protected override void InnerGet3(Mushak66 o, string name)
 	}
 	using var workbook = new XLWorkbook();
 	var worksheet = workbook.Worksheets.Add("TwoAccountsWeb");
-	int count4 = 1;
+	int lineRow = 1;
 	decimal? subtotalAmountSum = null;
 	decimal? taxAmountSum = null;
-	// Each invoice line becomes one worksheet row, with row number equal to count4, starting at 1.
+	// Each invoice line becomes one worksheet row, with row number equal to lineRow, starting at 1.
 	foreach (var g in generalLedgerTransactions.GroupBy(x => x.TransactionLine)) {
 		var inventoryItem = db.SingleOrDefault<InventoryItem>(g.Key.GetItem());
 		var nonInventoryItem = db.SingleOrDefault<NonInventoryItem>(g.Key.GetItem());
 		var inventoryKit = db.SingleOrDefault<InventoryKit>(g.Key.GetItem());
 
-		worksheet.Cell(count4, 1).Value = count4.ToString();
-		worksheet.Cell(count4, 2).Value = _inventoryItemSupplierName;
-		worksheet.Cell(count4, 3).Value = _inventoryItemSupplierBIN;
-		worksheet.Cell(count4, 4).Value = _mushak66Mushak63ReceivedNumber;
-		worksheet.Cell(count4, 5).Value = _mushak66Mushak63ReceivedNumberIssueDate;
+		worksheet.Cell(lineRow, 1).Value = lineRow.ToString();
+		worksheet.Cell(lineRow, 2).Value = _inventoryItemSupplierName;
+		worksheet.Cell(lineRow, 3).Value = _inventoryItemSupplierBIN;
+		worksheet.Cell(lineRow, 4).Value = _mushak66Mushak63ReceivedNumber;
+		worksheet.Cell(lineRow, 5).Value = _mushak66Mushak63ReceivedNumberIssueDate;
 		// Untaxed entries and tax entries without a component count as the base amount. Tax
 		// entries with a component are summed separately, though that sum is not used in any
 		// formula.
@@ -275,13 +275,13 @@ protected override void InnerGet3(Mushak66 o, string name)
 		}
 		// Column F holds the base plus the rate percentage. For example, 1000 at rate 5 gives
 		// 1000+(1000*5%) = 1050. Columns G and H both hold F times the tax rate.
-		worksheet.Cell(count4, 6).FormulaA1 = $"={subtotalAmountSum?.ToString(CultureInfo.InvariantCulture)}+({subtotalAmountSum?.ToString(CultureInfo.InvariantCulture)}*{aITCRateToUse}%)";
-			worksheet.Cell(count4, 6).Style.NumberFormat.Format = numberFormat;
-		worksheet.Cell(count4, 7).FormulaA1 = $"=F{count4}*{mushakRate}%";
-			worksheet.Cell(count4, 7).Style.NumberFormat.Format = numberFormat;
-		worksheet.Cell(count4, 8).FormulaA1 = $"=F{count4}*{mushakRate}%";
-			worksheet.Cell(count4, 8).Style.NumberFormat.Format = numberFormat;
-		count4++;
+		worksheet.Cell(lineRow, 6).FormulaA1 = $"={subtotalAmountSum?.ToString(CultureInfo.InvariantCulture)}+({subtotalAmountSum?.ToString(CultureInfo.InvariantCulture)}*{aITCRateToUse}%)";
+			worksheet.Cell(lineRow, 6).Style.NumberFormat.Format = numberFormat;
+		worksheet.Cell(lineRow, 7).FormulaA1 = $"=F{lineRow}*{mushakRate}%";
+			worksheet.Cell(lineRow, 7).Style.NumberFormat.Format = numberFormat;
+		worksheet.Cell(lineRow, 8).FormulaA1 = $"=F{lineRow}*{mushakRate}%";
+			worksheet.Cell(lineRow, 8).Style.NumberFormat.Format = numberFormat;
+		lineRow++;
 	}
 
 	// The totals row sits directly below the last line row and sums F, G and H over all line rows.
