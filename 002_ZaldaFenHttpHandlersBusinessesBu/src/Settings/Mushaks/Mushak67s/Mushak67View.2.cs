@@ -300,14 +300,14 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
 				{
 					for (int col = 1; col <= lastCol; col++)
 					{
-						string numberFormat = worksheet2.Cell(row, col).GetFormattedString();
+						string cellValue = worksheet2.Cell(row, col).GetFormattedString();
 						double doubleValue;
 						// The number format built above can render a value below one as ".50" or
 						// "-.50"; the first dot becomes "0." so the form shows "0.50". The cell
 						// then holds that text and is formatted again.
-						if (numberFormat.StartsWith(".") || numberFormat.StartsWith("-."))
+						if (cellValue.StartsWith(".") || cellValue.StartsWith("-."))
 						{
-							if (double.TryParse(numberFormat, out doubleValue))
+							if (double.TryParse(cellValue, out doubleValue))
 							{
 
 								// Columns 2 and 6 hold quantities, so they keep their plain value
@@ -318,7 +318,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
 								}
 
 								System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex(System.Text.RegularExpressions.Regex.Escape("."));
-								string newValue = reg.Replace(numberFormat, "0.", 1);
+								string newValue = reg.Replace(cellValue, "0.", 1);
 
 								worksheet2.Cell(row, col).Value = newValue;
 								worksheet2.Cell(row, col).Style.NumberFormat.Format = newFormat;
