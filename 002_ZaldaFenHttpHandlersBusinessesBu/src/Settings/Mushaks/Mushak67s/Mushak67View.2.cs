@@ -192,8 +192,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
 							if (salesTransaction.TaxCode != null)
 							{
 								TaxCode taxCode = ApplicationData.Get(this.FileID).SingleOrDefault<TaxCode>(salesTransaction.TaxCode.Key);
-								var getTaxCode = taxCode.GetTaxRateMushak();
-								taxRate = getTaxCode.ToString();
+								taxRate = taxCode.GetTaxRateMushak().ToString();
 							}
 						}
 
@@ -246,8 +245,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak67s
 						if (creditTransaction.TaxCode != null)
 						{
 							TaxCode taxCode = ApplicationData.Get(this.FileID).SingleOrDefault<TaxCode>(creditTransaction.TaxCode.Key);
-							var getTaxCode = taxCode.GetTaxRateMushak();
-							taxRate = getTaxCode.ToString();
+							taxRate = taxCode.GetTaxRateMushak().ToString();
 						}
 					}
 
