@@ -216,8 +216,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s {
 
 							var taxCode = o76.SingleOrDefault<TaxCode>(taxItem.TaxCode.Key);
 
-							var format2 = taxCode.GetTaxRateMushak();
-							taxRate = format2.ToString();
+							taxRate = taxCode.GetTaxRateMushak().ToString();
 
 						}
 
@@ -287,8 +286,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s {
 
 						var taxCode = o76.SingleOrDefault<TaxCode>(taxItem.TaxCode.Key);
 
-						var format2 = taxCode.GetTaxRateMushak();
-						taxRate = format2.ToString();
+						taxRate = taxCode.GetTaxRateMushak().ToString();
 
 					}
 
