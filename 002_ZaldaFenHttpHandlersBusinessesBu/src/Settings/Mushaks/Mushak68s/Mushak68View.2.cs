@@ -307,36 +307,30 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s {
 			var lastRow = wSheet.LastRowUsed().RowNumber() + 1;
 			wSheet.Cell(lastRow, 1).FormulaA1 = $"=SUM(A1:A{lastRow - 1})";
 
-			var a511 = wSheet.Cell(lastRow, 1);
-			a511.Style.NumberFormat.Format = formatLocalToMillion;
+			wSheet.Cell(lastRow, 1).Style.NumberFormat.Format = formatLocalToMillion;
 
 
 			wSheet.Cell(lastRow, 2).FormulaA1 = $"=SUM(B1:B{lastRow - 1})";
 			wSheet.Cell(lastRow, 3).FormulaA1 = $"=SUM(C1:C{lastRow - 1})";
 
-			var c31 = wSheet.Cell(lastRow, 3);
-			c31.Style.NumberFormat.Format = formatLocalToMillion;
+			wSheet.Cell(lastRow, 3).Style.NumberFormat.Format = formatLocalToMillion;
 
 			wSheet.Cell(lastRow, 4).FormulaA1 = $"=SUM(D1:D{lastRow - 1})";
 
-			var c41 = wSheet.Cell(lastRow, 4);
-			c41.Style.NumberFormat.Format = formatLocalToMillion;
+			wSheet.Cell(lastRow, 4).Style.NumberFormat.Format = formatLocalToMillion;
 
 			wSheet.Cell(lastRow, 5).FormulaA1 = $"=SUM(E1:E{lastRow - 1})";
 
-			var a51 = wSheet.Cell(lastRow, 5);
-			a51.Style.NumberFormat.Format = formatLocalToMillion;
+			wSheet.Cell(lastRow, 5).Style.NumberFormat.Format = formatLocalToMillion;
 
 			wSheet.Cell(lastRow, 6).FormulaA1 = $"=SUM(F1:F{lastRow - 1})";
 			wSheet.Cell(lastRow, 7).FormulaA1 = $"=SUM(G1:G{lastRow - 1})";
 
-			var e71 = wSheet.Cell(lastRow, 7);
-			e71.Style.NumberFormat.Format = formatLocalToMillion;
+			wSheet.Cell(lastRow, 7).Style.NumberFormat.Format = formatLocalToMillion;
 
 			wSheet.Cell(lastRow, 8).FormulaA1 = $"=SUM(H1:H{lastRow - 1})";
 
-			var d81 = wSheet.Cell(lastRow, 8);
-			d81.Style.NumberFormat.Format = formatLocalToMillion;
+			wSheet.Cell(lastRow, 8).Style.NumberFormat.Format = formatLocalToMillion;
 
 
 			/* Save File */
