@@ -362,12 +362,12 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s {
 
 					var cellFormattedString = worksheetXlsx.Cell(i3, j3).GetFormattedString();
 
-					bool isNumne = double.TryParse(cellFormattedString, out var n);
+					bool isNumeric = double.TryParse(cellFormattedString, out var n);
 
 					/* Minus . sign */
 					if (cellFormattedString.StartsWith(".") || cellFormattedString.StartsWith("-.")) {
 
-						if (isNumne) {
+						if (isNumeric) {
 
 							System.Text.RegularExpressions.Regex rgx = new System.Text.RegularExpressions.Regex(System.Text.RegularExpressions.Regex.Escape("."));
 
