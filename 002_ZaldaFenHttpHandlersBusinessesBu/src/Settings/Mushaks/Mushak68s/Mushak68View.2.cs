@@ -121,8 +121,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s {
 
 			var DesExcel = new List<string>();
 
-			var o76 = TwoAccountsWebdotNet.ApplicationData.Get(this.FileID);
-			var localDateNumberFormat = o76.Single<DateAndNumberFormat>();
+			var database = TwoAccountsWebdotNet.ApplicationData.Get(this.FileID);
+			var localDateNumberFormat = database.Single<DateAndNumberFormat>();
 			var formatLocalToMillion = "";
 
 			// With no stored number format the pattern stays empty, and the totals use Excel's
@@ -161,8 +161,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s {
 
 			if (dn.PurchaseInvoice.HasValue) {
 
-				var purchaseInvoice = o76.SingleOrDefault<PurchaseInvoice>(dn.PurchaseInvoice);
-				var glPI = purchaseInvoice.GetGeneralLedgerTransactions(o76);
+				var purchaseInvoice = database.SingleOrDefault<PurchaseInvoice>(dn.PurchaseInvoice);
+				var glPI = purchaseInvoice.GetGeneralLedgerTransactions(database);
 				var glsPI = glPI.Where(x => x.TransactionLine != null).ToArray();
 
 				var sequenceP = 1;
@@ -171,9 +171,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s {
 				// shared between the two sets but not matched item to item.
 				foreach (var g in glsPI.GroupBy(x => x.TransactionLine)) {
 
-					var item = o76.SingleOrDefault<InventoryItem>(g.Key.GetItem());
-					var nonInventoryItem = o76.SingleOrDefault<NonInventoryItem>(g.Key.GetItem());
-					var inventoryKits = o76.SingleOrDefault<InventoryKit>(g.Key.GetItem());
+					var item = database.SingleOrDefault<InventoryItem>(g.Key.GetItem());
+					var nonInventoryItem = database.SingleOrDefault<NonInventoryItem>(g.Key.GetItem());
+					var inventoryKits = database.SingleOrDefault<InventoryKit>(g.Key.GetItem());
 
 					// Column A holds the original value per line: non-tax postings plus tax
 					// postings with no tax component, so component splits of a compound tax are
@@ -214,7 +214,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s {
 
 						if (taxItem.TaxCode != null) {
 
-							var taxCode = o76.SingleOrDefault<TaxCode>(taxItem.TaxCode.Key);
+							var taxCode = database.SingleOrDefault<TaxCode>(taxItem.TaxCode.Key);
 
 							taxRate = taxCode.GetTaxRateMushak().ToString();
 
@@ -239,15 +239,15 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s {
 
 			}
 
-			var lines = dn.GetGeneralLedgerTransactions(o76);
+			var lines = dn.GetGeneralLedgerTransactions(database);
 			var glDn = lines.Where(x => x.TransactionLine != null).ToArray();
 
 			var sequence = 1;
 			foreach (var g in glDn.GroupBy(x => x.TransactionLine)) {
 
-				var item = o76.SingleOrDefault<InventoryItem>(g.Key.GetItem());
-				var nonInventoryItem = o76.SingleOrDefault<NonInventoryItem>(g.Key.GetItem());
-				var inventoryKits = o76.SingleOrDefault<InventoryKit>(g.Key.GetItem());
+				var item = database.SingleOrDefault<InventoryItem>(g.Key.GetItem());
+				var nonInventoryItem = database.SingleOrDefault<NonInventoryItem>(g.Key.GetItem());
+				var inventoryKits = database.SingleOrDefault<InventoryKit>(g.Key.GetItem());
 
 
 				// Debit-note postings carry the opposite sign to the purchase invoice, so the sum
@@ -284,7 +284,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak68s {
 
 					if (taxItem.TaxCode != null) {
 
-						var taxCode = o76.SingleOrDefault<TaxCode>(taxItem.TaxCode.Key);
+						var taxCode = database.SingleOrDefault<TaxCode>(taxItem.TaxCode.Key);
 
 						taxRate = taxCode.GetTaxRateMushak().ToString();
 
