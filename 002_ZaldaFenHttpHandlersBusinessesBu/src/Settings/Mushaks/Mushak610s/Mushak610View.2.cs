@@ -56,10 +56,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak610s
                 return;
 
             BusinessDetails bd = ApplicationData.Get(FileID).Single<BusinessDetails>();
-            // The business name is what goes into the template's first registration-number
+            // The business name is what goes into the template's first
             // placeholder.
-            string gstBin = bd.Name ?? "";
-            string otherBins = "";
+            string businessName = bd.Name ?? "";
+            string businessBin = "";
             string businessAddress = bd.Address ?? "";
 
             if (bd.CustomFields is not null)
@@ -70,7 +70,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak610s
                 {
                     if (cf.Key.ToString() == "8987235c-6236-4317-94c6-b1cefadfbb5d")
                     {
-                        otherBins = cf.Value.ToString();
+                        businessBin = cf.Value.ToString();
                     }
                 }
             }
@@ -398,12 +398,12 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak610s
             {
                 string template = File.ReadAllText(templatePath);
 
-                // Placeholders are filled in order: {0} is the business name, {1} the other
-                // registration numbers, {2} the purchase rows and {3} the sales rows. Any literal
+                // Placeholders are filled in order: {0} is the business name, {1} the business
+                // BIN, {2} the purchase rows and {3} the sales rows. Any literal
                 // brace in the template must be doubled, or string.Format throws a
                 // FormatException.
                 html = string.Format(
-                    template, System.Net.WebUtility.HtmlEncode(gstBin), System.Net.WebUtility.HtmlEncode(otherBins), string.Join("", bodyPurchase), string.Join("", bodySales));
+                    template, System.Net.WebUtility.HtmlEncode(businessName), System.Net.WebUtility.HtmlEncode(businessBin), string.Join("", bodyPurchase), string.Join("", bodySales));
 
                 // Script blocks are removed from the template before it is written into the page,
                 // so that the only script that runs is the print-button script written below.
