@@ -170,7 +170,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak610s
                     reference = (string.IsNullOrWhiteSpace(group.Key.GetReference()) ? "" : group.Key.GetReference() + " — ") + group.Where(x => x.IsTaxTransaction is false).Select(x => (x.Date == DateTime.MinValue) ? (DateTime?)null : (DateTime?)x.Date).FirstOrDefault().ToLocalShortDisplayString();
                     date = group.Where(x => x.IsTaxTransaction is false).Select(x => (x.Date == DateTime.MinValue) ? (DateTime?)null : (DateTime?)x.Date).FirstOrDefault().ToLocalShortDisplayString();
                     amount = group.Where(x => x.IsTaxTransaction is false).Select(x => x.TransactionAmount).FirstOrDefault();
-                    supplier = group.Select(x => ((NamedObject)x.Supplier)?.GetCodeAndName() ?? x.Contact).FirstOrDefault();
+                    supplier = group.Select(x => x.Supplier?.GetCodeAndName() ?? x.Contact).FirstOrDefault();
                     address = group.Select(x => x.Supplier?.Address).FirstOrDefault();
                     gstNumberSupplier = group.Where(x => x.Supplier?.CustomFields is not null && x.Supplier.CustomFields.ContainsKey(new Guid("8a8d00c5-30a9-43d8-bbce-87c1ac31aa40"))).Select(x => x.Supplier.CustomFields[new Guid("8a8d00c5-30a9-43d8-bbce-87c1ac31aa40")]).FirstOrDefault();
 
@@ -199,7 +199,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak610s
                             amount = filteredByLinkAccount.Where(x => x.IsTaxTransaction is false).Select(x => x.TransactionAmount).Where(x => x > 0).Sum();
                             // A supplier named on an accounts-payable journal line takes priority.
                             // Otherwise the supplier or contact on the ledger line is used.
-                            supplier = journal.Lines?.Where(line => line.AccountsPayableSupplier.HasValue).Select(line => database.SingleOrDefault<Supplier>(line.AccountsPayableSupplier.Value)).Where(x => x != null).FirstOrDefault()?.GetCodeAndName() ?? group.Select(x => ((NamedObject)x.Supplier)?.GetCodeAndName() ?? x.Contact).FirstOrDefault();
+                            supplier = journal.Lines?.Where(line => line.AccountsPayableSupplier.HasValue).Select(line => database.SingleOrDefault<Supplier>(line.AccountsPayableSupplier.Value)).Where(x => x != null).FirstOrDefault()?.GetCodeAndName() ?? group.Select(x => x.Supplier?.GetCodeAndName() ?? x.Contact).FirstOrDefault();
                             address = journal.Lines?.Where(line => line.AccountsPayableSupplier.HasValue).Select(line => database.SingleOrDefault<Supplier>(line.AccountsPayableSupplier.Value)).Where(x => x != null).FirstOrDefault()?.Address ?? group.Select(x => x.Supplier?.Address).FirstOrDefault();
                             gstNumberSupplier = journal.Lines?.Where(line => line.AccountsPayableSupplier.HasValue).Select(line => database.SingleOrDefault<Supplier>(line.AccountsPayableSupplier.Value)).Where(x => x != null).FirstOrDefault()?.CustomFields?.GetValueOrDefault(new Guid("8a8d00c5-30a9-43d8-bbce-87c1ac31aa40")) ?? group.Select(x => x.Supplier?.CustomFields?.GetValueOrDefault(new Guid("8a8d00c5-30a9-43d8-bbce-87c1ac31aa40"))).FirstOrDefault() ?? "";
 
@@ -251,7 +251,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak610s
                     referenceSales = (string.IsNullOrWhiteSpace(group.Key.GetReference()) ? "" : group.Key.GetReference() + " — ") + group.Where(x => x.IsTaxTransaction is false).Select(x => (x.Date == DateTime.MinValue) ? (DateTime?)null : (DateTime?)x.Date).FirstOrDefault().ToLocalShortDisplayString();
                     dateSales = group.Where(x => x.IsTaxTransaction is false).Select(x => (x.Date == DateTime.MinValue) ? (DateTime?)null : (DateTime?)x.Date).FirstOrDefault().ToLocalShortDisplayString();
                     amountSales = group.Where(x => x.IsTaxTransaction is false).Select(x => x.TransactionAmount).FirstOrDefault();
-                    customerName = group.Select(x => ((NamedObject)x.Customer)?.GetCodeAndName() ?? x.Contact).FirstOrDefault();
+                    customerName = group.Select(x => x.Customer?.GetCodeAndName() ?? x.Contact).FirstOrDefault();
                     customerAddress = group.Select(x => x.Customer?.BillingAddress).FirstOrDefault();
                     gstNumber = group.Where(x => x.Customer?.CustomFields is not null && x.Customer.CustomFields.ContainsKey(new Guid("5730592d-e968-45c8-91d8-ff2b31738fc2"))).Select(x => x.Customer.CustomFields[new Guid("5730592d-e968-45c8-91d8-ff2b31738fc2")]).FirstOrDefault();
 
@@ -277,7 +277,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak610s
                             // non-tax lines with its sign flipped. For example, credits of
                             // -120,000 and -100,000 give 220,000.
                             amountSales = filteredByLinkAccount.Where(x => x.IsTaxTransaction is false).Where(x => x.TransactionAmount < 0).Select(x => x.TransactionAmount).Sum() * -1;
-                            customerNameSales = journal.Lines?.Where(line => line.AccountsReceivableCustomer.HasValue).Select(line => database.SingleOrDefault<Customer>(line.AccountsReceivableCustomer.Value)).Where(x => x != null).FirstOrDefault()?.GetCodeAndName() ?? group.Select(x => ((NamedObject)x.Customer)?.GetCodeAndName() ?? x.Contact).FirstOrDefault();
+                            customerNameSales = journal.Lines?.Where(line => line.AccountsReceivableCustomer.HasValue).Select(line => database.SingleOrDefault<Customer>(line.AccountsReceivableCustomer.Value)).Where(x => x != null).FirstOrDefault()?.GetCodeAndName() ?? group.Select(x => x.Customer?.GetCodeAndName() ?? x.Contact).FirstOrDefault();
                             customerAddressSales = journal.Lines?.Where(line => line.AccountsReceivableCustomer.HasValue).Select(line => database.SingleOrDefault<Customer>(line.AccountsReceivableCustomer.Value)).Where(x => x != null).FirstOrDefault()?.BillingAddress ?? group.Select(x => x.Customer?.BillingAddress).FirstOrDefault();
                             gstNumber = journal.Lines?.Where(line => line.AccountsReceivableCustomer.HasValue).Select(line => database.SingleOrDefault<Customer>(line.AccountsReceivableCustomer.Value)).Where(x => x != null).FirstOrDefault()?.CustomFields?.GetValueOrDefault(new Guid("5730592d-e968-45c8-91d8-ff2b31738fc2")) ?? group.Select(x => x.Customer?.CustomFields?.GetValueOrDefault(new Guid("5730592d-e968-45c8-91d8-ff2b31738fc2"))).FirstOrDefault() ?? "";
 
