@@ -112,8 +112,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TrialBalance
 
             var bottomLines = new decimal[report.Periods.Length];
 
-            var baseBoalances1 = new Dictionary<Guid, decimal>[report.Periods.Length];
-            var baseBoalances2 = new Dictionary<Guid, decimal>[report.Periods.Length];
+            var balanceSheetBalances = new Dictionary<Guid, decimal>[report.Periods.Length];
+            var profitAndLossBalances = new Dictionary<Guid, decimal>[report.Periods.Length];
 
             for (var i = 0; i < report.Periods.Length; i++)
             {
@@ -132,13 +132,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TrialBalance
 
                 // Balance sheet balances are cumulative up to the period end, with no lower bound,
                 // because balance sheet accounts carry forward.
-                baseBoalances1[i] = accountTransactions
+                balanceSheetBalances[i] = accountTransactions
                     .GroupBy(x => x.BalanceSheetAccount.Key)
                     .ToDictionary(x => x.Key, x => x.Sum(y => y.BaseAmount));
 
                 // Profit and loss balances count only transactions within the period, so they
                 // restart at each period's start date.
-                baseBoalances2[i] = accountTransactions
+                profitAndLossBalances[i] = accountTransactions
                     .Where(x => x.Date >= period.FromDate && x.ProfitAndLossAccount != null)
                     .GroupBy(x => x.ProfitAndLossAccount.Key)
                     .ToDictionary(x => x.Key, x => x.Sum(y => y.BaseAmount));
@@ -146,24 +146,24 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TrialBalance
                 // Net profit is the negated sum of profit and loss balances, since income is
                 // stored as negative (credit). Income of -1000 and expenses of 600 give a profit
                 // of 400.
-                bottomLines[i] = baseBoalances2[i].Sum(x => x.Value) * -1m;
+                bottomLines[i] = profitAndLossBalances[i].Sum(x => x.Value) * -1m;
 
                 // Balance sheet lines alone differ from zero by the net effect of profit and loss
                 // lines, and by any imbalance between divisions when filtered. The remainder is
                 // posted to the interdivisional loan account so the balance sheet side nets to
                 // zero.
-                var debit = baseBoalances1[i].Sum(x => x.Value);
+                var debit = balanceSheetBalances[i].Sum(x => x.Value);
                 if (debit != 0m)
                 {
                     // Add throws if the interdivisional loan key already has transactions in this
                     // period's balances.
-                    baseBoalances1[i].Add(TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(BalanceSheetInterdivisionalLoan)), debit * -1m);
+                    balanceSheetBalances[i].Add(TwoAccountsWebdotNet.Model.Object.GetGuidByType(typeof(BalanceSheetInterdivisionalLoan)), debit * -1m);
                 }
             }
 
             foreach (var item in chartOfAccountsModel.ProfitAndLossStatement)
             {
-                var row = this.getProfitAndLossRow(item, report.Periods, baseBoalances2, report.AccountingMethod, report.AccountCodes, true, report.ExcludeZeroBalances);
+                var row = this.getProfitAndLossRow(item, report.Periods, profitAndLossBalances, report.AccountingMethod, report.AccountCodes, true, report.ExcludeZeroBalances);
                 vm.Rows.Add(row);
             }
 
@@ -180,7 +180,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.TrialBalance
 
             foreach (var item in chartOfAccountsModel.BalanceSheet)
             {
-                var row = this.getBalanceSheetRow(item, report.Periods, baseBoalances1, report.AccountingMethod, report.AccountCodes, false, report.ExcludeZeroBalances);
+                var row = this.getBalanceSheetRow(item, report.Periods, balanceSheetBalances, report.AccountingMethod, report.AccountCodes, false, report.ExcludeZeroBalances);
                 vm.Rows.Add(row);
             }
 
