@@ -128,9 +128,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerSummary
 
                 // Both sums are non-negative because the negative sum is negated. For example,
                 // entries +100 and -40 give 100 and 40, so total is 60.
-                var total_credits = generalLedger[account.Key].Where(x => x.Date >= from && x.BaseAmount > 0).Sum(x => x.BaseAmount);
-                var total_debits = generalLedger[account.Key].Where(x => x.Date >= from && x.BaseAmount < 0).Sum(x => x.BaseAmount) * -1;
-                var total = total_credits - total_debits;
+                var totalDebits = generalLedger[account.Key].Where(x => x.Date >= from && x.BaseAmount > 0).Sum(x => x.BaseAmount);
+                var totalCredits = generalLedger[account.Key].Where(x => x.Date >= from && x.BaseAmount < 0).Sum(x => x.BaseAmount) * -1;
+                var total = totalDebits - totalCredits;
 
                 decimal? closingBalance = null;
 
@@ -144,7 +144,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerSummary
                 simpleRow.Cells.Add(new Report2.Cell { Value = openingBalance });
                 simpleRow.Cells.Add(new Report2.Cell
                 {
-                    Value = total_credits,
+                    Value = totalDebits,
                     HttpHandler = new GeneralLedgerSummaryTransactions()
                     {
                         ProfitAndLossAccount = account.Key,
@@ -156,7 +156,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerSummary
                 });
                 simpleRow.Cells.Add(new Report2.Cell
                 {
-                    Value = total_debits,
+                    Value = totalCredits,
                     HttpHandler = new GeneralLedgerSummaryTransactions()
                     {
                         ProfitAndLossAccount = account.Key,
@@ -242,9 +242,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerSummary
 
                 // For example, entries +250 and -100 within the period give 250 and 100, and total
                 // is 150.
-                var total_credits = generalLedger[account.Key].Where(x => x.Date >= from && x.BaseAmount > 0).Sum(x => x.BaseAmount);
-                var total_debits = generalLedger[account.Key].Where(x => x.Date >= from && x.BaseAmount < 0).Sum(x => x.BaseAmount) * -1;
-                var total = total_credits - total_debits;
+                var totalDebits = generalLedger[account.Key].Where(x => x.Date >= from && x.BaseAmount > 0).Sum(x => x.BaseAmount);
+                var totalCredits = generalLedger[account.Key].Where(x => x.Date >= from && x.BaseAmount < 0).Sum(x => x.BaseAmount) * -1;
+                var total = totalDebits - totalCredits;
 
                 decimal? closingBalance = null;
 
@@ -256,7 +256,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerSummary
                 simpleRow.Cells.Add(new Report2.Cell { Value = openingBalance });
                 simpleRow.Cells.Add(new Report2.Cell
                 {
-                    Value = total_credits,
+                    Value = totalDebits,
                     HttpHandler = new GeneralLedgerSummaryTransactions()
                     {
                         BalanceSheetAccount = account.Key,
@@ -268,7 +268,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.GeneralLedgerSummary
                 });
                 simpleRow.Cells.Add(new Report2.Cell
                 {
-                    Value = total_debits,
+                    Value = totalCredits,
                     HttpHandler = new GeneralLedgerSummaryTransactions()
                     {
                         BalanceSheetAccount = account.Key,
