@@ -64,29 +64,29 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.Investments.Unrealiz
 
                 // Entries without a quantity add zero to the quantity.
                 var qty = rows.Sum(x => x.Qty ?? decimal.Zero);
-                var totalCost = rows.Sum(x => x.BaseAmount);
+                var marketValue = rows.Sum(x => x.BaseAmount);
                 // When the quantity is zero, the average stays null, so there is no division by
                 // zero.
+                var marketPrice = qty == decimal.Zero ? (decimal?)null : baseCurrency.Round(marketValue / qty);
+                var totalCost = rows.Where(x => !(x.Transaction is Model.InvestmentRevaluation)).Sum(x => x.BaseAmount);
                 var averageCost = qty == decimal.Zero ? (decimal?)null : baseCurrency.Round(totalCost / qty);
-                var reg = rows.Where(x => !(x.Transaction is Model.InvestmentRevaluation)).Sum(x => x.BaseAmount);
-                var averageCostYTD = qty == decimal.Zero ? (decimal?)null : baseCurrency.Round(reg / qty);
                 // Taking the non-revaluation entries away from the full total leaves the sum of
                 // all revaluations up to ToDate.
-                var opening = totalCost - reg;
+                var closing = marketValue - totalCost;
                 // Revaluations dated before FromDate form the opening balance. Those on or after
                 // it, up to ToDate, form the period movement. Together they add up to the same
                 // amount as the line above.
-                var opening1 = rows.Where(x => x.Date < report.FromDate).Where(x => x.Transaction is Model.InvestmentRevaluation).Sum(x => x.BaseAmount);
+                var opening = rows.Where(x => x.Date < report.FromDate).Where(x => x.Transaction is Model.InvestmentRevaluation).Sum(x => x.BaseAmount);
                 var increment = rows.Where(x => x.Date >= report.FromDate).Where(x => x.Transaction is Model.InvestmentRevaluation).Sum(x => x.BaseAmount);
 
                 row.Cells.Add(new Cell { Value = qty });
+                row.Cells.Add(new Cell { Value = marketPrice });
+                row.Cells.Add(new Cell { Value = marketValue });
                 row.Cells.Add(new Cell { Value = averageCost });
                 row.Cells.Add(new Cell { Value = totalCost });
-                row.Cells.Add(new Cell { Value = averageCostYTD });
-                row.Cells.Add(new Cell { Value = reg });
-                row.Cells.Add(new Cell { Value = opening1 });
-                row.Cells.Add(new Cell { Value = increment });
                 row.Cells.Add(new Cell { Value = opening });
+                row.Cells.Add(new Cell { Value = increment });
+                row.Cells.Add(new Cell { Value = closing });
                 viewModel.Rows.Add(row);
             }
 
