@@ -90,9 +90,9 @@ internal sealed class InvestmentSummaryView : Report2<TwoAccountsWebdotNet.Model
 
                     // An investment without a price still receives three empty cells, keeping its
                     // columns aligned with the other rows.
-                    if (marketPrices.TryGetValue(grp.Key.Key, out var marketPricex))
+                    if (marketPrices.TryGetValue(grp.Key.Key, out var price))
                     {
-                        marketPrice = marketPricex.GetMarketPriceInBaseCurrency(baseCurrency);
+                        marketPrice = price.GetMarketPriceInBaseCurrency(baseCurrency);
 
                         if (marketPrice is not null)
                         {
