@@ -76,10 +76,10 @@ internal sealed class InvestmentSummaryView : Report2<TwoAccountsWebdotNet.Model
 
                 // Average cost per unit, e.g. total 1,000 over 40 units gives 25.00 after rounding
                 // to the base currency.
-                var av = baseCurrency.Round(total / qty);
+                var averageCost = baseCurrency.Round(total / qty);
 
                 row.Cells.Add(new Cell { Value = qty });
-                row.Cells.Add(new Cell { Value = av });
+                row.Cells.Add(new Cell { Value = averageCost });
                 row.Cells.Add(new Cell { Value = total });
 
                 if (marketPrices.Any())

@@ -67,12 +67,12 @@ internal sealed class RealizedInvestmentGainsSummaryView : Report2<TwoAccountsWe
 
             // With nothing sold the average cost stays null rather than dividing by zero;
             // otherwise e.g. 1,200 / 100 = 12.00 after rounding to the base currency.
-            decimal? av = qty == 0 ? null : baseCurrency.Round(total / qty);
+            decimal? averageCost = qty == 0 ? null : baseCurrency.Round(total / qty);
 
             // Cells are added in the same order as the columns declared above, so the two orders
             // must change together.
             row.Cells.Add(new Cell { Value = qty });
-            row.Cells.Add(new Cell { Value = av });
+            row.Cells.Add(new Cell { Value = averageCost });
             row.Cells.Add(new Cell { Value = total });
             row.Cells.Add(new Cell { Value = consideration });
             row.Cells.Add(new Cell { Value = realizedGains });
