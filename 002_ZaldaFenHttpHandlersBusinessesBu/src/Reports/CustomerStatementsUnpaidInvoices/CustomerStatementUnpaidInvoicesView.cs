@@ -75,9 +75,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsUn
 			// Dues add every matched receivables line per invoice, including receipts and credits,
 			// giving the balance still owed at the statement date.
 			var duesList = gls.GroupBy(x => x.SalesInvoice).ToDictionary(x => x.Key, x => x.Sum(y => y.AccountAmount));
-			var days2 = Date.AddDays(-30);
-			var days3 = Date.AddDays(-60);
-			var days4 = Date.AddDays(-90);
+			var date30 = Date.AddDays(-30);
+			var date60 = Date.AddDays(-60);
+			var date90 = Date.AddDays(-90);
 			// Iterates over a copy because entries are removed from the list during the loop.
 			foreach (var item in invoices.ToArray())
 			{
@@ -178,10 +178,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsUn
 			// Buckets group by due date against the statement date: due on or after it is current,
 			// then 30-day steps back, e.g. due 45 days earlier falls in 31–60.
 			var current = duesList.Where(x => x.Key.GetDueDate() >= Date).Sum(x => x.Value);
-			var days1_30 = duesList.Where(x => x.Key.GetDueDate() < Date && x.Key.GetDueDate() >= days2).Sum(x => x.Value);
-			var days31_60 = duesList.Where(x => x.Key.GetDueDate() < days2 && x.Key.GetDueDate() >= days3).Sum(x => x.Value);
-			var days61_90 = duesList.Where(x => x.Key.GetDueDate() < days3 && x.Key.GetDueDate() >= days4).Sum(x => x.Value);
-			var days91s = duesList.Where(x => x.Key.GetDueDate() < days4).Sum(x => x.Value);
+			var days1_30 = duesList.Where(x => x.Key.GetDueDate() < Date && x.Key.GetDueDate() >= date30).Sum(x => x.Value);
+			var days31_60 = duesList.Where(x => x.Key.GetDueDate() < date30 && x.Key.GetDueDate() >= date60).Sum(x => x.Value);
+			var days61_90 = duesList.Where(x => x.Key.GetDueDate() < date60 && x.Key.GetDueDate() >= date90).Sum(x => x.Value);
+			var days91s = duesList.Where(x => x.Key.GetDueDate() < date90).Sum(x => x.Value);
 			vd.table.totals.Add(new ViewData.Total()
 			{
 				label = Current,
