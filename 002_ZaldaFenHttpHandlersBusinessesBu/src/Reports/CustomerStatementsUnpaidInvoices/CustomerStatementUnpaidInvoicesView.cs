@@ -134,7 +134,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsUn
 				nowrap = true
 			});
 			var currencyProvider = Currencies.GetCurrencyProvider(FileID);
-			var balanceDueList = new decimal();
+			var balanceDueTotal = new decimal();
 			foreach (var item in invoices.OrderBy(x => x.IssueDate))
 			{
 				var row = new ViewData.Row();
@@ -173,7 +173,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsUn
 				{
 					text = duesList[item].ToCurrencyString(currencyProvider.Get(currencyGuid), CurrencySymbol.Short)
 				});
-				balanceDueList += duesList[item];
+				balanceDueTotal += duesList[item];
 			}
 			// Buckets group by due date against the statement date: due on or after it is current,
 			// then 30-day steps back, e.g. due 45 days earlier falls in 31–60.
@@ -217,8 +217,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsUn
 			{
 				label = Strings.Total,
 				inherit_string = true,
-				number = balanceDueList,
-				text = balanceDueList.ToCurrencyString(currencyProvider.Get(currencyGuid), CurrencySymbol.Short)
+				number = balanceDueTotal,
+				text = balanceDueTotal.ToCurrencyString(currencyProvider.Get(currencyGuid), CurrencySymbol.Short)
 			});
 			return vd;
 		}
