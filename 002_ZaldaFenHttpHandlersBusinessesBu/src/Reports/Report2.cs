@@ -861,9 +861,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                         // Write each simple row
                         if (row is SimpleRow || row is GroupRow)
                         {
-                            var multiplyByOne = false;
-                            if (row is GroupRow && ((GroupRow)row).IsLess) { multiplyByOne = true; }
-                            writeRow(row, 0, columns, currency, viewModel.WholeNumbers, multiplyByOne, referrer);
+                            var multiplyByMinusOne = false;
+                            if (row is GroupRow && ((GroupRow)row).IsLess) { multiplyByMinusOne = true; }
+                            writeRow(row, 0, columns, currency, viewModel.WholeNumbers, multiplyByMinusOne, referrer);
 
                             // Calculate totals
                             var vals = row.GetCells().Select(x => x.Value).ToArray();
@@ -944,7 +944,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
 
 
             // Writes a row of data
-            void writeRow(BaseRow row, int level, Column[] columns, TwoAccountsWebdotNet.Model.Currency currency, bool wholeNumbers, bool multiplyByOne, string breadcrumb)
+            void writeRow(BaseRow row, int level, Column[] columns, TwoAccountsWebdotNet.Model.Currency currency, bool wholeNumbers, bool multiplyByMinusOne, string breadcrumb)
             {
                 var padding = "padding-left";
                 if (Languages.IsRightToLeft())
@@ -1003,7 +1003,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                                 var tsvText = column.GetTsvText(value, currency, wholeNumbers);
                                 using (Td(null, null, null, null, null, null, "padding: 3px; white-space: nowrap; text-align: right" + (column.IsBold ? "; font-weight: bold" : null), null, null, null, tsvText))
                                 {
-                                    if (multiplyByOne && value != null)
+                                    if (multiplyByMinusOne && value != null)
                                     {
                                         value = value.Value * -1;
                                     }
@@ -1032,9 +1032,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                         // Write other rows within
                         foreach (var iRow in group.Rows)
                         {
-                            if (!multiplyByOne && group.IsLess)
+                            if (!multiplyByMinusOne && group.IsLess)
                             {
-                                multiplyByOne = true;
+                                multiplyByMinusOne = true;
                             }
 
                             var num = level;
@@ -1042,7 +1042,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                             {
                                 num++;
                             }
-                            writeRow(iRow, num, columns, currency, wholeNumbers, multiplyByOne, breadcrumb);
+                            writeRow(iRow, num, columns, currency, wholeNumbers, multiplyByMinusOne, breadcrumb);
                         }
 
                         if (!columns.All(x => x.HideTotals) && !group.HideGroupTotals)
@@ -1098,7 +1098,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                                         var textValue = column.GetTsvText(value, currency, wholeNumbers);
                                         using (Td(null, null, "border-y border-black dark:border-neutral-100", null, null, null, "padding: 3px; border-top-width: 1px; border-bottom-width: 1px; white-space: nowrap; text-align: right" + (column.IsBold ? "; font-weight: bold" : null), null, null, null, textValue))
                                         {
-                                            if (multiplyByOne && value != null)
+                                            if (multiplyByMinusOne && value != null)
                                             {
                                                 value = value.Value * -1;
                                             }
@@ -1194,7 +1194,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                                 else if (cell.Value != null)
                                 {
                                     var value = cell.Value;
-                                    if (multiplyByOne)
+                                    if (multiplyByMinusOne)
                                     {
                                         value = value * -1;
                                     }
