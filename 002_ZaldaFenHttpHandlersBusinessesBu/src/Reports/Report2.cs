@@ -657,13 +657,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                                                 var object3 = Serialization.Deserialize2(t, add) as BusinessTemplate;
                                                 if (object3 is BusinessTemplate)
                                                 {
-                                                    var aaa = ObjectAccessor.Create(object3);
-                                                    aaa["Redirect"] = 0;
+                                                    var accessor = ObjectAccessor.Create(object3);
+                                                    accessor["Redirect"] = 0;
                                                     using (A(object3.ToUrl(), null, null, null, "btn btn-default btn-sm border-end-none" + (this.Position.Value <= 0 ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
                                                     {
                                                         I("fas fa-step-backward");
                                                     }
-                                                    aaa["Redirect"] = this.Position.Value - 1;
+                                                    accessor["Redirect"] = this.Position.Value - 1;
                                                     using (A(object3.ToUrl(), null, null, null, "btn btn-default btn-sm border-start-none" + (this.Position.Value <= 0 ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
                                                     {
                                                         I("fas fa-backward");
@@ -672,12 +672,12 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                                                     {
                                                         Write(((this.Position.Value + 1).ToString("N0", Thread.CurrentThread.CurrentCulture)) + " / " + (((this.MaxPosition.Value + 1).ToString("N0", Thread.CurrentThread.CurrentCulture))));
                                                     }
-                                                    aaa["Redirect"] = Position.Value + 1;
+                                                    accessor["Redirect"] = Position.Value + 1;
                                                     using (A(object3.ToUrl(), null, null, null, "btn btn-default btn-sm border-end-none" + (this.Position >= MaxPosition.Value ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
                                                     {
                                                         I("fas fa-forward");
                                                     }
-                                                    aaa["Redirect"] = MaxPosition;
+                                                    accessor["Redirect"] = MaxPosition;
                                                     using (A(object3.ToUrl(), null, null, null, "btn btn-default btn-sm border-start-none" + (this.Position.Value >= MaxPosition.Value ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
                                                     {
                                                         I("fas fa-step-forward");
