@@ -613,25 +613,25 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
 
                                 // Get the URL pattern
                                 var urlParts = Referrer.Split('?');
-                                var to = urlParts[0].Substring(1);
-                                var add = Referrer.Contains("&Array=") ? Referrer.Split("&Array=")[1].Split("&")[0] : null;
+                                var handlerName = urlParts[0].Substring(1);
+                                var arrayParam = Referrer.Contains("&Array=") ? Referrer.Split("&Array=")[1].Split("&")[0] : null;
 
-                                if (add != null && Assembly.ContainsHttpHandler(to))
+                                if (arrayParam != null && Assembly.ContainsHttpHandler(handlerName))
                                 {
                                     // Get the report handler type
-                                    var t = Assembly.GetHttpHandlerType(to);
+                                    var t = Assembly.GetHttpHandlerType(handlerName);
                                     if (t != null)
                                     {
-                                        var object2 = Serialization.Deserialize2(t, add) as Table;
-                                        if (object2 is Table)
+                                        var table = Serialization.Deserialize2(t, arrayParam) as Table;
+                                        if (table is Table)
                                         {
-                                            object2.Redirect = 1;
-                                            using (A(object2.ToUrl(), null, null, null, "btn btn-default btn-sm border-end-none" + (this.Position.Value <= 1 ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
+                                            table.Redirect = 1;
+                                            using (A(table.ToUrl(), null, null, null, "btn btn-default btn-sm border-end-none" + (this.Position.Value <= 1 ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
                                             {
                                                 I("fas fa-step-backward");
                                             }
-                                            object2.Redirect = this.Position.Value - 1;
-                                            using (A(object2.ToUrl(), null, null, null, "btn btn-default btn-sm border-start-none" + (this.Position.Value <= 1 ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
+                                            table.Redirect = this.Position.Value - 1;
+                                            using (A(table.ToUrl(), null, null, null, "btn btn-default btn-sm border-start-none" + (this.Position.Value <= 1 ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
                                             {
                                                 I("fas fa-backward");
                                             }
@@ -639,13 +639,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                                             {
                                                 Write(this.Position.Value.ToString("N0", Thread.CurrentThread.CurrentCulture) + " / " + MaxPosition.Value.ToString("N0", Thread.CurrentThread.CurrentCulture));
                                             }
-                                            object2.Redirect = Position.Value + 1;
-                                            using (A(object2.ToUrl(), null, null, null, "btn btn-default btn-sm border-end-none" + (this.Position >= MaxPosition.Value ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
+                                            table.Redirect = Position.Value + 1;
+                                            using (A(table.ToUrl(), null, null, null, "btn btn-default btn-sm border-end-none" + (this.Position >= MaxPosition.Value ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
                                             {
                                                 I("fas fa-forward");
                                             }
-                                            object2.Redirect = MaxPosition.Value;
-                                            using (A(object2.ToUrl(), null, null, null, "btn btn-default btn-sm border-start-none" + (this.Position.Value >= MaxPosition.Value ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
+                                            table.Redirect = MaxPosition.Value;
+                                            using (A(table.ToUrl(), null, null, null, "btn btn-default btn-sm border-start-none" + (this.Position.Value >= MaxPosition.Value ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
                                             {
                                                 I("fas fa-step-forward");
                                             }
@@ -654,17 +654,17 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                                         {
                                             if (t.GetField("Redirect") != null)
                                             {
-                                                var object3 = Serialization.Deserialize2(t, add) as BusinessTemplate;
-                                                if (object3 is BusinessTemplate)
+                                                var template = Serialization.Deserialize2(t, arrayParam) as BusinessTemplate;
+                                                if (template is BusinessTemplate)
                                                 {
-                                                    var accessor = ObjectAccessor.Create(object3);
+                                                    var accessor = ObjectAccessor.Create(template);
                                                     accessor["Redirect"] = 0;
-                                                    using (A(object3.ToUrl(), null, null, null, "btn btn-default btn-sm border-end-none" + (this.Position.Value <= 0 ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
+                                                    using (A(template.ToUrl(), null, null, null, "btn btn-default btn-sm border-end-none" + (this.Position.Value <= 0 ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
                                                     {
                                                         I("fas fa-step-backward");
                                                     }
                                                     accessor["Redirect"] = this.Position.Value - 1;
-                                                    using (A(object3.ToUrl(), null, null, null, "btn btn-default btn-sm border-start-none" + (this.Position.Value <= 0 ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
+                                                    using (A(template.ToUrl(), null, null, null, "btn btn-default btn-sm border-start-none" + (this.Position.Value <= 0 ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
                                                     {
                                                         I("fas fa-backward");
                                                     }
@@ -673,12 +673,12 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                                                         Write(((this.Position.Value + 1).ToString("N0", Thread.CurrentThread.CurrentCulture)) + " / " + (((this.MaxPosition.Value + 1).ToString("N0", Thread.CurrentThread.CurrentCulture))));
                                                     }
                                                     accessor["Redirect"] = Position.Value + 1;
-                                                    using (A(object3.ToUrl(), null, null, null, "btn btn-default btn-sm border-end-none" + (this.Position >= MaxPosition.Value ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
+                                                    using (A(template.ToUrl(), null, null, null, "btn btn-default btn-sm border-end-none" + (this.Position >= MaxPosition.Value ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
                                                     {
                                                         I("fas fa-forward");
                                                     }
                                                     accessor["Redirect"] = MaxPosition;
-                                                    using (A(object3.ToUrl(), null, null, null, "btn btn-default btn-sm border-start-none" + (this.Position.Value >= MaxPosition.Value ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
+                                                    using (A(template.ToUrl(), null, null, null, "btn btn-default btn-sm border-start-none" + (this.Position.Value >= MaxPosition.Value ? " disabled" : ""), null, "font-weight: bold; min-width: 60px"))
                                                     {
                                                         I("fas fa-step-forward");
                                                     }
