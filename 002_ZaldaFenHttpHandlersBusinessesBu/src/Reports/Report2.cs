@@ -568,8 +568,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                     }
                     using (Div(null, null, null, null, null, null, null))
                     {
-                        var urlFormat = string.Join(" - ", new[] { FileID, vm.Title.IfEmptyReplaceWith(Name), vm.Subtitle, vm.Subtitle2 }.Where(x => !string.IsNullOrWhiteSpace(x)));
-                        PrintEmailButtons(urlFormat, urlFormat, key: Key);
+                        var subject = string.Join(" - ", new[] { FileID, vm.Title.IfEmptyReplaceWith(Name), vm.Subtitle, vm.Subtitle2 }.Where(x => !string.IsNullOrWhiteSpace(x)));
+                        PrintEmailButtons(subject, subject, key: Key);
                         ExportButton();
                     }
 
