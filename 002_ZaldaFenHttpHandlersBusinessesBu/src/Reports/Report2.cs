@@ -1174,10 +1174,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                             {
                                 if (!string.IsNullOrEmpty(cell.TextValue))
                                 {
-                                    var br = cell.HttpHandler as BusinessTemplate;
-                                    if (br != null)
+                                    var urlHandler = cell.HttpHandler as BusinessTemplate;
+                                    if (urlHandler != null)
                                     {
-                                        br.Referrer = breadcrumb;
+                                        urlHandler.Referrer = breadcrumb;
                                     }
                                     if (cell.HttpHandler == null)
                                     {
