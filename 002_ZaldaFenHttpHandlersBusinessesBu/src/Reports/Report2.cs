@@ -1037,12 +1037,12 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                                 multiplyByMinusOne = true;
                             }
 
-                            var num = level;
+                            var childLevel = level;
                             if (!string.IsNullOrWhiteSpace(group.Name))
                             {
-                                num++;
+                                childLevel++;
                             }
-                            writeRow(iRow, num, columns, currency, wholeNumbers, multiplyByMinusOne, breadcrumb);
+                            writeRow(iRow, childLevel, columns, currency, wholeNumbers, multiplyByMinusOne, breadcrumb);
                         }
 
                         if (!columns.All(x => x.HideTotals) && !group.HideGroupTotals)
