@@ -549,8 +549,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                                     Write("&nbsp;");
 
                                     // Show the clone button if the edit handled supports it
-                                    var isform = EditHandler as Form;
-                                    if (isform is Form)
+                                    if (EditHandler is Form)
                                     {
                                         var cloneHandler = (Form)ProtoBuf.Serializer.NonGeneric.DeepClone(EditHandler);
                                         cloneHandler.Clone = cloneHandler.Key;
