@@ -1289,7 +1289,6 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports
                     arr.Add(firstColumnValue);
                     for (int i = 0; i < columns.Length; i++)
                     {
-                        Column column = columns[i];
                         Cell cell = r.Cells[i];
                         var numVal = cell.Value.GetValueOrDefault().ToNumberString();
                         arr.Add(numVal);
