@@ -49,12 +49,12 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
             Report2.ViewModel viewModel = new Report2.ViewModel();
             // Min and Max throw InvalidOperationException when Periods is empty, so a saved report
             // must always hold at least one period.
-            DateTime dateTime1 = ((IEnumerable<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period>)report.Periods).Min<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>((Func<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>)(p => p.FromDate));
+            DateTime dateTime1 = report.Periods.Min<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>(p => p.FromDate);
             // The subtitle spans the earliest FromDate to the latest ToDate, so gaps or overlaps
             // between periods are not visible here.
-            DateTime dateTime2 = ((IEnumerable<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period>)report.Periods).Max<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>((Func<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>)(p => p.ToDate));
-            viewModel.Subtitle = string.Format(Strings.For_the_period_from_XXX_to_XXX, (object)dateTime1.ToLocalShortDisplayString(), (object)dateTime2.ToLocalShortDisplayString());
-            ((Currency)ApplicationData.Get(FileID).Single<BaseCurrency>()).GetDecimalPlaces();
+            DateTime dateTime2 = report.Periods.Max<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>(p => p.ToDate);
+            viewModel.Subtitle = string.Format(Strings.For_the_period_from_XXX_to_XXX, dateTime1.ToLocalShortDisplayString(), dateTime2.ToLocalShortDisplayString());
+            ApplicationData.Get(FileID).Single<BaseCurrency>().GetDecimalPlaces();
             // Column keys are one-based, e.g. three periods give Amount1, Amount2 and Amount3, and
             // each row adds its cells in the same period order so cell N lines up with column N.
             for (int index = 0; index < report.Periods.Length; ++index)
@@ -63,7 +63,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                 // A blank or whitespace column name falls back to the two dates joined by a space.
                 if (string.IsNullOrWhiteSpace(columnName))
                     columnName = report.Periods[index].FromDate.ToLocalShortDisplayString() + " " + report.Periods[index].ToDate.ToLocalShortDisplayString();
-                viewModel.Columns.Add((Report2.BaseColumn)new Report2.Column()
+                viewModel.Columns.Add(new Report2.Column()
                 {
                     Key = "Amount" + (index + 1L).ToString(),
                     Name = columnName
@@ -71,10 +71,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
             }
             // Only ledger lines tagged with an employee count, and this filter is shared by the
             // earnings, deduction and contribution sections below.
-            IEnumerable<GeneralLedgerTransaction> source1 = ((IEnumerable<GeneralLedgerTransaction>)new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger(FileID)).Where<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, bool>)(x => x.Employee != null));
+            IEnumerable<GeneralLedgerTransaction> source1 = new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger(FileID).Where<GeneralLedgerTransaction>(x => x.Employee != null);
             // Earnings items are sorted by name; employees inside each item keep the order in
             // which the ledger first yields them.
-            foreach (IGrouping<PayslipEarningsItem, GeneralLedgerTransaction> source2 in ((IEnumerable<IGrouping<PayslipEarningsItem, GeneralLedgerTransaction>>)((IEnumerable<GeneralLedgerTransaction>)source1.Where<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, bool>)(x => x.PayslipEarningsItem != null))).GroupBy<GeneralLedgerTransaction, PayslipEarningsItem>((Func<GeneralLedgerTransaction, PayslipEarningsItem>)(x => x.PayslipEarningsItem))).OrderBy<IGrouping<PayslipEarningsItem, GeneralLedgerTransaction>, string>((Func<IGrouping<PayslipEarningsItem, GeneralLedgerTransaction>, string>)(x => x.Key.Name)))
+            foreach (IGrouping<PayslipEarningsItem, GeneralLedgerTransaction> source2 in source1.Where<GeneralLedgerTransaction>(x => x.PayslipEarningsItem != null).GroupBy<GeneralLedgerTransaction, PayslipEarningsItem>(x => x.PayslipEarningsItem).OrderBy<IGrouping<PayslipEarningsItem, GeneralLedgerTransaction>, string>(x => x.Key.Name))
             {
                 Report2.GroupRow groupRow = new Report2.GroupRow()
                 {
@@ -82,7 +82,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                 };
                 // Grouping by Employee relies on that type's equality, so two distinct objects for
                 // one employee would give two rows.
-                foreach (IGrouping<Employee, GeneralLedgerTransaction> source3 in source2.GroupBy<GeneralLedgerTransaction, Employee>((Func<GeneralLedgerTransaction, Employee>)(x => x.Employee)))
+                foreach (IGrouping<Employee, GeneralLedgerTransaction> source3 in source2.GroupBy<GeneralLedgerTransaction, Employee>(x => x.Employee))
                 {
                     // ExcludeIfZero lets an employee with no activity in any chosen period drop
                     // out of the output.
@@ -96,23 +96,23 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                         TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
                         // Both bounds are inclusive, so a transaction on a date shared by two
                         // adjacent periods is counted in both columns.
-                        decimal num = source3.Where<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, bool>)(x => x.Date >= c.FromDate && x.Date <= c.ToDate)).Sum<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, Decimal>)(x => x.BaseAmount));
+                        decimal num = source3.Where<GeneralLedgerTransaction>(x => x.Date >= c.FromDate && x.Date <= c.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
                         simpleRow.Cells.Add(new Report2.Cell()
                         {
                             Value = new Decimal?(num)
                         });
                     }
-                    groupRow.Rows.Add((Report2.BaseRow)simpleRow);
+                    groupRow.Rows.Add(simpleRow);
                 }
-                viewModel.Rows.Add((Report2.BaseRow)groupRow);
+                viewModel.Rows.Add(groupRow);
             }
             // Gross pay sits after the earnings groups and before the deductions, so the rows
             // above it are the ones it totals.
-            viewModel.Rows.Add((Report2.BaseRow)new Report2.TotalRow()
+            viewModel.Rows.Add(new Report2.TotalRow()
             {
                 Name = Strings.GrossPay
             });
-            foreach (IGrouping<PayslipDeductionItem, GeneralLedgerTransaction> source2 in ((IEnumerable<IGrouping<PayslipDeductionItem, GeneralLedgerTransaction>>)((IEnumerable<GeneralLedgerTransaction>)source1.Where<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, bool>)(x => x.PayslipDeductionItem != null))).GroupBy<GeneralLedgerTransaction, PayslipDeductionItem>((Func<GeneralLedgerTransaction, PayslipDeductionItem>)(x => x.PayslipDeductionItem))).OrderBy<IGrouping<PayslipDeductionItem, GeneralLedgerTransaction>, string>((Func<IGrouping<PayslipDeductionItem, GeneralLedgerTransaction>, string>)(x => x.Key.Name)))
+            foreach (IGrouping<PayslipDeductionItem, GeneralLedgerTransaction> source2 in source1.Where<GeneralLedgerTransaction>(x => x.PayslipDeductionItem != null).GroupBy<GeneralLedgerTransaction, PayslipDeductionItem>(x => x.PayslipDeductionItem).OrderBy<IGrouping<PayslipDeductionItem, GeneralLedgerTransaction>, string>(x => x.Key.Name))
             {
                 // IsLess marks deduction groups as amounts to subtract on the way from gross pay
                 // to net pay.
@@ -121,7 +121,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                     Name = source2.Key.Name,
                     IsLess = true
                 };
-                foreach (IGrouping<Employee, GeneralLedgerTransaction> source3 in source2.GroupBy<GeneralLedgerTransaction, Employee>((Func<GeneralLedgerTransaction, Employee>)(x => x.Employee)))
+                foreach (IGrouping<Employee, GeneralLedgerTransaction> source3 in source2.GroupBy<GeneralLedgerTransaction, Employee>(x => x.Employee))
                 {
                     Report2.SimpleRow simpleRow = new Report2.SimpleRow()
                     {
@@ -131,19 +131,19 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                     foreach (TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period period in report.Periods)
                     {
                         TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
-                        decimal num = source3.Where<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, bool>)(x => x.Date >= c.FromDate && x.Date <= c.ToDate)).Sum<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, Decimal>)(x => x.BaseAmount));
+                        decimal num = source3.Where<GeneralLedgerTransaction>(x => x.Date >= c.FromDate && x.Date <= c.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
                         simpleRow.Cells.Add(new Report2.Cell()
                         {
                             Value = new Decimal?(num)
                         });
                     }
-                    groupRow.Rows.Add((Report2.BaseRow)simpleRow);
+                    groupRow.Rows.Add(simpleRow);
                 }
-                viewModel.Rows.Add((Report2.BaseRow)groupRow);
+                viewModel.Rows.Add(groupRow);
             }
             // Net pay follows the deduction groups; moving it or the gross pay row changes what
             // each total covers.
-            viewModel.Rows.Add((Report2.BaseRow)new Report2.TotalRow()
+            viewModel.Rows.Add(new Report2.TotalRow()
             {
                 Name = Strings.NetPay
             });
@@ -157,13 +157,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
             // Contribution lines are limited to profit and loss accounts, so only the expense side
             // of each contribution is summed and the balancing entry on another account is not
             // counted twice.
-            foreach (IGrouping<PayslipContributionItem, GeneralLedgerTransaction> source2 in ((IEnumerable<IGrouping<PayslipContributionItem, GeneralLedgerTransaction>>)((IEnumerable<GeneralLedgerTransaction>)source1.Where<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, bool>)(x => x.PayslipContributionItem != null && x.GeneralLedgerAccount.IsProfitAndLossAccount))).GroupBy<GeneralLedgerTransaction, PayslipContributionItem>((Func<GeneralLedgerTransaction, PayslipContributionItem>)(x => x.PayslipContributionItem))).OrderBy<IGrouping<PayslipContributionItem, GeneralLedgerTransaction>, string>((Func<IGrouping<PayslipContributionItem, GeneralLedgerTransaction>, string>)(x => x.Key.Name)))
+            foreach (IGrouping<PayslipContributionItem, GeneralLedgerTransaction> source2 in source1.Where<GeneralLedgerTransaction>(x => x.PayslipContributionItem != null && x.GeneralLedgerAccount.IsProfitAndLossAccount).GroupBy<GeneralLedgerTransaction, PayslipContributionItem>(x => x.PayslipContributionItem).OrderBy<IGrouping<PayslipContributionItem, GeneralLedgerTransaction>, string>(x => x.Key.Name))
             {
                 Report2.GroupRow groupRow2 = new Report2.GroupRow()
                 {
                     Name = source2.Key.Name
                 };
-                foreach (IGrouping<Employee, GeneralLedgerTransaction> source3 in source2.GroupBy<GeneralLedgerTransaction, Employee>((Func<GeneralLedgerTransaction, Employee>)(x => x.Employee)))
+                foreach (IGrouping<Employee, GeneralLedgerTransaction> source3 in source2.GroupBy<GeneralLedgerTransaction, Employee>(x => x.Employee))
                 {
                     Report2.SimpleRow simpleRow = new Report2.SimpleRow()
                     {
@@ -173,17 +173,17 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                     foreach (TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period period in report.Periods)
                     {
                         TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
-                        decimal num = source3.Where<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, bool>)(x => x.Date >= c.FromDate && x.Date <= c.ToDate)).Sum<GeneralLedgerTransaction>((Func<GeneralLedgerTransaction, Decimal>)(x => x.BaseAmount));
+                        decimal num = source3.Where<GeneralLedgerTransaction>(x => x.Date >= c.FromDate && x.Date <= c.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
                         simpleRow.Cells.Add(new Report2.Cell()
                         {
                             Value = new Decimal?(num)
                         });
                     }
-                    groupRow2.Rows.Add((Report2.BaseRow)simpleRow);
+                    groupRow2.Rows.Add(simpleRow);
                 }
-                groupRow1.Rows.Add((Report2.BaseRow)groupRow2);
+                groupRow1.Rows.Add(groupRow2);
             }
-            viewModel.Rows.Add((Report2.BaseRow)groupRow1);
+            viewModel.Rows.Add(groupRow1);
             return viewModel;
         }
     }
