@@ -49,11 +49,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
             Report2.ViewModel viewModel = new Report2.ViewModel();
             // Min and Max throw InvalidOperationException when Periods is empty, so a saved report
             // must always hold at least one period.
-            DateTime dateTime1 = report.Periods.Min<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>(p => p.FromDate);
+            DateTime fromDate = report.Periods.Min<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>(p => p.FromDate);
             // The subtitle spans the earliest FromDate to the latest ToDate, so gaps or overlaps
             // between periods are not visible here.
-            DateTime dateTime2 = report.Periods.Max<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>(p => p.ToDate);
-            viewModel.Subtitle = string.Format(Strings.For_the_period_from_XXX_to_XXX, dateTime1.ToLocalShortDisplayString(), dateTime2.ToLocalShortDisplayString());
+            DateTime toDate = report.Periods.Max<TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period, DateTime>(p => p.ToDate);
+            viewModel.Subtitle = string.Format(Strings.For_the_period_from_XXX_to_XXX, fromDate.ToLocalShortDisplayString(), toDate.ToLocalShortDisplayString());
             ApplicationData.Get(FileID).Single<BaseCurrency>().GetDecimalPlaces();
             // Column keys are one-based, e.g. three periods give Amount1, Amount2 and Amount3, and
             // each row adds its cells in the same period order so cell N lines up with column N.
@@ -71,24 +71,24 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
             }
             // Only ledger lines tagged with an employee count, and this filter is shared by the
             // earnings, deduction and contribution sections below.
-            IEnumerable<GeneralLedgerTransaction> source1 = new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger(FileID).Where<GeneralLedgerTransaction>(x => x.Employee != null);
+            IEnumerable<GeneralLedgerTransaction> filteredGeneralLedgerTransactions = new TwoAccountsWebdotNet.Query.GeneralLedger.GeneralLedger(FileID).Where<GeneralLedgerTransaction>(x => x.Employee != null);
             // Earnings items are sorted by name; employees inside each item keep the order in
             // which the ledger first yields them.
-            foreach (IGrouping<PayslipEarningsItem, GeneralLedgerTransaction> source2 in source1.Where<GeneralLedgerTransaction>(x => x.PayslipEarningsItem != null).GroupBy<GeneralLedgerTransaction, PayslipEarningsItem>(x => x.PayslipEarningsItem).OrderBy<IGrouping<PayslipEarningsItem, GeneralLedgerTransaction>, string>(x => x.Key.Name))
+            foreach (IGrouping<PayslipEarningsItem, GeneralLedgerTransaction> earningsItem in filteredGeneralLedgerTransactions.Where<GeneralLedgerTransaction>(x => x.PayslipEarningsItem != null).GroupBy<GeneralLedgerTransaction, PayslipEarningsItem>(x => x.PayslipEarningsItem).OrderBy<IGrouping<PayslipEarningsItem, GeneralLedgerTransaction>, string>(x => x.Key.Name))
             {
                 Report2.GroupRow groupRow = new Report2.GroupRow()
                 {
-                    Name = source2.Key.Name
+                    Name = earningsItem.Key.Name
                 };
                 // Grouping by Employee relies on that type's equality, so two distinct objects for
                 // one employee would give two rows.
-                foreach (IGrouping<Employee, GeneralLedgerTransaction> source3 in source2.GroupBy<GeneralLedgerTransaction, Employee>(x => x.Employee))
+                foreach (IGrouping<Employee, GeneralLedgerTransaction> employee in earningsItem.GroupBy<GeneralLedgerTransaction, Employee>(x => x.Employee))
                 {
                     // ExcludeIfZero lets an employee with no activity in any chosen period drop
                     // out of the output.
                     Report2.SimpleRow simpleRow = new Report2.SimpleRow()
                     {
-                        Name = source3.Key.Name,
+                        Name = employee.Key.Name,
                         ExcludeIfZero = true
                     };
                     foreach (TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period period in report.Periods)
@@ -96,10 +96,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                         TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
                         // Both bounds are inclusive, so a transaction on a date shared by two
                         // adjacent periods is counted in both columns.
-                        decimal num = source3.Where<GeneralLedgerTransaction>(x => x.Date >= c.FromDate && x.Date <= c.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
+                        decimal total = employee.Where<GeneralLedgerTransaction>(x => x.Date >= c.FromDate && x.Date <= c.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
                         simpleRow.Cells.Add(new Report2.Cell()
                         {
-                            Value = new Decimal?(num)
+                            Value = new Decimal?(total)
                         });
                     }
                     groupRow.Rows.Add(simpleRow);
@@ -112,29 +112,29 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
             {
                 Name = Strings.GrossPay
             });
-            foreach (IGrouping<PayslipDeductionItem, GeneralLedgerTransaction> source2 in source1.Where<GeneralLedgerTransaction>(x => x.PayslipDeductionItem != null).GroupBy<GeneralLedgerTransaction, PayslipDeductionItem>(x => x.PayslipDeductionItem).OrderBy<IGrouping<PayslipDeductionItem, GeneralLedgerTransaction>, string>(x => x.Key.Name))
+            foreach (IGrouping<PayslipDeductionItem, GeneralLedgerTransaction> deductionItem in filteredGeneralLedgerTransactions.Where<GeneralLedgerTransaction>(x => x.PayslipDeductionItem != null).GroupBy<GeneralLedgerTransaction, PayslipDeductionItem>(x => x.PayslipDeductionItem).OrderBy<IGrouping<PayslipDeductionItem, GeneralLedgerTransaction>, string>(x => x.Key.Name))
             {
                 // IsLess marks deduction groups as amounts to subtract on the way from gross pay
                 // to net pay.
                 Report2.GroupRow groupRow = new Report2.GroupRow()
                 {
-                    Name = source2.Key.Name,
+                    Name = deductionItem.Key.Name,
                     IsLess = true
                 };
-                foreach (IGrouping<Employee, GeneralLedgerTransaction> source3 in source2.GroupBy<GeneralLedgerTransaction, Employee>(x => x.Employee))
+                foreach (IGrouping<Employee, GeneralLedgerTransaction> employee in deductionItem.GroupBy<GeneralLedgerTransaction, Employee>(x => x.Employee))
                 {
                     Report2.SimpleRow simpleRow = new Report2.SimpleRow()
                     {
-                        Name = source3.Key.Name,
+                        Name = employee.Key.Name,
                         ExcludeIfZero = true
                     };
                     foreach (TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period period in report.Periods)
                     {
                         TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
-                        decimal num = source3.Where<GeneralLedgerTransaction>(x => x.Date >= c.FromDate && x.Date <= c.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
+                        decimal total = employee.Where<GeneralLedgerTransaction>(x => x.Date >= c.FromDate && x.Date <= c.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
                         simpleRow.Cells.Add(new Report2.Cell()
                         {
-                            Value = new Decimal?(num)
+                            Value = new Decimal?(total)
                         });
                     }
                     groupRow.Rows.Add(simpleRow);
@@ -149,7 +149,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
             });
             // Contributions are nested under one outer group so they get their own standout total,
             // kept apart from net pay.
-            Report2.GroupRow groupRow1 = new Report2.GroupRow()
+            Report2.GroupRow totalContributionsGroup = new Report2.GroupRow()
             {
                 CustomTotalText = Strings.TotalContributions,
                 MakeTotalStandOut = true
@@ -157,33 +157,33 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
             // Contribution lines are limited to profit and loss accounts, so only the expense side
             // of each contribution is summed and the balancing entry on another account is not
             // counted twice.
-            foreach (IGrouping<PayslipContributionItem, GeneralLedgerTransaction> source2 in source1.Where<GeneralLedgerTransaction>(x => x.PayslipContributionItem != null && x.GeneralLedgerAccount.IsProfitAndLossAccount).GroupBy<GeneralLedgerTransaction, PayslipContributionItem>(x => x.PayslipContributionItem).OrderBy<IGrouping<PayslipContributionItem, GeneralLedgerTransaction>, string>(x => x.Key.Name))
+            foreach (IGrouping<PayslipContributionItem, GeneralLedgerTransaction> contributionItem in filteredGeneralLedgerTransactions.Where<GeneralLedgerTransaction>(x => x.PayslipContributionItem != null && x.GeneralLedgerAccount.IsProfitAndLossAccount).GroupBy<GeneralLedgerTransaction, PayslipContributionItem>(x => x.PayslipContributionItem).OrderBy<IGrouping<PayslipContributionItem, GeneralLedgerTransaction>, string>(x => x.Key.Name))
             {
-                Report2.GroupRow groupRow2 = new Report2.GroupRow()
+                Report2.GroupRow groupRow = new Report2.GroupRow()
                 {
-                    Name = source2.Key.Name
+                    Name = contributionItem.Key.Name
                 };
-                foreach (IGrouping<Employee, GeneralLedgerTransaction> source3 in source2.GroupBy<GeneralLedgerTransaction, Employee>(x => x.Employee))
+                foreach (IGrouping<Employee, GeneralLedgerTransaction> employee in contributionItem.GroupBy<GeneralLedgerTransaction, Employee>(x => x.Employee))
                 {
                     Report2.SimpleRow simpleRow = new Report2.SimpleRow()
                     {
-                        Name = source3.Key.Name,
+                        Name = employee.Key.Name,
                         ExcludeIfZero = true
                     };
                     foreach (TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period period in report.Periods)
                     {
                         TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
-                        decimal num = source3.Where<GeneralLedgerTransaction>(x => x.Date >= c.FromDate && x.Date <= c.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
+                        decimal total = employee.Where<GeneralLedgerTransaction>(x => x.Date >= c.FromDate && x.Date <= c.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
                         simpleRow.Cells.Add(new Report2.Cell()
                         {
-                            Value = new Decimal?(num)
+                            Value = new Decimal?(total)
                         });
                     }
-                    groupRow2.Rows.Add(simpleRow);
+                    groupRow.Rows.Add(simpleRow);
                 }
-                groupRow1.Rows.Add(groupRow2);
+                totalContributionsGroup.Rows.Add(groupRow);
             }
-            viewModel.Rows.Add(groupRow1);
+            viewModel.Rows.Add(totalContributionsGroup);
             return viewModel;
         }
     }
