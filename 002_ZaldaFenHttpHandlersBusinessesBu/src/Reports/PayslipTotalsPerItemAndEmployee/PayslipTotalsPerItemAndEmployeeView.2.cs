@@ -93,10 +93,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                     };
                     foreach (TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period period in report.Periods)
                     {
-                        TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
                         // Both bounds are inclusive, so a transaction on a date shared by two
                         // adjacent periods is counted in both columns.
-                        decimal total = employee.Where<GeneralLedgerTransaction>(x => x.Date >= c.FromDate && x.Date <= c.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
+                        decimal total = employee.Where<GeneralLedgerTransaction>(x => x.Date >= period.FromDate && x.Date <= period.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
                         simpleRow.Cells.Add(new Report2.Cell()
                         {
                             Value = new Decimal?(total)
@@ -130,8 +129,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                     };
                     foreach (TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period period in report.Periods)
                     {
-                        TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
-                        decimal total = employee.Where<GeneralLedgerTransaction>(x => x.Date >= c.FromDate && x.Date <= c.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
+                        decimal total = employee.Where<GeneralLedgerTransaction>(x => x.Date >= period.FromDate && x.Date <= period.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
                         simpleRow.Cells.Add(new Report2.Cell()
                         {
                             Value = new Decimal?(total)
@@ -172,8 +170,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                     };
                     foreach (TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period period in report.Periods)
                     {
-                        TwoAccountsWebdotNet.Model.PayslipTotalsPerItemAndEmployee.Period c = period;
-                        decimal total = employee.Where<GeneralLedgerTransaction>(x => x.Date >= c.FromDate && x.Date <= c.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
+                        decimal total = employee.Where<GeneralLedgerTransaction>(x => x.Date >= period.FromDate && x.Date <= period.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
                         simpleRow.Cells.Add(new Report2.Cell()
                         {
                             Value = new Decimal?(total)
