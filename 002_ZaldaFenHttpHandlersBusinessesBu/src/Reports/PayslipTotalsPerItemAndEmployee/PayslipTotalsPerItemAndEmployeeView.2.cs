@@ -98,7 +98,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                         decimal total = employee.Where<GeneralLedgerTransaction>(x => x.Date >= period.FromDate && x.Date <= period.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
                         simpleRow.Cells.Add(new Report2.Cell()
                         {
-                            Value = new Decimal?(total)
+                            Value = total
                         });
                     }
                     groupRow.Rows.Add(simpleRow);
@@ -132,7 +132,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                         decimal total = employee.Where<GeneralLedgerTransaction>(x => x.Date >= period.FromDate && x.Date <= period.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
                         simpleRow.Cells.Add(new Report2.Cell()
                         {
-                            Value = new Decimal?(total)
+                            Value = total
                         });
                     }
                     groupRow.Rows.Add(simpleRow);
@@ -173,7 +173,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                         decimal total = employee.Where<GeneralLedgerTransaction>(x => x.Date >= period.FromDate && x.Date <= period.ToDate).Sum<GeneralLedgerTransaction>(x => x.BaseAmount);
                         simpleRow.Cells.Add(new Report2.Cell()
                         {
-                            Value = new Decimal?(total)
+                            Value = total
                         });
                     }
                     groupRow.Rows.Add(simpleRow);
