@@ -96,9 +96,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomReports
                             // link below targets it.
                             Write(@"<div id=""modalEdit""> <div class=""close"" onClick=""hideModal()"">&times;</div> <iframe name=""modal_Edit"" src="""" onload=""onMyFrameLoad(this)"" id=""myIFrame""></iframe> </div>");
 
-                            var inLine = @"<a href=""" + new CustomReportForm { FileID = FileID, Key = Key, Referrer = referrer }.ToUrl() + @""" class=""btn btn-sm btn-default"" style=""font-weight: bold"" target=""modal_Edit"" onclick=""showModal()"">" + 
+                            var inlineEditLink = @"<a href=""" + new CustomReportForm { FileID = FileID, Key = Key, Referrer = referrer }.ToUrl() + @""" class=""btn btn-sm btn-default"" style=""font-weight: bold"" target=""modal_Edit"" onclick=""showModal()"">" + 
                                 Strings.InLineEdit + @"</a>";
-                            Write(inLine);
+                            Write(inlineEditLink);
                             using (A(new CustomReportForm { FileID = FileID, Clone = Key, Referrer = referrer }.ToUrl(), className: "btn btn-sm btn-default", style: "font-weight: bold"))
                             {
                                 Write(Strings.Clone);
