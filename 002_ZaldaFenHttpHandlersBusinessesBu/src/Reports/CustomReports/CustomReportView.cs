@@ -109,9 +109,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomReports
                         {
                             // FileID, name and description are joined with " - ", and blank parts
                             // are skipped.
-                            var email = string.Join(" - ",
+                            var subject = string.Join(" - ",
                                 new[] { FileID, view.Name, view.Description }.Where(x => !string.IsNullOrWhiteSpace(x)));
-                            PrintEmailButtons(email, email, key: Key);
+                            PrintEmailButtons(subject, subject, key: Key);
                             ExportButton();
                         }
                         using (Div(className: "paginationReports-container", style: "margin-left: auto; padding-left: 10px; text-align: right; white-space: nowrap; display: flex; align-items: center; justify-content: flex-end; gap: 2px; flex-wrap: wrap;"))
