@@ -615,7 +615,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomReports
                 string fieldName = selectedElement.DisplayName;
                 if (string.IsNullOrWhiteSpace(fieldName))
                 {
-                    var innerName = Strings.GetPropertyValue(selectedElement.SelectPrimaryField.Name);
+                    var selectedPrimaryName = Strings.GetPropertyValue(selectedElement.SelectPrimaryField.Name);
                     string selectedSecondaryName = string.Empty;
                     if (selectedElement.SelectSecondaryField?.Name != null)
                     {
@@ -630,7 +630,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomReports
                     }
                     // Blank parts are skipped, so a label is "Primary Secondary" or just one of
                     // them.
-                    fieldName = string.Join(" ", new[] { innerName, selectedSecondaryName }.Where(x => !string.IsNullOrWhiteSpace(x)));
+                    fieldName = string.Join(" ", new[] { selectedPrimaryName, selectedSecondaryName }.Where(x => !string.IsNullOrWhiteSpace(x)));
                 }
 
                 var memberType = GetFieldTypeOrPropertyType(type, selectedElement.GetFullname());
