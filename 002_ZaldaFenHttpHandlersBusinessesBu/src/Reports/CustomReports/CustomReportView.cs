@@ -746,7 +746,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomReports
 
                     if (total != null)
                     {
-                        cells.Add((object)total.Value);
+                        cells.Add(total.Value);
                     }
                     else
                     {
