@@ -358,11 +358,11 @@ abstract partial class BaseReportOptimizationView : BaseView
                     {
                         using (THead())
                         {
-                            var fileName = businessDetails.Name;
+                            var title = businessDetails.Name;
 
-                            if (string.IsNullOrWhiteSpace(fileName)) fileName = FileID;
+                            if (string.IsNullOrWhiteSpace(title)) title = FileID;
 
-                            using (Tr()) using (Th(@style: "font-weight: bold; font-size: 16px; text-align: center; padding-bottom: 10px", colspan: 99)) Write(fileName);
+                            using (Tr()) using (Th(@style: "font-weight: bold; font-size: 16px; text-align: center; padding-bottom: 10px", colspan: 99)) Write(title);
                             using (Tr()) using (Th(@style: "font-weight: bold; font-size: 24px; text-align: center; padding-bottom: 10px", colspan: 99)) Write(reportOptimization.Name);
                             using (Tr()) using (Th(@style: "font-weight: bold; font-size: 16px; text-align: center; padding-bottom: 10px", colspan: 99)) Write(string.Format(Strings.For_the_period_from_XXX_to_XXX, report.FromDate.ToLocalShortDisplayString(), report.ToDate.ToLocalShortDisplayString()));
                             if (reportOptimization.HasAccountingMethod) using (Tr()) using (Th(@style: "font-weight: bold; font-size: 16px; text-align: center; padding-bottom: 10px", colspan: 99)) Write(Strings.GetPropertyValue(report.AccountingBasis.ToString()));
