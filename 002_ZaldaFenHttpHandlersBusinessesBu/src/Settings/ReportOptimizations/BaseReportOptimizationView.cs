@@ -580,9 +580,9 @@ abstract partial class BaseReportOptimizationView : BaseView
                     {
                         object value = null;
 
-                        if ((employee != null) && customField.Contains(typeof(Employee)) && (employee.CustomFields != null) && employee.CustomFields.TryGetValue(customField.Key, out string v)) value = v;
-                        if ((supplier != null) && customField.Contains(typeof(Supplier)) && (supplier.CustomFields != null) && supplier.CustomFields.TryGetValue(customField.Key, out string vv)) value = vv;
-                        if (customField.Contains(typeof(BusinessDetails)) && (businessDetails.CustomFields != null) && businessDetails.CustomFields.TryGetValue(customField.Key, out string vvv)) value = vvv;
+                        if ((employee != null) && customField.Contains(typeof(Employee)) && (employee.CustomFields != null) && employee.CustomFields.TryGetValue(customField.Key, out string employeeValue)) value = employeeValue;
+                        if ((supplier != null) && customField.Contains(typeof(Supplier)) && (supplier.CustomFields != null) && supplier.CustomFields.TryGetValue(customField.Key, out string supplierValue)) value = supplierValue;
+                        if (customField.Contains(typeof(BusinessDetails)) && (businessDetails.CustomFields != null) && businessDetails.CustomFields.TryGetValue(customField.Key, out string businessValue)) value = businessValue;
 
                         if (value != null)
                         {
