@@ -101,7 +101,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CustomerStatementsTr
 							},
 							new Cell()
 							{
-								 Value =  new CurrencyAmount( (decimal) x.Sum( y => y.AccountAmount ), x.First().AccountCurrency )
+								 Value =  new CurrencyAmount( x.Sum( y => y.AccountAmount ), x.First().AccountCurrency )
 							}
 						}
 					 } ).ToArray();
