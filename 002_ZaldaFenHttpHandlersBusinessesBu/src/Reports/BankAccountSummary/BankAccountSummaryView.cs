@@ -124,16 +124,16 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.BankAccountSummary
 			// transfer at any date.
 			if (interAccountTransfers.Any())
 			{
-				var interAccountTransfersA = new SimpleRow { Name = Globalization.Strings.InterAccountTransfers };
+				var interAccountTransfersRow = new SimpleRow { Name = Globalization.Strings.InterAccountTransfers };
 
 				for (int i = 0; i < report.Periods.Length; i++)
 				{
 					var value = interAccountTransfers.Where(x => x.Date >= report.Periods[i].FromDate && x.Date <= report.Periods[i].ToDate).Sum(x => x.AccountAmount);
 
-					interAccountTransfersA.Cells.Add(new Cell { Value = value });
+					interAccountTransfersRow.Cells.Add(new Cell { Value = value });
 				}
 
-				result.Rows.Add(interAccountTransfersA);
+				result.Rows.Add(interAccountTransfersRow);
 			}
 
 			var journalEntries = new GeneralLedger(FileID).Where(x => x.GeneralLedgerAccount.IsCashAtBank && x.Transaction is JournalEntry && x.BankAccount == bankAccount).ToArray();
@@ -141,16 +141,16 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.BankAccountSummary
 			// The journal entries row likewise only appears when any exist for this account.
 			if (journalEntries.Any())
 			{
-				var journalEntriesA = new SimpleRow { Name = Globalization.Strings.JournalEntries };
+				var journalEntriesRow = new SimpleRow { Name = Globalization.Strings.JournalEntries };
 
 				for (int i = 0; i < report.Periods.Length; i++)
 				{
 					var value = journalEntries.Where(x => x.Date >= report.Periods[i].FromDate && x.Date <= report.Periods[i].ToDate).Sum(x => x.AccountAmount);
 
-					journalEntriesA.Cells.Add(new Cell { Value = value });
+					journalEntriesRow.Cells.Add(new Cell { Value = value });
 				}
 
-				result.Rows.Add(journalEntriesA);
+				result.Rows.Add(journalEntriesRow);
 			}
 
 			// Both total rows are added without values.
