@@ -28,15 +28,15 @@ abstract class FooterView<T> : NakedView<T> where T : TwoAccountsWebdotNet.Model
     {
         // T must expose a public instance field named Content, because GetField is used rather
         // than a property.
-        var d = (typeof(T).GetField("Content").GetValue(o) as string);
+        var content = (typeof(T).GetField("Content").GetValue(o) as string);
         // A single newline becomes a line break, and raw HTML in the text is not passed through as
         // markup.
         var a = new Markdig.MarkdownPipelineBuilder().UseSoftlineBreakAsHardlineBreak().DisableHtml().Build();
-        if (d == null)
+        if (content == null)
         {
-            d = string.Empty;
+            content = string.Empty;
         }
-        var result = Markdig.Markdown.ToHtml(d, a);
+        var result = Markdig.Markdown.ToHtml(content, a);
 
 
         using (Div(cssClass:"prose max-w-max text-black prose-hr:hidden", style:"font-size: 12px"))
