@@ -31,12 +31,12 @@ abstract class FooterView<T> : NakedView<T> where T : TwoAccountsWebdotNet.Model
         var content = (typeof(T).GetField("Content").GetValue(o) as string);
         // A single newline becomes a line break, and raw HTML in the text is not passed through as
         // markup.
-        var a = new Markdig.MarkdownPipelineBuilder().UseSoftlineBreakAsHardlineBreak().DisableHtml().Build();
+        var pipeline = new Markdig.MarkdownPipelineBuilder().UseSoftlineBreakAsHardlineBreak().DisableHtml().Build();
         if (content == null)
         {
             content = string.Empty;
         }
-        var result = Markdig.Markdown.ToHtml(content, a);
+        var result = Markdig.Markdown.ToHtml(content, pipeline);
 
 
         using (Div(cssClass:"prose max-w-max text-black prose-hr:hidden", style:"font-size: 12px"))
