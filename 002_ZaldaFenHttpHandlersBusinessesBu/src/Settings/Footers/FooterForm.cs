@@ -24,9 +24,9 @@ abstract class FooterForm<T1, T2> : NakedVueForm<T1> where T1 : TwoAccountsWebdo
             // Only an exact BaseType match counts, so a list that derives through another class is
             // skipped. Each match needs a public parameterless constructor, or CreateInstance
             // throws.
-            var ff = GetType().Assembly.GetTypes().Where(x => x.BaseType == typeof(NakedObjectsWithAutomaticRows<T2>)).Select(x => Activator.CreateInstance(x)).OfType<NakedObjectsWithAutomaticRows<T2>>().ToArray();
+            var lists = GetType().Assembly.GetTypes().Where(x => x.BaseType == typeof(NakedObjectsWithAutomaticRows<T2>)).Select(x => Activator.CreateInstance(x)).OfType<NakedObjectsWithAutomaticRows<T2>>().ToArray();
 
-            foreach (var list in ff)
+            foreach (var list in lists)
             {
                 // The new list gets this form's FileID before any columns are read, so both column
                 // calls below run against the same file as the form.
