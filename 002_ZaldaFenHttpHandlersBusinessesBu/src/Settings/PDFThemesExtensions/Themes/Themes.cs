@@ -36,11 +36,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions
 
 		protected override IEnumerable<Row> GetRows()
 		{
-			var w = ApplicationData.Get(FileID).OfType<Model.Theme>();
-			var rows = new Row[w.Length];
+			var themes = ApplicationData.Get(FileID).OfType<Model.Theme>();
+			var rows = new Row[themes.Length];
 			for (int i = 0; i < rows.Length; i++)
 			{
-				var theme = w[i];
+				var theme = themes[i];
 				rows[i] = new Row()
 				{
 					Inactive = theme.Inactive,
