@@ -39,27 +39,27 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.PDFThemesExtensions
 
 		protected override IEnumerable<Row> GetRows()
 		{
-			var w = ApplicationData.Get(FileID).OfType<Model.Extension>().OrderBy(x => x.Name).ToArray();
-			var rows = new Row[w.Length];
+			var extensions = ApplicationData.Get(FileID).OfType<Model.Extension>().OrderBy(x => x.Name).ToArray();
+			var rows = new Row[extensions.Length];
 			for (int i = 0; i < rows.Length; i++)
 			{
 				rows[i] = new Row();
-				rows[i].Inactive = w[i].Inactive;
+				rows[i].Inactive = extensions[i].Inactive;
 				rows[i].Edit = new ExtensionForm()
 				{
 					FileID = FileID,
-					Key = w[i].Key
+					Key = extensions[i].Key
 				};
 				rows[i].View = new ExtensionView()
 				{
 					FileID = FileID,
-					Key = w[i].Key
+					Key = extensions[i].Key
 				};
 				rows[i].Cells = new Cell[]
 				{
 					new Cell()
 					{
-						Value=w[i].Name
+						Value=extensions[i].Name
 					}
 				};
 			}
