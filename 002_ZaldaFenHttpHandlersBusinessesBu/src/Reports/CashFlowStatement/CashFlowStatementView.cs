@@ -421,7 +421,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement
 				Name = Strings.CashAtTheBeginningOfThePeriod
 			};
 
-			var row1 = new SimpleRow
+			var foreignExchangeGainRow = new SimpleRow
 			{
 				Name = Strings.ForeignExchangeGain
 			};
@@ -445,7 +445,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement
 					Value = cashAtTheBeginningOfThePeriod,
 				});
 
-				row1.Cells.Add(new Cell
+				foreignExchangeGainRow.Cells.Add(new Cell
 				{
 					Value = foreignExchangeGain,
 				});
@@ -454,9 +454,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CashFlowStatement
 			output.Rows.Add(cashRow);
 
 			// The exchange row is shown only when some period has a non-zero gain.
-			if (row1.Cells.Any(x => x.Value.HasValue && x.Value.Value != 0M))
+			if (foreignExchangeGainRow.Cells.Any(x => x.Value.HasValue && x.Value.Value != 0M))
 			{
-				output.Rows.Add(row1);
+				output.Rows.Add(foreignExchangeGainRow);
 			}
 
 			// No cells are set on this row either.
