@@ -81,10 +81,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CapitalAccountsSumma
             foreach (var transactionsByAccount in transactions.GroupBy(x => x.CapitalAccount)
                          .OrderBy(x => x.Key.Name))
             {
-                // Despite its name, this accumulates the closing balance. For example, an opening
+                // This accumulates the closing balance. For example, an opening
                 // of 100 with movements of 30 and -20 gives 110.
-                decimal openingBalance = new();
-                decimal myOpeningBalance = transactionsByAccount
+                decimal closingBalance = new();
+                decimal openingBalance = transactionsByAccount
                     .Where(x => x.Date < report.FromDate)
                     .Sum(x => x.AccountAmount);
 
@@ -92,10 +92,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CapitalAccountsSumma
                 // matches the reversed cells.
                 if (report.ReverseSigns)
                 {
-                    myOpeningBalance *= -1m;
+                    openingBalance *= -1m;
                 }
 
-                openingBalance += myOpeningBalance;
+                closingBalance += openingBalance;
 
                 Report2.SimpleRow row = new()
                 {
@@ -104,7 +104,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CapitalAccountsSumma
                 };
                 // Cells run in header order: the opening balance, then subAccountKeys in the same
                 // order, then the closing balance.
-                row.Cells.Add(new Report2.Cell { Value = myOpeningBalance });
+                row.Cells.Add(new Report2.Cell { Value = openingBalance });
 
                 foreach (SubAccount subAccount in subAccountKeys)
                 {
@@ -118,7 +118,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CapitalAccountsSumma
                         amount *= -1m;
                     }
 
-                    openingBalance += amount;
+                    closingBalance += amount;
 
                     // The cell links to this account and subaccount's transactions over the whole
                     // report period.
@@ -136,7 +136,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.CapitalAccountsSumma
                     });
                 }
 
-                row.Cells.Add(new Report2.Cell { Value = openingBalance });
+                row.Cells.Add(new Report2.Cell { Value = closingBalance });
                 result.Rows.Add(row);
             }
 
