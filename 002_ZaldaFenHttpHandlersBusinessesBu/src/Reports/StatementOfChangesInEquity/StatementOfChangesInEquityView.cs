@@ -187,10 +187,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.StatementOfChangesIn
             }
 
             string EquityTitle = Strings.Equity;
-            var user = ApplicationData.Get(FileID).Single<TwoAccountsWebdotNet.Model.Equity>();
-            if (!string.IsNullOrWhiteSpace(user.Name))
+            var equityRecord = ApplicationData.Get(FileID).Single<TwoAccountsWebdotNet.Model.Equity>();
+            if (!string.IsNullOrWhiteSpace(equityRecord.Name))
             {
-                EquityTitle = user.Name;
+                EquityTitle = equityRecord.Name;
             }
             // The total row holds no values of its own here; its label uses the file's own equity
             // name when one is set.
