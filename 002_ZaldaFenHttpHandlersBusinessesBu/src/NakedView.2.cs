@@ -387,9 +387,9 @@ internal abstract class NakedView<T> : BaseView where T : TwoAccountsWebdotNet.M
 										// The list's serialized state is rebuilt so each paging
 										// link reopens the same list, asking it to redirect to the
 										// record at a given position.
-										var oo = HttpFramework.Serialization.Deserialize2(ht, parameter) as Table;
+										var table = HttpFramework.Serialization.Deserialize2(ht, parameter) as Table;
 
-										if (oo != null)
+										if (table != null)
 										{
 											#region Tables
 
@@ -398,9 +398,9 @@ internal abstract class NakedView<T> : BaseView where T : TwoAccountsWebdotNet.M
 											// and the label reads "3 / 10". The first two links
 											// are disabled at position 1 or less, and the last two
 											// at or past the maximum.
-											oo.Redirect = 1;
+											table.Redirect = 1;
 
-											using (A(oo.ToUrl(), @class: "btn btn-default btn-sm border-end-none" + (this.Position.Value <= 1 ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
+											using (A(table.ToUrl(), @class: "btn btn-default btn-sm border-end-none" + (this.Position.Value <= 1 ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
 											{
 												I("fas fa-step-backward");
 											}
@@ -408,9 +408,9 @@ internal abstract class NakedView<T> : BaseView where T : TwoAccountsWebdotNet.M
 											// One object is reused for all four links. Each ToUrl
 											// captures Redirect as it stands at that moment, so
 											// every assignment must come just before its link.
-											oo.Redirect = this.Position.Value - 1;
+											table.Redirect = this.Position.Value - 1;
 
-											using (A(oo.ToUrl(), @class: "btn btn-default btn-sm border-start-none" + (this.Position.Value <= 1 ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
+											using (A(table.ToUrl(), @class: "btn btn-default btn-sm border-start-none" + (this.Position.Value <= 1 ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
 											{
 												I("fas fa-backward");
 											}
@@ -420,16 +420,16 @@ internal abstract class NakedView<T> : BaseView where T : TwoAccountsWebdotNet.M
 												Write(this.Position.Value.ToString("N0", System.Threading.Thread.CurrentThread.CurrentCulture) + " / " + this.MaxPosition.Value.ToString("N0", System.Threading.Thread.CurrentThread.CurrentCulture));
 											}
 
-											oo.Redirect = this.Position.Value + 1;
+											table.Redirect = this.Position.Value + 1;
 
-											using (A(oo.ToUrl(), @class: "btn btn-default btn-sm border-end-none" + (this.Position >= this.MaxPosition ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
+											using (A(table.ToUrl(), @class: "btn btn-default btn-sm border-end-none" + (this.Position >= this.MaxPosition ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
 											{
 												I("fas fa-forward");
 											}
 
-											oo.Redirect = this.MaxPosition;
+											table.Redirect = this.MaxPosition;
 
-											using (A(oo.ToUrl(), @class: "btn btn-default btn-sm border-start-none" + (this.Position >= this.MaxPosition ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
+											using (A(table.ToUrl(), @class: "btn btn-default btn-sm border-start-none" + (this.Position >= this.MaxPosition ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
 											{
 												I("fas fa-step-forward");
 											}
@@ -441,28 +441,28 @@ internal abstract class NakedView<T> : BaseView where T : TwoAccountsWebdotNet.M
 											// Other handlers expose Redirect only as a field found
 											// by name, so it is set through FastMember instead of
 											// a typed property.
-											var oo2 = HttpFramework.Serialization.Deserialize2(ht, parameter) as BusinessTemplate;
+											var businessTemplate = HttpFramework.Serialization.Deserialize2(ht, parameter) as BusinessTemplate;
 
-											if (oo2 != null)
+											if (businessTemplate != null)
 											{
 												#region Business templates
 
-												var fo = FastMember.ObjectAccessor.Create(oo2);
+												var accessor = FastMember.ObjectAccessor.Create(businessTemplate);
 
 												// These handlers use 0-based positions. With
 												// Position 2 and MaxPosition 9, the links go to 0,
 												// 1, 3 and 9 and the label adds one to each, reading
 												// "3 / 10".
-												fo["Redirect"] = 0;
+												accessor["Redirect"] = 0;
 
-												using (A(oo2.ToUrl(), @class: "btn btn-default btn-sm border-end-none" + (this.Position <= 0 ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
+												using (A(businessTemplate.ToUrl(), @class: "btn btn-default btn-sm border-end-none" + (this.Position <= 0 ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
 												{
 													I("fas fa-step-backward");
 												}
 
-												fo["Redirect"] = this.Position - 1;
+												accessor["Redirect"] = this.Position - 1;
 
-												using (A(oo2.ToUrl(), @class: "btn btn-default btn-sm border-start-none" + (this.Position <= 0 ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
+												using (A(businessTemplate.ToUrl(), @class: "btn btn-default btn-sm border-start-none" + (this.Position <= 0 ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
 												{
 													I("fas fa-backward");
 												}
@@ -472,16 +472,16 @@ internal abstract class NakedView<T> : BaseView where T : TwoAccountsWebdotNet.M
 													Write((this.Position + 1).Value.ToString("N0", System.Threading.Thread.CurrentThread.CurrentCulture) + " / " + (this.MaxPosition + 1).Value.ToString("N0", System.Threading.Thread.CurrentThread.CurrentCulture));
 												}
 
-												fo["Redirect"] = this.Position + 1;
+												accessor["Redirect"] = this.Position + 1;
 
-												using (A(oo2.ToUrl(), @class: "btn btn-default btn-sm border-end-none" + (this.Position >= this.MaxPosition ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
+												using (A(businessTemplate.ToUrl(), @class: "btn btn-default btn-sm border-end-none" + (this.Position >= this.MaxPosition ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
 												{
 													I("fas fa-forward");
 												}
 
-												fo["Redirect"] = this.MaxPosition;
+												accessor["Redirect"] = this.MaxPosition;
 
-												using (A(oo2.ToUrl(), @class: "btn btn-default btn-sm border-start-none" + (this.Position >= this.MaxPosition ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
+												using (A(businessTemplate.ToUrl(), @class: "btn btn-default btn-sm border-start-none" + (this.Position >= this.MaxPosition ? " disabled" : ""), style: "font-weight: bold; min-width: 60px"))
 												{
 													I("fas fa-step-forward");
 												}
