@@ -794,9 +794,9 @@ internal abstract class NakedView<T> : BaseView where T : TwoAccountsWebdotNet.M
 										{
 											Write(((decimal)customFieldValue).ToNumberString());
 										}
-										else if (customFieldValue is string cusotmFieldValueAsString)
+										else if (customFieldValue is string customFieldValueAsString)
 										{
-											Write(System.Net.WebUtility.HtmlEncode(cusotmFieldValueAsString.Replace("\r", string.Empty)).Replace("\n", "<br />"));
+											Write(System.Net.WebUtility.HtmlEncode(customFieldValueAsString.Replace("\r", string.Empty)).Replace("\n", "<br />"));
 										}
 										else if (customFieldValue is bool)
 										{
