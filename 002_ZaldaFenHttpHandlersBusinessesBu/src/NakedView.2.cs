@@ -221,9 +221,9 @@ internal abstract class NakedView<T> : BaseView where T : TwoAccountsWebdotNet.M
 							// the edit page loads inside the modal and not in a new window.
 							Write("<div id=\"modalEdit\"> <div class=\"close\" onClick=\"hideModal()\">&times;</div> <iframe name=\"modal_Edit\" src=\"\" onload=\"onMyFrameLoad(this)\" id=\"myIFrame\"></iframe> </div>");
 
-							var dlcEdit = "<a href=\"" + handler.ToUrl() + "\" class=\"btn btn-sm btn-default\" style=\"font-weight: bold;margin-right: 5px;\" target=\"modal_Edit\" onclick=\"showModal()\">" + Strings.InLineEdit + "</a>";
+							var inLineEditLink = "<a href=\"" + handler.ToUrl() + "\" class=\"btn btn-sm btn-default\" style=\"font-weight: bold;margin-right: 5px;\" target=\"modal_Edit\" onclick=\"showModal()\">" + Strings.InLineEdit + "</a>";
 
-							Write(dlcEdit);
+							Write(inLineEditLink);
 
 							#endregion
 
