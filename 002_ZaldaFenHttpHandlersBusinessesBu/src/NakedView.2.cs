@@ -726,9 +726,9 @@ internal abstract class NakedView<T> : BaseView where T : TwoAccountsWebdotNet.M
 												// Accepts dates such as four-digit years with one-
 												// or two-digit month and day. A value that fails to
 												// parse as a date or number is shown as plain text.
-												if (customFieldDefinition.Type == CustomFieldStyle.Date && DateTime.TryParseExact(customFieldValue, "yyyy-M-d", null, System.Globalization.DateTimeStyles.None, out DateTime customFieldValuesAsDateTime))
+												if (customFieldDefinition.Type == CustomFieldStyle.Date && DateTime.TryParseExact(customFieldValue, "yyyy-M-d", null, System.Globalization.DateTimeStyles.None, out DateTime customFieldValueAsDateTime))
 												{
-													Write(customFieldValuesAsDateTime.ToShortDateString());
+													Write(customFieldValueAsDateTime.ToShortDateString());
 												}
 												else if (customFieldDefinition.Type == CustomFieldStyle.Number && decimal.TryParse(customFieldValue, out decimal customFieldValueAsDecimal))
 												{
