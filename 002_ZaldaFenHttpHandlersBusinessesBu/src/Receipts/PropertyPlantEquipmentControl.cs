@@ -355,7 +355,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Receipts
                     }
                     using (var stream = new MemoryStream())
                     {
-                        var contratransation = clone.GetGeneralLedgerTransactions(database)?.FirstOrDefault(x => x.IsBalancing);
+                        var balancingTransaction = clone.GetGeneralLedgerTransactions(database)?.FirstOrDefault(x => x.IsBalancing);
                         // The checkbox value carries the original key and the fully proposed
                         // receipt; on submit it is compared byte for byte against a freshly built
                         // proposal, so the serialized form must come out the same for the same
@@ -371,8 +371,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Receipts
                                 Referrer = referrer,
                                 Key = matchedRule.Key
                             }, Strings.EditBankRule),
-                            Account = new Tuple<string, string>(Strings.Suspense, string.Join(", ", contratransation != null ? contratransation.ContraTransactions.Select(x => x.Account).Distinct() : null)),
-                            Payer = new Tuple<string, string>(null, contratransation.Contact),
+                            Account = new Tuple<string, string>(Strings.Suspense, string.Join(", ", balancingTransaction != null ? balancingTransaction.ContraTransactions.Select(x => x.Account).Distinct() : null)),
+                            Payer = new Tuple<string, string>(null, balancingTransaction.Contact),
                             Amount = receiptTransaction.GetTransactionAmountWithCurrency(),
                             BankOrCashAccount = receiptTransaction.BankAccount?.Name
                         });
