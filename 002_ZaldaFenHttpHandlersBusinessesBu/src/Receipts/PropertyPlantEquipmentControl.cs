@@ -216,10 +216,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Receipts
         private Receipt[] GetPermittedUncategorizedReceipts()
         {
             IEnumerable<Receipt> rows = ApplicationData.Get(FileID).OfType<Receipt>();
-            var ups = GetCurrentUserPermissions(FileID);
-            if (!ups.FullAccess)
+            var userPermissions = GetCurrentUserPermissions(FileID);
+            if (!userPermissions.FullAccess)
             {
-                var accounts = ups.GetBankCashAccounts().ToList();
+                var accounts = userPermissions.GetBankCashAccounts().ToList();
                 bool hasAccounts = true;
                 // A restricted user who has no bank or cash accounts assigned gets no filtering by
                 // account here, so receipts in every account stay in the list. The list of all
