@@ -25,11 +25,11 @@ sealed class Pdf : BusinessHandler
             Html = val.ToString();
         }
 
-        var negetiveAmountRed = "false";
+        var negativeAmountRed = "false";
         if (Requestdata.ContainsKey("negetiveAmountRed"))
         {
             var val = Requestdata["negetiveAmountRed"];
-            negetiveAmountRed = val.ToString();
+            negativeAmountRed = val.ToString();
         }
         var PaperSize = "A4";
         if (Requestdata.ContainsKey("PaperSize"))
@@ -103,7 +103,7 @@ sealed class Pdf : BusinessHandler
                     node.SetAttributeValue("href", "");
                 node.SetAttributeValue("style", "text-decoration: none;color: #000000;");
             }
-        if (negetiveAmountRed == "true")
+        if (negativeAmountRed == "true")
         {
             if (htmlDoc.DocumentNode.SelectSingleNode("//td") != null)
                 foreach (var node in htmlDoc.DocumentNode.SelectNodes("//td"))

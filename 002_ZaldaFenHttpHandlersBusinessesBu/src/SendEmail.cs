@@ -110,11 +110,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 
             if (data.PDFsettings)
             {
-                string negetiveAmountRed = "false";
+                string negativeAmountRed = "false";
                 if (form.ContainsKey("negetiveAmountRed"))
                 {
                     var value = form["negetiveAmountRed"];
-                    negetiveAmountRed = value.ToString();
+                    negativeAmountRed = value.ToString();
                 };
                 string PaperSize = "A4";
                 if (form.ContainsKey("PaperSize"))
@@ -207,7 +207,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 
                 //For Negative Amount Red ---------------------
 
-                if (negetiveAmountRed == "true")
+                if (negativeAmountRed == "true")
                 {
                     //mushak
                     if (doc.DocumentNode.SelectSingleNode("//td") != null)
