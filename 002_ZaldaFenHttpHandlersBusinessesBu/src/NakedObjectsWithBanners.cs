@@ -14,7 +14,7 @@ internal abstract class NakedObjectsWithBanners : NakedObjectsWithBatchOperation
         // overview page for that namespace.
         if (GetType().Name == GetType().Namespace.Split('.').Last())
         {
-            string xxx = "<style> .notification { background-color: #555; color: white; text-decoration: none; padding: 10px; position: relative; display: inline-block; border-radius: 5px; margin-bottom: 10px; } .notification:hover { background: aliceblue; } .notification .badge { position: absolute; top: -10px; right: -10px; padding: 5px 10px; border-radius: 50%; background-color: #826cff; color: white; } </style>";
+            string bannerStyle = "<style> .notification { background-color: #555; color: white; text-decoration: none; padding: 10px; position: relative; display: inline-block; border-radius: 5px; margin-bottom: 10px; } .notification:hover { background: aliceblue; } .notification .badge { position: absolute; top: -10px; right: -10px; padding: 5px 10px; border-radius: 50%; background-color: #826cff; color: white; } </style>";
 
             // Candidates are types in this namespace derived from ContextTable; each is created
             // through its parameterless constructor.
@@ -32,7 +32,7 @@ internal abstract class NakedObjectsWithBanners : NakedObjectsWithBatchOperation
 
                     // The style block is written again with every shown banner and not at all when
                     // no count is above zero.
-                    Write(xxx);
+                    Write(bannerStyle);
 
                     // These using declarations close the anchor and then the div at the end of the
                     // if block.
@@ -54,7 +54,7 @@ internal abstract class NakedObjectsWithBanners : NakedObjectsWithBatchOperation
                 {
                     type.Referrer = ToUrl();
                     
-                    Write(xxx);
+                    Write(bannerStyle);
 
                     using var _ = Div(class_: "print:hidden", style: "text-align: end;background: #c9d3ed;margin-bottom: 10px;padding: 10px;border-radius: 5px;");
                     using var __ = A(type.ToUrl(), class_: "font-bold notification", style: "font-size: 12px");
@@ -73,7 +73,7 @@ internal abstract class NakedObjectsWithBanners : NakedObjectsWithBatchOperation
                 {
                     type.Referrer = ToUrl();
 
-                    Write(xxx);
+                    Write(bannerStyle);
 
                     using var _ = Div(class_: "print:hidden", style: "text-align: end;background: #c9d3ed;margin-bottom: 10px;padding: 10px;border-radius: 5px;");
                     using var __ = A(type.ToUrl(), class_: "font-bold notification", style: "font-size: 12px");
