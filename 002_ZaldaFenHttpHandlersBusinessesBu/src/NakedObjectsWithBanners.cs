@@ -20,15 +20,15 @@ internal abstract class NakedObjectsWithBanners : NakedObjectsWithBatchOperation
             // through its parameterless constructor.
             foreach (Type x in typeof(NakedObjectsWithBanners).Assembly.GetTypes().Where(x => GetType().Namespace == x.Namespace && x.IsSubclassOf(typeof(ContextTable))))
             {
-                ContextTable type = (ContextTable)Activator.CreateInstance(x);
+                ContextTable instance = (ContextTable)Activator.CreateInstance(x);
                 // Set before GetContextCount so the count reads the same open company file as this
                 // page.
-                type.FileID = FileID;
+                instance.FileID = FileID;
 
-                if (type.GetContextCount() > 0)
+                if (instance.GetContextCount() > 0)
                 {
                     // Lets the sub-page link back to this overview.
-                    type.Referrer = ToUrl();
+                    instance.Referrer = ToUrl();
 
                     // The style block is written again with every shown banner and not at all when
                     // no count is above zero.
@@ -37,49 +37,49 @@ internal abstract class NakedObjectsWithBanners : NakedObjectsWithBatchOperation
                     // These using declarations close the anchor and then the div at the end of the
                     // if block.
                     using var _ = Div(class_: "print:hidden", style: "text-align: end;background: #c9d3ed;margin-bottom: 10px;padding: 10px;border-radius: 5px;");
-                    using var __ = A(type.ToUrl(), class_: "font-bold notification", style: "font-size: 12px");
+                    using var __ = A(instance.ToUrl(), class_: "font-bold notification", style: "font-size: 12px");
 
                     // Keeps only the title text before the first "&mdash;".
-                    using (Span()) Write(type.GetTitle().ToString().Split("&mdash;")[0]);
-                    using (Span(class_: "badge")) Write(type.GetContextCount().ToString());
+                    using (Span()) Write(instance.GetTitle().ToString().Split("&mdash;")[0]);
+                    using (Span(class_: "badge")) Write(instance.GetContextCount().ToString());
                 }
             }
 
             foreach (Type x in GetType().Assembly.GetTypes().Where(x => GetType().Namespace == x.Namespace && x.IsSubclassOf(typeof(NakedTable19))))
             {
-                NakedTable19 type = (NakedTable19)Activator.CreateInstance(x);
-                type.FileID = FileID;
+                NakedTable19 instance = (NakedTable19)Activator.CreateInstance(x);
+                instance.FileID = FileID;
 
-                if (type.GetContextCount() > 0)
+                if (instance.GetContextCount() > 0)
                 {
-                    type.Referrer = ToUrl();
+                    instance.Referrer = ToUrl();
                     
                     Write(bannerStyle);
 
                     using var _ = Div(class_: "print:hidden", style: "text-align: end;background: #c9d3ed;margin-bottom: 10px;padding: 10px;border-radius: 5px;");
-                    using var __ = A(type.ToUrl(), class_: "font-bold notification", style: "font-size: 12px");
+                    using var __ = A(instance.ToUrl(), class_: "font-bold notification", style: "font-size: 12px");
 
-                    using (Span()) Write(type.GetTitle().ToString().Split("&mdash;")[0]);
-                    using (Span(class_: "badge")) Write(type.GetContextCount().ToString());
+                    using (Span()) Write(instance.GetTitle().ToString().Split("&mdash;")[0]);
+                    using (Span(class_: "badge")) Write(instance.GetContextCount().ToString());
                 }
             }
 
             foreach (Type x in GetType().Assembly.GetTypes().Where(x => GetType().Namespace == x.Namespace && x.IsSubclassOf(typeof(NakedObjectsWithBanners))))
             {
-                NakedObjectsWithBanners type = (NakedObjectsWithBanners)Activator.CreateInstance(x);
-                type.FileID = FileID;
+                NakedObjectsWithBanners instance = (NakedObjectsWithBanners)Activator.CreateInstance(x);
+                instance.FileID = FileID;
 
-                if (type.GetContextCount() > 0)
+                if (instance.GetContextCount() > 0)
                 {
-                    type.Referrer = ToUrl();
+                    instance.Referrer = ToUrl();
 
                     Write(bannerStyle);
 
                     using var _ = Div(class_: "print:hidden", style: "text-align: end;background: #c9d3ed;margin-bottom: 10px;padding: 10px;border-radius: 5px;");
-                    using var __ = A(type.ToUrl(), class_: "font-bold notification", style: "font-size: 12px");
+                    using var __ = A(instance.ToUrl(), class_: "font-bold notification", style: "font-size: 12px");
 
-                    using (Span()) Write(type.GetTitle().ToString().Split("&mdash;")[0]);
-                    using (Span(class_: "badge")) Write(type.GetContextCount().ToString());
+                    using (Span()) Write(instance.GetTitle().ToString().Split("&mdash;")[0]);
+                    using (Span(class_: "badge")) Write(instance.GetContextCount().ToString());
                 }
             }
         }
