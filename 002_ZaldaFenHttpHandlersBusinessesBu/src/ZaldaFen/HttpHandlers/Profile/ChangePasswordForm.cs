@@ -211,13 +211,13 @@ namespace ZaldaFen.HttpHandlers.Profile
                     Write(Strings.Logout);
                 }
 
-                var sessionste = GuidShortString.FromShortString(Request.Cookies["session"].Substring(22, 22));
+                var currentSessionKey = GuidShortString.FromShortString(Request.Cookies["session"].Substring(22, 22));
 
                 foreach (var session in user.Sessions.OrderByDescending(x => x.Timestamp))
                 {
                   using (Tr())
                   {
-                    if (session.Key == sessionste)
+                    if (session.Key == currentSessionKey)
                     {
                       using (Td(@class: "font-bold", style: "padding: 10px"))
                         Write(Strings.ThisComputer);
@@ -373,8 +373,8 @@ namespace ZaldaFen.HttpHandlers.Profile
             if (user.Sessions != null)
             {
               var test = Request.Cookies["session"].ToString();
-              var sessionste = GuidShortString.FromShortString(test.Substring(22, 22));
-              user.Sessions = user.Sessions.Where(x => x.Key == sessionste).ToList();
+              var currentSessionKey = GuidShortString.FromShortString(test.Substring(22, 22));
+              user.Sessions = user.Sessions.Where(x => x.Key == currentSessionKey).ToList();
             }
             ApplicationData.Process(Guid.Empty.ToString("N"), user);
           }
