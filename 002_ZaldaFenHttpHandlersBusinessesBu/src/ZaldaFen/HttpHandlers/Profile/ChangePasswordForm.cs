@@ -372,8 +372,8 @@ namespace ZaldaFen.HttpHandlers.Profile
 
             if (user.Sessions != null)
             {
-              var test = Request.Cookies["session"].ToString();
-              var currentSessionKey = GuidShortString.FromShortString(test.Substring(22, 22));
+              var sessionCookie = Request.Cookies["session"].ToString();
+              var currentSessionKey = GuidShortString.FromShortString(sessionCookie.Substring(22, 22));
               user.Sessions = user.Sessions.Where(x => x.Key == currentSessionKey).ToList();
             }
             ApplicationData.Process(Guid.Empty.ToString("N"), user);
