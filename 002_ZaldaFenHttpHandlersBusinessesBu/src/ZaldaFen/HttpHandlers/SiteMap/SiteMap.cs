@@ -145,12 +145,12 @@ namespace ZaldaFen.HttpHandlers.SiteMap
                                 Type viewGenericType3 = typeof(ZaldaFen.HttpHandlers.Businesses.Business.Reports.Report2<>).MakeGenericType(item)!;
 
                                 int sub = 0;
-                                foreach (var vew in views.Where(x => x.IsSubclassOf(viewGenericType1) || x.IsSubclassOf(viewGenericType2) || x.IsSubclassOf(viewGenericType3)))
+                                foreach (var view in views.Where(x => x.IsSubclassOf(viewGenericType1) || x.IsSubclassOf(viewGenericType2) || x.IsSubclassOf(viewGenericType3)))
                                 {
                                     sub++;
                                     string? plus = sub <= 1 ? null : null;
                                     using (Div(style: plus))
-                                        Write(vew.Name);
+                                        Write(view.Name);
 
                                 }
                             }
