@@ -95,9 +95,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                     {
                         conn.DropTable<Blob>();
 
-                        var attachment = new Guid("c4ef6523-9aad-4b73-9b85-568fd5fd72f4");
-                        var attachments = conn.Table<ApplicationData.Object>().Where(x => x.ContentType == attachment).ToArray();
-                        foreach (var atta in attachments) conn.Delete<ApplicationData.Object>(atta.Key);
+                        var attachmentType = new Guid("c4ef6523-9aad-4b73-9b85-568fd5fd72f4");
+                        var attachments = conn.Table<ApplicationData.Object>().Where(x => x.ContentType == attachmentType).ToArray();
+                        foreach (var attachment in attachments) conn.Delete<ApplicationData.Object>(attachment.Key);
                     }
 
                     conn.Commit();
