@@ -1155,12 +1155,12 @@ table.report tr.underline td, table.report tr.underline th, table.report td.unde
 
             string template = ApplicationData.Get(this.FileID).SingleOrDefault<Theme>(theme)?.Template;
 
-            string x3 = "p-0 bg-neutral-100 border border-neutral-200 border-b-0 print:bg-transparent";
-            x3 += " lg:p-8 lg:flex lg:shadow-inner print:lg:shadow-none";
-            x3 += " dark:shadow-none dark:border-slate-700 dark:bg-slate-800";
-            x3 += " print:shadow-none print:p-0 print:border-0 lg:print:p-0";
+            string containerClass = "p-0 bg-neutral-100 border border-neutral-200 border-b-0 print:bg-transparent";
+            containerClass += " lg:p-8 lg:flex lg:shadow-inner print:lg:shadow-none";
+            containerClass += " dark:shadow-none dark:border-slate-700 dark:bg-slate-800";
+            containerClass += " print:shadow-none print:p-0 print:border-0 lg:print:p-0";
 
-            using (Div(@class: x3))
+            using (Div(@class: containerClass))
             {
                 Attachment[] attachments = ApplicationData.Get(this.FileID).OfType<Attachment>().Where(x =>
                 {
