@@ -1165,13 +1165,12 @@ table.report tr.underline td, table.report tr.underline th, table.report td.unde
                 Attachment[] attachments = ApplicationData.Get(this.FileID).OfType<Attachment>().Where(x =>
                 {
                     Guid? x2 = x.Object;
-                    Guid x3 = theme;
                     if (!x2.HasValue)
                     {
                         return false;
                     }
 
-                    return x2.GetValueOrDefault() == x3;
+                    return x2.GetValueOrDefault() == theme;
                 }).ToArray();
 
                 using (Div(style: "overflow: overlay; width: -webkit-fill-available; width: -moz-available; width: -ms-available; width: -o-available;"))
@@ -1464,13 +1463,12 @@ table.report tr.underline td, table.report tr.underline th, table.report td.unde
                                     foreach (Attachment attachment in ApplicationData.Get(this.FileID).OfType<Attachment>().Where(x =>
                                     {
                                         Guid? x2 = x.Object;
-                                        Guid x3 = this.Key;
                                         if (!x2.HasValue)
                                         {
                                             return false;
                                         }
 
-                                        return x2.GetValueOrDefault() == x3;
+                                        return x2.GetValueOrDefault() == this.Key;
                                     }).OrderBy(x => x.Name))
                                     {
                                         using (Div(@class: "btn-group btn-group-xs"))
