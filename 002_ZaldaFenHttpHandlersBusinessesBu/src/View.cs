@@ -246,9 +246,7 @@ internal abstract class View<T> : View where T : TwoAccountsWebdotNet.Model.Obje
                             if (!string.IsNullOrWhiteSpace(footerContent))
                             {
                                 IEnumerable<object> x = base.GetType().Assembly.GetTypes().Where(x => x.BaseType == typeof(NakedObjectsWithAutomaticRows<T>)).Select(x => Activator.CreateInstance(x));
-                                IEnumerable<NakedObjectsWithAutomaticRows<T>> x2 = x.OfType<NakedObjectsWithAutomaticRows<T>>();
-                                NakedObjectsWithAutomaticRows<T>[] x3 = x2.ToArray();
-                                foreach (NakedObjectsWithAutomaticRows<T> t in x3)
+                                foreach (NakedObjectsWithAutomaticRows<T> t in x.OfType<NakedObjectsWithAutomaticRows<T>>().ToArray())
                                 {
                                     t.FileID = FileID;
                                     var columns = new List<NakedObjects.Column>();
