@@ -245,8 +245,8 @@ internal abstract class View<T> : View where T : TwoAccountsWebdotNet.Model.Obje
                             string footerContent = footer.GetType().GetField("Content").GetValue(footer) as string;
                             if (!string.IsNullOrWhiteSpace(footerContent))
                             {
-                                IEnumerable<object> x = base.GetType().Assembly.GetTypes().Where(x => x.BaseType == typeof(NakedObjectsWithAutomaticRows<T>)).Select(x => Activator.CreateInstance(x));
-                                foreach (NakedObjectsWithAutomaticRows<T> t in x.OfType<NakedObjectsWithAutomaticRows<T>>().ToArray())
+                                IEnumerable<object> instances = base.GetType().Assembly.GetTypes().Where(x => x.BaseType == typeof(NakedObjectsWithAutomaticRows<T>)).Select(x => Activator.CreateInstance(x));
+                                foreach (NakedObjectsWithAutomaticRows<T> t in instances.OfType<NakedObjectsWithAutomaticRows<T>>().ToArray())
                                 {
                                     t.FileID = FileID;
                                     var columns = new List<NakedObjects.Column>();
