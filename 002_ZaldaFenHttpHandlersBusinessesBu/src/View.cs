@@ -1222,20 +1222,20 @@ table.report tr.underline td, table.report tr.underline th, table.report td.unde
 
                                 BaseCurrency baseCurrency = ApplicationData.Get(this.FileID).Single<BaseCurrency>();
 
-                                GeneralLedgerTransaction[] x = t.GetGeneralLedgerTransactions(ApplicationData.Get(this.FileID));
-                                Currency v = x.Where(x => !x.IsCostOfGoodsSold).FirstOrDefault()?.TransactionCurrency;
+                                GeneralLedgerTransaction[] transactions = t.GetGeneralLedgerTransactions(ApplicationData.Get(this.FileID));
+                                Currency transactionCurrency = transactions.Where(x => !x.IsCostOfGoodsSold).FirstOrDefault()?.TransactionCurrency;
 
                                 using (Table(@class: "w-full table-striped table-hover"))
                                 {
                                 
-                                    if (!(v is BaseCurrency))
+                                    if (!(transactionCurrency is BaseCurrency))
                                     {
                                         using (Tr())
                                         {
                                             using (Td(@class: null)) { }
                                             using (Td(@class: null)) { }
 
-                                            if (!(v is BaseCurrency))
+                                            if (!(transactionCurrency is BaseCurrency))
                                             {
                                                 using (Td(@class: "border-b border-black py-2 px-3 text-right font-bold w-0 whitespace-nowrap", style: "border-bottom-width: 1px;", colspan: 2))
                                                 {
@@ -1257,7 +1257,7 @@ table.report tr.underline td, table.report tr.underline th, table.report td.unde
 
                                         using (Td(@class: "border-b border-black py-2 px-3 text-right font-bold w-0 whitespace-nowrap", style: "border-bottom-width: 1px;")) { }
 
-                                        if (!(v is BaseCurrency))
+                                        if (!(transactionCurrency is BaseCurrency))
                                         {
                                             using (Td(@class: "border-b border-black py-2 px-3 text-right font-bold w-0 whitespace-nowrap", style: "border-bottom-width: 1px;")) { Write(TwoAccountsWebdotNet.Globalization.Strings.Debit); }
                                             using (Td(@class: "border-b border-black py-2 px-3 text-right font-bold w-0 whitespace-nowrap", style: "border-bottom-width: 1px;")) { Write(TwoAccountsWebdotNet.Globalization.Strings.Credit); }
@@ -1269,7 +1269,7 @@ table.report tr.underline td, table.report tr.underline th, table.report td.unde
                                         using (Td(@class: "border-b border-black py-2 px-3 text-right font-bold w-0 whitespace-nowrap", style: "border-bottom-width: 1px;")) { Write(TwoAccountsWebdotNet.Globalization.Strings.Credit); }
                                     }
 
-                                    foreach (IGrouping<DateTime, GeneralLedgerTransaction> dateGroup in x.GroupBy(x => x.Date).OrderBy(x => x.Key))
+                                    foreach (IGrouping<DateTime, GeneralLedgerTransaction> dateGroup in transactions.GroupBy(x => x.Date).OrderBy(x => x.Key))
                                     {
                                         using (Tr()) { using (Td(colspan: 3)) { Write("&nbsp;"); } }
                                         using (Tr())
@@ -1297,7 +1297,7 @@ table.report tr.underline td, table.report tr.underline th, table.report td.unde
                                                     }
                                                 }
 
-                                                if (!(v is BaseCurrency))
+                                                if (!(transactionCurrency is BaseCurrency))
                                                 {
                                                     using (Td(@class: "py-2 px-3 text-right w-0 whitespace-nowrap"))
                                                     {
@@ -1340,7 +1340,7 @@ table.report tr.underline td, table.report tr.underline th, table.report td.unde
                                     using (Tr()) { using (Td(colspan: 3)) { Write("&nbsp;"); } }
                                     using (Tr())
                                     {
-                                        if (v is BaseCurrency)
+                                        if (transactionCurrency is BaseCurrency)
                                         {
                                             using (Td()) { }
                                         }
@@ -1351,23 +1351,23 @@ table.report tr.underline td, table.report tr.underline th, table.report td.unde
 
                                         using (Td()) { }
 
-                                        if (!(v is BaseCurrency))
+                                        if (!(transactionCurrency is BaseCurrency))
                                         {
                                             using (Td(@class: "border-y border-black py-2 px-3 text-right font-bold w-0 whitespace-nowrap pl-12"))
                                             {
-                                                Write(x.Where(x => x.TransactionAmount > 0).Select(x => x.TransactionAmount).Sum().ToNumberString());
+                                                Write(transactions.Where(x => x.TransactionAmount > 0).Select(x => x.TransactionAmount).Sum().ToNumberString());
                                             }
 
                                             using (Td(@class: "border-y border-black py-2 px-3 text-right font-bold w-0 whitespace-nowrap pl-12"))
                                             {
-                                                Write(x.Where(x => x.TransactionAmount < 0).Select(x => decimal.Negate(x.TransactionAmount)).Sum().ToNumberString());
+                                                Write(transactions.Where(x => x.TransactionAmount < 0).Select(x => decimal.Negate(x.TransactionAmount)).Sum().ToNumberString());
                                             }
 
                                             using (Td()) { }
                                         }
 
-                                        using (Td(@class: "border-y border-black py-2 px-3 text-right font-bold w-0 whitespace-nowrap pl-12")) { Write(x.Where(x => x.Debit.HasValue).Select(x => x.Debit.Value).Sum().ToNumberString()); }
-                                        using (Td(@class: "border-y border-black py-2 px-3 text-right font-bold w-0 whitespace-nowrap pl-12")) { Write(x.Where(x => x.Credit.HasValue).Select(x => x.Credit.Value).Sum().ToNumberString()); }
+                                        using (Td(@class: "border-y border-black py-2 px-3 text-right font-bold w-0 whitespace-nowrap pl-12")) { Write(transactions.Where(x => x.Debit.HasValue).Select(x => x.Debit.Value).Sum().ToNumberString()); }
+                                        using (Td(@class: "border-y border-black py-2 px-3 text-right font-bold w-0 whitespace-nowrap pl-12")) { Write(transactions.Where(x => x.Credit.HasValue).Select(x => x.Credit.Value).Sum().ToNumberString()); }
                                     }
                                 }
                             }
