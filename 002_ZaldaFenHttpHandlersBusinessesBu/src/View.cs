@@ -478,17 +478,17 @@ internal abstract class View<T> : View where T : TwoAccountsWebdotNet.Model.Obje
         else
         {
             DotLiquid.Hash m = DotLiquid.Hash.FromAnonymousObject(viewData);
-            string z = string.Empty;
+            string template = string.Empty;
             Theme o2 = ApplicationData.Get(this.FileID).SingleOrDefault<Theme>(theme);
             if (o2 != null)
             {
-                z = o2.Template;
+                template = o2.Template;
             }
-            DotLiquid.Template w = DotLiquid.Template.Parse(z);
+            DotLiquid.Template liquidTemplate = DotLiquid.Template.Parse(template);
             DotLiquid.RenderParameters rp = new(System.Threading.Thread.CurrentThread.CurrentCulture);
             rp.LocalVariables = m;
             rp.Filters = [typeof(CustomFilters)];
-            base.Write(w.Render(rp));
+            base.Write(liquidTemplate.Render(rp));
         }
     }
 
@@ -1020,10 +1020,10 @@ table.report tr.underline td, table.report tr.underline th, table.report td.unde
                                 try
                                 {
                                     emailTemplateSubject = emailTemplate.GetSubject() ?? string.Empty;
-                                    DotLiquid.Template x2 = DotLiquid.Template.Parse(emailTemplateSubject);
+                                    DotLiquid.Template liquidTemplate = DotLiquid.Template.Parse(emailTemplateSubject);
                                     DotLiquid.RenderParameters rp2 = new(System.Threading.Thread.CurrentThread.CurrentCulture);
                                     rp2.LocalVariables = m;
-                                    emailTemplateSubject = x2.Render(rp2);
+                                    emailTemplateSubject = liquidTemplate.Render(rp2);
                                 }
                                 catch (DotLiquid.Exceptions.SyntaxException ex)
                                 {
@@ -1032,10 +1032,10 @@ table.report tr.underline td, table.report tr.underline th, table.report td.unde
                                 try
                                 {
                                     emailTemplateBody = emailTemplate.GetBody() ?? string.Empty;
-                                    DotLiquid.Template x2 = DotLiquid.Template.Parse(emailTemplateBody);
+                                    DotLiquid.Template liquidTemplate = DotLiquid.Template.Parse(emailTemplateBody);
                                     DotLiquid.RenderParameters rp2 = new(System.Threading.Thread.CurrentThread.CurrentCulture);
                                     rp2.LocalVariables = m;
-                                    emailTemplateBody = x2.Render(rp2).Trim();
+                                    emailTemplateBody = liquidTemplate.Render(rp2).Trim();
                                 }
                                 catch (DotLiquid.Exceptions.SyntaxException ex)
                                 {
@@ -1388,11 +1388,11 @@ table.report tr.underline td, table.report tr.underline th, table.report td.unde
                             {
                                 using (Div(id: "printable-content"))
                                 {
-                                    DotLiquid.Template x2 = DotLiquid.Template.Parse(template);
+                                    DotLiquid.Template liquidTemplate = DotLiquid.Template.Parse(template);
                                     DotLiquid.RenderParameters rp2 = new(System.Threading.Thread.CurrentThread.CurrentCulture);
                                     rp2.LocalVariables = m;
                                     rp2.Filters = [typeof(CustomFilters)];
-                                    Write(x2.Render(rp2));
+                                    Write(liquidTemplate.Render(rp2));
                                 }
                             }
                             catch (Exception e)
