@@ -243,8 +243,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.PurchaseInvoices
 				if (total != null)
 				{
 					string temp = string.Empty;
-					var tempCp = TwoAccountsWebdotNet.Query.Currencies.GetCurrencyProvider(FileID);
-					TwoAccountsWebdotNet.Model.Currency currency = tempCp.Get(supplierCurrencyKey);
+					TwoAccountsWebdotNet.Model.Currency currency = TwoAccountsWebdotNet.Query.Currencies.GetCurrencyProvider(FileID).Get(supplierCurrencyKey);
 					// Bengali spelling is chosen by taka symbol or code, or by the UI language
 					// being Bengali.
 					if (currency.GetPrefix() == "৳" || currency.GetCode() == "BDT" || TwoAccountsWebdotNet.Globalization.Languages.GetLanguage() == "bn")
