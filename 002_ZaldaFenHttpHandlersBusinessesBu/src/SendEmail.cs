@@ -142,7 +142,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 string hostHeader = Request.Host.ToString();
                 string schemeHeader = Request.Scheme;
 
-                var elementXX = "<html>"
+                var pdfHtml = "<html>"
                                           + " <head>"
 
                                           + " <META http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\">"
@@ -163,7 +163,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                        + " </html>";
 
                 var doc = new HtmlDocument();
-                doc.LoadHtml(elementXX);
+                doc.LoadHtml(pdfHtml);
 
                 if (doc.DocumentNode.SelectSingleNode("//*[@style]") != null)
                 {
