@@ -381,11 +381,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                         {
                             if (!html.StartsWith("<div class=\"mushakPrint\" style=\"padding: 30px;width: 0px;\"") && html.EndsWith("</table>"))
                             {
-                                var pp = "<mj-" + html.Substring(1);
+                                var mjmlTable = "<mj-" + html.Substring(1);
                                 // remove the ending tag </table>
-                                pp = pp.Substring(0, pp.Length - "</table>".Length);
-                                pp += "</mj-table>";
-                                mjml.Write(pp);
+                                mjmlTable = mjmlTable.Substring(0, mjmlTable.Length - "</table>".Length);
+                                mjmlTable += "</mj-table>";
+                                mjml.Write(mjmlTable);
                             }
                         }
                     }
