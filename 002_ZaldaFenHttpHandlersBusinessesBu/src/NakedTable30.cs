@@ -145,14 +145,7 @@ abstract class NakedTable30<T>: NakedTable29<T>
                 Write(TwoAccountsWebdotNet.Globalization.Strings.AdvancedSearch);
 
             Write("&nbsp;&nbsp;&nbsp;");
-            var f1 = TwoAccountsWebdotNet.Globalization.Strings.Search;
-
-            void f2()
-            {
-                InputText(css: "form-control input-sm", placeholder: f1, name: nameof(Term), value: Term);
-            }
-
-            f2();
+            InputText(css: "form-control input-sm", placeholder: TwoAccountsWebdotNet.Globalization.Strings.Search, name: nameof(Term), value: Term);
 
             Write("&nbsp;");
             using (DefaultButton3())
