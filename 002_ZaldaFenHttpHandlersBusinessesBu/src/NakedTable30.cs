@@ -245,8 +245,7 @@ abstract class NakedTable30<T>: NakedTable29<T>
             using (var f = Form())
             {
                 InputHidden(name: "Filters");
-                var age = TwoAccountsWebdotNet.Globalization.Strings.Search;
-                InputSubmit(css: "btn btn-success", style: "font-weight: bold", value: age, onclick: "document.getElementsByName('Filters')[0].value = JSON.stringify(app.$data.filters)");
+                InputSubmit(css: "btn btn-success", style: "font-weight: bold", value: TwoAccountsWebdotNet.Globalization.Strings.Search, onclick: "document.getElementsByName('Filters')[0].value = JSON.stringify(app.$data.filters)");
                 Write("&nbsp;&nbsp;");
                 var u = (NakedTable30<T>)MemberwiseClone();
                 u.AdvancedSearch = false;
