@@ -89,18 +89,18 @@ abstract class NakedTable30<T>: NakedTable29<T>
     {
         if (Request.HasFormContentType)
         {
-            var c = await Request.ReadFormAsync();
+            var form = await Request.ReadFormAsync();
 
-            if (c.ContainsKey(nameof(Term)))
+            if (form.ContainsKey(nameof(Term)))
             {
-                Term = c[nameof(Term)];
+                Term = form[nameof(Term)];
                 Skip = 0;
                 Response.Redirect(ToUrl());
                 return;
             }
-            else if (c.ContainsKey(nameof(Filters)))
+            else if (form.ContainsKey(nameof(Filters)))
             {
-                var filters = c[nameof(Filters)];
+                var filters = form[nameof(Filters)];
                 Filters = JsonConvert.DeserializeObject<Dictionary<Guid, Filter>>(filters, new JsonSerializerSettings { Error = (sender, args) => {
                     if (args.ErrorContext.Error is JsonReaderException)
                         args.ErrorContext.Handled = true;
