@@ -123,11 +123,11 @@ abstract class NakedTable30<T>: NakedTable29<T>
         using (Div(css: "bg-yellow-50 p-4 border border-t-0", style: "font-size: 12px"))
         {
             Write($"&nbsp;&nbsp;");
-            var u = (NakedTable30<T>)MemberwiseClone();
-            u.Skip = 0;
-            u.Term = null;
+            var copy = (NakedTable30<T>)MemberwiseClone();
+            copy.Skip = 0;
+            copy.Term = null;
 
-            using (A(href: u.ToUrl(), css: "font-bold"))
+            using (A(href: copy.ToUrl(), css: "font-bold"))
                 Write($"<b>Search result. &nbsp;&nbsp;</b>{TwoAccountsWebdotNet.Globalization.Strings.Undo}");
         }
     }
@@ -139,9 +139,9 @@ abstract class NakedTable30<T>: NakedTable29<T>
 
         using (var f = Form(action: ToUrl(), @class: "flex items-center"))
         {
-            var u1 = (NakedTable30<T>)MemberwiseClone();
-            u1.AdvancedSearch = true;
-            using (A(u1.ToUrl(), style: "color: #999; font-size: 11px; white-space: nowrap"))
+            var copy = (NakedTable30<T>)MemberwiseClone();
+            copy.AdvancedSearch = true;
+            using (A(copy.ToUrl(), style: "color: #999; font-size: 11px; white-space: nowrap"))
                 Write(TwoAccountsWebdotNet.Globalization.Strings.AdvancedSearch);
 
             Write("&nbsp;&nbsp;&nbsp;");
@@ -247,10 +247,10 @@ abstract class NakedTable30<T>: NakedTable29<T>
                 InputHidden(name: "Filters");
                 InputSubmit(css: "btn btn-success", style: "font-weight: bold", value: TwoAccountsWebdotNet.Globalization.Strings.Search, onclick: "document.getElementsByName('Filters')[0].value = JSON.stringify(app.$data.filters)");
                 Write("&nbsp;&nbsp;");
-                var u = (NakedTable30<T>)MemberwiseClone();
-                u.AdvancedSearch = false;
+                var copy = (NakedTable30<T>)MemberwiseClone();
+                copy.AdvancedSearch = false;
 
-                using (A(u.ToUrl(), css: "btn btn-default", style: "font-weight: bold"))
+                using (A(copy.ToUrl(), css: "btn btn-default", style: "font-weight: bold"))
                     Write(TwoAccountsWebdotNet.Globalization.Strings.Cancel);
             }
         }
