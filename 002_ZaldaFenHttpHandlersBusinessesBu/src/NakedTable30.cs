@@ -285,9 +285,9 @@ abstract class NakedTable30<T>: NakedTable29<T>
     void VInputDate(string fieldName, string v_if)
     {
         string format = "";
-        var k = Thread.CurrentThread.CurrentCulture.DateTimeFormat.ShortDatePattern.ToLowerInvariant().Where(x => x == 'd' || x == 'm' || x == 'y').GroupBy(x => x);
+        var dateParts = Thread.CurrentThread.CurrentCulture.DateTimeFormat.ShortDatePattern.ToLowerInvariant().Where(x => x == 'd' || x == 'm' || x == 'y').GroupBy(x => x);
 
-        if (k.Count() != 3)
+        if (dateParts.Count() != 3)
         {
             format = "yyyy-mm-dd";
         }
@@ -295,7 +295,7 @@ abstract class NakedTable30<T>: NakedTable29<T>
         {
             var list = new List<string>();
 
-            foreach (var g in k)
+            foreach (var g in dateParts)
             {
                 if (g.Key == 'y')
                     list.Add("YYYY");
