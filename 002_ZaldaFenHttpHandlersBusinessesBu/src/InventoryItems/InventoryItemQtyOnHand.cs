@@ -140,9 +140,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems
         {
             ApplicationData.Get(FileID);
 
-            var it = rows.Select(x => x.Customer).ToArray();
-
-            return it;
+            return rows.Select(x => x.Customer).ToArray();
         }
 
         [
@@ -153,9 +151,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems
         {
             ApplicationData.Get(FileID);
 
-            var it = rows.Select(x => x.InventoryItem).ToArray();
-
-            return it;
+            return rows.Select(x => x.InventoryItem).ToArray();
         }
 
         [
@@ -166,9 +162,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems
         {
             ApplicationData.Get(FileID);
 
-            var it = rows.Select(x => x.Supplier).ToArray();
-
-            return it;
+            return rows.Select(x => x.Supplier).ToArray();
         }
 
         [
@@ -179,9 +173,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems
         {
             ApplicationData.Get(FileID);
 
-            var it = rows.Select(x => x.InventoryLocation).ToArray();
-
-            return it;
+            return rows.Select(x => x.InventoryLocation).ToArray();
         }
 
         [
