@@ -165,9 +165,9 @@ sealed class Pdf : BusinessHandler
                     node.SetAttributeValue("href", Scheme + "://" + Host + "/resources/fontawesome6/css/font.css");
             }
         htmlDoc.Save(htmlTxtPath);
-        var wkhtmltopdfExtension = "wkhtmltopdf.exe";
+        var wkhtmltopdfFileName = "wkhtmltopdf.exe";
         if (Environment.OSVersion.Platform != PlatformID.Win32NT)
-            wkhtmltopdfExtension = "wkhtmltopdf";
+            wkhtmltopdfFileName = "wkhtmltopdf";
         var ConvertingInBatches = "false";
         if (Requestdata.ContainsKey("BatchPdf"))
         {
@@ -212,7 +212,7 @@ sealed class Pdf : BusinessHandler
                 tmpPdf = tmpInnerPdf;
                 var tmpProcessStartInfo = new ProcessStartInfo
                 {
-                    FileName = wkhtmltopdfExtension,
+                    FileName = wkhtmltopdfFileName,
                     Arguments = "--print-media-type --disable-local-file-access --allow \"" + tmpPdfFolder + "\" --orientation " + PaperOrientation + " --page-size " + PaperSize + " --page-width 100 --dpi 400 --encoding UTF-8 --custom-header Accept-Encoding gzip " + inputTmpHtmlFilesInBatches + " \"" + tmpInnerPdf + "\"",
                     UseShellExecute = false,
                     RedirectStandardOutput = false,
@@ -237,7 +237,7 @@ sealed class Pdf : BusinessHandler
         {
             var processStartInfo = new ProcessStartInfo
             {
-                FileName = wkhtmltopdfExtension,
+                FileName = wkhtmltopdfFileName,
                 Arguments = "--print-media-type --disable-local-file-access --allow \"" + Temppath + "\" --orientation " + PaperOrientation + " --page-size " + PaperSize + " --page-width 100 --dpi 400 --encoding UTF-8 --custom-header Accept-Encoding gzip \"" + htmlTxtPath + "\" \"" + newPdfPath + "\"",
                 UseShellExecute = false,
                 RedirectStandardOutput = false,

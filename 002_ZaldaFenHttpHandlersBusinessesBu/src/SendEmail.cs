@@ -299,15 +299,15 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 
                 doc.Save(tempFileHtml);
 
-                var wkhtmlcheck = "wkhtmltopdf.exe";
+                var wkhtmltopdfFileName = "wkhtmltopdf.exe";
                 if (Environment.OSVersion.Platform != PlatformID.Win32NT)
                 {
-                    wkhtmlcheck = "wkhtmltopdf";
+                    wkhtmltopdfFileName = "wkhtmltopdf";
                 }
 
                 var startInfo = new ProcessStartInfo()
                 {
-                    FileName = wkhtmlcheck,
+                    FileName = wkhtmltopdfFileName,
                     UseShellExecute = false,
                     RedirectStandardOutput = false,
                     CreateNoWindow = true,
