@@ -54,8 +54,8 @@ sealed class Pdf : BusinessHandler
             var logoUrl = ApplicationData.GetImageDataUrl(FileID, ApplicationData.Get(FileID).Single<Model.BusinessDetails>().Key);
             if (!string.IsNullOrWhiteSpace(logoUrl))
             {
-                var Settings = new ZaldaFen.HttpHandlers.Businesses.Business.Settings.BusinessDetails.BusinessLogoView{FileID=FileID,Timestamp=UploadedLogo.Value};
-                var oldImageUrl = Settings.ToUrl().Replace("&", "&amp;");
+                var businessLogo = new ZaldaFen.HttpHandlers.Businesses.Business.Settings.BusinessDetails.BusinessLogoView{FileID=FileID,Timestamp=UploadedLogo.Value};
+                var oldImageUrl = businessLogo.ToUrl().Replace("&", "&amp;");
                 Html = Html.Replace(oldImageUrl, logoUrl);
             }
         }
