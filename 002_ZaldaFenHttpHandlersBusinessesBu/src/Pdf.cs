@@ -131,7 +131,7 @@ sealed class Pdf : BusinessHandler
                 }
         }
         //Renew Logo
-        var logourlbase = ApplicationData.GetImageDataUrl(FileID, ApplicationData.Get(FileID).Single<Model.BusinessDetails>().Key);
+        var logoDataUrl = ApplicationData.GetImageDataUrl(FileID, ApplicationData.Get(FileID).Single<Model.BusinessDetails>().Key);
         var mushakLogoUrl = Scheme + "://" + Host + new MushakLogo().ToUrl();
         var mushakLogoData = "data:image/jpeg;base64,";
         using (var client = new WebClient())
@@ -144,7 +144,7 @@ sealed class Pdf : BusinessHandler
             {
                 if (node.GetAttributeValue("src", "").StartsWith("/business-logo-view"))
                 {
-                    node.SetAttributeValue("src", logourlbase);
+                    node.SetAttributeValue("src", logoDataUrl);
                 }
                 if (node.GetAttributeValue("src", "").EndsWith("/mushak-logo"))
                 {
