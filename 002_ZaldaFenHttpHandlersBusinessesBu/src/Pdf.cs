@@ -227,8 +227,7 @@ sealed class Pdf : BusinessHandler
                 filenamecounter++;
             }
             var tmpPdfFiles = tmpFolderDir.GetFiles().Where(f => f.Extension == ".pdf").OrderBy(x => int.Parse(x.Name.Substring(x.Name.IndexOf('_') + 1, x.Name.IndexOf('.') - x.Name.IndexOf('_') - 1))).ToArray();
-            var outputPdfPath = tmpPdf;
-            MergePdfFiles(tmpPdfFiles, outputPdfPath);
+            MergePdfFiles(tmpPdfFiles, tmpPdf);
             if (System.IO.File.Exists(htmlTxtPath))
                 System.IO.File.Delete(htmlTxtPath);
             Write(new DownloadPdf() { Key = filename, Name = Name, BatchPdfPath = tmpPdf, BatchPdfTmpPath = tmpPdfFolder }.ToUrl());
