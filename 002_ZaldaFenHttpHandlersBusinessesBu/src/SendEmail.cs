@@ -92,8 +92,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             long? timestamp = ApplicationData.Get(FileID).GetImage(ApplicationData.Get(FileID).Single<BusinessDetails>().Key);
             if (timestamp.HasValue)
             {
-                var imageProvider = ApplicationData.GetImageDataUrl(FileID, ApplicationData.Get(FileID).Single<BusinessDetails>().Key);
-                if (!string.IsNullOrWhiteSpace(imageProvider))
+                var logoDataUrl = ApplicationData.GetImageDataUrl(FileID, ApplicationData.Get(FileID).Single<BusinessDetails>().Key);
+                if (!string.IsNullOrWhiteSpace(logoDataUrl))
                 {
                     var businessLogo = new Settings.BusinessDetails.BusinessLogoView
                     {
@@ -102,7 +102,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                     };
                     var url = businessLogo.ToUrl().Replace("&", "&amp;");
                     // Replace relative paths with inline version
-                    html = html.Replace(url, imageProvider);
+                    html = html.Replace(url, logoDataUrl);
                 }
             }
 
@@ -262,10 +262,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 {
                     foreach (HtmlNode node in doc.DocumentNode.SelectNodes("//*[@src]"))
                     {
-                        var imageProvider = ApplicationData.GetImageDataUrl(FileID, ApplicationData.Get(FileID).Single<BusinessDetails>().Key);
+                        var logoDataUrl = ApplicationData.GetImageDataUrl(FileID, ApplicationData.Get(FileID).Single<BusinessDetails>().Key);
                         if (node.GetAttributeValue("src", "").StartsWith("/business-logo-view"))
                         {
-                            node.SetAttributeValue("src", imageProvider);
+                            node.SetAttributeValue("src", logoDataUrl);
                         }
                         if (node.GetAttributeValue("src", "").StartsWith("/mushak-logo"))
                         {
