@@ -435,13 +435,13 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 return;
             }
 
-            MimeMessage from1 = new MimeMessage();
+            MimeMessage message = new MimeMessage();
 
             if (settings.SendCopy == true)
             {
                 try
                 {
-                    from1.Bcc.Add(new MailboxAddress(null, settings.SendCopyEmail));
+                    message.Bcc.Add(new MailboxAddress(null, settings.SendCopyEmail));
                 }
                 catch (Exception ex)
                 {
@@ -455,7 +455,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             {
                 try
                 {
-                    from1.To.Add(new MailboxAddress(null, recipient));
+                    message.To.Add(new MailboxAddress(null, recipient));
                 }
                 catch (Exception ex)
                 {
@@ -465,7 +465,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 }
             }
 
-            if (!from1.To.Any())
+            if (!message.To.Any())
             {
                 Response.StatusCode = StatusCodes.Status500InternalServerError;
                 await Response.WriteAsync("A recipient must be specified.");
@@ -476,14 +476,14 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             {
                 foreach (string x in settings.ReplyTo.Split(','))
                 {
-                    from1.ReplyTo.Add(new MailboxAddress(null, x));
+                    message.ReplyTo.Add(new MailboxAddress(null, x));
                 }
             }
 
           
             var bodyBuilder = new BodyBuilder();
 
-            from1.Subject = subject;
+            message.Subject = subject;
             bodyBuilder.HtmlBody = body;
 
             if (pdf is not null)
@@ -516,7 +516,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 }
             }
 
-            from1.Body = bodyBuilder.ToMessageBody();
+            message.Body = bodyBuilder.ToMessageBody();
 
             using SmtpClient smtpClient = new();
 
@@ -531,7 +531,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 
             smtpClient.ServerCertificateValidationCallback = myCertificateValidationCallback;
 
-            from1.From.Add(mailFrom);
+            message.From.Add(mailFrom);
 
             try
             {
@@ -561,7 +561,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 
             try
             {
-                smtpClient.Send(from1);
+                smtpClient.Send(message);
             }
             catch (Exception ex)
             {
