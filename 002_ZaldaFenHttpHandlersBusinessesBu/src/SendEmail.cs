@@ -572,9 +572,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 
 
             // Email sent successfully.
-            using SQLiteConnection application = ApplicationData.SQLiteConnection(FileID);
-            application.BeginTransaction();
-            application.InsertOrReplace(new ApplicationData.Email
+            using SQLiteConnection connection = ApplicationData.SQLiteConnection(FileID);
+            connection.BeginTransaction();
+            connection.InsertOrReplace(new ApplicationData.Email
             {
                 Key = guid,
                 User = GetUserName(),
@@ -589,9 +589,9 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
             });
             foreach (EmailAttachment attachment in attachments)
             {
-                application.InsertOrReplace(attachment);
+                connection.InsertOrReplace(attachment);
             }
-            application.Commit();
+            connection.Commit();
         }
   }
     }
