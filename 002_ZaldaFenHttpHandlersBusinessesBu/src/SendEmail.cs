@@ -535,7 +535,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 
             try
             {
-               smtpClient.Connect(settings.SmtpServer, (int)settings.Port, MailKit.Security.SecureSocketOptions.Auto);
+               smtpClient.Connect(settings.SmtpServer, settings.Port, MailKit.Security.SecureSocketOptions.Auto);
             }
             catch (Exception ex)
             {
