@@ -38,7 +38,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Employees
             var employeeAccounts = new GeneralLedger(FileID)
                 .Where(x => x.GeneralLedgerAccount.IsEmployeeClearingAccount)
                 .GroupBy(x => x.Employee)
-                .Select(x => new { Employee = (Employee)x.Key, AmountToPay = x.Sum(y => y.AccountAmount) * -1M })
+                .Select(x => new { Employee = x.Key, AmountToPay = x.Sum(y => y.AccountAmount) * -1M })
                 .Where(x => x.Employee != null && x.AmountToPay > 0)
                 .ToArray();
             var currencyProvider = Currencies.GetCurrencyProvider(FileID);
