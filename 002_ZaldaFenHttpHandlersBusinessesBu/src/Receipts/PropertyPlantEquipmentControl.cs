@@ -427,7 +427,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Receipts
             var fileId = FileID;
             var serializable = records.ToArray();
             var userName = GetUserName();
-            ApplicationData.Process(fileId, (TwoAccountsWebdotNet.Model.Object[])serializable, userName);
+            ApplicationData.Process(fileId, serializable, userName);
             return this;
         }
 
