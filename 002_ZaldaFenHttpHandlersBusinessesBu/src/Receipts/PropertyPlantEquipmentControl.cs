@@ -424,10 +424,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Receipts
                     records.Add(tuple.Item2);
                 }
             }
-            var fileId = FileID;
-            var serializable = records.ToArray();
-            var userName = GetUserName();
-            ApplicationData.Process(fileId, serializable, userName);
+            ApplicationData.Process(FileID, records.ToArray(), GetUserName());
             return this;
         }
 
