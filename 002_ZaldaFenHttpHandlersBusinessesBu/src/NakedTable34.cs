@@ -31,8 +31,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 				var parameters = method.GetParameters();
 				if (parameters.Length != 1) continue;
 
-				var array = typeof(T).MakeArrayType();
-				if (parameters[0].ParameterType != array) continue;
+				var arrayType = typeof(T).MakeArrayType();
+				if (parameters[0].ParameterType != arrayType) continue;
 				if (method.ReturnType.IsArray == false) continue;
 
 				// A null result means the element type is not a known cell type. In that case each
