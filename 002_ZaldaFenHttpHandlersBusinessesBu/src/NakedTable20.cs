@@ -414,7 +414,7 @@ function copyToClipboard() {{
             {
                 methodParams.Add(methodParameter);
             }
-            var Values = (Array)method.Invoke(this, methodParams.ToArray());
+            var rowValues = (Array)method.Invoke(this, methodParams.ToArray());
 
             foreach (var column in columns)
             {
@@ -427,16 +427,16 @@ function copyToClipboard() {{
                     if (column.GetField() != null)
                     {
                         var values = new List<object>();
-                        for (var i = 0; i < Values.Length; i++)
+                        for (var i = 0; i < rowValues.Length; i++)
                         {
-                            var r = Values.GetValue(i);
-                            values.Add(column.GetField().GetValue(r));
+                            var element = rowValues.GetValue(i);
+                            values.Add(column.GetField().GetValue(element));
                         }
                         column.AddValues(rows, values.ToArray());
                     }
                     else
                     {
-                        column.AddValues(rows, Values);
+                        column.AddValues(rows, rowValues);
                     }
                 }
             }
