@@ -257,7 +257,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                                     // can be copied.
                                     clipboardData.AppendLine();
 
-                                    var css2 = string.Empty;
+                                    var rowCss = string.Empty;
                                     // Only Model.Object rows can be greyed out. Other row types
                                     // always use the column class alone.
                                     if (row is Model.Object theModel)
@@ -266,7 +266,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                                         {
                                             // The leading space separates this from
                                             // column.GetClass(), which may be empty.
-                                            css2 = " text-neutral-300 dark:text-slate-600";
+                                            rowCss = " text-neutral-300 dark:text-slate-600";
                                         }
                                     }
 
@@ -276,7 +276,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                                         {
                                             // Cell order follows Columns, so copied text lines up
                                             // with the header labels.
-                                            Td(css: $"{column.GetClass()}{css2}").Use(() =>
+                                            Td(css: $"{column.GetClass()}{rowCss}").Use(() =>
                                             {
                                                 Write(column.GetRowValueAsHtml(row));
                                                 if (column.CanCopyToClipboard())
