@@ -352,9 +352,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                             // Any row makes this true, because of the line break each row appends.
                             if (clipboardData.Length > 0)
                             {
-                                var arg = clipboardData.ToString();
-                                
-                                Textarea(id: "export-textarea", style: "display: none", value: arg);
+                                Textarea(id: "export-textarea", style: "display: none", value: clipboardData.ToString());
                                 Button(id: "export-button", @class: "btn btn-default btn-xs", style: "font-weight: bolder", onclick: "javascript:copyToClipboard()").Use(() =>
                                 {
                                     Write(Strings.Copy_to_clipboard);
