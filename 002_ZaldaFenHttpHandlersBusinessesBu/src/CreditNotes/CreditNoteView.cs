@@ -118,8 +118,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.CreditNotes
                 {
                     string total_amount_in_words = string.Empty;
                     CurrencyProvider currencyProvider = Currencies.GetCurrencyProvider(FileID);
-                    var currencyCustomer = o.Customer.HasValue ? ApplicationData.Get(FileID).SingleOrDefault<Customer>(o.Customer.Value) : null;
-                    var currency = currencyProvider.Get(currencyCustomer?.Currency);
+                    var currency = currencyProvider.Get(ApplicationData.Get(FileID).SingleOrDefault<Customer>(o.Customer)?.Currency);
                     // Bengali wording is chosen when the currency is taka or when the UI language
                     // is "bn", so a Bengali UI gets it for any currency.
                     if (currency.GetPrefix() == "৳" || currency.GetCode() == "BDT" || Languages.GetLanguage() == "bn")
