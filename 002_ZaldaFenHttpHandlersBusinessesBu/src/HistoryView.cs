@@ -349,6 +349,11 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
 
         protected override Task InnerPost()
         {
+            if (!GetCurrentUserPermissions(FileID).FullAccess)
+            {
+                return Task.CompletedTask;
+            }
+
             if (TwoAccountsWebdotNet.ApplicationData.Undo(FileID, Key))
             {
                 if (Referrer != null && Referrer.Length > 0)

@@ -2,6 +2,7 @@ using System.Net;
 using System.Text.RegularExpressions;
 using TwoAccountsWebdotNet;
 using TwoAccountsWebdotNet.Model;
+using ZaldaFen.Extensions;
 using ZaldaFen.HttpHandlers.Businesses;
 using ZaldaFen.HttpHandlers.Businesses.Business;
 using ZaldaFen.HttpHandlers.Businesses.Business.Attachments;
@@ -54,6 +55,13 @@ public class FolderViewTests(Server server)
         var latest = await server.Client.GetStringAsync(changes[0]);
         Assert.Contains("Receipts", latest);
         Assert.Contains("Old receipts", latest);
+        // A user of the business without full access cannot undo it.
+        var session = Guid.NewGuid();
+        var user = new User { Key = Guid.NewGuid(), Name = "Ron", Username = "ron", Type = UserType.Restricted, Businesses = [new() { FileID = business }], Sessions = [new() { Key = session }] };
+        ApplicationData.Process(ApplicationData.Users, user);
+        using var ron = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = false }) { BaseAddress = server.Client.BaseAddress, DefaultRequestHeaders = { { "Cookie", "session=" + user.Key.ToShortString() + session.ToShortString() } } };
+        await ron.PostAsync(changes[0], null);
+        Assert.Equal("Old receipts", ApplicationData.Get(business).SingleOrDefault<Folder>(folder.Key).Description);
         var undo = await server.Client.PostAsync(changes[0], null);
         Assert.Equal(HttpStatusCode.Redirect, undo.StatusCode);
         Assert.Equal("Receipts", ApplicationData.Get(business).SingleOrDefault<Folder>(folder.Key).Description);
