@@ -121,6 +121,9 @@ public class UsersTests(Server server)
             // The body is base64 after the headers; the password in it is the one now stored.
             var body = Encoding.UTF8.GetString(Convert.FromBase64String(string.Concat(mail[mail.IndexOf("\n\n")..].Split('\n').TakeWhile(x => !x.Contains("END MESSAGE")).Select(x => x.Trim()))));
             var password = Regex.Match(body, @"New Password: <strong>(\w+)</strong>").Groups[1].Value;
+            // The password stays as it was until the link mailed with the new one is followed.
+            Assert.True(BCrypt.Net.BCrypt.Verify("before-Reset", File.ReadAllText(passwordFile)));
+            Assert.Contains("The new password is set.", await (await Send(HttpMethod.Get, Regex.Match(body, "href='([^']*/forget-password[^']*)'").Groups[1].Value)).Content.ReadAsStringAsync());
             var hash = File.ReadAllText(passwordFile);
             Assert.True(BCrypt.Net.BCrypt.Verify(password, hash));
             Assert.False(BCrypt.Net.BCrypt.Verify("before-Reset", hash));

@@ -23,8 +23,21 @@ namespace ZaldaFen.HttpHandlers
     sealed class ForgetPassword(): HttpHandler
     {
         private static readonly SemaphoreSlim CounterLock = new SemaphoreSlim(1, 1);
+
+        /// <summary>The token of the link mailed with a new password; following it sets that password.</summary>
+        [ProtoMember(1)]
+        public string Token;
+
         public override async Task Get()
         {
+            var resetFile = Path.Combine(ApplicationData.BaseDirectory, "password-reset");
+            if (!string.IsNullOrEmpty(Token) && File.Exists(resetFile) && File.ReadAllLines(resetFile) is [var token, var hash] && token == Token)
+            {
+                File.WriteAllText(Path.Combine(ApplicationData.BaseDirectory, "password"), hash);
+                File.Delete(resetFile);
+                base.Write($"<html><head><title>{Strings.ForgetPassword} | T and O Accounts web - Cloud Accounting Software</title></head><body><div style=\"border-radius: 10px;padding: 10px;text-align: center;font-weight: bold;color: #155724;background-color: #d4edda;\">The new password is set.</div></body></html>");
+                return;
+            }
             string forgetPasswordForm = $@"
 <html>
 <head>
@@ -288,6 +301,7 @@ namespace ZaldaFen.HttpHandlers
                 var caseVariedStr = password.Select(x =>
                     RandomNumberGenerator.GetInt32(2) == 0 ? char.IsUpper(x) ? x.ToString().ToLower().First() : x.ToString().ToUpper().First() : x);
                 password = new string(caseVariedStr.ToArray());
+                var token = Guid.NewGuid().ToString("N");
                 using MailMessage message = new MailMessage();
                 using SmtpClient smtp = new SmtpClient();
                 message.From = new MailAddress(administrator.SmtpEmail);
@@ -308,6 +322,7 @@ namespace ZaldaFen.HttpHandlers
                         <div style='background:#f8f9fa;border-left:4px solid #6e8efb;padding:15px;margin:20px 0;font-size:18px;font-weight:600;color:#2d3748;border-radius:0 6px 6px 0'>
                             New Password: <strong>{password}</strong>
                         </div>
+                        <p style='margin-bottom:25px'>It takes the place of your password when you follow <a href='{Request.Scheme}://{Request.Host}{new ForgetPassword { Token = token }.ToUrl()}'>this link</a>.</p>
                         <p style='margin-bottom:25px'>For security reasons, we recommend changing this password immediately after logging in.</p>
                         <div style='background:#fff8f0;padding:15px;border-radius:6px;font-size:14px;border-left:4px solid #f6ad55;margin-bottom:25px'>
                             <strong>Security Alert:</strong> If you didn't request this password reset, please contact our support team immediately.
@@ -357,7 +372,7 @@ namespace ZaldaFen.HttpHandlers
                 smtp.Credentials = new System.Net.NetworkCredential(administrator.SmtpEmail, administrator.SmtpPassword);
                 smtp.DeliveryMethod = SmtpDeliveryMethod.Network;
                 smtp.Send(message);
-                File.WriteAllText(Path.Combine(ApplicationData.BaseDirectory, "password"), BCrypt.Net.BCrypt.HashPassword(password));
+                File.WriteAllLines(Path.Combine(ApplicationData.BaseDirectory, "password-reset"), [token, BCrypt.Net.BCrypt.HashPassword(password)]);
                 await Response.WriteAsJsonAsync(new { success = true, message = $"A new password has been sent to <strong>{administrator.Email}</strong>. If you do not see this email in your inbox, check your spam or junk mail folder. Please mark it as Not Spam or Junk! <strong>Remaining attempts today: {remainingInt}</strong>" });
             }
             catch (Exception ex)
