@@ -69,7 +69,7 @@ sealed class Pdf : BusinessHandler
         }
         var newPdfPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "LanlaToWebdotNet", filename.ToString() + ".pdf");
         var htmlTxtPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "LanlaToWebdotNet", filename.ToString() + ".html");
-        var Host = Request.Host.ToString();
+        var Host = "localhost:" + Request.HttpContext.Connection.LocalPort;
         var Scheme = Request.Scheme;
 
         var htmlText = "<html> <head> <META http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\"> <link href=\"https://fonts.googleapis.com/css2?family=Noto+Sans+Bengali:wght@100..900&display=swap\" rel=\"stylesheet\"> <link id=\"pdfLinkHtml\" href=\"\" rel=\"stylesheet\"> <style>/* * { font-family: 'Noto Sans Bengali', Arial, sans-serif !important; } */ table:first-of-type { width: 100%; border-collapse: collapse; border-spacing: 0;} .table-striped > tbody > tr:nth-child(odd) > td, .table-striped > tbody > tr:nth-child(odd) > th { background-color: #e9e9e9; } th { text-align: left; } thead { display: table-header-group; } tfoot { display: table-row-group; } tr { page-break-inside: avoid; } </style> </head> <body>" + Html + "</body> </html>";

@@ -147,7 +147,14 @@ public class DocumentsOutTests(Server server)
         var text = PdfText(bytes);
         Assert.Contains("INV-42", text);
         Assert.Matches("Total\\s+1,234.50", text);
+
+        // Reached under a name that the server cannot look up itself, as behind a proxy, the PDF is made all the same.
+        made = await ByName().PostAsync(pdf, new FormUrlEncodedContent(new Dictionary<string, string> { ["Html"] = Printable(page) }));
+        Assert.Contains("INV-42", PdfText(await server.Client.GetByteArrayAsync(await made.Content.ReadAsStringAsync())));
     }
+
+    /// <summary>A client that reaches the program under the name accounts.invalid.</summary>
+    HttpClient ByName() => new(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = server.Client.BaseAddress, DefaultRequestHeaders = { Host = "accounts.invalid" } };
 
     [Fact]
     public async Task PdfIsMadeWhenThePathOfTheTemporaryFolderHoldsASpace()
