@@ -138,8 +138,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business
                 string tempFilePDF = Path.Combine(Path.GetTempPath(), "TwoAccountsWebdotNet", guid.ToString() + ".pdf");
                 string tempFileHtml = Path.Combine(Path.GetTempPath(), "TwoAccountsWebdotNet", guid.ToString() + ".html");
 
-                // Scheme/host as resolved by the hosting pipeline (forwarded headers middleware applies reverse proxy values)
-                string hostHeader = Request.Host.ToString();
+                // This server's own address, which the images and styles of the PDF are fetched from
+                string hostHeader = "localhost:" + Request.HttpContext.Connection.LocalPort;
                 string schemeHeader = Request.Scheme;
 
                 var pdfHtml = "<html>"

@@ -285,16 +285,20 @@ public class DocumentsOutTests(Server server)
         var business = await NewBusiness();
         var invoice = Invoice(business);
         var mushak = new Mushak63 { Key = Guid.NewGuid(), Reference = "M63-9", Customer = invoice.Customer, SalesInvoice = invoice.Key };
-        ApplicationData.Process(business, mushak);
+        var pdfSettings = Singleton<PDFsettings>();
+        pdfSettings.Enabled = true;
+        ApplicationData.Process(business, [mushak, pdfSettings]);
         using var smtp = new Smtp();
         await Listening(smtp.Port);
         MailSettings(business, smtp.Port);
         var page = await server.Client.GetStringAsync(new ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s.Mushak63View { FileID = business, Key = mushak.Key }.ToUrl());
-        var sent = await SendForm(server.Client, page, x => x["To"] = ["ap@acme.test"]);
+        // Sent with its PDF, which carries the Mushak logo, by a user who reaches the program under another name.
+        var sent = await SendForm(ByName(), page, x => x["To"] = ["ap@acme.test"]);
         Assert.True(sent.StatusCode == HttpStatusCode.OK, await sent.Content.ReadAsStringAsync());
         var mail = await smtp.Message();
         Assert.Contains("Tax Invoice", mail.HtmlBody);
         Assert.Contains("INV-42", mail.HtmlBody);
+        Assert.EndsWith(".pdf", Assert.Single(mail.Attachments.OfType<MimeKit.MimePart>()).FileName);
     }
 
     [Fact]
