@@ -113,6 +113,14 @@ public class InventoryItemsTests(Server server)
         var page = Text(await Get(new InventoryItemTransactions { FileID = b.Id, InventoryItem = b.Item.Key }));
         // Insufficient qty -3, qty costed -7 at 10: nothing is left of the 70.
         Assert.Contains("Sales Invoice -3 -7 10 0", page);
+        // An item that tracks no quantity to receive counts the invoice, not the goods receipt, by location and in its drill-down.
+        await Save(new InventoryLocationForm { FileID = b.Id }, "{\"Name\":\"Shop\"}");
+        await Save(new GoodsReceiptForm { FileID = b.Id }, $"{{\"Supplier\":\"{b.Supplier.Key}\",\"Date\":\"2026-02-01\",\"Reference\":\"GR-1\",\"Lines\":[{{\"Item\":\"{b.Item.Key}\",\"Qty\":7}}]}}");
+        var byLocation = await server.Client.GetStringAsync(Links(await Get(new InventoryItems { FileID = b.Id })).First(x => Path(x) == "/inventory-item-obsolete-qty-on-hand"));
+        Assert.Contains("Unspecified location -3", Text(byLocation));
+        var drillDown = await Follow(byLocation, "/inventory-item-obsolete-qty-on-hand-transactions");
+        Assert.Contains("Qty on hand: -3", drillDown);
+        Assert.DoesNotContain("Goods Receipt ", drillDown);
     }
 
     [Fact]

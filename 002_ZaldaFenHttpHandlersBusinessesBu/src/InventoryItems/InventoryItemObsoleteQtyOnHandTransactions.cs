@@ -75,6 +75,10 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.InventoryItems
 			{
 				transactions = transactions.Where(x => x.Customer == null).ToArray();
 			}
+			else
+			{
+				transactions = transactions.Where(x => !(x.Transaction is GoodsReceipt) && !(x.Transaction is DeliveryNote)).ToArray();
+			}
 
 			Row[] rows = new Row[transactions.Length];
 
