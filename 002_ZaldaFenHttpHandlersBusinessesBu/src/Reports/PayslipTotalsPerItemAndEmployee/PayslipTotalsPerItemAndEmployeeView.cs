@@ -121,8 +121,8 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
             // earnings.
             result.Rows.Add(new Report2.TotalRow { Name = Strings.NetPay });
 
-            // This group has no name or rows of its own. It only carries the custom total caption
-            // and the stand-out styling.
+            // This group has no name of its own. It holds the contribution item groups and carries
+            // the custom total caption and the stand-out styling.
             var totalContributionsGroup = new Report2.GroupRow { CustomTotalText = Strings.TotalContributions, MakeTotalStandOut = true };
 
             // Contribution lines are taken only from profit and loss accounts. Transactions for
@@ -145,7 +145,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Reports.PayslipTotalsPerItem
                     groupRow.Rows.Add(simpleRow);
                 }
 
-                result.Rows.Add(groupRow);
+                totalContributionsGroup.Rows.Add(groupRow);
             }
 
             // Added after every contribution item group, so its total caption closes the report.
