@@ -340,7 +340,7 @@ namespace ZaldaFen.HttpHandlers.Businesses.Business.Settings.Mushaks.Mushak63s
             worksheet2.Cell(last2, 9).FormulaA1 = string.Format("=SUM(I1:I{0})", last2 - 1);
             worksheet2.Cell(last2, 9).Style.NumberFormat.Format = numberFormatTemplate;
 
-            worksheet2.Cell(last2, 10).FormulaA1 = string.Format("=SUM(J1:K{0})", last2 - 1);
+            worksheet2.Cell(last2, 10).FormulaA1 = string.Format("=SUM(J1:J{0})", last2 - 1);
             worksheet2.Cell(last2, 10).Style.NumberFormat.Format = numberFormatTemplate;
 
             worksheet2.Cell(last2, 11).FormulaA1 = string.Format("=SUM(K1:K{0})", last2 - 1);
